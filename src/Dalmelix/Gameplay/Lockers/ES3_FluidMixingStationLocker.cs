@@ -1,0 +1,14 @@
+using Dalmelix.Gameplay.Lockers;
+using ES3Types;
+
+namespace Dalmelix.Gameplay.Lockers
+{
+    /// <summary>
+    /// Binds the shared locker save logic to FluidMixingStationLocker, which saves only
+    /// StartTriggered.
+    /// </summary>
+    [UnityEngine.Scripting.Preserve]
+    public class ES3_FluidMixingStationLocker : ES3_IStateLocker<FluidMixingStationLocker>
+    {
+    }
+}

@@ -1,0 +1,26 @@
+using Dalmelix.Interactables;
+using Dalmelix.Vehicles;
+using UnityEngine;
+
+namespace Dalmelix.Quests.Conditions
+{
+    [AddComponentMenu("Quest Conditions/Sell Item")]
+    public class SellItemConditionTrigger : BaseQuestConditionTrigger
+    {
+        [SerializeField] private bool _any = true;
+        [SerializeField] private SellingBehaviour _sellingBehaviour;
+        [SerializeField] CarPart _soldPart;
+        
+        public override void OnTriggerEnabled() => _sellingBehaviour.OnItemSold.AddListener(OnItemSold);
+
+        public override void OnTriggerDisabled() => _sellingBehaviour.OnItemSold.RemoveListener(OnItemSold);
+
+        void OnItemSold(ScriptableObject item)
+        {
+            // With _any set every sale counts; otherwise only _soldPart does, and the cast
+            // requires the sold item to be a CarPart.
+            if (_any || _soldPart == (CarPart)item)
+                OnConditionMeet();
+        }
+    }
+}

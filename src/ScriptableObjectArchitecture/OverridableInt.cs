@@ -1,0 +1,7 @@
+namespace ScriptableObjectArchitecture;
+
+using System;
+
+/// <inheritdoc />
+[Serializable]
+public class OverridableInt : OverridableVariable<IntVariable, int, IntEvent> { }
