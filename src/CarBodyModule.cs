@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Dalmelix.Vehicles;
 using Dalmelix.Vehicles.Procedural;
 using Sirenix.OdinInspector;
 using UnityEngine;

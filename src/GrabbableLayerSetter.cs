@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Dalmelix.Interactables;
 using ExtendedColliders3D;
 using UnityEngine;
 

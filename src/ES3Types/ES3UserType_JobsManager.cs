@@ -45,7 +45,7 @@ namespace ES3Types
 			}
         }
 
-        protected override async Task WriteComponentAsync(object obj, ES3Writer writer)
+        protected override async System.Threading.Tasks.Task WriteComponentAsync(object obj, ES3Writer writer)
         {
 			var instance = (Dalmelix.Managers.JobsManager)obj;
 			if (instance.JobsQueue.Count > 0) await writer.WritePropertyAsync("_jobsQueue", instance.JobsQueue.Select((x) => x.UniqueID.Identifier).ToList());

@@ -132,8 +132,8 @@ namespace Dalmelix.Debugging
             {
                 Vector3 point = new Vector3(x, y, z);
 
-                if(Player.LocalPlayer)
-                    Player.LocalPlayer.GetModule<ICharacterMotor>().Teleport(point, Quaternion.identity);
+                if(PolymindGames.Player.LocalPlayer)
+                    PolymindGames.Player.LocalPlayer.GetModule<ICharacterMotor>().Teleport(point, Quaternion.identity);
             }
         }
 
@@ -479,7 +479,7 @@ namespace Dalmelix.Debugging
         {
             // LocalPlayer is used without a null check here, unlike Teleport, so this needs a
             // spawned player.
-            if(Player.LocalPlayer.TryGetModule(out IMovementController movementController))
+            if(PolymindGames.Player.LocalPlayer.TryGetModule(out IMovementController movementController))
             {
                 // Each call adds one more modifier and never removes the earlier ones, so calling
                 // it again stacks values instead of replacing them.

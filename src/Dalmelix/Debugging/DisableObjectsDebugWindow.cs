@@ -15,7 +15,7 @@ namespace Dalmelix.Debugging
         /// The toggle rows appear in this array's order, and each entry's Name is the text shown on
         /// its row.
         /// </summary>
-        private readonly IDisableInstance[] _config = new[] { new DisableTerrain() as IDisableInstance, new DisableFoliage(), new DisableTypeInstance<Vehicles.DummyCar>(), new DisableTypeInstance<CollectablesSpawner>(), new DisableObjectWithName("Plot_ToolsStore"), new DisableObjectWithName("Plot_Scrapyard"), new DisableObjectWithName("Plot_Monopoly") };
+        private readonly IDisableInstance[] _config = new[] { new DisableTerrain() as IDisableInstance, new DisableFoliage(), new DisableTypeInstance<DummyCar>(), new DisableTypeInstance<CollectablesSpawner>(), new DisableObjectWithName("Plot_ToolsStore"), new DisableObjectWithName("Plot_Scrapyard"), new DisableObjectWithName("Plot_Monopoly") };
         
         [SerializeField] 
         private Canvas _canvas;

@@ -1,4 +1,5 @@
 using Dalmelix.Managers;
+using PolymindGames;
 using PolymindGames.ProceduralMotion;
 using ScriptableObjectArchitecture;
 using UnityEngine;

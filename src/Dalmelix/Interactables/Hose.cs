@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Dalmelix.Player;
 using PolymindGames;
 
 namespace Dalmelix.Interactables

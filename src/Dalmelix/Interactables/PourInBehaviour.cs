@@ -2,7 +2,6 @@ using Dalmelix.Fluids;
 using Dalmelix.Managers;
 using Dalmelix.Player;
 using Dalmelix.Stations;
-using MELRALIX.Dalmelix.Managers;
 using Sirenix.OdinInspector;
 using Sirenix.Utilities;
 using UnityEngine;

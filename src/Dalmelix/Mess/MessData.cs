@@ -54,7 +54,7 @@ namespace Dalmelix.Mess
         public MessType Mess;
         public object[] MessArgs;
 
-        public MessEntity(float amount, MessState state, MessType mess, object[] args = null)
+        public MessEntity(float amount, MessState state, MessType mess, params object[] args)
         {
             Amount = amount;
             State = state;

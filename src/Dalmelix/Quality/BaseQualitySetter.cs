@@ -15,7 +15,7 @@ namespace Dalmelix.Quality
         {
             // Casts the Unity quality index straight to QualityLevel, so the enum values must
             // match the index order in Quality Settings.
-            var qualityLevel = (QualityLevel)QualitySettings.GetQualityLevel();
+            var qualityLevel = (QualityLevel)UnityEngine.QualitySettings.GetQualityLevel();
             ActiveQualityConfiguration = _configuration.Get(qualityLevel);
 
             // A level with no configuration entry leaves the current settings unchanged.
@@ -25,12 +25,12 @@ namespace Dalmelix.Quality
 
         protected virtual void OnEnable()
         {
-            QualitySettings.activeQualityLevelChanged += UpdateQualitySettings;
+            UnityEngine.QualitySettings.activeQualityLevelChanged += UpdateQualitySettings;
         }
 
         protected virtual void OnDisable()
         {
-            QualitySettings.activeQualityLevelChanged -= UpdateQualitySettings;
+            UnityEngine.QualitySettings.activeQualityLevelChanged -= UpdateQualitySettings;
         }
 
         /// <summary>

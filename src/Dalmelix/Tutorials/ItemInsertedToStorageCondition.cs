@@ -56,7 +56,7 @@ namespace Dalmelix.Tutorials
 
         private void OnStorageEvent(StorageItemActionEvent ctx)
         {
-            if (ctx.Action == StorageItemActionType.Inserted && _insertCondition.IsValid(ctx.Storage))
+            if (ctx.Action == StorageItemActionEvent.ActionType.Insert && _insertCondition.IsValid(ctx.Storage))
             {
                 OnConditionFulfilled();
             }

@@ -1,7 +1,7 @@
 using Dalmelix.Jobs;
 using Dalmelix.Quests;
 using MELRALIX.Audio;
-using MELRALIX.Game;
+using MELRALIX;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Localization;

@@ -1,5 +1,5 @@
 using Dalmelix.Managers;
-using MELRALIX.Game;
+using MELRALIX;
 using PolymindGames.UISystem;
 using Simplicity.SaveSystem.UI;
 

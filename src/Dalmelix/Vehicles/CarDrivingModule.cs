@@ -3,7 +3,7 @@ using DG.Tweening;
 using Dalmelix.Managers;
 using Dalmelix.Player;
 using MELRALIX.Audio;
-using MELRALIX.Game;
+using MELRALIX;
 using PG;
 using PolymindGames;
 using System;

@@ -21,7 +21,7 @@ namespace Dalmelix.Vehicles
 	/// Car fluid reservoir with a cap. With the cap open, a held pourable item can pour fluid in,
 	/// or a hose tool can be inserted into its slot.
 	/// </summary>
-	public class CarFluidContainer : ExtendedInteractable, Stations.IPourInContainer, ICarComponent, IHoldableSlot
+	public class CarFluidContainer : ExtendedInteractable, Stations.IPourInContainer, ICarComponent, IHoldableSlot, IPourable
 	{
 		#region Interaction modes
 

@@ -142,7 +142,7 @@ namespace Dalmelix.Vehicles
         {
             // Reads the local player's grabbing module with no null check, so a local player must
             // exist.
-            var grabbingHandler = Player.LocalPlayer.GetModule<IGrabbingHandler>();
+            var grabbingHandler = PolymindGames.Player.LocalPlayer.GetModule<IGrabbingHandler>();
 
             if (CanBeGrabbed && grabbingHandler.CanBeGrabbed(this))
                 yield return _grabInteraction;

@@ -124,7 +124,7 @@ namespace Dalmelix.Vehicles
 
                     // A part already in the player's hand sends no new grab event, so the slot
                     // evaluates it immediately.
-                    if (Player.LocalPlayer.TryGetModule(out IGrabbingHandler grabbingHandler) && grabbingHandler.IsHolding)
+                    if (PolymindGames.Player.LocalPlayer.TryGetModule(out IGrabbingHandler grabbingHandler) && grabbingHandler.IsHolding)
                         OnPlayerGrabGrabbable(grabbingHandler.HoldingGrabbable);
                 }
                 else
@@ -467,7 +467,7 @@ namespace Dalmelix.Vehicles
 
         private void UpdatePreview()
         {
-            Player player = Player.LocalPlayer;
+            PolymindGames.Player player = PolymindGames.Player.LocalPlayer;
             // The player may not exist or be initialized yet during startup or loading.
             if (player == null || !player.IsInitialized) return;
 

@@ -45,12 +45,4 @@ namespace Dalmelix.Vehicles
             }
         }
     }
-
-    public interface ICarRegistrationPlateModule
-    {
-        void RegisterPlate(RegistrationPlate plate);
-        void UnregisterPlate(RegistrationPlate plate);
-        void SetPlates(RegistrationPlateConfig config);
-        void SetPlates(int index);
-    }
 }

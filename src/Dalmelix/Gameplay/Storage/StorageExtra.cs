@@ -3,7 +3,6 @@ using UnityEngine;
 
 namespace Dalmelix.Gameplay.Storage
 {
-    public enum StorageType { None, UniversalPart, CarPart, Other };
 
     [Serializable]
     public class StorageCell

@@ -102,8 +102,8 @@ namespace Dalmelix.Interactables.Slots
                 // When the slot is activated while the player is already holding an item, the grab
                 // is replayed. The trigger and highlight then show without waiting for the next
                 // grab event.
-                if (Player.LocalPlayer != null &&
-                    Player.LocalPlayer.TryGetModule(out IGrabbingHandler handler) &&
+                if (PolymindGames.Player.LocalPlayer != null &&
+                    PolymindGames.Player.LocalPlayer.TryGetModule(out IGrabbingHandler handler) &&
                     handler.IsHolding)
                     OnPlayerGrabGrabbable(handler.HoldingGrabbable);
             }

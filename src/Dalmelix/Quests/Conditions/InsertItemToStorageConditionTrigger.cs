@@ -49,7 +49,7 @@ namespace Dalmelix.Quests.Conditions
         private void OnStorageItemAction(StorageItemActionEvent ctx)
         {
             // Only insertions into storage whose identifier matches this definition are counted.
-            if (ctx.Action == StorageAction.Inserted && ctx.Storage.Identifier == _storageIdentifier)
+            if (ctx.Action == StorageItemActionEvent.ActionType.Insert && ctx.Storage.Identifier == _storageIdentifier)
             {
                 OnItemInserted(ctx.Item);
             }

@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using PolymindGames;
+
+namespace Dalmelix.Gameplay.NPC
+{
+    /// <summary>
+    /// The quests an NPC offers; interacting gives the first one registered.
+    /// </summary>
+    public class NpcQuestsBehaviour : NpcInteractableBehaviour, INpcQuestsBehaviour
+    {
+        private readonly List<NpcQuest> _quests = new();
+
+        public void RegisterQuestInteraction(NpcQuest npcQuest)
+        {
+            if (npcQuest != null && !_quests.Contains(npcQuest))
+                _quests.Add(npcQuest);
+        }
+
+        public void UnregisterQuestInteraction(NpcQuest questListener) => _quests.Remove(questListener);
+
+        public override void OnInteract(ICharacter character)
+        {
+            if (_quests.Count > 0)
+                _quests[0].Give();
+        }
+
+        protected override bool HasInteraction() => _quests.Count > 0;
+    }
+}

@@ -1,0 +1,6 @@
+namespace Dalmelix.Interactables
+{
+	public class WashableDoors : CoverablePaintableBehaviour
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace Dalmelix.Save
+{
+    /// <summary>
+    /// Declares the namespace, which files of the game import without using a type from it.
+    /// </summary>
+    internal static class SaveNamespace
+    {
+    }
+}

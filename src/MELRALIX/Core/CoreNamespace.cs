@@ -1,0 +1,9 @@
+namespace MELRALIX.Core
+{
+    /// <summary>
+    /// Declares the namespace, which files of the game import without using a type from it.
+    /// </summary>
+    internal static class CoreNamespace
+    {
+    }
+}

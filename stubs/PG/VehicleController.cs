@@ -1,0 +1,104 @@
+// Stand-in for the PG vehicle controller package: vehicles hold their engine, wheel and pose state; nothing is simulated.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace PG
+{
+    public interface IVehicleControl
+    {
+        float Acceleration { get; }
+        float BrakeReverse { get; }
+        float Horizontal { get; }
+        float Pitch { get; }
+        bool HandBrake { get; }
+        bool Boost { get; }
+        Vector2 ViewDelta { get; }
+    }
+
+    public abstract class VehicleController : MonoBehaviour
+    {
+        [SerializeField] private Rigidbody _rb;
+        [SerializeField] private Wheel[] _wheels = new Wheel[0];
+        [SerializeField] private float _startEngineDellay = 0.5f;
+
+        public Rigidbody RB
+        {
+            get
+            {
+                if (!_rb)
+                    _rb = GetComponent<Rigidbody>();
+                return _rb;
+            }
+        }
+
+        public IEnumerable<Wheel> Wheels => _wheels;
+        public float StartEngineDellay => _startEngineDellay;
+        public IVehicleControl VehicleControl { get; set; }
+        public bool EngineIsOn { get; private set; }
+        public bool VehicleIsGrounded => !RB || !RB.isKinematic;
+
+        public Vector3 position
+        {
+            get => transform.position;
+            set => transform.position = value;
+        }
+
+        public Quaternion rotation
+        {
+            get => transform.rotation;
+            set => transform.rotation = value;
+        }
+
+        public void StartEngine() => EngineIsOn = true;
+
+        public void StopEngine() => EngineIsOn = false;
+    }
+
+    public class CarController : VehicleController { }
+
+    public class BikeController : VehicleController { }
+
+    public class Wheel : MonoBehaviour
+    {
+        [SerializeField] private WheelCollider _wheelCollider;
+        [SerializeField] private Transform _wheelView;
+
+        public WheelCollider WheelCollider => _wheelCollider;
+        public Transform WheelView => _wheelView;
+
+        public void SetState(bool state)
+        {
+            if (_wheelCollider)
+                _wheelCollider.enabled = state;
+        }
+    }
+
+    public class VehicleDamageController : MonoBehaviour { }
+
+    public class CameraController : MonoBehaviour
+    {
+        public VehicleController Target { get; private set; }
+        public int CameraIndex { get; private set; }
+        public bool FirstPerson { get; private set; }
+        public float SensitivityMultiplier { get; private set; } = 1f;
+
+        public void Initialize(VehicleController vehicle)
+        {
+            Target = vehicle;
+            CameraIndex = 0;
+            FirstPerson = false;
+        }
+
+        public void Uninitialize() => Target = null;
+
+        public void SetNextCamera()
+        {
+            CameraIndex++;
+            FirstPerson = false;
+        }
+
+        public void ForceFirstPersonCamera() => FirstPerson = true;
+
+        public void SetSensitivityMultiplier(float multiplier) => SensitivityMultiplier = multiplier;
+    }
+}

@@ -1,0 +1,299 @@
+// Stand-in for Unity's physics module (engine): colliders, rigidbodies and queries against colliders' world bounds; no simulation.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum QueryTriggerInteraction
+    {
+        UseGlobal,
+        Ignore,
+        Collide
+    }
+
+    public enum ForceMode
+    {
+        Force = 0,
+        Impulse = 1,
+        VelocityChange = 2,
+        Acceleration = 5
+    }
+
+    public enum RigidbodyInterpolation
+    {
+        None,
+        Interpolate,
+        Extrapolate
+    }
+
+    public enum CollisionDetectionMode
+    {
+        Discrete,
+        Continuous,
+        ContinuousDynamic,
+        ContinuousSpeculative
+    }
+
+    [Flags]
+    public enum RigidbodyConstraints
+    {
+        None = 0,
+        FreezePositionX = 2,
+        FreezePositionY = 4,
+        FreezePositionZ = 8,
+        FreezePosition = 14,
+        FreezeRotationX = 16,
+        FreezeRotationY = 32,
+        FreezeRotationZ = 64,
+        FreezeRotation = 112,
+        FreezeAll = 126
+    }
+
+    public class Collider : Component
+    {
+        [SerializeField] private bool m_Enabled = true;
+        [SerializeField] private bool m_IsTrigger;
+
+        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
+        public bool isTrigger { get => m_IsTrigger; set => m_IsTrigger = value; }
+
+        public Bounds bounds => IsLive ? BoundsAt(transform.position, transform.rotation) : new Bounds();
+
+        internal bool IsLive => m_Enabled && this && gameObject.activeInHierarchy;
+
+        // Centre and size of the shape in the collider's own space.
+        internal virtual Bounds LocalShape => new Bounds(Vector3.zero, Vector3.zero);
+
+        internal Bounds BoundsAt(Vector3 position, Quaternion rotation)
+        {
+            Bounds local = LocalShape;
+            Vector3 scale = transform.lossyScale;
+            Vector3 c = position + rotation * Vector3.Scale(local.center, scale);
+            Vector3 e = Vector3.Scale(local.extents, new Vector3(Math.Abs(scale.x), Math.Abs(scale.y), Math.Abs(scale.z)));
+            Vector3 ax = rotation * new Vector3(e.x, 0f, 0f), ay = rotation * new Vector3(0f, e.y, 0f), az = rotation * new Vector3(0f, 0f, e.z);
+            Vector3 ext = new Vector3(
+                Math.Abs(ax.x) + Math.Abs(ay.x) + Math.Abs(az.x),
+                Math.Abs(ax.y) + Math.Abs(ay.y) + Math.Abs(az.y),
+                Math.Abs(ax.z) + Math.Abs(ay.z) + Math.Abs(az.z));
+            return new Bounds(c, ext * 2f);
+        }
+    }
+
+    public class BoxCollider : Collider
+    {
+        [SerializeField] private Vector3 m_Center;
+        [SerializeField] private Vector3 m_Size = Vector3.one;
+
+        public Vector3 center { get => m_Center; set => m_Center = value; }
+        public Vector3 size { get => m_Size; set => m_Size = value; }
+        internal override Bounds LocalShape => new Bounds(m_Center, m_Size);
+    }
+
+    public class WheelCollider : Collider
+    {
+        [SerializeField] private Vector3 m_Center;
+        [SerializeField] private float m_Radius = 0.5f;
+
+        public Vector3 center { get => m_Center; set => m_Center = value; }
+        public float radius { get => m_Radius; set => m_Radius = value; }
+        internal override Bounds LocalShape => new Bounds(m_Center, Vector3.one * (m_Radius * 2f));
+    }
+
+    public class Rigidbody : Component
+    {
+        [SerializeField] private float m_Mass = 1f;
+        [SerializeField] private float m_LinearDamping;
+        [SerializeField] private float m_AngularDamping = 0.05f;
+        [SerializeField] private bool m_UseGravity = true;
+        [SerializeField] private bool m_IsKinematic;
+        [SerializeField] private RigidbodyInterpolation m_Interpolate;
+        [SerializeField] private CollisionDetectionMode m_CollisionDetection;
+        [SerializeField] private RigidbodyConstraints m_Constraints;
+
+        public float mass { get => m_Mass; set => m_Mass = value; }
+        public float linearDamping { get => m_LinearDamping; set => m_LinearDamping = value; }
+        public float angularDamping { get => m_AngularDamping; set => m_AngularDamping = value; }
+        public bool useGravity { get => m_UseGravity; set => m_UseGravity = value; }
+        public bool isKinematic { get => m_IsKinematic; set => m_IsKinematic = value; }
+        public RigidbodyInterpolation interpolation { get => m_Interpolate; set => m_Interpolate = value; }
+        public CollisionDetectionMode collisionDetectionMode { get => m_CollisionDetection; set => m_CollisionDetection = value; }
+        public RigidbodyConstraints constraints { get => m_Constraints; set => m_Constraints = value; }
+        public Vector3 linearVelocity { get; set; }
+        public Vector3 angularVelocity { get; set; }
+
+        public Vector3 position { get => transform.position; set => transform.position = value; }
+        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
+
+        public void MovePosition(Vector3 position) => transform.position = position;
+        public void MoveRotation(Quaternion rotation) => transform.rotation = rotation;
+
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        {
+            if (m_IsKinematic) return;
+            float m = m_Mass > 0f ? m_Mass : 1f;
+            linearVelocity += mode switch
+            {
+                ForceMode.Force => force / m * Time.fixedDeltaTime,
+                ForceMode.Acceleration => force * Time.fixedDeltaTime,
+                ForceMode.Impulse => force / m,
+                _ => force
+            };
+        }
+    }
+
+    public struct RaycastHit
+    {
+        internal Collider m_Collider;
+
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public Collider collider => m_Collider;
+    }
+
+    public class Collision
+    {
+        public Collision(Collider collider, Vector3 relativeVelocity)
+        {
+            this.collider = collider;
+            this.relativeVelocity = relativeVelocity;
+        }
+
+        public Collider collider { get; }
+        public Vector3 relativeVelocity { get; }
+    }
+
+    public static class Physics
+    {
+        public const int DefaultRaycastLayers = ~(1 << 2);
+        public const int AllLayers = ~0;
+
+        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+        private const bool QueriesHitTriggers = true;
+
+        // Rows of the layer collision matrix: bit j of row i set means layers i and j ignore each other.
+        private static readonly int[] s_IgnoredLayers = new int[32];
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore)
+            {
+                s_IgnoredLayers[layer1] |= 1 << layer2;
+                s_IgnoredLayers[layer2] |= 1 << layer1;
+            }
+            else
+            {
+                s_IgnoredLayers[layer1] &= ~(1 << layer2);
+                s_IgnoredLayers[layer2] &= ~(1 << layer1);
+            }
+        }
+
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => (s_IgnoredLayers[layer1] & (1 << layer2)) != 0;
+
+        private static IEnumerable<Collider> Candidates(int layerMask, QueryTriggerInteraction triggers)
+        {
+            bool hitTriggers = triggers == QueryTriggerInteraction.Collide ||
+                               (triggers == QueryTriggerInteraction.UseGlobal && QueriesHitTriggers);
+            return Object.FindObjectsByType<Collider>(FindObjectsSortMode.InstanceID).Where(c =>
+                c.IsLive && (layerMask & (1 << c.gameObject.layer)) != 0 && (hitTriggers || !c.isTrigger));
+        }
+
+        private static List<RaycastHit> Cast(Ray ray, float maxDistance, int layerMask, QueryTriggerInteraction triggers)
+        {
+            var hits = new List<RaycastHit>();
+            foreach (Collider c in Candidates(layerMask, triggers))
+            {
+                Bounds b = c.bounds;
+                // As in Unity, a ray starting inside a collider does not hit it.
+                if (b.Contains(ray.origin) || !b.IntersectRay(ray, out float d) || d > maxDistance) continue;
+                Vector3 p = ray.GetPoint(d);
+                hits.Add(new RaycastHit { m_Collider = c, distance = d, point = p, normal = FaceNormal(b, p) });
+            }
+            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+            return hits;
+        }
+
+        private static Vector3 FaceNormal(Bounds b, Vector3 p)
+        {
+            Vector3 local = p - b.center, ext = b.extents;
+            int axis = 0;
+            float best = -1f;
+            for (int i = 0; i < 3; i++)
+            {
+                float f = ext[i] > 0f ? Math.Abs(local[i]) / ext[i] : 1f;
+                if (f > best) { best = f; axis = i; }
+            }
+            Vector3 n = Vector3.zero;
+            n[axis] = local[axis] >= 0f ? 1f : -1f;
+            return n;
+        }
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity,
+            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
+            Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
+
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity,
+            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        {
+            List<RaycastHit> hits = Cast(ray, maxDistance, layerMask, queryTriggerInteraction);
+            hitInfo = hits.Count > 0 ? hits[0] : default;
+            return hits.Count > 0;
+        }
+
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity,
+            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
+            Cast(ray, maxDistance, layerMask, queryTriggerInteraction).ToArray();
+
+        public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation,
+            int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        {
+            Bounds box = OrientedBoxBounds(center, halfExtents, orientation);
+            return Candidates(layerMask, queryTriggerInteraction).Where(c => c.bounds.Intersects(box)).ToArray();
+        }
+
+        public static int OverlapBoxNonAlloc(Vector3 center, Vector3 halfExtents, Collider[] results, Quaternion orientation,
+            int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        {
+            Collider[] found = OverlapBox(center, halfExtents, orientation, layerMask, queryTriggerInteraction);
+            int n = Math.Min(found.Length, results.Length);
+            Array.Copy(found, results, n);
+            return n;
+        }
+
+        private static Bounds OrientedBoxBounds(Vector3 center, Vector3 halfExtents, Quaternion orientation)
+        {
+            Vector3 ax = orientation * new Vector3(halfExtents.x, 0f, 0f);
+            Vector3 ay = orientation * new Vector3(0f, halfExtents.y, 0f);
+            Vector3 az = orientation * new Vector3(0f, 0f, halfExtents.z);
+            Vector3 ext = new Vector3(
+                Math.Abs(ax.x) + Math.Abs(ay.x) + Math.Abs(az.x),
+                Math.Abs(ax.y) + Math.Abs(ay.y) + Math.Abs(az.y),
+                Math.Abs(ax.z) + Math.Abs(ay.z) + Math.Abs(az.z));
+            return new Bounds(center, ext * 2f);
+        }
+
+        // Penetration of the two colliders' world boxes at the given poses: the shortest push that moves A out of B.
+        public static bool ComputePenetration(Collider colliderA, Vector3 positionA, Quaternion rotationA,
+            Collider colliderB, Vector3 positionB, Quaternion rotationB, out Vector3 direction, out float distance)
+        {
+            direction = Vector3.zero;
+            distance = 0f;
+            if (colliderA == null || colliderB == null) return false;
+            Bounds a = colliderA.BoundsAt(positionA, rotationA), b = colliderB.BoundsAt(positionB, rotationB);
+            if (!a.Intersects(b)) return false;
+            float best = float.PositiveInfinity;
+            for (int i = 0; i < 3; i++)
+            {
+                float up = b.max[i] - a.min[i], down = a.max[i] - b.min[i];
+                float depth = Math.Min(up, down);
+                if (depth >= best) continue;
+                best = depth;
+                direction = Vector3.zero;
+                direction[i] = up < down ? 1f : -1f;
+            }
+            distance = best;
+            return best > 0f;
+        }
+    }
+}
