@@ -122,7 +122,7 @@ public static class PhysicsHelpers
     /// Finds safe position by testing directions in order
     /// </summary>
     public static Vector3 FindSafePositionDirectional(GameObject targetObject, Vector3 desiredPosition,
-        Quaternion desiredRotation, Vector3[] directions, float distanceStep = 0.1f,
+        Quaternion desiredRotation, Vector3[] directions = null, float distanceStep = 0.1f,
         int layerMask = -1)
     {
         if (targetObject == null)
@@ -161,6 +161,7 @@ public static class PhysicsHelpers
         }
 
         // Try directions in order
+        directions ??= new[] { Vector3.up, Vector3.forward, Vector3.back, Vector3.left, Vector3.right };
         var testDistance = 0f;
         var maxDistance = 10f;
 

@@ -53,7 +53,7 @@ namespace Dalmelix.Managers
         void AcceptJob(JobData data, bool fade);
 
         void RejectJob(Job job, bool fade);
-        void RejectJob(JobData data, bool fade);
+        void RejectJob(JobData data, bool fade = false);
 
         /// <summary>
         /// Completion needs a JobCompleteConfig; CancelJob takes no config.

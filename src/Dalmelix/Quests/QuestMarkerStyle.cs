@@ -18,5 +18,6 @@ namespace Dalmelix.Quests
         MainQuest,
         SideQuest,
         Dialogue,
+        Auto,
     }
 }

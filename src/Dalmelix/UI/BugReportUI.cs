@@ -72,10 +72,10 @@ namespace Dalmelix.UI
             // Cards go out only when both fields exceed their minimums, yet the confirm panel
             // below opens regardless.
             Send();
-            m_Panel.Show(visible: false); 
+            m_Panel.Show(false); 
             // The confirm panel's first action reopens a cleared form through Show; its second
             // closes everything through Hide.
-            _confirmPanel.Show(new UIConfirmPanel.Config(Show, Hide, canBeDiscarded: true));
+            _confirmPanel.Show(new UIConfirmPanel.Config(Show, Hide, autoHide: true));
         }
 
         public override void Hide()

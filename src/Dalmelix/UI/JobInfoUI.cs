@@ -113,14 +113,14 @@ namespace Dalmelix.UI
 			// The panel still closes when no jobs manager is found, so the job is then neither
 			// accepted nor rejected.
 			if (GameplayManager.TryGetManager<IJobsManager>(out IJobsManager manager))
-				manager.AcceptJob(m_Job, createReport: true);
+				manager.AcceptJob(m_Job, fade: true);
 
 			HidePanel();
 		}
 		private void OnRejectJob()
 		{
 			if (GameplayManager.TryGetManager<IJobsManager>(out IJobsManager manager))
-				manager.RejectJob(m_Job, createReport: true);
+				manager.RejectJob(m_Job, fade: true);
 
 			HidePanel();
 		}

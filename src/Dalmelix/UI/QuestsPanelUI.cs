@@ -69,7 +69,7 @@ namespace Dalmelix.UI
                 QuestStage stage = questProgress.Stage;
                 // Tracking is matched by Quest, not by the progress object.
                 bool tracked = trackedQuest != null && trackedQuest.Quest == quest;
-                label.Setup(quest, () => ShowQuestInfo(quest, false, stage), tracked);
+                label.Setup(quest, () => ShowQuestInfo(quest, false, stage), tracked, false);
                 // Inserting each label right after its header reverses the manager's order within
                 // each section.
                 label.transform.SetSiblingIndex(m_QuestsParent.GetSiblingIndex() + 1);

@@ -34,6 +34,9 @@ namespace Dalmelix.Vehicles
         [SerializeField] private bool _displayQuality = true;
         [SerializeField] private float _quality = 100;
 
+        [Header("Dismantling")]
+        [SerializeField] private bool _isDemountable = true;
+
         private bool _isInitialized;
 
         public bool IsCarAttached => CarSlot != null;
@@ -45,6 +48,7 @@ namespace Dalmelix.Vehicles
         
         public CarPartSlot CarSlot => Slot as CarPartSlot;
         public bool DisplayQuality => _displayQuality;
+        public bool IsDemountable => _isDemountable;
 
         public event UnityAction<Car> CarBinded;
         public event UnityAction<float> QualityChanged;

@@ -11,7 +11,7 @@ namespace Dalmelix.UI.Quests
         public void Set(Quest quest)
         {
             // Storyline quests get the storyline mark; every other quest gets the standard mark.
-            Set(quest.IsStoryline ? QuestMarkerStyle.Storyline : QuestMarkerStyle.Quest);
+            Set(quest.IsStoryline ? QuestMarkerStyle.MainQuest : QuestMarkerStyle.SideQuest);
         }
 
         public void Set(QuestMarkerStyle style)
