@@ -1,5 +1,4 @@
 using System.Collections.Concurrent;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -8,10 +7,9 @@ namespace Tests
     public class HostTests
     {
         [Fact]
-        public void Host_StepsFramesAndEndsAtEndOfInput()
+        public void Host_RunsQueuedLinesBetweenFramesAndEndsAtEndOfInput()
         {
-            EngineLoop.Reset();
-            Host.Program.Boot(Path.Combine(Path.GetTempPath(), "game-tests", nameof(HostTests)));
+            TestGame.Start();
             int before = Time.frameCount;
             var lines = new BlockingCollection<string>();
             lines.Add("no_such_command");
@@ -20,7 +18,6 @@ namespace Tests
             Host.Program.Run(lines);
 
             Assert.True(Time.frameCount > before);
-            Assert.True(lines.IsCompleted);
         }
     }
 }

@@ -60,12 +60,12 @@ namespace UnityEngine
         private static Object LoadScriptable(string key, JObject json)
         {
             Type type = FindType((string)json["$type"]);
-            var so = (ScriptableObject)Activator.CreateInstance(type, true);
-            so.name = Path.GetFileName(key);
-            s_Loaded[key] = so;
-            Fill(so, json, null);
-            Lifecycle.AwakeScriptable(so);
-            return so;
+            var asset = (Object)Activator.CreateInstance(type, true);
+            asset.name = Path.GetFileName(key);
+            s_Loaded[key] = asset;
+            Fill(asset, json, null);
+            if (asset is ScriptableObject so) Lifecycle.AwakeScriptable(so);
+            return asset;
         }
 
         private static Object LoadPrefab(string key, JObject json)
@@ -80,6 +80,8 @@ namespace UnityEngine
 
         private static GameObject Build(JObject json, Transform parent, List<(object, JObject)> fills)
         {
+            if (json["$include"] != null)
+                json = JObject.Parse(File.ReadAllText(PathOf((string)json["$include"])));
             var go = new GameObject((string)json["name"] ?? "GameObject");
             go.m_ActiveSelf = parent != null && ((bool?)json["active"] ?? true);
             go.layer = (int?)json["layer"] ?? 0;

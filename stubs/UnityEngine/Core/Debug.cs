@@ -27,6 +27,7 @@ namespace UnityEngine
                 _ => string.Empty
             };
             Console.Out.WriteLine(prefix + text);
+            if (type == LogType.Exception && !string.IsNullOrEmpty(stackTrace)) Console.Out.WriteLine(stackTrace);
             Application.RaiseLog(text, stackTrace ?? string.Empty, type);
         }
 
