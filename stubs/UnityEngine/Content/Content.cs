@@ -151,7 +151,7 @@ namespace UnityEngine
             if (type.IsArray)
             {
                 Type element = type.GetElementType();
-                JToken[] items = token.Children().ToArray();
+                JToken[] items = Items(token).ToArray();
                 Array array = Array.CreateInstance(element, items.Length);
                 for (int i = 0; i < items.Length; i++) array.SetValue(Convert(items[i], element, prefab), i);
                 return array;
@@ -159,7 +159,7 @@ namespace UnityEngine
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var list = (IList)Activator.CreateInstance(type);
-                foreach (JToken item in token.Children()) list.Add(Convert(item, type.GetGenericArguments()[0], prefab));
+                foreach (JToken item in Items(token)) list.Add(Convert(item, type.GetGenericArguments()[0], prefab));
                 return list;
             }
             if (token is JObject obj && !type.IsPrimitive && type != typeof(string) && type != typeof(decimal))
@@ -173,6 +173,12 @@ namespace UnityEngine
             }
             return token.ToObject(type);
         }
+
+        // A list item {"$items": "<key>"} stands for the items of the array in assets/<key>.json.
+        private static IEnumerable<JToken> Items(JToken token) =>
+            token.Children().SelectMany(item => item is JObject o && o["$items"] != null
+                ? Items(JArray.Parse(File.ReadAllText(PathOf((string)o["$items"]))))
+                : new[] { item });
 
         private static Object Reference(JObject token, Type type, GameObject prefab)
         {
