@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using System.IO;
+using Dalmelix.Managers;
+using MELRALIX;
+using MELRALIX.Encryption;
+using MELRALIX.Progress;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void Start_CreatesServicesSetsUpManagersOnceAndWritesPreferences()
+        {
+            TestGame.Start();
+            var raised = new List<string>();
+            UnityEngine.Events.UnityAction<Scene, LoadSceneMode> onLoaded = (scene, mode) =>
+            {
+                GameplayManager.Initialized += () => raised.Add("Initialized");
+                GameplayManager.SetupFinished += () => raised.Add("SetupFinished");
+            };
+            SceneManager.sceneLoaded += onLoaded;
+            Host.Program.LoadGameRoom();
+            SceneManager.sceneLoaded -= onLoaded;
+
+            Game game = Game.Instance;
+            Assert.NotNull(game.SteamManager);
+            Assert.NotNull(game.AudioController);
+            Assert.NotNull(game.SceneLoader);
+            Assert.NotNull(game.SaveManager);
+            Assert.Equal("GameRoom", game.SceneLoader.Current.Name);
+            Assert.Equal(new[] { "Initialized", "SetupFinished" }, raised);
+            Assert.True(GameplayManager.IsInitialized);
+            Assert.NotNull(GameplayManager.GetManager<ICurrencyManager>());
+
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "userPreferences.dat")));
+            PlayerData saved = EncryptedFile.ReadFile<PlayerData>("userPreferences.dat");
+            Assert.Equal(90, saved.Settings.Screen.FieldOfView);
+            Assert.Equal("en", saved.Settings.Language);
+            Assert.Equal(Screen.currentResolution.width, saved.Settings.Screen.Width);
+        }
+    }
+}
