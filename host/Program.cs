@@ -16,6 +16,8 @@ namespace Host
 {
     public static class Program
     {
+        private const int FramesPerLine = 60;
+
         public static int Main(string[] args)
         {
             var lines = new BlockingCollection<string>();
@@ -40,6 +42,9 @@ namespace Host
             Addressables.LoadHook = (key, type) => Content.Load(key?.ToString(), type);
             Resources.LoadHook = (path, type) => Content.Exists(path) ? Content.Load(path, type) : null;
             LocalizationSettings.StringTableLoader = LoadStringTable;
+            // An asset table is a string table whose entries are asset keys.
+            LocalizationSettings.AssetTableLoader = (locale, table, entry, type) =>
+                LoadStringTable(locale, table) is { } keys && keys.TryGetValue(entry, out string key) ? Content.Load(key, type) : null;
             SceneManager.SceneLoadHandler = (scene, mode) => CreateScene(scene.name);
 
             _ = Game.Instance;
@@ -70,15 +75,18 @@ namespace Host
             return File.Exists(path) ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(path)) : null;
         }
 
-        /// <summary>Each frame runs the queued console lines, then steps the engine; ends with the input or the game.</summary>
+        /// <summary>Runs the queued console lines between frames; ends with the input or the game.</summary>
         public static void Run(BlockingCollection<string> lines)
         {
             while (!EngineLoop.IsQuitting)
             {
-                while (lines.TryTake(out string line))
+                // A typed line is followed by a second of play, as a person types the next one after
+                // seeing the game answer; piped input then runs like typed input.
+                if (lines.TryTake(out string line) && !string.IsNullOrWhiteSpace(line))
                 {
-                    if (!string.IsNullOrWhiteSpace(line))
-                        DebugLogConsole.ExecuteCommand(line);
+                    DebugLogConsole.ExecuteCommand(line);
+                    EngineLoop.Run(FramesPerLine);
+                    continue;
                 }
                 EngineLoop.Step();
                 if (lines.IsCompleted)

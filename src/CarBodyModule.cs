@@ -147,9 +147,8 @@ public class CarBodyModule : CarModule, ICarBodyModule, ICarDecalsModule
         foreach (var staticPaintable in m_StaticPaintables)
         {
             staticPaintable.Bind(Car);
-            // RegisterPaintable already initializes and hooks listeners, so elements added here
-            // are set up twice by the loop below.
-            RegisterPaintable(staticPaintable);
+            if (!m_PaintableElements.Contains(staticPaintable))
+                m_PaintableElements.Add(staticPaintable);
         }
 
         foreach (var paintable in m_PaintableElements)

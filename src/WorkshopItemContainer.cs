@@ -31,6 +31,15 @@ public class WorkshopItemContainer : MonoBehaviour
         m_ShopManager.ItemBought -= OnItemBought;
     }
 
+    private void Start()
+    {
+        // An upgrade bought before a save is put in place once the scene's state is read.
+        if (GameplayManager.IsInitialized && !GameplayManager.IsLoading)
+            CheckState();
+        else
+            GameplayManager.SetupFinished += CheckState;
+    }
+
     private void OnItemBought(IShopItem arg0, GameObject arg1)
     {
         // Only a purchase of this container's own item sets it up; every other purchase is

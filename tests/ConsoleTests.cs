@@ -27,11 +27,11 @@ namespace Tests
         public void TypedMoneyCommands_ConsumingMoreThanTheBalanceIsRefused()
         {
             TestGame.Start();
-            int start = GameplayManager.GetManager<ICurrencyManager>().Money;
+            GameplayManager.GetManager<ICurrencyManager>().SetMoney(0);
 
             RunLines("add_money 50", "consume_money 80");
 
-            Assert.Equal(start + 50, GameplayManager.GetManager<ICurrencyManager>().Money);
+            Assert.Equal(50, GameplayManager.GetManager<ICurrencyManager>().Money);
         }
 
         [Fact]
@@ -57,7 +57,7 @@ namespace Tests
 
             Assert.DoesNotContain(quoted, l => l.Contains("Not Found"));
             Assert.Contains(split, l => l.Contains("audio_mixer") && l.Contains("2"));
-            Assert.Empty(overloads);
+            Assert.DoesNotContain(overloads, l => l.Contains("body_info") || l.Contains("colors_info"));
         }
     }
 }

@@ -27,6 +27,8 @@ namespace Tests
                 _booted = true;
                 return;
             }
+            MELRALIX.Game.Instance.SaveManager.SetupNewGame();
+            PolymindGames.InputSystem.InputManager.Reset();
             Host.Program.LoadGameRoom();
         }
 

@@ -370,7 +370,7 @@ public class BlackboardValue
 		if (_hasValue)
 			return (T)_value;
 
-		_value = Blackboard.Instance.GetValue<T>(Key);
+		_value = HasValue ? Blackboard.Instance.GetValue<T>(Key) : default(T);
 		_hasValue = true;
 		return (T)_value;
 	}

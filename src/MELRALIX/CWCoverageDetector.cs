@@ -67,6 +67,7 @@ namespace MELRALIX
         {
             m_PaintableTexture.OnModified += OnPaintableModfied;
             m_ResultBuffer = new ComputeBuffer(m_Result.Length, sizeof(uint));
+            m_CoverageStatistics.IsDirty = true;
         }
         private void OnDisable()
         {

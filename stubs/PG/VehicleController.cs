@@ -1,4 +1,4 @@
-// Stand-in for the PG vehicle controller package: vehicles hold their engine, wheel and pose state; nothing is simulated.
+// Stand-in for the PG vehicle controller package: vehicles hold their engine, wheel and pose state; a running engine moves the body by the control input.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -20,6 +20,8 @@ namespace PG
         [SerializeField] private Rigidbody _rb;
         [SerializeField] private Wheel[] _wheels = new Wheel[0];
         [SerializeField] private float _startEngineDellay = 0.5f;
+        [SerializeField] private float _maxSpeed = 10f;
+        [SerializeField] private float _steerSpeed = 60f;
 
         public Rigidbody RB
         {
@@ -52,6 +54,20 @@ namespace PG
         public void StartEngine() => EngineIsOn = true;
 
         public void StopEngine() => EngineIsOn = false;
+
+        // Throttle minus brake drives along the body's forward at up to _maxSpeed; the handbrake holds it; steering turns while moving.
+        private void Update()
+        {
+            if (!RB || RB.isKinematic)
+                return;
+
+            float throttle = EngineIsOn && VehicleControl != null && !VehicleControl.HandBrake ? VehicleControl.Acceleration - VehicleControl.BrakeReverse : 0f;
+            if (throttle != 0f)
+                transform.Rotate(0f, VehicleControl.Horizontal * _steerSpeed * Mathf.Sign(throttle) * Time.deltaTime, 0f);
+
+            RB.linearVelocity = transform.forward * (throttle * _maxSpeed);
+            transform.position += RB.linearVelocity * Time.deltaTime;
+        }
     }
 
     public class CarController : VehicleController { }

@@ -147,6 +147,7 @@ namespace Dalmelix.Debugging
 			if (!_refreshCooldown.IsReady)
 				return;
 
+			_refreshCooldown.Consume();
 			UpdateView();
 		}
 

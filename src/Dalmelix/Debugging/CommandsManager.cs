@@ -44,8 +44,8 @@ namespace Dalmelix.Debugging
             DebugLogConsole.AddCommand<int>("add_money", "Add money for player", AddMoney);
             DebugLogConsole.AddCommand<int>("consume_money", "Remove money from player", ConsumeMoney);
             DebugLogConsole.AddCommand("body_info", "Print current job body info", PrintJobBodyInfo);
-            // The trailing space makes this a different command name from the parameterless
-            // "body_info" above, so both can be registered.
+            // The console trims the name, so this is the one-argument overload of "body_info";
+            // the console picks between the two by the number of arguments given.
             DebugLogConsole.AddCommand<string>("body_info ", "Print target car body info", PrintCarBodyInfo);
             DebugLogConsole.AddCommand("colors_info", "Print current job car paint colors amount", PrintGaragedJobColorsInfo);
             // Same name as the parameterless "colors_info"; the console picks between the two by

@@ -68,7 +68,12 @@ namespace Dalmelix.Fluids
         public void Set(float amount)
         {
             float prevAmount = Amount;
-            // Scales every ingredient evenly; a prevAmount of zero gives a non-finite factor.
+            // Scales every ingredient evenly; an empty fluid has nothing to scale.
+            if (Mathf.Approximately(prevAmount, 0f))
+            {
+                return;
+            }
+
             float scaleFactor = amount / prevAmount;
 
             foreach (var builder in Builders)

@@ -54,9 +54,7 @@ namespace Dalmelix.Fluids
 
                     if (value < PerfectValue)
                     {
-                        // Interpolation goes from 1 at MessValue to 0 at PerfectValue, so the
-                        // score drops as the value nears perfect.
-                        return Mathf.Lerp(1f, 0f, Mathf.InverseLerp(MessValue, PerfectValue, value));
+                        return Mathf.InverseLerp(MessValue, PerfectValue, value);
                     }
 
                     return 1f;
@@ -86,8 +84,10 @@ namespace Dalmelix.Fluids
                     }
                     
                     // Clamped below 1 so a value outside the perfect band never counts as perfect.
-                    // It rises toward MessRange.y no matter where the perfect band sits.
-                    return Mathf.Clamp(Mathf.InverseLerp(MessRange.x, MessRange.y, value), 0f, 0.99f);
+                    float score = value < PerfectRange.x
+                        ? Mathf.InverseLerp(MessRange.x, PerfectRange.x, value)
+                        : Mathf.InverseLerp(MessRange.y, PerfectRange.y, value);
+                    return Mathf.Clamp(score, 0f, 0.99f);
             }
 
             // An unknown direction counts as failed.

@@ -51,7 +51,7 @@ namespace Dalmelix.Helpers
 
 		private void UpdateMessage()
 		{
-			m_FluidMessage.text = BuildMessage(m_FluidContainer.transform.GetComponent<IFluidContainer>());
+			m_FluidMessage.text = BuildMessage(m_FluidContainer.Container);
 		}
 
 		/// <summary>
@@ -76,8 +76,7 @@ namespace Dalmelix.Helpers
 			// transform's.
 			if (container is FluidsMixingStation)
 			{
-				m_PouringMessage.text = BuildMessage((container as FluidsMixingStation).FluidContainer.transform
-					.GetComponent<IFluidContainer>());
+				m_PouringMessage.text = BuildMessage((container as FluidsMixingStation).FluidContainer.Container);
 				return;
 			}
 

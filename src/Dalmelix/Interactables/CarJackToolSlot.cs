@@ -53,7 +53,8 @@ namespace Dalmelix.Interactables
 		public override void HandleInteraction(ICharacter character)
 		{
 			base.HandleInteraction(character);
-			CarJackModule.ConnectJack(this);
+			if (IsOccupied)
+				CarJackModule.ConnectJack(this);
 		}
 		public override void OnToolRemoved()
 		{

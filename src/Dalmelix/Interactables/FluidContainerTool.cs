@@ -41,6 +41,7 @@ namespace Dalmelix.Interactables
         public event UnityAction<IPourInContainer, Fluid> OnPouringToContainer;
         public event UnityAction OnStartPouringOut;
         public event UnityAction OnStopPouringOut;
+        public static event UnityAction<bool, FluidContainerTool, IPourInContainer> OnShowContainerInfo;
         /// <summary>
         /// A vessel counts as able to take fluid while it is not full, even if the incoming fluid
         /// would overfill it.
@@ -115,9 +116,9 @@ namespace Dalmelix.Interactables
                 // not also count as a drop.
                 _dropCooldown.Consume();
 
-                // Pouring out only starts on Performed and with fluid inside. An empty vessel
+                // Pouring out starts once, on Performed and with fluid inside. An empty vessel
                 // falls through and the secondary action is still reported as handled.
-                if (usePhase == PolymindGames.WieldableSystem.UsePhase.Performed && !Container.IsEmpty)
+                if (usePhase == PolymindGames.WieldableSystem.UsePhase.Performed && !m_IsPouringOut && !Container.IsEmpty)
                 {
                     m_IsPouringOut = true;
                     OnStartPouringOut?.Invoke();
@@ -254,6 +255,7 @@ namespace Dalmelix.Interactables
                         
                         pourInComponent.PourIn(fluid);
                         OnPouringToContainer?.Invoke(pourInComponent, fluid);
+                        OnShowContainerInfo?.Invoke(true, this, pourInComponent);
                     }
                     // Pouring out
                     else if (hitObject.TryGetComponent(out IFlowingOutBehaviour flowingOutBehaviour))
@@ -276,6 +278,7 @@ namespace Dalmelix.Interactables
         public override void HandleHitMiss()
         {
             DisableEffects();
+            OnShowContainerInfo?.Invoke(false, this, null);
             
             if (_flowingOut != null)
             {
@@ -297,6 +300,7 @@ namespace Dalmelix.Interactables
         public override void HandleUseFinished()
         {
             DisableEffects();
+            OnShowContainerInfo?.Invoke(false, this, null);
             
             if (_flowingOut != null)
             {

@@ -262,10 +262,12 @@ namespace Dalmelix.Interactables
         
         private List<string> GetStreamingAudioFiles()
         {
-            // Throws if the Radio folder under streaming assets does not exist.
+            var files = new List<string>();
+            if (!Directory.Exists(STREAMING_PATH))
+                return files;
+
             string[] allFiles = Directory.GetFiles(STREAMING_PATH, "*.*", SearchOption.TopDirectoryOnly);
             
-            var files = new List<string>();
             foreach (string file in allFiles)
             {
                 foreach (string extension in FILES_EXTENSIONS)

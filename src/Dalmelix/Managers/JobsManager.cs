@@ -75,6 +75,7 @@ namespace Dalmelix.Managers
         private readonly List<JobSpawnConfig> _spawningJobs = new();
         private DrugsConfiguration DrugsConfig => Game.Instance.Database.Settings.Drugs;
         private Coroutine _prepareJobCoroutine;
+        private Job _peekedJob;
         private ICurrencyManager _currencyManager;
         private IGameplayDataManager _dataManager;
         
@@ -261,7 +262,9 @@ namespace Dalmelix.Managers
             {
                 { "override_money", jobResult.EarnedMoney },
                 { "override_bonus", jobResult.EarnedMessBonus },
+                { "additional_money", jobResult.DrugsBonus },
             });
+            Debug.Log($"Job completed: {data.Job.name}, grade {jobResult.Grade}, mess {jobResult.Mess:0.#}, paid {jobResult.EarnedMoney + jobResult.EarnedMessBonus + jobResult.DrugsBonus}");
             
             if (config.ShowResult is true)
                 JobResultUI.Show(jobResult);
@@ -345,6 +348,7 @@ namespace Dalmelix.Managers
         public void SetOrder(int index)
         {
             JobIndex = index;
+            _peekedJob = null;
         }
 
         private JobResult PrepareJobResult(JobData targetJob)
@@ -647,11 +651,6 @@ namespace Dalmelix.Managers
 
         private IEnumerator PrepareNextJobDelayed(float delay)
         {
-            // This exit leaves _prepareJobCoroutine set. Every later StartJobPreparing then
-            // returns early until something clears it.
-            if (IsGarageJobExists)
-                yield break;
-
             yield return new WaitForEndOfFrame();
 
             var jobDelay = GetNextJobDelay();
@@ -689,9 +688,9 @@ namespace Dalmelix.Managers
             if (JobsQueue.Count > 0)
                 return JobsQueue[0].ForcedDelay;
 
-            // Peeks at the configured job without advancing JobIndex. GetNextJob advances it when
-            // the job is actually taken.
-            var job = _jobsConfiguration.GetJob(this, JobIndex);
+            // Peeks at the configured job without advancing JobIndex. The job is kept, so GetNextJob
+            // spawns this one and a random collection is not drawn twice.
+            var job = _peekedJob ??= _jobsConfiguration.GetJob(this, JobIndex);
             return job != null ? job.ForcedDelay : 0;
         }
 
@@ -708,7 +707,9 @@ namespace Dalmelix.Managers
             {
                 // Post-increment: the current index is used, then advanced for the next configured
                 // job.
-                job = _jobsConfiguration.GetJob(this, JobIndex++);
+                job = _peekedJob ?? _jobsConfiguration.GetJob(this, JobIndex);
+                JobIndex++;
+                _peekedJob = null;
             }
 
             Debug.Log($"<color=red>Taking job is: {job?.name}</color>");

@@ -26,14 +26,15 @@ namespace Dalmelix.Player
         {
             bool step = false;
             FadeOutUI.FadeIn(() => step = true);
-            yield return new WaitUntil(() => step == false);
+            yield return new WaitUntil(() => step);
+            step = false;
 
             onFadedIn?.Invoke();
 
             yield return new WaitForSeconds(duration);
 
             FadeOutUI.FadeOut(() => step = true);
-            yield return new WaitUntil(() => step == false);
+            yield return new WaitUntil(() => step);
 
             onFadedOut?.Invoke();
         }

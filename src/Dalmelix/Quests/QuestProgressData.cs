@@ -78,6 +78,11 @@ namespace Dalmelix.Quests
             }
         }
 
+        public void UnregisterProgressTracker(IQuestStageProgressTracker progressTracker)
+        {
+            this._progressTrackers.Remove(progressTracker);
+        }
+
         public void RequestStageProgressUpdate()
         {
             this.StageProgressUpdated?.Invoke();

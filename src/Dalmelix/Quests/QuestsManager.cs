@@ -140,11 +140,7 @@ namespace Dalmelix.Quests
 
             this.QuestStarted?.Invoke(quest);
             quest.Start();
-            SetupStage(questProgress, quest.GetFirstStage());
-
-            if (track) {
-                SetTrackedQuest(quest);
-            }
+            SetupStage(questProgress, quest.GetFirstStage(), track);
 
             _questAcceptedAudio.Play(false, 1);
         }
@@ -222,7 +218,7 @@ namespace Dalmelix.Quests
             _questStageCompletedAudio.Play(false, 1);
         }
 
-        private void SetupStage(QuestProgressData questProgress, QuestStage stage)
+        private void SetupStage(QuestProgressData questProgress, QuestStage stage, bool track = true)
         {
             questProgress.SetupStage(stage);
 
@@ -240,8 +236,8 @@ namespace Dalmelix.Quests
 
             this.StageStarted?.Invoke(questProgress.Stage);
 
-            // Setting up a stage always makes its quest the tracked one.
-            if (this._trackedQuestProgress != questProgress) {
+            // Setting up a stage makes its quest the tracked one, unless started untracked.
+            if (track && this._trackedQuestProgress != questProgress) {
                 this.SetTrackedQuest(questProgress.Quest);
             }
 
@@ -250,6 +246,7 @@ namespace Dalmelix.Quests
 
         private void CompleteQuest(QuestProgressData questProgress)
         {
+            Debug.Log("Quest Completed: " + questProgress.Quest.name);
             CompletedQuests.Add(questProgress.Quest.UniqueID);
             AcceptedQuests.Remove(questProgress);
 

@@ -104,9 +104,12 @@ namespace Dalmelix.Stations
         {
             var holdable = m_ToolSlot.Holdable;
 
-            // The cast yields null when the holdable is not a FluidContainerTool, and the next
-            // line then needs it non-null.
+            // Only a FluidContainerTool makes the station a mixing target.
             FluidContainer = holdable as FluidContainerTool;
+            if (FluidContainer == null)
+            {
+                return;
+            }
 
             m_Funnel.SetActive(true);
             m_Funnel.transform.position = FluidContainer.PouringPoint.position;
@@ -135,7 +138,7 @@ namespace Dalmelix.Stations
         {
             // Pouring is enabled only when the slot is filled and the held object is a fluid
             // container.
-            if (m_ToolSlot.IsOccupied && holdable.gameObject.TryGetComponent<FluidContainerTool>(out FluidContainerTool fluidContainer))
+            if (FluidContainer != null && holdable.gameObject.TryGetComponent<FluidContainerTool>(out FluidContainerTool fluidContainer))
             {
                 m_InteractionsCollider.enabled = true;
                 m_PlayerTrigger.gameObject.SetActive(true);

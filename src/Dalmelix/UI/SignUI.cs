@@ -137,6 +137,7 @@ namespace Dalmelix.UI
             // context and cursor are released at once.
             this.InvokeAction(_inputRestoreDelay, () => InputManager.PopContext(m_InputContext));
 
+            InputManager.PopEscapeCallback(Cancel);
             PlayerUIManager.PopContext(m_UIContext);
             CursorLocker.RemoveCursorUnlocker(this);
 

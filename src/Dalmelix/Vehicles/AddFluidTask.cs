@@ -58,7 +58,7 @@ namespace Dalmelix.Vehicles
                 this.OnFluidContainerRegistered(m_FluidContainer);
             }
             m_StructureModule.OnFluidContainerRegistered += this.OnFluidContainerRegistered;
-            m_StructureModule.OnFluidContainerRegistered += this.OnFluidContainerUnregistered;
+            m_StructureModule.OnFluidContainerUnregistered += this.OnFluidContainerUnregistered;
         }
 
 
@@ -70,6 +70,7 @@ namespace Dalmelix.Vehicles
             {
                 m_FluidContainer = container;
                 m_FluidContainer.Container.OnAmountChanged += ValidateState;
+                ValidateState();
             }
         }
         
@@ -87,7 +88,12 @@ namespace Dalmelix.Vehicles
         protected override void ValidateState()
         {
             // A quality below 0 fails, about 1 completes, and anything between gives
-            // MessCompleted. Requires the tracked container to be set.
+            // MessCompleted. Without a tracked container the state stays as it is.
+            if (m_FluidContainer == null)
+            {
+                return;
+            }
+
             float quality = m_UseContainerAmount ? m_FluidContainer.AmountQuality : m_AmountRange.EvaluateQuality(m_FluidContainer.Container.NormalizedFill);
             if (quality < 0)
             {
@@ -110,7 +116,7 @@ namespace Dalmelix.Vehicles
             if (m_StructureModule != null)
             {
                 m_StructureModule.OnFluidContainerRegistered -= this.OnFluidContainerRegistered;
-                m_StructureModule.OnFluidContainerRegistered -= this.OnFluidContainerUnregistered;
+                m_StructureModule.OnFluidContainerUnregistered -= this.OnFluidContainerUnregistered;
             }
 
             if (m_FluidContainer != null)

@@ -60,7 +60,7 @@ namespace Dalmelix.Vehicles
                 this.OnFluidContainerRegistered(m_FluidContainer);
             }
             m_StructureModule.OnFluidContainerRegistered += this.OnFluidContainerRegistered;
-            m_StructureModule.OnFluidContainerRegistered += this.OnFluidContainerUnregistered;
+            m_StructureModule.OnFluidContainerUnregistered += this.OnFluidContainerUnregistered;
         }
 
 
@@ -95,6 +95,11 @@ namespace Dalmelix.Vehicles
 
         protected override void ValidateState()
         {
+            if (m_FluidContainer == null)
+            {
+                return;
+            }
+
             if (WasCleared == false)
             {
                 if (m_FluidContainer.Container.IsEmpty)
@@ -133,7 +138,7 @@ namespace Dalmelix.Vehicles
             if (m_StructureModule != null)
             {
                 m_StructureModule.OnFluidContainerRegistered -= this.OnFluidContainerRegistered;
-                m_StructureModule.OnFluidContainerRegistered -= this.OnFluidContainerUnregistered;
+                m_StructureModule.OnFluidContainerUnregistered -= this.OnFluidContainerUnregistered;
             }
 
             if (m_FluidContainer != null)

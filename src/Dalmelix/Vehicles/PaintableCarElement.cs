@@ -72,12 +72,12 @@ namespace Dalmelix.Vehicles
 			
 			// Disposing detaches the counters from the Paint in 3D counter events, so no handler
 			// runs after this element is destroyed.
-			if (GameplayManager.TryGetManager(out IPaintableTextureCacheManager cacheManager))
-				foreach (var cache in _textureCaches)
-				{
-					cacheManager.UnregisterCache(cache.Value);
-					cache.Value.Dispose();
-				}
+			GameplayManager.TryGetManager(out IPaintableTextureCacheManager cacheManager);
+			foreach (var cache in _textureCaches)
+			{
+				cacheManager?.UnregisterCache(cache.Value);
+				cache.Value.Dispose();
+			}
 			
 			_counters.Clear();
 			_disposables.Clear();
@@ -139,6 +139,7 @@ namespace Dalmelix.Vehicles
 			_disposables.Add(dentsFilledCounter);
 
 			_colorCounter = new ColorCounter(_colors);
+			_disposables.Add(_colorCounter);
 			// Returns the unpainted pixels: total minus fresh and original paint, never below
 			// zero. For example, a total of 1000 with 700 painted gives 300.
 			_counters.Add(PaintableProperty.PaintCoverage, new FuncCounter(() =>
@@ -179,8 +180,6 @@ namespace Dalmelix.Vehicles
 			}));
 			_events.Add(PaintableProperty.MetalVisible, _coverage);
 			
-			
-			_colorCounter = new ColorCounter(_colors);
 			_counters.Add(PaintableProperty.FreshPaintCoverage, new FuncCounter(() =>
 			{
 				var statistics = _coverage.GetStatistics();

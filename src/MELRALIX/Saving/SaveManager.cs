@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Dalmelix.Managers;
+using ES3Internal;
 using Newtonsoft.Json;
 using Simplicity.SaveSystem.UI;
 using UnityEngine;
@@ -23,6 +24,7 @@ namespace MELRALIX.Saving
 
         private readonly StringLocker _lockers = new StringLocker();
         private readonly List<SaveSlotData> _slots = new List<SaveSlotData>();
+        private readonly HashSet<long> _sceneIds = new HashSet<long>();
         private bool _isSaving;
 
         public event UnityAction<ISaveData> SaveStarted;
@@ -146,17 +148,172 @@ namespace MELRALIX.Saving
         }
 
         /// <summary>
-        /// Writing the scene's saved components into the state file comes with the full saving.
+        /// Gives every object of a gameplay scene that just loaded an id made from its place in
+        /// the hierarchy, so the same object has the same id when a save is read in a later run;
+        /// forgets the destroyed objects and lockers of the scene before.
         /// </summary>
-        private void WriteSceneState(SaveSlotData slot, string path)
+        public void RegisterScene(GameObject root)
         {
+            ES3ReferenceMgrBase.Current.Clear();
+            ES3AutoSave.destroyedIds.Clear();
+            _sceneIds.Clear();
+            // Holders of the scene left behind are gone with it.
+            _lockers.Lockers.Clear();
+            RegisterSceneObject(root.transform, root.name);
+        }
+
+        private void RegisterSceneObject(Transform node, string path)
+        {
+            AddSceneId(node.gameObject, path);
+
+            Component[] components = node.GetComponents<Component>();
+            for (int i = 0; i < components.Length; i++)
+                AddSceneId(components[i], $"{path}:{components[i].GetType().FullName}#{components.Take(i).Count(x => x.GetType() == components[i].GetType())}");
+
+            for (int i = 0; i < node.childCount; i++)
+                RegisterSceneObject(node.GetChild(i), $"{path}/{node.GetChild(i).name}#{i}");
+        }
+
+        private void AddSceneId(Object obj, string path)
+        {
+            // FNV-1a; the high bit range keeps these ids apart from the small ones given to
+            // objects made at run time.
+            ulong hash = 14695981039346656037UL;
+            foreach (char c in path)
+                hash = (hash ^ c) * 1099511628211UL;
+
+            long id = (long)(hash >> 2) | (1L << 61);
+            ES3ReferenceMgrBase.Current.Add(obj, id);
+            _sceneIds.Add(id);
         }
 
         /// <summary>
-        /// Reading the scene's saved components from the state file comes with the full saving.
+        /// Writes, in this order, the prefab instances made at run time (to make again on load),
+        /// the scene objects destroyed since the scene loaded, and once each component that an
+        /// ES3AutoSave lists, keyed by its reference id (the game room's Save object lists the
+        /// managers).
         /// </summary>
+        private void WriteSceneState(SaveSlotData slot, string path)
+        {
+            ES3ReferenceMgrBase refs = ES3ReferenceMgrBase.Current;
+            var saved = new HashSet<long>(_sceneIds);
+            var instances = new List<SavedPrefab>();
+
+            foreach (ES3Prefab prefab in FindObjectsByType<ES3Prefab>(FindObjectsInactive.Include, FindObjectsSortMode.None))
+            {
+                if (_sceneIds.Contains(refs.Get(prefab.gameObject)))
+                    continue;
+
+                var instance = new SavedPrefab
+                {
+                    Prefab = prefab.prefabId,
+                    Parent = refs.Get(prefab.transform.parent),
+                    Depth = prefab.GetComponentsInParent<Transform>(true).Length,
+                    Position = prefab.transform.position,
+                    Rotation = prefab.transform.rotation,
+                    Ids = prefab.objects.Select(x => refs.Get(x)).ToList(),
+                };
+                instances.Add(instance);
+                saved.UnionWith(instance.Ids);
+            }
+
+            using ES3Writer writer = ES3Writer.Create(path);
+            writer.Write<List<SavedPrefab>>("prefabs", instances.OrderBy(x => x.Depth).ToList());
+            writer.Write<List<long>>("destroyed", ES3AutoSave.destroyedIds.Where(_sceneIds.Contains).ToList());
+
+            foreach (ES3AutoSave autoSave in FindObjectsByType<ES3AutoSave>(FindObjectsInactive.Include, FindObjectsSortMode.None))
+            {
+                foreach (Component component in autoSave.componentsToSave)
+                {
+                    long id = refs.Get(component);
+
+                    if (component != null && saved.Remove(id))
+                        writer.Write<Component>(id.ToString(), component);
+                }
+            }
+
+            writer.Save();
+        }
+
         private void ReadSceneState(SaveSlotData slot, string path)
         {
+            using ES3Reader reader = ES3Reader.Create(path);
+
+            if (reader == null)
+            {
+                Debug.LogError($"Save {slot.FileName} has no state file: a new game starts instead");
+                return;
+            }
+
+            foreach (string key in reader.Properties)
+            {
+                switch (key)
+                {
+                    case "prefabs":
+                        reader.ReadKey<List<SavedPrefab>>().ForEach(CreateInstance);
+                        break;
+                    case "destroyed":
+                        foreach (long id in reader.ReadKey<List<long>>())
+                        {
+                            if (ES3ReferenceMgrBase.Current.Get(id, true) is GameObject destroyed)
+                                Destroy(destroyed);
+                        }
+                        break;
+                    default:
+                        // Read into the component that holds the saved id.
+                        reader.ReadKey<object>();
+                        break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Makes a saved prefab instance again and gives its objects their saved ids; the ones
+        /// destroyed before the save are destroyed, and nested prefab instances go, as each that
+        /// was saved is made from its own record.
+        /// </summary>
+        private void CreateInstance(SavedPrefab saved)
+        {
+            ES3Prefab prefab = FindAnyObjectByType<ES3PrefabRegistry>()?.prefabs.Find(x => x != null && x.prefabId == saved.Prefab);
+
+            if (prefab == null)
+            {
+                Debug.LogError($"No registered prefab with id {saved.Prefab}");
+                return;
+            }
+
+            var parent = ES3ReferenceMgrBase.Current.Get(saved.Parent, true) as Transform;
+            ES3Prefab instance = Instantiate(prefab, saved.Position, saved.Rotation, parent);
+
+            for (int i = 0; i < instance.objects.Count && i < saved.Ids.Count; i++)
+            {
+                if (saved.Ids[i] > 0)
+                    ES3ReferenceMgrBase.Current.Add(instance.objects[i], saved.Ids[i]);
+                else if (instance.objects[i] is GameObject removed)
+                    Destroy(removed);
+            }
+
+            foreach (ES3Prefab nested in instance.GetComponentsInChildren<ES3Prefab>(true))
+            {
+                if (nested == instance)
+                    continue;
+
+                if (nested.TryGetComponent(out ES3AutoSave autoSave))
+                    autoSave.saveDestroyed = false;
+
+                Destroy(nested.gameObject);
+            }
+        }
+
+        [Serializable]
+        private class SavedPrefab
+        {
+            public long Prefab;
+            public long Parent;
+            public int Depth;
+            public Vector3 Position;
+            public Quaternion Rotation;
+            public List<long> Ids;
         }
 
         private void ReadSlots()

@@ -26,8 +26,7 @@ namespace PolymindGames
         protected override void Awake()
         {
             base.Awake();
-            if (LocalPlayer == null)
-                LocalPlayer = this;
+            LocalPlayer = this;
         }
 
         private void OnDestroy()

@@ -70,19 +70,22 @@ namespace UnityEngine
 
         private static Object LoadPrefab(string key, JObject json)
         {
-            var fills = new List<(object target, JObject data)>();
-            GameObject root = Build(json, null, fills);
+            var fills = new List<(object target, JObject data, GameObject pathRoot)>();
+            GameObject root = Build(json, null, fills, null);
             root.m_IsAsset = true;
             s_Loaded[key] = root;
-            foreach ((object target, JObject data) in fills) Fill(target, data, root);
+            foreach ((object target, JObject data, GameObject pathRoot) in fills) Fill(target, data, pathRoot);
             return root;
         }
 
-        private static GameObject Build(JObject json, Transform parent, List<(object, JObject)> fills)
+        // $path inside an included node file counts from that node (or else from the prefab's root).
+        private static GameObject Build(JObject json, Transform parent, List<(object, JObject, GameObject)> fills, GameObject pathRoot)
         {
-            if (json["$include"] != null)
+            bool included = json["$include"] != null;
+            if (included)
                 json = JObject.Parse(File.ReadAllText(PathOf((string)json["$include"])));
             var go = new GameObject((string)json["name"] ?? "GameObject");
+            if (included || pathRoot == null) pathRoot = go;
             go.m_ActiveSelf = parent != null && ((bool?)json["active"] ?? true);
             go.layer = (int?)json["layer"] ?? 0;
             if (json["tag"] != null) go.tag = (string)json["tag"];
@@ -95,10 +98,10 @@ namespace UnityEngine
                 Type type = FindType((string)c["$type"]);
                 Component component = go.GetComponent(type) ?? go.AddComponent(type);
                 if (c["enabled"] != null && component is Behaviour b) b.enabled = (bool)c["enabled"];
-                fills.Add((component, c));
+                fills.Add((component, c, pathRoot));
             }
             foreach (JObject child in json["children"]?.Children<JObject>() ?? Enumerable.Empty<JObject>())
-                Build(child, go.transform, fills);
+                Build(child, go.transform, fills, pathRoot);
             return go;
         }
 
@@ -117,6 +120,7 @@ namespace UnityEngine
                     ?? throw new InvalidOperationException($"{target.GetType().Name} has no field {property.Name}");
                 field.SetValue(target, Convert(property.Value, field.FieldType, prefab));
             }
+            Cloner.FillDefaults(target);
             (target as ISerializationCallbackReceiver)?.OnAfterDeserialize();
         }
 
@@ -188,7 +192,7 @@ namespace UnityEngine
             else
             {
                 string path = (string)token["$path"] ?? "";
-                Transform t = path.Length == 0 ? prefab.transform : prefab.transform.Find(path);
+                Transform t = path.Length == 0 ? prefab.transform : prefab.transform.Find(path) ?? prefab.transform.root.Find(path);
                 found = t ? t.gameObject : null;
                 if (token["$component"] != null && found is GameObject go) found = go.GetComponent(FindType((string)token["$component"]));
             }

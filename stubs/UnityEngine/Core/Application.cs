@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.Application (engine): paths, quit flow, log event, player settings.
 using System;
+using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine
@@ -55,7 +56,14 @@ namespace UnityEngine
             OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer :
             OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
 
-        public static void OpenURL(string url) { }
+        // Nothing is opened: the link is recorded and logged.
+        public static readonly List<string> OpenedURLs = new List<string>();
+
+        public static void OpenURL(string url)
+        {
+            OpenedURLs.Add(url);
+            Debug.Log($"Open URL (not opened): {url}");
+        }
 
         public static void Quit() => Quit(0);
 

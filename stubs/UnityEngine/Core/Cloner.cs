@@ -171,6 +171,29 @@ namespace UnityEngine
             return t.IsDefined(typeof(SerializableAttribute), false);
         }
 
+        // As Unity's serializer does: a serialized field of a serializable class, list, array or string is never null.
+        internal static void FillDefaults(object obj, int depth = 0)
+        {
+            if (obj == null || depth > 7) return;
+            foreach (FieldInfo f in FieldsOf(obj.GetType()))
+            {
+                Type t = f.FieldType;
+                if (f.GetValue(obj) != null || typeof(Object).IsAssignableFrom(t) || f.IsDefined(typeof(SerializeReference), true)) continue;
+                object value = null;
+                if (t == typeof(string)) value = string.Empty;
+                else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(t);
+                else if (t.IsClass && !t.IsAbstract && IsSerializable(t, 0))
+                {
+                    value = t.GetConstructor(Flags, null, Type.EmptyTypes, null) != null
+                        ? Activator.CreateInstance(t, true)
+                        : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+                    FillDefaults(value, depth + 1);
+                }
+                if (value != null) f.SetValue(obj, value);
+            }
+        }
+
         private static void CopyFields(object src, object dst, Context ctx, int depth)
         {
             foreach (FieldInfo f in FieldsOf(src.GetType()))

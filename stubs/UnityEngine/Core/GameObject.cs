@@ -123,6 +123,7 @@ namespace UnityEngine
                 }
             }
             var c = (Component)Activator.CreateInstance(componentType, true);
+            Cloner.FillDefaults(c);
             AttachComponent(c);
             Lifecycle.OnComponentAdded(c);
             return c;

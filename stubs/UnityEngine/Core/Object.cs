@@ -127,7 +127,12 @@ namespace UnityEngine
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
             if (!go) return;
-            go.transform.root.gameObject.m_Scene = SceneManagement.SceneManager.DontDestroyOnLoadScene;
+            if (go.transform.parent != null)
+            {
+                Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
+                return;
+            }
+            go.m_Scene = SceneManagement.SceneManager.DontDestroyOnLoadScene;
         }
 
         internal static IEnumerable<Object> LiveObjects(Type type, bool includeInactive)

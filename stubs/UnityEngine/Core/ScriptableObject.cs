@@ -23,6 +23,7 @@ namespace UnityEngine
         {
             if (type == null || type.IsAbstract || !typeof(ScriptableObject).IsAssignableFrom(type)) return null;
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Cloner.FillDefaults(so);
             Lifecycle.AwakeScriptable(so);
             return so;
         }

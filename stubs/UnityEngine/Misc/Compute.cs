@@ -1,12 +1,17 @@
-// Stand-in for Unity's ComputeShader and ComputeBuffer (engine): bound values and buffer contents are kept; nothing runs on a GPU.
+// Stand-in for Unity's ComputeShader and ComputeBuffer (engine): bound values and buffer contents are kept; Dispatch runs the shader's kernel on the CPU (a static method named by the asset).
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 
 namespace UnityEngine
 {
     public class ComputeShader : Object
     {
+        [SerializeField] private string m_Kernel;
+        private MethodInfo m_KernelMethod;
+
         private readonly Dictionary<(int kernel, int id), object> m_Bindings = new Dictionary<(int, int), object>();
         private readonly Dictionary<int, object> m_Values = new Dictionary<int, object>();
 
@@ -21,8 +26,19 @@ namespace UnityEngine
         public void SetVector(int nameID, Vector4 value) => m_Values[nameID] = value;
         public void SetVector(string name, Vector4 value) => SetVector(Shader.PropertyToID(name), value);
 
+        internal T Get<T>(int kernelIndex, string name) => m_Bindings.TryGetValue((kernelIndex, Shader.PropertyToID(name)), out object value) ? (T)value : default;
+
+        internal T Get<T>(string name) => m_Values.TryGetValue(Shader.PropertyToID(name), out object value) ? (T)value : default;
+
         public void Dispatch(int kernelIndex, int threadGroupsX, int threadGroupsY, int threadGroupsZ)
         {
+            if (m_KernelMethod == null && !string.IsNullOrEmpty(m_Kernel))
+            {
+                int dot = m_Kernel.LastIndexOf('.');
+                Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(m_Kernel.Substring(0, dot))).FirstOrDefault(t => t != null);
+                m_KernelMethod = type?.GetMethod(m_Kernel.Substring(dot + 1), BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+            }
+            m_KernelMethod?.Invoke(null, new object[] { this, kernelIndex, threadGroupsX, threadGroupsY, threadGroupsZ });
         }
     }
 

@@ -7,6 +7,10 @@ namespace UnityEngine.UI
     {
     }
 
+    public class GridLayoutGroup : LayoutGroup
+    {
+    }
+
     public static class LayoutRebuilder
     {
         public static void MarkLayoutForRebuild(RectTransform rect) { }

@@ -34,9 +34,11 @@ namespace UnityEngine.UI
 
         public ToggleTransition toggleTransition;
         [SerializeField] private bool m_IsOn;
+        [SerializeField] private ToggleGroup m_Group;
         public ToggleEvent onValueChanged = new ToggleEvent();
 
         public bool isOn { get => m_IsOn; set => Set(value, true); }
+        public ToggleGroup group { get => m_Group; set => m_Group = value; }
 
         public void SetIsOnWithoutNotify(bool value) => Set(value, false);
 
@@ -44,8 +46,20 @@ namespace UnityEngine.UI
         {
             if (m_IsOn == value) return;
             m_IsOn = value;
+            // A toggle turned on in a group turns the group's other toggles off first.
+            if (value && m_Group)
+            {
+                foreach (Toggle other in FindObjectsByType<Toggle>(FindObjectsSortMode.None))
+                {
+                    if (other != this && other.m_Group == m_Group) other.Set(false, notify);
+                }
+            }
             if (notify) onValueChanged.Invoke(value);
         }
+    }
+
+    public class ToggleGroup : UIBehaviour
+    {
     }
 
     public class Slider : Selectable

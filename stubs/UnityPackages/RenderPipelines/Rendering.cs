@@ -13,7 +13,7 @@ namespace UnityEngine.Rendering
 
         public bool isGlobal { get => m_IsGlobal; set => m_IsGlobal = value; }
         public float weight { get => m_Weight; set => m_Weight = value; }
-        public VolumeProfile profile { get => m_Profile; set => m_Profile = value; }
+        public VolumeProfile profile { get => m_Profile ? m_Profile : m_Profile = ScriptableObject.CreateInstance<VolumeProfile>(); set => m_Profile = value; }
     }
 
     public class VolumeProfile : ScriptableObject

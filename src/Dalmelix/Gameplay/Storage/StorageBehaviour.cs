@@ -532,7 +532,7 @@ namespace Dalmelix.Gameplay.Storage
 
         public void RemoveItem(int index, out GameObject item)
         {
-            if (index >= 0 && index < StoredItems.Count)
+            if (index >= 0 && index < StoredItems.Count && !StoredItems[index].IsFree)
             {
                 item = StoredItems[index].Item;
                 StoredItems[index].FreeCell();

@@ -17,6 +17,7 @@ namespace Dalmelix.Managers.SaveManagement
         private void Awake()
         {
             _slot = Game.Instance.GameInitializationData.SaveData;
+            Game.Instance.SaveManager.RegisterScene(gameObject);
             GameplayManager.BeginScene(_slot != null && _slot.HasData);
         }
 

@@ -27,9 +27,21 @@ namespace Dalmelix.Quests.Conditions
         public bool IsEnabled { get; set; }
         public bool IsConditionMeet { get; internal set; }
 
-        protected virtual void Start() => GameplayManager.GetManager(out _questsManager);
+        protected virtual void Start()
+        {
+            GameplayManager.GetManager(out _questsManager);
+            BindQuestStageListener();
+        }
+
         protected virtual void OnEnable() { /* empty for usage in child classes */ }
         protected virtual void OnDisable() => OnTriggerDisabled();
+
+        protected virtual void OnDestroy()
+        {
+            if (_questsManager == null) return;
+            _questsManager.StageStarted -= OnStageStarted;
+            _questsManager.StageCompleted -= OnStageCompleted;
+        }
 
         public event UnityAction ConditionMeet
         {
@@ -40,9 +52,37 @@ namespace Dalmelix.Quests.Conditions
         public abstract void OnTriggerEnabled();
         public abstract void OnTriggerDisabled();
 
+        /// <summary>
+        /// Enables the trigger while a stage holding its condition runs, and disables it when that
+        /// stage completes. A loaded game's enabled triggers are enabled by their save type.
+        /// </summary>
         protected void BindQuestStageListener()
         {
+            if (_questsManager == null) return;
 
+            _questsManager.StageStarted += OnStageStarted;
+            _questsManager.StageCompleted += OnStageCompleted;
+
+            if (!GameplayManager.IsLoading && m_Condition != null && _questsManager.GetQuestByCondition(m_Condition) != null)
+                TryEnable();
+        }
+
+        private void OnStageStarted(QuestStage stage)
+        {
+            if (m_Condition != null && stage.Conditions.Contains(m_Condition))
+                TryEnable();
+        }
+
+        private void OnStageCompleted(QuestStage stage)
+        {
+            if (IsEnabled && m_Condition != null && stage.Conditions.Contains(m_Condition))
+                Disable();
+        }
+
+        private void TryEnable()
+        {
+            if (!IsEnabled && !IsConditionMeet)
+                Enable();
         }
 
         /// <summary>
@@ -52,12 +92,12 @@ namespace Dalmelix.Quests.Conditions
         internal void Enable()
         {
             IsEnabled = true;
+            _questsManager ??= GameplayManager.GetManager<IQuestsManager>();
 
             m_Setup?.Invoke();
 
             if (m_Condition != null)
             {
-                // _questsManager is set in Start, so Enable must not run before Start has run.
                 _questProgressData = _questsManager.GetQuestByCondition(m_Condition);
                 if (_questProgressData != null)
                 {
@@ -79,7 +119,7 @@ namespace Dalmelix.Quests.Conditions
 
             if (_questProgressData is not null)
             {
-                _questProgressData.RegisterProgressTracker(this);
+                _questProgressData.UnregisterProgressTracker(this);
             }
 
             _questProgressData = null;

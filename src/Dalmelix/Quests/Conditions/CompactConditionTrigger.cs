@@ -27,6 +27,7 @@ namespace Dalmelix.Quests.Conditions
       {
         // Cleared so children report only to this trigger through ConditionMeet.
         trigger.OverrideCondition(null);
+        trigger.ConditionMeet -= TriggerConditionMeet;
         trigger.ConditionMeet += TriggerConditionMeet;
         // Children are enabled only on the first call; on later calls they are only subscribed
         // again.

@@ -102,12 +102,9 @@ namespace Dalmelix.Quests.Speeches
                     continue;
                 }
 
-                // A null Author makes the IsLocalPlayer access fail before the null check that
-                // follows, so every non-cellphone speech needs an author.
-                if (!speech.IsCellphoneSpeech && !speech.Author.IsLocalPlayer)
+                if (!speech.IsCellphoneSpeech && speech.Author != null && !speech.Author.IsLocalPlayer)
                 {
-                    if (speech.Author != null
-                        && GameplayManager.TryGetManager<INpcManager>(out INpcManager npcManager)
+                    if (GameplayManager.TryGetManager<INpcManager>(out INpcManager npcManager)
                         && npcManager.TryFindNpc(speech.Author, out NpcPlayer npcPlayer)
                         && npcPlayer.TryGetBehaviour(out _dialoguesBehaviour))
                     {
@@ -197,7 +194,7 @@ namespace Dalmelix.Quests.Speeches
                 DialoguePanelUI.Show(speech);
             }
 
-            if(speech.IsCellphoneSpeech || speech.Author.IsLocalPlayer)
+            if(speech.IsCellphoneSpeech || speech.Author == null || speech.Author.IsLocalPlayer)
             {
                 _speechAudioPlayer = speech.Audio.Play(false);
             }

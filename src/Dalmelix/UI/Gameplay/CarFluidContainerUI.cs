@@ -33,11 +33,13 @@ namespace Dalmelix.UI.Gameplay
         protected override void OnAttachment()
         {
             m_HoldingModule = Player.GetModule<IHoldingModule>();
+            FluidContainerTool.OnShowContainerInfo += OnShowContainerInfo;
         }
 
         protected override void OnDetachment()
         {
             base.OnDetachment();
+            FluidContainerTool.OnShowContainerInfo -= OnShowContainerInfo;
         }
 
         private void OnShowContainerInfo(bool show, FluidContainerTool fluidContainerTool, IPourInContainer pourInContainer)

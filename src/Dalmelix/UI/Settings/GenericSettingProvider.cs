@@ -91,6 +91,10 @@ namespace Dalmelix.UI.Settings
 
         protected override void UpdateView()
         {
+            // A row that was never set up (panel not opened yet) has nothing to show.
+            if (m_Values == null)
+                return;
+
             if(m_Label)
                 m_Label.text = GetDisplayValue(Value);
 

@@ -30,8 +30,8 @@ namespace Dalmelix.UI.Settings
 
             // Blocks until localization is initialized so the locale list is populated.
             LocalizationSettings.InitializationOperation.WaitForCompletion();
-            // Find returns null when the stored code matches no available locale.
-            return LocalizationSettings.AvailableLocales.Locales.Find(x => x.Identifier.Code == selectedLanguage);
+            // A stored code that matches no available locale shows the selected one, as the game runs with it.
+            return LocalizationSettings.AvailableLocales.Locales.Find(x => x.Identifier.Code == selectedLanguage) ?? LocalizationSettings.SelectedLocale;
         }
 
         protected override List<Locale> GetValues()

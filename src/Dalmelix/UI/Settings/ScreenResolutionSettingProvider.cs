@@ -9,10 +9,15 @@ namespace Dalmelix.UI.Settings
     public class ScreenResolutionSettingProvider : GenericSettingProvider<ScreenResolutionSettingProvider.ScreenResolution>
     {
         /// <summary>
-        /// Re-applies the resolution present when the menu opened; the stored width and height are
-        /// not reset here.
+        /// Restores and re-applies the resolution present when the menu opened.
         /// </summary>
-        public override void Revert() => MELRALIX.Game.Instance.Preferences.SetScreenResolution(OriginalValue.Width, OriginalValue.Height);
+        public override void Revert()
+        {
+            MELRALIX.Game.Instance.Preferences.PlayerData.Settings.Screen.Width = OriginalValue.Width;
+            MELRALIX.Game.Instance.Preferences.PlayerData.Settings.Screen.Height = OriginalValue.Height;
+            MELRALIX.Game.Instance.Preferences.SetScreenResolution();
+            MELRALIX.Game.Instance.Preferences.ResolutionChanged?.Invoke();
+        }
 
         public override void Save()
         {

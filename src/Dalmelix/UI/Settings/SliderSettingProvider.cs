@@ -28,14 +28,16 @@ namespace Dalmelix.UI.Settings
         /// <summary>
         /// Button listeners are tied to enable and disable so they are never doubled.
         /// </summary>
-        private void OnEnable()
+        protected override void OnEnable()
         {
+            base.OnEnable();
             m_Next.onClick.AddListener(NextValue);
             m_Previous.onClick.AddListener(PreviousValue);
         }
 
-        private void OnDisable()
+        protected override void OnDisable()
         {
+            base.OnDisable();
             m_Next.onClick.RemoveListener(NextValue);
             m_Previous.onClick.RemoveListener(PreviousValue);
         }

@@ -14,8 +14,17 @@ namespace Dalmelix.UI.Settings
         protected abstract void SetValue(bool value);
         protected bool Value => m_Toggle.isOn;
         protected bool OriginalValue { get; private set; }    
-        private void OnEnable() => m_Toggle.onValueChanged.AddListener(OnToggleValueChanged);
-        private void OnDisable() => m_Toggle.onValueChanged.RemoveListener(OnToggleValueChanged);    
+        protected override void OnEnable()
+        {
+            base.OnEnable();
+            m_Toggle.onValueChanged.AddListener(OnToggleValueChanged);
+        }
+
+        protected override void OnDisable()
+        {
+            base.OnDisable();
+            m_Toggle.onValueChanged.RemoveListener(OnToggleValueChanged);
+        }    
 
         public override void Setup()
         {

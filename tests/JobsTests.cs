@@ -1,0 +1,264 @@
+using System.Linq;
+using Dalmelix.Jobs;
+using Dalmelix.Managers;
+using Dalmelix.UI;
+using Dalmelix.Interactables;
+using Dalmelix.Vehicles;
+using IngameDebugConsole;
+using MELRALIX;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class JobsTests
+    {
+        private static JobsManager Manager => (JobsManager)GameplayManager.GetManager<IJobsManager>();
+        private static ICurrencyManager Money => GameplayManager.GetManager<ICurrencyManager>();
+        private static int Counter(string key) => GameplayManager.GetManager<IGameplayDataManager>().GetValue(key, 0);
+
+        private static JobData Spawn(string id, bool accept = false)
+        {
+            DebugLogConsole.ExecuteCommand("job_spawn " + id);
+            TestGame.Frames(10);
+            if (accept)
+            {
+                DebugLogConsole.ExecuteCommand("job_accept");
+                TestGame.Seconds(1);
+            }
+            return Manager.GetGaragedJob();
+        }
+
+        private static CarPartSlot Slot(JobData data, string slot)
+        {
+            data.Car.GetModule<ICarStructureModule>().TryGetSlot(Content.Load<CarSlotIdentifier>("Jobs/Cars/" + slot), out var found);
+            return found;
+        }
+
+        private static void MountNew(JobData data, string slot, string part)
+        {
+            var spawned = Content.Load<CarPart>("Jobs/Cars/" + part).SpawnPrefab(Vector3.zero, Quaternion.identity);
+            Assert.True(Slot(data, slot).Attach(spawned.GetComponent<CarPartBehaviour>()));
+            TestGame.Seconds(0.5f);
+        }
+
+        [Fact]
+        public void Spawn_ByCommand_CarArrivesWithItsTasks()
+        {
+            JobData spawned = null;
+            TestGame.Start();
+            Manager.OnJobSpawned += d => spawned = d;
+            JobData data = Spawn("job_battery");
+
+            Assert.Same(spawned, data);
+            Assert.False(data.IsAccepted);
+            Assert.False(Slot(data, "BatterySlot").IsOccupied);
+            Assert.Equal(1, data.Car.GetModule<ICarJobsModule>().TotalTasks);
+            Assert.Equal(1, Counter("jobs_spawned"));
+        }
+
+        [Fact]
+        public void Spawn_AfterDefaultDelayFromConfiguration_WhileNotLocked()
+        {
+            TestGame.Start();
+            DebugLogConsole.ExecuteCommand("job_lock_spawn 1");
+            TestGame.Seconds(31);
+            Assert.Empty(Manager.Jobs);
+
+            DebugLogConsole.ExecuteCommand("job_lock_spawn 0");
+            TestGame.Frames(10);
+            Assert.Equal("BatteryJob", Manager.GetGaragedJob().Job.name);
+            Assert.Equal(1, Manager.JobIndex);
+        }
+
+        [Fact]
+        public void Queue_StoryJobsGoFirst()
+        {
+            TestGame.Start();
+            var plain = Content.Load<Job>("Jobs/MirrorJob");
+            var story = Object.Instantiate(Content.Load<Job>("Jobs/BatteryJob"));
+            typeof(Job).GetField("m_IsStoryJob", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(story, true);
+
+            Manager.QueueGaragedJob(plain);
+            Manager.QueueGaragedJob(story);
+
+            Assert.Equal(new[] { story, plain }, Manager.JobsQueue);
+        }
+
+        [Fact]
+        public void Accept_ByCommand_MovesCarToGarageAndTracksIt()
+        {
+            JobData accepted = null;
+            TestGame.Start();
+            Manager.OnJobAccepted += d => accepted = d;
+            JobData data = Spawn("job_battery", accept: true);
+
+            Assert.Same(data, accepted);
+            Assert.True(data.IsAccepted);
+            Assert.Same(data, Manager.GetTrackedJob());
+            Assert.Equal(new Vector3(0, 0, 5), data.Car.transform.position);
+        }
+
+        [Fact]
+        public void Work_MountingThePart_CompletesTheTask()
+        {
+            TestGame.Start();
+            JobData data = Spawn("job_battery", accept: true);
+            Assert.False(data.AreTasksCompleted());
+
+            MountNew(data, "BatterySlot", "Battery");
+
+            Assert.True(data.AreTasksCompleted());
+            Assert.True(Manager.IsJobReadyToComplete(data));
+        }
+
+        [Fact]
+        public void InfoScreen_AcceptButton_AcceptsTheOfferedJob()
+        {
+            TestGame.Start();
+            JobData data = Spawn("job_battery");
+            var screen = Object.FindAnyObjectByType<JobInfoUI>();
+            JobInfoUI.Show(data.Job);
+            var panel = screen.GetComponent<PolymindGames.UISystem.PanelUI>();
+            Assert.True(panel.IsVisible);
+            Assert.Equal(3, screen.transform.Find("Tasks").childCount);
+            Assert.Equal(data.Job.Tasks[0].Description, screen.transform.Find("Tasks").GetChild(1).GetComponentInChildren<TMPro.TMP_Text>().text);
+
+            screen.transform.Find("Accept").GetComponent<MELRALIX.UI.ExtendedButton>().onClick.Invoke();
+            TestGame.Seconds(1);
+
+            Assert.False(panel.IsVisible);
+            Assert.True(data.IsAccepted);
+            Assert.Same(data, Manager.GetTrackedJob());
+        }
+
+        [Fact]
+        public void ResultScreen_ShowsGradeAfterCompletingWithResult()
+        {
+            TestGame.Start();
+            JobData data = Spawn("job_battery", accept: true);
+            MountNew(data, "BatterySlot", "Battery");
+
+            Manager.CompleteJob(data, new JobCompleteConfig(true, true));
+            TestGame.Seconds(8);
+
+            var screen = Object.FindAnyObjectByType<JobResultUI>();
+            Assert.True(JobResultUI.IsVisible);
+            Assert.False(screen.IsAnimating);
+            Assert.Equal("Perfect", screen.transform.Find("GradeText").GetComponent<TMPro.TMP_Text>().text);
+        }
+
+        [Fact]
+        public void Work_WashingTheCar_TrackerFollowsTheDirtAndMessCountsWhatIsLeft()
+        {
+            TestGame.Start();
+            JobData data = Spawn("job_wash", accept: true);
+            var tracker = data.Car.GetModule<ICarJobsModule>().TasksTrackers.Single();
+            Vector3 hood = data.Car.transform.Find("Body/Hood").position;
+            void Wash(float right)
+            {
+                var hose = Object.Instantiate(Content.Load<GameObject>("Body/Tools/Hose")).GetComponent<DecalsPaintingTool>();
+                for (float y = -0.45f; y <= 0.45f; y += 0.1f)
+                    for (float x = -0.45f; x <= right; x += 0.1f)
+                        if (Physics.Raycast(new Ray(hood + new Vector3(x, y, -1f), Vector3.forward), out RaycastHit hit, 2f))
+                            hose.HandleHit(hit);
+                TestGame.Seconds(0.3f);
+            }
+            float Mess() => data.Car.GetModule<ICarMessModule>().CalculateMess().GetTotal();
+
+            Wash(0.05f);
+            Assert.Equal(TaskState.MessCompleted, tracker.CurrentState);
+            Assert.True(Mess() > 0);
+
+            Wash(0.5f);
+            Assert.Equal(TaskState.Completed, tracker.CurrentState);
+            Assert.Equal(0, Mess());
+            Assert.Equal(CompleteGrade.Perfect, data.Job.Mess.CalculateGrade(Mess()));
+        }
+
+        [Fact]
+        public void Complete_MissingRequiredPart_IsBlockedUnlessForced()
+        {
+            TestGame.Start();
+            JobData data = Spawn("job_battery", accept: true);
+            Assert.True(data.IsMessBlocked());
+
+            Manager.CompleteJob(data, new JobCompleteConfig(false, true));
+            Assert.Contains(data, Manager.Jobs);
+
+            Manager.CompleteJob(data, new JobCompleteConfig(false, true, true));
+            Assert.DoesNotContain(data, Manager.Jobs);
+        }
+
+        [Fact]
+        public void Complete_ByCommand_PaysSalaryRemovesCarAndPreparesNext()
+        {
+            TestGame.Start();
+            JobData data = Spawn("job_battery", accept: true);
+            MountNew(data, "BatterySlot", "Battery");
+            int before = Money.Money;
+
+            DebugLogConsole.ExecuteCommand("job_complete");
+            TestGame.Frames(2);
+
+            Assert.Equal(before + 200, Money.Money);
+            Assert.True(data.Car == null);
+            Assert.Equal(1, Counter("jobs_completed"));
+            Assert.True(Manager.IsJobPreparing);
+        }
+
+        [Theory]
+        [InlineData(100, 70)]
+        [InlineData(10, 0)]
+        public void Cancel_PaysHalfOfDoneTasksLessMissingPartsCappedByBalance(int balance, int expected)
+        {
+            TestGame.Start();
+            JobData data = Spawn("job_battery", accept: true);
+            Money.SetMoney(balance);
+
+            Manager.CancelJob(data);
+            TestGame.Seconds(2);
+
+            Assert.Equal(expected, Money.Money);
+            Assert.Equal(1, Counter("jobs_canceled"));
+            Assert.Empty(Manager.Jobs);
+        }
+
+        [Fact]
+        public void Reject_ByCommand_RemovesCarAndPreparesNext()
+        {
+            TestGame.Start();
+            JobData data = Spawn("job_mirror");
+
+            DebugLogConsole.ExecuteCommand("job_reject");
+            TestGame.Frames(2);
+
+            Assert.True(data.Car == null);
+            Assert.Empty(Manager.Jobs);
+            Assert.Equal(1, Counter("jobs_rejected"));
+            Assert.True(Manager.IsJobPreparing);
+        }
+
+        [Fact]
+        public void Money_Commands_AddAndConsumeOnlyWhatIsThere()
+        {
+            TestGame.Start();
+            int before = Money.Money;
+            DebugLogConsole.ExecuteCommand("add_money 100");
+            DebugLogConsole.ExecuteCommand("consume_money 30");
+            DebugLogConsole.ExecuteCommand("consume_money 100000");
+            Assert.Equal(before + 70, Money.Money);
+        }
+
+        [Theory]
+        [InlineData(20f, CompleteGrade.Perfect)]
+        [InlineData(20.5f, CompleteGrade.Good)]
+        [InlineData(45f, CompleteGrade.Good)]
+        [InlineData(45.5f, CompleteGrade.Tragedy)]
+        public void Grade_Boundaries(float mess, CompleteGrade grade)
+        {
+            TestGame.Start();
+            Assert.Equal(grade, Content.Load<MessConfig>("Jobs/Mess/Standard").CalculateGrade(mess));
+        }
+    }
+}

@@ -1,0 +1,267 @@
+using System.IO;
+using System.Linq;
+using Dalmelix.Managers;
+using Dalmelix.Vehicles;
+using ES3Internal;
+using IngameDebugConsole;
+using MELRALIX;
+using MELRALIX.Saving;
+using System.Collections.Generic;
+using Dalmelix.Gameplay.Actions;
+using Dalmelix.Quests;
+using Dalmelix.UI;
+using PolymindGames.UISystem;
+using Simplicity.SaveSystem.UI;
+using UnityEngine.UI;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+    public class SaveTests
+    {
+        private static SaveManager Saves => Game.Instance.SaveManager;
+
+        private static SaveSlotData Slot(int id) => Saves.SavesData.OfType<SaveSlotData>().First(x => x.SlotID == id);
+
+        private static void WaitForLoad()
+        {
+            int frames = 0;
+            do
+                TestGame.Frames(1);
+            while ((Game.Instance.SceneLoader.IsLoading || !GameplayManager.IsInitialized) && ++frames < 3000);
+            TestGame.Frames(1);
+            // The next test's room starts a new game.
+            Saves.SetupNewGame();
+        }
+
+        private static T Field<T>(T target, string name, object value)
+        {
+            target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+            return target;
+        }
+
+        [Fact]
+        public void SaveToSlot_ListsItThenLoadBringsMoneyAndQuestBack()
+        {
+            TestGame.Start();
+            var events = new List<string>();
+            Saves.SaveStarted += _ => events.Add("started");
+            Saves.SaveCompleted += _ => events.Add("completed");
+            var currency = GameplayManager.GetManager<ICurrencyManager>();
+            var quests = GameplayManager.GetManager<IQuestsManager>();
+            var quest = Game.Instance.Database.Scriptables.Get<Quest>("quest_first_job");
+            DebugLogConsole.ExecuteCommand("add_money 250");
+            quests.StartQuest(quest);
+            QuestStage stage = quests.GetAcceptedQuests().First(x => x.Quest == quest).Stage;
+            int saved = currency.Money;
+            SaveSlotData slot = Slot(0);
+
+            Saves.Save(slot);
+            DebugLogConsole.ExecuteCommand("consume_money 100");
+            var phases = new List<string>();
+            UnityEngine.Events.UnityAction<Scene, LoadSceneMode> onLoaded = (scene, mode) =>
+            {
+                phases.Add("loading " + GameplayManager.IsLoading);
+                GameplayManager.LoadingObjectsState += () => phases.Add("objects");
+                GameplayManager.AfterObjectsStateLoaded += () => phases.Add("after");
+                GameplayManager.LoadingFinished += () => phases.Add("finished");
+            };
+            SceneManager.sceneLoaded += onLoaded;
+            Saves.Load(slot);
+            WaitForLoad();
+            SceneManager.sceneLoaded -= onLoaded;
+
+            Assert.Equal(new[] { "started", "completed" }, events.Take(2));
+            Assert.Equal("Save 1", slot.Title);
+            Assert.True(slot.PlayTime >= 0 && slot.SaveDate.Length > 0);
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Saves", "save_0.sav")));
+            Assert.Equal(new[] { "loading True", "objects", "after", "finished" }, phases);
+            Assert.False(GameplayManager.IsLoading);
+            Assert.Equal(saved, GameplayManager.GetManager<ICurrencyManager>().Money);
+            Assert.Equal(stage, GameplayManager.GetManager<IQuestsManager>().GetAcceptedQuests().First(x => x.Quest == quest).Stage);
+        }
+
+        [Fact]
+        public void HeldLocker_StopsQuickSaveUntilReleased_ThenQuickLoadRestoresAndDestroyedStaysDestroyed()
+        {
+            TestGame.Start();
+            var locker = new GameObject("Crane");
+            Field(new SetSaveLocker(), "_locker", locker).Invoke();
+            var save = Object.FindAnyObjectByType<AutoSave>().gameObject;
+            Object.Destroy(save);
+            TestGame.Frames(1);
+
+            new QuickSaveGameAction().Invoke();
+            TestGame.Frames(2);
+            Assert.False(Saves.IsSavingAllowed);
+            Assert.Contains("Crane", Saves.GetLockers());
+            Assert.False(Saves.QuickSaveSlot.HasData);
+            Field(new RemoveSaveLocker(), "_locker", locker).Invoke();
+            TestGame.Frames(2);
+            Assert.True(Saves.QuickSaveSlot.HasData);
+
+            new LoadQuickSaveAction().Invoke();
+            WaitForLoad();
+            Assert.Null(Object.FindAnyObjectByType<AutoSave>());
+        }
+
+        [Fact]
+        public void ClearedSlot_IsEmptyAndMissingStateFile_StartsNewGame()
+        {
+            TestGame.Start();
+            Saves.Save(Slot(2));
+            Saves.Save(Slot(3));
+            Assert.True(Saves.HasAnySave());
+
+            Saves.Clear(Slot(2));
+            File.Delete(Path.Combine(Application.persistentDataPath, "Saves", "save_3.sav"));
+            Saves.Load(Slot(2));
+            Assert.Null(Game.Instance.GameInitializationData.SaveData);
+            Saves.Load(Slot(3));
+            WaitForLoad();
+
+            Assert.False(Slot(2).HasData);
+            Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "Saves", "save_2.json")));
+            Assert.True(GameplayManager.IsInitialized);
+            Assert.False(GameplayManager.IsLoading);
+        }
+
+        [Fact]
+        public void JobInProgress_RoundTrip_CarAndPartsComeBack_ThenCompletingItAutoSaves()
+        {
+            TestGame.Start();
+            DebugLogConsole.ExecuteCommand("job_spawn job_battery");
+            TestGame.Seconds(3);
+            DebugLogConsole.ExecuteCommand("job_accept");
+            TestGame.Seconds(3);
+            JobData job = GameplayManager.GetManager<IJobsManager>().GetTrackedJob();
+            CarPartSlot mirror = job.Car.GetComponentsInChildren<CarPartSlot>().First(x => x.name == "Mirror");
+            Vector3 position = job.Car.transform.position;
+
+            Saves.Save(Slot(1));
+            Saves.Load(Slot(1));
+            WaitForLoad();
+
+            JobData loaded = GameplayManager.GetManager<IJobsManager>().GetTrackedJob();
+            Assert.NotNull(loaded);
+            Assert.Equal(job.Job, loaded.Job);
+            Assert.True(loaded.IsAccepted);
+            Assert.Equal(position, loaded.Car.transform.position);
+            Assert.Single(Object.FindObjectsByType<Car>(FindObjectsSortMode.None));
+            CarPartSlot[] slots = loaded.Car.GetComponentsInChildren<CarPartSlot>();
+            Assert.False(slots.First(x => x.name == "Battery").IsOccupied);
+            CarPartSlot loadedMirror = slots.First(x => x.name == "Mirror");
+            Assert.True(loadedMirror.IsAttachedPartOriginal);
+            Assert.Equal(mirror.CarPart.Quality, loadedMirror.CarPart.Quality);
+            Assert.Single(Object.FindObjectsByType<CarPartBehaviour>(FindObjectsSortMode.None));
+
+            DebugLogConsole.ExecuteCommand("job_complete");
+            TestGame.Frames(2);
+            Assert.True(Saves.AutoSaveSlot.HasData);
+            Assert.True(Object.FindAnyObjectByType<AutoSave>().RemainingCooldown > 0f);
+        }
+    
+
+        private static MainMenuUI OpenMainMenu()
+        {
+            Game.Instance.SceneLoader.LoadScene(Game.Instance.Database.Scenes.MainMenu);
+            do
+                TestGame.Frames(1);
+            while (Game.Instance.SceneLoader.IsLoading);
+            return Object.FindAnyObjectByType<MainMenuUI>();
+        }
+
+        private static void Click(Transform slot, string button) => slot.Find(button).GetComponent<Button>().onClick.Invoke();
+
+        [Fact]
+        public void MainMenu_ButtonsFollowSaves_PlayAndLoadWindowSlotLoadTheSave_NewGameStartsFresh()
+        {
+            TestGame.Start();
+            var money = GameplayManager.GetManager<ICurrencyManager>();
+            int fresh = money.Money;
+            foreach (SaveSlotData slot in Saves.SavesData.OfType<SaveSlotData>())
+                Saves.Clear(slot);
+            MainMenuUI menu = OpenMainMenu();
+            Assert.True(menu.transform.Find("ContinueDisabled").gameObject.activeSelf);
+            Assert.False(menu.transform.Find("Continue").gameObject.activeSelf);
+
+            TestGame.Start();
+            DebugLogConsole.ExecuteCommand("add_money 300");
+            Saves.Save(Slot(4));
+            menu = OpenMainMenu();
+            Assert.True(menu.transform.Find("Continue").gameObject.activeSelf);
+            menu.OnPlay();
+            WaitForLoad();
+            Assert.Equal(fresh + 300, GameplayManager.GetManager<ICurrencyManager>().Money);
+
+            menu = OpenMainMenu();
+            menu.OnLoadGame();
+            Transform slots = LoadGameWindowUI.Instance.transform.Find("List/Container");
+            Assert.Equal(8, slots.childCount);
+            Assert.Equal("Save 5", slots.GetChild(4).Find("Save/Title").GetComponent<TMPro.TMP_Text>().text);
+            Click(slots.GetChild(4), "Save/Select");
+            WaitForLoad();
+            Assert.Equal(fresh + 300, GameplayManager.GetManager<ICurrencyManager>().Money);
+
+            menu = OpenMainMenu();
+            menu.OnNewGame();
+            var skip = Content.Load<UnityEngine.InputSystem.InputActionReference>("Screens/Input/SkipIntro").action;
+            TestGame.Seconds(2f);
+            skip.Fire(UnityEngine.InputSystem.InputActionPhase.Started);
+            WaitForLoad();
+            Assert.Equal(fresh, GameplayManager.GetManager<ICurrencyManager>().Money);
+        }
+
+        [Fact]
+        public void SaveWindow_SlotButtonSavesWithIndicatorAndListsIt_RemoveConfirmClearsIt()
+        {
+            TestGame.Start();
+            Saves.Clear(Slot(5));
+            var indicator = Content.Load<UIContextGroup>("Save/SavingContext");
+            var contexts = new List<UIContextGroup>();
+            Saves.SaveStarted += _ => contexts.Add(PlayerUIManager.ActiveContext);
+            SaveGameWindowUI.ShowPanel(new SaveGameWindowUI.Config(null));
+            Transform window = SaveGameWindowUI.Instance.transform;
+            Transform slot = window.Find("List/Container").GetChild(5);
+            Assert.Equal(6, window.Find("List/Container").childCount);
+
+            Click(slot, "Empty/Select");
+            Assert.Equal(new[] { indicator }, contexts);
+            Assert.NotEqual(indicator, PlayerUIManager.ActiveContext);
+            Assert.True(slot.Find("Save").gameObject.activeSelf);
+            Assert.Equal("Save 6", slot.Find("Save/Title").GetComponent<TMPro.TMP_Text>().text);
+            Assert.Equal(Slot(5).SaveDate, slot.Find("Save/Date").GetComponent<TMPro.TMP_Text>().text);
+            Assert.NotEmpty(slot.Find("Save/PlayTime").GetComponent<TMPro.TMP_Text>().text);
+
+            Click(slot, "Save/Remove");
+            Assert.False(window.Find("List").GetComponent<PanelUI>().IsVisible);
+            Assert.True(Slot(5).HasData);
+            Click(window, "RemoveConfirm/Accept");
+            Assert.False(Slot(5).HasData);
+            Assert.True(slot.Find("Empty").gameObject.activeSelf);
+            Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "Saves", "save_5.json")));
+        }
+
+        [Fact]
+        public void StorageShelf_RoundTrip_StoredCrateAndLockedInteractionComeBack()
+        {
+            TestGame.Start();
+            var crate = Content.Load<Dalmelix.UI.Shop.ShopItem>("Shop/Items/Crate");
+            var shelf = Object.FindAnyObjectByType<Dalmelix.Gameplay.Storage.StorageBehaviour>();
+            Assert.True(shelf.TryToInsertObject(crate.SpawnPrefab(Vector3.zero, Quaternion.identity)));
+            shelf.InteractionEnabled = false;
+
+            Saves.Save(Slot(1));
+            Assert.True(shelf.TryToInsertObject(crate.SpawnPrefab(Vector3.zero, Quaternion.identity)));
+            Saves.Load(Slot(1));
+            WaitForLoad();
+
+            shelf = Object.FindAnyObjectByType<Dalmelix.Gameplay.Storage.StorageBehaviour>();
+            ES3Prefab stored = Assert.Single(Object.FindObjectsByType<ES3Prefab>(FindObjectsSortMode.None), x => x.prefabId == 4);
+            Assert.Same(stored.gameObject, Assert.Single(shelf.StoredItems, x => !x.IsFree).Item);
+            Assert.False(shelf.InteractionEnabled);
+        }
+    }
+}

@@ -1,0 +1,390 @@
+using System.IO;
+using System.Linq;
+using Dalmelix.Debugging;
+using Dalmelix.Managers;
+using Dalmelix.Quests;
+using Dalmelix.UI;
+using IngameDebugConsole;
+using MELRALIX;
+using PolymindGames.InputSystem;
+using TMPro;
+using Trello;
+using UnityEngine;
+using UnityEngine.Localization.Settings;
+using UnityEngine.Rendering;
+using UnityEngine.Rendering.HighDefinition;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    public class ScreensTests
+    {
+        private static T Find<T>() where T : Object => Object.FindAnyObjectByType<T>();
+
+        private static TMP_Text Text(Component root, string path) => root.transform.Find(path).GetComponent<TMP_Text>();
+
+        [Fact]
+        public void DebugWindows_CarsWindowListsTheJobCarAndObjectsWindowTogglesByName()
+        {
+            TestGame.Start();
+            var plot = new GameObject("Plot_Scrapyard");
+            DebugLogConsole.ExecuteCommand("job_spawn job_battery");
+            TestGame.Frames(10);
+
+            DebugLogConsole.ExecuteCommand("car_debug true");
+            DebugLogConsole.ExecuteCommand("objects_debug true");
+            TestGame.Frames(2);
+            var cars = Find<CarsInfoDebugWindow>();
+            Button header = cars.transform.Find("Cars").GetComponentsInChildren<Button>().First();
+            header.onClick.Invoke();
+            TestGame.Frames(1);
+            var rows = Find<DisableObjectsDebugWindow>().transform.Find("Rows");
+            Toggle plotToggle = rows.GetComponentsInChildren<Toggle>().First(t => t.transform.parent.GetComponentInChildren<TMP_Text>().text == "Plot_Scrapyard");
+            plotToggle.isOn = false;
+
+            Assert.True(cars.GetComponent<Canvas>().enabled);
+            Assert.Equal(GameplayManager.GetManager<IJobsManager>().GetGaragedJob().Car.Identifier.CarName, Text(cars, "Name").text);
+            Assert.Contains("pixels", Text(cars, "Info").text);
+            Assert.False(plot.activeSelf);
+            DebugLogConsole.ExecuteCommand("car_debug false");
+            Assert.False(cars.GetComponent<Canvas>().enabled);
+        }
+
+        [Fact]
+        public void PerformanceTest_RunsTheRouteAndWritesItsCsv()
+        {
+            TestGame.Start();
+            string folder = Path.Combine(Application.persistentDataPath, "Tests");
+            int before = Directory.Exists(folder) ? Directory.GetFiles(folder, "*.csv").Length : 0;
+
+            DebugLogConsole.ExecuteCommand("test_performance");
+            TestGame.Seconds(2);
+            var tester = Find<PerformanceTester>();
+            Assert.True(tester.IsTesting);
+            TestGame.Seconds(5);
+
+            Assert.False(tester.IsTesting);
+            string csv = Directory.GetFiles(folder, "*.csv").OrderBy(File.GetLastWriteTimeUtc).Last();
+            Assert.Equal(before + 1, Directory.GetFiles(folder, "*.csv").Length);
+            Assert.StartsWith("Time;FPS;Position;Rotation", File.ReadAllText(csv));
+        }
+
+        [Fact]
+        public void WorldCommands_CloudsTeleportSpeedAndQuestDebugItems()
+        {
+            TestGame.Start();
+            var player = PolymindGames.Player.LocalPlayer;
+            TestGame.Seconds(2.5f);
+            var clouds = Content.Load<CloudLayer>("Screens/Clouds");
+
+            DebugLogConsole.ExecuteCommand("set_clouds false");
+            DebugLogConsole.ExecuteCommand("tp 12.5,0,-3");
+            TestGame.Frames(1);
+
+            DebugLogConsole.ExecuteCommand("set_speed_modifier 2");
+            DebugLogConsole.ExecuteCommand("spawn_quest_debug_items");
+
+            Assert.False(clouds.active);
+            Assert.Equal(new Vector3(12.5f, 0f, -3f), player.transform.position);
+            Assert.Equal(2f, player.GetModule<PolymindGames.MovementSystem.IMovementController>().VelocityModifier.EvaluateValue());
+            Assert.True(Find<DebugQuestListener>().transform.Find("DebugToolbox").gameObject.activeSelf);
+            DebugLogConsole.ExecuteCommand("set_clouds true");
+            Assert.True(clouds.active);
+        }
+
+        [Fact]
+        public void Intro_PlaysWhileTheRoomLoadsAndHoldingSkipLetsTheRoomStart()
+        {
+            TestGame.Start();
+            var loader = Game.Instance.SceneLoader;
+            var skip = Content.Load<UnityEngine.InputSystem.InputActionReference>("Screens/Input/SkipIntro").action;
+
+            loader.LoadSceneHidden(Game.Instance.Database.Scenes.Intro);
+            TestGame.Seconds(2f);
+            var intro = Find<Dalmelix.Intro.IntroController>();
+            Assert.Equal(1f, intro.transform.Find("Loading/Bar").GetComponent<SlicedFilledImage>().fillAmount);
+            Assert.False(intro.transform.Find("Loading").gameObject.activeSelf);
+            Assert.Equal("Hold Space to skip", Text(intro, "Skip").text);
+            Assert.True(Text(intro, "Captions/Town").color.a > 0f);
+            Assert.True(loader.IsLoading);
+
+            skip.Fire(UnityEngine.InputSystem.InputActionPhase.Started);
+            TestGame.Seconds(0.3f);
+            skip.Fire(UnityEngine.InputSystem.InputActionPhase.Canceled);
+            TestGame.Frames(2);
+            Assert.True(intro != null && loader.IsLoading);
+            skip.Fire(UnityEngine.InputSystem.InputActionPhase.Started);
+            TestGame.Seconds(1f);
+
+            Assert.True(intro == null);
+            Assert.False(loader.IsLoading);
+            Assert.NotNull(Find<CarsInfoDebugWindow>());
+        }
+
+        [Fact]
+        public void Demo_LinksAreRecordedAndEscapeClosesTheReportThenLeavesForTheMenu()
+        {
+            TestGame.Start();
+            var loader = Game.Instance.SceneLoader;
+            var escape = Content.Load<UnityEngine.InputSystem.InputActionReference>("Screens/Input/Close").action;
+            loader.LoadScene(Game.Instance.Database.Scenes.Demo, true, true);
+            TestGame.Seconds(2f);
+            var demo = Find<DemoPanelUI>();
+            var panel = demo.GetComponent<PolymindGames.UISystem.PanelUI>();
+
+            demo.OpenForm();
+            typeof(URLOpenButtonUI).GetMethod("Open", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(demo.GetComponent<URLOpenButtonUI>(), null);
+            Assert.Equal(new[] { "https://example.com/demo-survey?lang=en", "https://example.com/community" }, Application.OpenedURLs.TakeLast(2));
+            demo.OpenBugReport();
+            Assert.True(BugReportUI.Instance.IsActive && !panel.IsVisible);
+            escape.Fire(UnityEngine.InputSystem.InputActionPhase.Performed);
+            Assert.True(!BugReportUI.Instance.IsActive && panel.IsVisible);
+            escape.Fire(UnityEngine.InputSystem.InputActionPhase.Performed);
+            TestGame.Seconds(2f);
+
+            Assert.True(demo == null);
+            Assert.Equal("MainMenu", loader.Current.Name);
+        }
+
+        [Fact]
+        public void Journal_OpensOnQuestsTrackingAnotherQuestAndTabsSwitch()
+        {
+            TestGame.Start();
+            TestGame.Seconds(2.5f);
+            DebugLogConsole.ExecuteCommand("quest_activate quest_first_job");
+            TestGame.Seconds(1.5f);
+            var quests = GameplayManager.GetManager<IQuestsManager>();
+
+            GeneralPanelUI.Toggle();
+            var journal = Find<GeneralPanelUI>();
+            var labels = journal.transform.Find("Quests/List").GetComponentsInChildren<Dalmelix.UI.Quests.DetailsLabelUI>();
+            Assert.True(GeneralPanelUI.IsVisible);
+            Assert.Equal(quests.GetTrackedQuest().Quest.Title, Text(journal, "Quests/Details/Title").text);
+            var other = labels.First(l => l.Quest != quests.GetTrackedQuest().Quest);
+            other.Select();
+            Assert.Equal(other.Quest.Title, Text(journal, "Quests/Details/Title").text);
+            journal.transform.Find("Quests/Details/Track").GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(other.Quest, quests.GetTrackedQuest().Quest);
+
+            journal.transform.Find("CarTab").GetComponent<Toggle>().isOn = true;
+            Assert.False(Find<QuestsPanelUI>().IsVisible);
+            Assert.True(Find<PlayerCarPanelUI>().IsVisible);
+            TestGame.Seconds(0.3f);
+            InputManager.PressEscape();
+            Assert.False(GeneralPanelUI.IsVisible);
+        }
+
+        [Fact]
+        public void HoverInfo_ToolPanelShowsTheHoveredToolAndHidesWhenNothingIsHovered()
+        {
+            TestGame.Start();
+            var wrench = Object.Instantiate(Content.Load<GameObject>("Hands/Wrench")).GetComponent<Dalmelix.Interactables.ToolWrench>();
+            var handler = PolymindGames.Player.LocalPlayer.GetModule<PolymindGames.InteractionHandler>();
+            var tool = Find<Dalmelix.UI.Interaction.ToolsInfoDisplayUI>();
+            TestGame.Frames(1);
+
+            handler.SetHoverTarget(wrench);
+            TestGame.Frames(1);
+            Assert.True(tool.GetComponent<PolymindGames.UISystem.PanelUI>().IsVisible);
+            Assert.Equal(wrench.InteractTitle, Text(tool, "Title").text);
+            Assert.Equal(wrench.GetInteractions().Count(), tool.GetComponentInChildren<PolymindGames.UISystem.InteractionsInfoDisplayUI>().Interactions.Count);
+            Assert.False(Find<Dalmelix.UI.Interaction.UIGenericInteractableInfoDisplayUI>().GetComponent<PolymindGames.UISystem.PanelUI>().IsVisible);
+
+            handler.SetHoverTarget(null);
+            TestGame.Frames(1);
+            Assert.False(tool.GetComponent<PolymindGames.UISystem.PanelUI>().IsVisible);
+        }
+
+        [Fact]
+        public void SceneCommands_RestartAndLoadByNameReplaceTheGameRoom()
+        {
+            TestGame.Start();
+            var logs = new System.Collections.Generic.List<string>();
+            Application.LogCallback capture = (text, stack, type) => logs.Add(text);
+            Application.logMessageReceived += capture;
+            var first = Find<CarsInfoDebugWindow>();
+
+            DebugLogConsole.ExecuteCommand("rr");
+            TestGame.Seconds(3);
+            var second = Find<CarsInfoDebugWindow>();
+            Assert.True(first == null && second != null);
+            DebugLogConsole.ExecuteCommand("ls NoSuchScene");
+            DebugLogConsole.ExecuteCommand("ls GameRoom");
+            TestGame.Seconds(3);
+            DebugLogConsole.ExecuteCommand("auto_save_remaining_cooldown");
+            Application.logMessageReceived -= capture;
+
+            Assert.True(second == null);
+            Assert.Single(Object.FindObjectsByType<CarsInfoDebugWindow>(FindObjectsSortMode.None));
+            Assert.Contains("Auto Save is ready to save!", logs);
+        }
+
+        [Fact]
+        public void BugReport_AcceptNeedsBothFieldsAndSendingRecordsTheCard()
+        {
+            TestGame.Start();
+            var report = Find<InGameBugReportUI>();
+            var form = report.GetComponent<BugReportUI>();
+            var accept = form.transform.Find("Accept").GetComponent<Button>();
+            string cards = Path.Combine(Application.persistentDataPath, TrelloPoster.CardsFileName);
+            int before = File.Exists(cards) ? File.ReadAllLines(cards).Length : 0;
+
+            report.Show();
+            form.transform.Find("Title").GetComponent<TMP_InputField>().text = "Car falls through floor";
+            Assert.False(accept.interactable);
+            form.transform.Find("Description").GetComponent<TMP_InputField>().text = "After the jack is lowered the car drops.";
+            Assert.True(accept.interactable);
+            accept.onClick.Invoke();
+            TestGame.Frames(1);
+
+            string[] lines = File.ReadAllLines(cards);
+            Assert.Equal(before + 1, lines.Length);
+            Assert.Contains("list-en", lines[^1]);
+            Assert.True(form.GetComponentsInChildren<UIConfirmPanel>().Single().IsActive);
+            Assert.True(InputManager.PressEscape());
+            Assert.False(form.IsActive);
+        }
+
+        [Fact]
+        public void Readable_TypesTheNoteAndEscapeSkipsThenClosesAfterTheCooldown()
+        {
+            TestGame.Start();
+            var config = Content.Load<ReadableConfig>("Screens/Note");
+            bool finished = false;
+
+            ReadablePanelUI.Show(config, () => finished = true);
+            TestGame.Seconds(1);
+            var text = Find<ReadableContentUI>().GetComponent<TMP_Text>();
+            Assert.StartsWith("Gone", text.text);
+            Assert.Contains("<color=#0000>", text.text);
+            InputManager.PressEscape();
+            TestGame.Frames(1);
+            Assert.Equal("Gone fishing. Back on Monday.", text.text);
+            Assert.False(finished);
+
+            TestGame.Frames(1);
+            InputManager.PressEscape();
+            Assert.True(finished);
+        }
+
+        [Fact]
+        public void Readable_EscapeWithinTheCooldownKeepsTheNoteOpenAndItClosesLater()
+        {
+            TestGame.Start();
+            var config = Content.Load<ReadableConfig>("Screens/Note");
+            bool finished = false;
+            ReadablePanelUI.Show(config, () => finished = true);
+            InputManager.PressEscape();
+
+            Assert.True(InputManager.PressEscape());
+            Assert.False(finished);
+            TestGame.Seconds(0.6f);
+            Assert.True(InputManager.PressEscape());
+            Assert.True(finished);
+        }
+
+        [Fact]
+        public void Readable_LocaleChangeShowsTheWholeNoteInTheNewLanguage()
+        {
+            TestGame.Start();
+            ReadablePanelUI.Show(Content.Load<ReadableConfig>("Screens/Note"), null);
+            TestGame.Frames(5);
+            var text = Find<ReadableContentUI>().GetComponent<TMP_Text>();
+
+            try
+            {
+                LocalizationSettings.SelectedLocale = LocalizationSettings.AvailableLocales.Locales.First(l => l.Identifier.Code == "pl");
+                TestGame.Seconds(1);
+
+                Assert.Equal("Poszedłem na ryby. Wracam w poniedziałek.", text.text);
+            }
+            finally
+            {
+                LocalizationSettings.SelectedLocale = LocalizationSettings.AvailableLocales.Locales.First(l => l.Identifier.Code == "en");
+            }
+        }
+
+        [Fact]
+        public void Hud_MoneyFollowsTheBalanceAndTheFadeCoversTheScreen()
+        {
+            TestGame.Start();
+            var money = Find<MoneyPanelUI>();
+
+            DebugLogConsole.ExecuteCommand("add_money 25");
+            BackgroundFadeUI.FadeIn(0.5f);
+            TestGame.Seconds(1);
+
+            int balance = GameplayManager.GetManager<ICurrencyManager>().Money;
+            Assert.Equal($"{balance} $", money.GetComponent<TMP_Text>().text);
+            Assert.Equal(1f, Find<BackgroundFadeUI>().GetComponent<CanvasGroup>().alpha);
+        }
+            [Fact]
+        public void Sign_SaveKeepsTheEditAndEscapeCancelsBackToTheOriginal()
+        {
+            TestGame.Start();
+            string text = "OPEN";
+            Color color = Color.white;
+            int escapes = InputManager.EscapeCallbacksCount;
+            var sign = Find<SignUI>();
+            var input = sign.transform.Find("Text").GetComponent<TMP_InputField>();
+
+            SignUI.Show(text, color, 0.1f, t => text = t, c => color = c);
+            input.text = "CLOSED\nfor\nlunch";
+            sign.transform.Find("Colors").GetComponentsInChildren<Button>()[1].onClick.Invoke();
+            sign.transform.Find("Save").GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(("CLOSED\nfor", new Color(0.9f, 0.2f, 0.2f, 1f)), (text, color));
+            Assert.Equal(escapes, InputManager.EscapeCallbacksCount);
+
+            SignUI.Show(text, color, 0.1f, t => text = t, c => color = c);
+            input.text = "X";
+            Assert.Equal("1/40", Text(sign, "Limit").text);
+            InputManager.PressEscape();
+            Assert.Equal("CLOSED\nfor", text);
+            Assert.False(sign.GetComponent<PolymindGames.UISystem.PanelUI>().IsVisible);
+        }
+
+        [Fact]
+        public void Overlays_CountdownTicksToZeroAndTextDisplayFadesAway()
+        {
+            TestGame.Start();
+            var shown = new System.Collections.Generic.List<string>();
+            bool counted = false, displayed = false;
+            var value = Text(Find<CountdownUI>(), "Value");
+
+            CountdownUI.Countdown(2f, () => counted = true);
+            TextDisplayUI.Show(0.2f, 0.5f, new UnityEngine.Localization.LocalizedString("Screens", "Note"), () => displayed = true);
+            for (int i = 0; i < 300 && !counted; i++)
+            {
+                TestGame.Frames(1);
+                if (shown.LastOrDefault() != value.text)
+                    shown.Add(value.text);
+            }
+
+            Assert.Equal(new[] { "2", "1", "0" }, shown);
+            Assert.True(displayed);
+            Assert.Equal("Gone fishing. Back on Monday.", Text(Find<TextDisplayUI>(), "Text").text);
+            Assert.False(Find<TextDisplayUI>().GetComponent<Canvas>().enabled);
+        }
+
+        [Fact]
+        public void InGameCredits_WithoutSkipEscapeKeepsThemAndTheyCloseThemselves()
+        {
+            TestGame.Start();
+            int escapes = InputManager.EscapeCallbacksCount;
+            Assert.True(PolymindGames.UISystem.PlayerUIManager.TryGetPanel(out InGameCreditsUI credits));
+            var menu = credits.GetComponent<Dalmelix.UI.Settings.CreditsUI>();
+
+            credits.Show(new Dalmelix.UI.Settings.CreditsConfig(false, true, false));
+            TestGame.Seconds(1);
+            InputManager.PressEscape();
+            Assert.True(menu.IsActive);
+            Assert.True(credits.GetComponent<AudioSource>().isPlaying);
+            Assert.Equal(4, menu.transform.Find("View/Content").childCount);
+            TestGame.Seconds(8);
+
+            Assert.False(menu.IsActive);
+            Assert.Equal(escapes, InputManager.EscapeCallbacksCount);
+        }
+    }
+}

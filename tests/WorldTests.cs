@@ -1,0 +1,294 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using BlackboardSystem;
+using Dalmelix.Interactables;
+using Dalmelix.Managers;
+using Gameplay.Audio;
+using Gameplay.Helpers;
+using MELRALIX.Audio;
+using PolymindGames.InputSystem.Behaviours;
+using UnityEngine;
+using UnityEngine.Events;
+using Xunit;
+
+namespace Tests
+{
+    public class WorldTests
+    {
+        private static PolymindGames.Player Player => PolymindGames.Player.LocalPlayer;
+
+        private static T Spawn<T>(string key, Vector3 position = default) where T : Component =>
+            Object.Instantiate(Content.Load<GameObject>(key), position, Quaternion.identity).GetComponent<T>();
+
+        private static T Child<T>(Component root, string path) where T : Component => root.transform.Find(path).GetComponent<T>();
+
+        private static object Field(object target, string name)
+        {
+            for (var type = target.GetType(); type != null; type = type.BaseType)
+            {
+                var info = type.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (info != null)
+                    return info.GetValue(target);
+            }
+            return null;
+        }
+
+        private static void Set(object target, string name, object value) =>
+            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+
+        // The zone manager's looping background sounds, by clip name.
+        private static string[] Backgrounds() => Object.FindObjectsByType<AudioPlayer>(FindObjectsSortMode.None)
+            .Select(p => p.GetComponent<AudioSource>()).Where(s => s.loop && s.isPlaying).Select(s => s.clip.name).OrderBy(n => n).ToArray();
+
+        [Fact]
+        public void Zone_AfterTheDebounceCrossfadesTheBackgroundAndPlaysOneShotsAroundThePlayer()
+        {
+            TestGame.Start();
+            var zone = Spawn<SoundZone>("World/Sound/WorkshopZoneArea");
+            Player.transform.position = new Vector3(1f, 0f, 1f);
+            Assert.Equal(new[] { "Blank" }, Backgrounds());
+
+            zone.EnterZone();
+            TestGame.Seconds(1f);
+            Assert.Equal(new[] { "Blank" }, Backgrounds());
+            TestGame.Seconds(0.7f);
+            Assert.Equal(new[] { "Blank", "Wind" }, Backgrounds());
+            TestGame.Seconds(0.6f);
+            Assert.Equal(new[] { "Wind" }, Backgrounds());
+
+            TestGame.Seconds(1.2f);
+            var shot = Object.FindObjectsByType<AudioPlayer>(FindObjectsSortMode.None).Single(p => !p.GetComponent<AudioSource>().loop);
+            Vector3 offset = shot.transform.position - Player.transform.position;
+            Assert.Equal(4f, offset.magnitude, 3);
+            Assert.Equal(0f, offset.y, 3);
+            Assert.Equal(0.5f, shot.GetComponent<AudioSource>().volume, 3);
+        }
+
+        [Fact]
+        public void Zone_OnlyAZoneStillHighestAfterTheDebounceWins()
+        {
+            TestGame.Start();
+            var workshop = Spawn<SoundZone>("World/Sound/WorkshopZoneArea");
+            var yard = Spawn<SoundZone>("World/Sound/WorkshopZoneArea");
+            yard.zoneProfile = Content.Load<SoundZoneProfile>("World/Sound/YardZone");
+
+            workshop.EnterZone();
+            TestGame.Seconds(1f);
+            workshop.ExitZone();
+            TestGame.Seconds(2f);
+            Assert.Equal(new[] { "Blank" }, Backgrounds());
+
+            yard.EnterZone();
+            workshop.EnterZone();
+            TestGame.Seconds(2.5f);
+            Assert.Equal(new[] { "Wind" }, Backgrounds());
+        }
+
+        [Fact]
+        public void Radio_PlaysTheRadioFolderFilesAndPausesWhileTheGameIsPaused()
+        {
+            TestGame.Start();
+            Directory.CreateDirectory(MusicPlayerBehaviour.STREAMING_PATH);
+            string file = Path.Combine(MusicPlayerBehaviour.STREAMING_PATH, "song.wav");
+            var wav = new byte[1044];
+            "RIFF"u8.ToArray().CopyTo(wav, 0);
+            System.BitConverter.GetBytes(500).CopyTo(wav, 28);
+            File.WriteAllBytes(file, wav);
+            File.WriteAllBytes(file + ".txt", wav);
+            try
+            {
+                var radio = Spawn<Radio>("World/Objects/Radio");
+                var source = radio.GetComponent<AudioSource>();
+                TestGame.Frames(2);
+                int sounds = Object.FindObjectsByType<AudioPlayer>(FindObjectsSortMode.None).Length;
+
+                radio.OnInteract(Player);
+                TestGame.Frames(2);
+                Assert.True(radio.IsActive && radio.IsPlaying);
+                Assert.Equal("song", source.clip.name);
+                Assert.Equal(2f, source.clip.length, 3);
+                Assert.True(source.isPlaying);
+                Assert.Equal(sounds + 1, Object.FindObjectsByType<AudioPlayer>(FindObjectsSortMode.None).Length);
+
+                var bus = GameplayManager.GetManager<IEventBus>();
+                bus.Rise(new PauseChangedEvent(true));
+                TestGame.Seconds(3f);
+                Assert.False(source.isPlaying);
+                bus.Rise(new PauseChangedEvent(false));
+                Assert.True(source.isPlaying);
+
+                radio.OnInteract(Player);
+                Assert.False(radio.IsPlaying || source.isPlaying);
+            }
+            finally
+            {
+                File.Delete(file);
+                File.Delete(file + ".txt");
+            }
+        }
+
+        private static FuseBox FuseBoxWithPowerOff(out int[] results)
+        {
+            var box = Spawn<FuseBox>("World/Objects/FuseBox");
+            var counts = new int[2];
+            box.OnCompleted.AddListener(() => counts[0]++);
+            box.OnFailed.AddListener(() => counts[1]++);
+            results = counts;
+            TestGame.Frames(1);
+            Assert.All(box.Cables, c => Assert.False(c.InteractionEnabled));
+            box.Handle.OnInteract(Player);
+            Assert.All(box.Cables, c => Assert.True(c.InteractionEnabled));
+            return box;
+        }
+
+        [Fact]
+        public void FuseBox_CablesConnectedInOrderBeforeTheCountdownRestorePower()
+        {
+            TestGame.Start();
+            var box = FuseBoxWithPowerOff(out var results);
+            var panel = box.GetComponentInChildren<PolymindGames.UISystem.PanelUI>();
+            Assert.True(panel.IsVisible);
+
+            foreach (var cable in box.Cables)
+            {
+                TestGame.Seconds(1f);
+                cable.OnInteract(Player);
+            }
+
+            Assert.True(box.IsCompleted);
+            Assert.Equal(new[] { 1, 0 }, results);
+            Assert.False(panel.IsVisible);
+            Assert.False(box.Handle.InteractionEnabled);
+            TestGame.Seconds(3f);
+            Assert.Equal(new[] { 1, 0 }, results);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void FuseBox_FailsOnACableOutOfOrderOrOnTimeOut(bool timeOut)
+        {
+            TestGame.Start();
+            var box = FuseBoxWithPowerOff(out var results);
+            box.Cables[0].OnInteract(Player);
+            if (timeOut)
+                TestGame.Seconds(5.2f);
+            else
+                box.Cables[2].OnInteract(Player);
+
+            Assert.Equal(new[] { 0, 1 }, results);
+            Assert.False(box.IsCompleted);
+            Assert.All(box.Cables, c => Assert.False(c.IsActive || c.InteractionEnabled));
+            Assert.True(box.Handle.IsActive && box.Handle.InteractionEnabled);
+        }
+
+        [Fact]
+        public void Field_PloughingCoversTheFieldAndItsProgressSumsEveryCounter()
+        {
+            TestGame.Start();
+            Random.InitState(7);
+            var field = Spawn<CultivatedField>("World/Objects/Field", new Vector3(20f, 0f, 0f));
+            var plow = Spawn<PlowingBehaviour>("World/Objects/Plow", new Vector3(19.5f, 1f, 0f));
+            int updates = 0;
+            field.Updated += () => updates++;
+            TestGame.Frames(2);
+            Assert.Equal(0f, field.GetCoverProgress());
+
+            plow.SetActive(true);
+            for (int i = 0; i < 60; i++)
+            {
+                plow.transform.position += new Vector3(0.04f, 0f, 0f);
+                TestGame.Frames(1);
+            }
+            plow.SetActive(false);
+            TestGame.Frames(2);
+
+            var counters = field.GetComponentsInChildren<PaintCore.CwChannelCounter>();
+            Assert.All(counters, c => Assert.True(c.CountA > 0));
+            float expected = (float)counters.Sum(c => c.CountA) / counters.Sum(c => c.Total);
+            Assert.Equal(expected, field.GetCoverProgress(), 5);
+            Assert.InRange(expected, 0.1f, 0.9f);
+            Assert.True(updates > 0);
+            Assert.Contains(Object.FindObjectsByType<Rigidbody>(FindObjectsSortMode.None), r => r.name.StartsWith("Potato"));
+        }
+
+        [Fact]
+        public void Shovel_DigsFromAPileAndThrowsBackOnlyOntoItsMaterial()
+        {
+            TestGame.Start();
+            var pile = Spawn<DiggableMaterialPile>("World/Objects/SandPile", new Vector3(0f, 0f, 3f));
+            var shovel = Spawn<ShovelTool>("World/Objects/Shovel", new Vector3(0f, 1f, 2f));
+            TestGame.Frames(1);
+            int sounds = Object.FindObjectsByType<AudioPlayer>(FindObjectsSortMode.None).Length;
+
+            Assert.True(pile.Use(shovel, UseAction.Use));
+            Assert.True(shovel.HasMaterial);
+            Assert.True(shovel.transform.Find("Sand").gameObject.activeSelf);
+            Assert.Equal(2, pile.GetAmount());
+            Assert.Equal(sounds + 1, Object.FindObjectsByType<AudioPlayer>(FindObjectsSortMode.None).Length);
+
+            var other = Spawn<DiggableMaterialPile>("World/Objects/SandPile");
+            Set(other, "_material", ScriptableObject.CreateInstance<DiggingMaterialConfig>());
+            Assert.False(other.Use(shovel, UseAction.Use));
+
+            Assert.True(pile.Use(shovel, UseAction.Use));
+            Assert.False(shovel.HasMaterial);
+            Assert.Equal(3, pile.GetAmount());
+        }
+
+        [Fact]
+        public void DistanceTrigger_FiresOnCrossingItsRadius()
+        {
+            TestGame.Start();
+            var trigger = Spawn<PlayerDistanceTrigger>("World/Sound/WorkshopZoneArea", Player.transform.position + new Vector3(10f, 0f, 0f));
+            int entered = 0, exited = 0;
+            ((UnityEvent)Field(trigger, "_onEnter")).AddListener(() => entered++);
+            ((UnityEvent)Field(trigger, "_onExit")).AddListener(() => exited++);
+            TestGame.Seconds(1.1f);
+            Assert.Equal((0, 0), (entered, exited));
+
+            trigger.transform.position = Player.transform.position + new Vector3(5.9f, 0f, 0f);
+            TestGame.Seconds(2.1f);
+            Assert.Equal((1, 0), (entered, exited));
+
+            trigger.transform.position = Player.transform.position + new Vector3(6f, 0f, 0f);
+            TestGame.Seconds(1.1f);
+            Assert.Equal((1, 1), (entered, exited));
+        }
+
+        [Fact]
+        public void Walker_WalksItsGuidewayToTheEnd()
+        {
+            TestGame.Start();
+            var root = Spawn<Transform>("World/Objects/Walker", new Vector3(0f, 0f, 30f));
+            var cart = Child<GuidewayWalker>(root, "Cart");
+            TestGame.Seconds(1f);
+            Assert.InRange(cart.transform.position.x, 1.8f, 2.2f);
+            Assert.Equal(30f, cart.transform.position.z, 3);
+
+            TestGame.Seconds(3f);
+            Assert.Equal(new Vector3(4f, 0f, 33f), cart.transform.position);
+        }
+
+        [Fact]
+        public void SlotView_ShowsThePreviewWithTheBlackboardsMaterials()
+        {
+            TestGame.Start();
+            var view = Spawn<SlotView>("World/Objects/SlotPreview");
+            var ghost = Child<MeshRenderer>(view, "Ghost");
+            Assert.False(ghost.enabled);
+
+            view.SetState(true);
+            Assert.True(ghost.enabled);
+            Assert.Same(Content.Load<Material>("World/Objects/SlotDefault"), ghost.sharedMaterial);
+            view.MarkHovered(true);
+            Assert.Same(Content.Load<Material>("World/Objects/SlotHovered"), ghost.sharedMaterial);
+            view.MarkHovered(false);
+            view.SetState(false);
+            view.MarkQuest(true);
+            Assert.True(ghost.enabled);
+            Assert.Same(Content.Load<Material>("World/Objects/SlotQuest"), ghost.sharedMaterial);
+        }
+    }
+}
