@@ -147,6 +147,37 @@ namespace Tests
         }
 
         [Fact]
+        public void WD40_HeldOnARustedClipTakesItsRustOffAfterASecondOnTarget()
+        {
+            TestGame.Start();
+            var car = Object.Instantiate(Content.Load<GameObject>("Hands/Car"), new Vector3(0f, 1.2f, 2f), Quaternion.identity);
+            var wd40 = Tool<WD40Tool>("WD40");
+            TestGame.Seconds(0.5f);
+            var clip = car.transform.Find("CoverSlot/Cover/View/Clip").GetComponent<Clip>();
+            clip.IsRusted = true;
+            var player = PolymindGames.Player.LocalPlayer;
+            player.ViewTransform.rotation = Quaternion.LookRotation(clip.transform.position - player.ViewTransform.position);
+            var interaction = player.GetModule<PolymindGames.InteractionHandler>();
+            interaction.SetHoverTarget(wd40);
+            interaction.Interact();
+            interaction.SetHoverTarget(null);
+            TestGame.Frames(2);
+            var module = player.GetComponent<Dalmelix.Player.InteractionsInputModule>();
+            var press = ((UnityEngine.InputSystem.InputActionReference)module.GetType()
+                .GetField("_inputPrimary", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(module)).action;
+
+            press.Fire(UnityEngine.InputSystem.InputActionPhase.Performed);
+            TestGame.Seconds(0.5f);
+            Assert.True(clip.IsRusted);
+            TestGame.Seconds(0.7f);
+            press.Fire(UnityEngine.InputSystem.InputActionPhase.Canceled);
+            TestGame.Frames(1);
+
+            Assert.False(clip.IsRusted);
+            Assert.Equal(2f, wd40.Durability);
+        }
+
+        [Fact]
         public void HasChanged_OnlyOnceAToolWasUsed()
         {
             TestGame.Start();

@@ -174,6 +174,39 @@ namespace Tests
         }
 
         [Fact]
+        public void Clip_FlipsToFreeItsPartAndFlipsBackToHoldItAgain()
+        {
+            TestGame.Start();
+            var car = SpawnCar();
+            var wrench = Spawn<ToolWrench>("Hands/Wrench", Vector3.zero);
+            TestGame.Seconds(0.5f);
+            var slot = Child<CarPartSlot>(car, "CoverSlot");
+            var cover = slot.CarPart;
+            var clip = Child<Clip>(cover, "View/Clip");
+            Assert.True(clip.IsMounted);
+            LookAt(clip.transform.position);
+            Interact(wrench);
+
+            Hold("_inputPrimary", 10);
+            Assert.True(clip.IsDemounted);
+            Assert.True(cover.CanBeGrabbed);
+            TestGame.Seconds(0.5f);
+            Assert.Equal(clip.transform.Find("Hidden").localPosition, clip.transform.Find("Mesh").localPosition);
+            Hold("_inputPrimary", 10);
+            Assert.True(clip.IsMounted);
+            Assert.False(cover.CanBeGrabbed);
+            Assert.True(slot.IsMounted());
+
+            TestGame.Seconds(0.5f);
+            Hold("_inputPrimary", 10);
+            Interact(wrench);
+            Action("_dropInput").Fire(InputActionPhase.Performed);
+            TestGame.Frames(1);
+            Assert.True(cover.TryGrab(Grabbing));
+            Assert.Null(slot.CarPart);
+        }
+
+        [Fact]
         public void Mount_AttachesAMatchingPartAndRaisesSlotReachedOnceItIsInPlace()
         {
             TestGame.Start();

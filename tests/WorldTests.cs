@@ -290,5 +290,84 @@ namespace Tests
             Assert.True(ghost.enabled);
             Assert.Same(Content.Load<Material>("World/Objects/SlotQuest"), ghost.sharedMaterial);
         }
+        [Fact]
+        public void Sign_OpensSignUIAndKeepsTheSavedTextAndColour()
+        {
+            TestGame.Start();
+            var sign = Spawn<InteractableSign>("World/Objects/Sign");
+            int completed = 0;
+            sign.EditionCompleted.AddListener(() => completed++);
+            TestGame.Frames(1);
+
+            sign.OnInteract(Player);
+            var ui = Object.FindAnyObjectByType<Dalmelix.UI.SignUI>();
+            Assert.Equal("OPEN", ui.transform.Find("Text").GetComponent<TMPro.TMP_InputField>().text);
+            ui.transform.Find("Text").GetComponent<TMPro.TMP_InputField>().text = "CLOSED";
+            ui.transform.Find("Colors").GetComponentsInChildren<UnityEngine.UI.Button>()[1].onClick.Invoke();
+            ui.transform.Find("Save").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            TestGame.Seconds(0.3f);
+
+            Assert.Equal(("CLOSED", new Color(0.9f, 0.2f, 0.2f, 1f)), (sign.Text, sign.Color));
+            Assert.Equal(1, completed);
+        }
+
+        [Fact]
+        public void Note_OpensItsReadableAndRaisesReadingFinishedOnClose()
+        {
+            TestGame.Start();
+            var note = Spawn<ReadingInteractable>("World/Objects/Note");
+            int finished = 0;
+            note.ReadingFinished += () => finished++;
+            TestGame.Frames(1);
+
+            note.OnInteract(Player);
+            TestGame.Seconds(1f);
+            Assert.StartsWith("Gone", Object.FindAnyObjectByType<Dalmelix.UI.ReadableContentUI>().GetComponent<TMPro.TMP_Text>().text);
+            PolymindGames.InputSystem.InputManager.PressEscape();
+            TestGame.Frames(1);
+            Assert.Equal(0, finished);
+            TestGame.Frames(1);
+            PolymindGames.InputSystem.InputManager.PressEscape();
+            Assert.Equal(1, finished);
+        }
+
+        [Fact]
+        public void Doors_HosingWashesThemAndReportsTheProgress()
+        {
+            TestGame.Start();
+            var doors = Spawn<WashableDoors>("World/Objects/WashableDoors", new Vector3(0f, 1f, 40f));
+            var hose = Object.Instantiate(Content.Load<GameObject>("Body/Tools/Hose")).GetComponent<Hose>();
+            int updates = 0;
+            doors.Updated += () => updates++;
+            TestGame.Frames(2);
+            Assert.Equal(1f, doors.GetCoverProgress());
+
+            Assert.True(Physics.Raycast(new Ray(new Vector3(0f, 1f, 39f), Vector3.forward), out RaycastHit hit, 2f));
+            hose.HandleHit(hit);
+            TestGame.Frames(2);
+
+            Assert.InRange(doors.GetCoverProgress(), 0.5f, 0.99f);
+            Assert.True(updates > 0);
+        }
+
+        [Fact]
+        public void Storage_TakenItemIsPlacedClearOfAnObstacle()
+        {
+            TestGame.Start();
+            var shelf = Object.FindAnyObjectByType<Dalmelix.Gameplay.Storage.StorageBehaviour>();
+            var item = new GameObject("Box");
+            item.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
+            Assert.True(shelf.TryToInsertObject(item));
+            Vector3 point = Vector3.Lerp(shelf.transform.position, Player.transform.position, 0.5f);
+            point.y = Player.transform.position.y + 1.5f;
+            var obstacle = new GameObject("Obstacle").AddComponent<BoxCollider>();
+            obstacle.transform.position = point;
+
+            shelf.TryToRetrieveObject(0);
+
+            Vector3 moved = item.transform.position - point;
+            Assert.Equal(0.7f, moved.y, 3);
+            Assert.Equal(0f, new Vector2(moved.x, moved.z).magnitude, 3);
+        }
     }
 }
