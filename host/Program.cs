@@ -16,7 +16,7 @@ namespace Host
 {
     public static class Program
     {
-        private const int FramesPerLine = 60;
+        private const int FramesPerLine = 120;
 
         public static int Main(string[] args)
         {
@@ -80,7 +80,7 @@ namespace Host
         {
             while (!EngineLoop.IsQuitting)
             {
-                // A typed line is followed by a second of play, as a person types the next one after
+                // A typed line is followed by two seconds of play, as a person types the next one after
                 // seeing the game answer; piped input then runs like typed input.
                 if (lines.TryTake(out string line) && !string.IsNullOrWhiteSpace(line))
                 {

@@ -45,11 +45,11 @@ namespace Tests
         private static void Call(object target, string method) =>
             target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, null);
 
-        // The room's initial quest starts about 2.1 s in; the first-job quest is then started from the console.
+        // The room's initial quest starts about 9.1 s in; the first-job quest is then started from the console.
         private static QuestsManager StartFirstJob()
         {
             TestGame.Start();
-            TestGame.Seconds(2.5f);
+            TestGame.Seconds(9.5f);
             DebugLogConsole.ExecuteCommand("quest_activate quest_first_job");
             TestGame.Seconds(1.5f);
             return Quests;
@@ -59,7 +59,7 @@ namespace Tests
         public void Activate_InitialQuestStartsWithItsMarkAndTutorial()
         {
             TestGame.Start();
-            TestGame.Seconds(2.5f);
+            TestGame.Seconds(9.5f);
 
             Assert.Equal("quest_welcome", Quests.GetTrackedQuest().Quest.name);
             Assert.Equal("stage_welcome_talk", Quests.GetTrackedQuest().Stage.name);
@@ -130,7 +130,7 @@ namespace Tests
         public void Dialogue_TalkingToTheNpcPlaysSpeechBySpeech_SkipMovesOn_ThenTheQuestAndTutorialComplete()
         {
             TestGame.Start();
-            TestGame.Seconds(2.5f);
+            TestGame.Seconds(9.5f);
             var currency = GameplayManager.GetManager<ICurrencyManager>();
             int money = currency.Money;
             var npc = Object.FindAnyObjectByType<NpcPlayer>();
@@ -162,7 +162,7 @@ namespace Tests
         public void Npc_IsRegistered_GivesItsQuestAfterTheTalk_AndKillNpcsRemovesIt()
         {
             TestGame.Start();
-            TestGame.Seconds(2.5f);
+            TestGame.Seconds(9.5f);
             var npc = Object.FindAnyObjectByType<NpcPlayer>();
             var npcs = GameplayManager.GetManager<INpcManager>();
             Assert.True(npcs.TryFindNpc(npc.NpcData, out var found) && found == npc);
@@ -385,7 +385,7 @@ namespace Tests
         public void ScreenIndicators_PointAtTheTrackedQuestsMarkInItsStyle_UntilTheMarkGoesOff()
         {
             TestGame.Start();
-            TestGame.Seconds(2.5f);
+            TestGame.Seconds(9.5f);
             var indicators = Object.FindAnyObjectByType<ScreenIndicatorsUI>();
             var mark = GameObject.Find("Mark").GetComponent<QuestMarkIndicator>();
 

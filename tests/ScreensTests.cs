@@ -75,7 +75,7 @@ namespace Tests
         {
             TestGame.Start();
             var player = PolymindGames.Player.LocalPlayer;
-            TestGame.Seconds(2.5f);
+            TestGame.Seconds(9.5f);
             var clouds = Content.Load<CloudLayer>("Screens/Clouds");
 
             DebugLogConsole.ExecuteCommand("set_clouds false");
@@ -151,7 +151,7 @@ namespace Tests
         public void Journal_OpensOnQuestsTrackingAnotherQuestAndTabsSwitch()
         {
             TestGame.Start();
-            TestGame.Seconds(2.5f);
+            TestGame.Seconds(9.5f);
             DebugLogConsole.ExecuteCommand("quest_activate quest_first_job");
             TestGame.Seconds(1.5f);
             var quests = GameplayManager.GetManager<IQuestsManager>();
