@@ -164,6 +164,35 @@ namespace Tests
         }
     
 
+        [Fact]
+        public void SavedGame_ComesBackInANewRunOfTheProgram()
+        {
+            TestGame.Start();
+            DebugLogConsole.ExecuteCommand("job_spawn job_battery");
+            TestGame.Seconds(3);
+            DebugLogConsole.ExecuteCommand("job_accept");
+            TestGame.Seconds(3);
+            DebugLogConsole.ExecuteCommand("add_money 75");
+            var quest = Game.Instance.Database.Scriptables.Get<Quest>("quest_first_job");
+            GameplayManager.GetManager<IQuestsManager>().StartQuest(quest);
+            int money = GameplayManager.GetManager<ICurrencyManager>().Money;
+            string stage = GameplayManager.GetManager<IQuestsManager>().GetAcceptedQuests().First(x => x.Quest == quest).Stage.name;
+            Saves.Save(Slot(4));
+
+            // A new run: the engine and the game's service root start again over the same data folder.
+            EngineLoop.Reset();
+            typeof(Game).GetField("_instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+            Host.Program.Boot(TestGame.DataPath);
+            Saves.Load(Slot(4));
+            WaitForLoad();
+
+            JobData job = GameplayManager.GetManager<IJobsManager>().GetTrackedJob();
+            Assert.Equal("job_battery", job.Job.UniqueID.Identifier);
+            Assert.Equal(2, job.Car.GetComponentsInChildren<CarPartSlot>().Length);
+            Assert.Equal(money, GameplayManager.GetManager<ICurrencyManager>().Money);
+            Assert.Equal(stage, GameplayManager.GetManager<IQuestsManager>().GetAcceptedQuests().First(x => x.Quest.name == quest.name).Stage.name);
+        }
+
         private static MainMenuUI OpenMainMenu()
         {
             Game.Instance.SceneLoader.LoadScene(Game.Instance.Database.Scenes.MainMenu);
