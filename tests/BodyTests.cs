@@ -231,5 +231,63 @@ namespace Tests
             Assert.Equal(0, body.GetPaintPixels(Color("Red")));
             Assert.Equal(body.GetTotalPixels(), body.GetPaintPixels(Color("Blue")));
         }
+
+        [Fact]
+        public void RegisterUpdate_CallbacksAreBatchedAtMostEveryQuarterSecond()
+        {
+            TestGame.Start();
+            CarBodyModule body = SpawnCar();
+            Damage(body);
+            var hits = System.Linq.Enumerable.ToList(Sweep(body));
+            var hose = Make("Hose");
+            int calls = 0;
+            body.RegisterUpdate(PaintableProperty.DirtCleaned, () => calls++);
+
+            hits.GetRange(0, hits.Count / 2).ForEach(hose.HandleHit);
+            body.CalculatePixels(PaintableProperty.DirtCleaned);
+            for (int i = 0; i < 16 && calls == 0; i++)
+                TestGame.Frames(1);
+            Assert.Equal(1, calls);
+            TestGame.Frames(7);
+            hits.GetRange(hits.Count / 2, hits.Count - hits.Count / 2).ForEach(hose.HandleHit);
+            body.CalculatePixels(PaintableProperty.DirtCleaned);
+            TestGame.Frames(2);
+            Assert.Equal(1, calls);
+            TestGame.Seconds(0.15f);
+
+            Assert.Equal(2, calls);
+        }
+
+        [Theory]
+        [InlineData("Hose", PaintableProperty.DirtCleaned)]
+        [InlineData("RustDisc", PaintableProperty.RustRemoved)]
+        [InlineData("Filler", PaintableProperty.DentsFilled)]
+        public void Trackers_ReportTheBodyCountersOfTheirTask(string tool, PaintableProperty property)
+        {
+            TestGame.Start();
+            CarBodyModule body = SpawnCar();
+            Damage(body);
+            ITaskTracker tracker = tool switch
+            {
+                "Hose" => new ClearCarTaskTracker(new Dalmelix.Jobs.ClearCarTask(), body.Car),
+                "RustDisc" => new RemoveRustTaskTracker(new Dalmelix.Jobs.RemoveRustTask(), body.Car),
+                _ => new FillDentsTaskTracker(new Dalmelix.Jobs.FillDentsTask(), body.Car),
+            };
+            var hits = System.Linq.Enumerable.ToList(Sweep(body));
+            var worker = Make(tool);
+            void Use(int from, int to)
+            {
+                for (int i = from; i < to; i++)
+                    worker.HandleHit(hits[i]);
+                body.CalculatePixels(property);
+                TestGame.Seconds(0.3f);
+            }
+
+            Use(0, hits.Count * 13 / 20);
+            Assert.Equal(TaskState.MessCompleted, tracker.CurrentState);
+            Use(hits.Count * 13 / 20, hits.Count);
+
+            Assert.Equal(TaskState.Completed, tracker.CurrentState);
+        }
 }
 }

@@ -213,6 +213,56 @@ namespace Tests
             Assert.Contains(Object.FindObjectsByType<Rigidbody>(FindObjectsSortMode.None), r => r.name.StartsWith("Potato"));
         }
 
+        [Theory]
+        [InlineData("Interactable")]
+        [InlineData("Holdable")]
+        [InlineData("Cow")]
+        [InlineData("Storage")]
+        public void AudioComponent_PlaysItsReferenceOnItsObjectsEvent(string component)
+        {
+            TestGame.Start();
+            var probe = new AudioReference();
+            Set(probe, "_clips", new[] { AudioClip.Create("Probe", 44100, 1, 44100, false) });
+            if (component == "Interactable")
+            {
+                var radio = Spawn<Radio>("World/Objects/Radio");
+                Set(radio.gameObject.AddComponent<Dalmelix.Audio.InteractableAudio>(), "_interactAudio", probe);
+                radio.OnInteract(Player);
+            }
+            else if (component == "Holdable")
+            {
+                var shovel = Spawn<ShovelTool>("World/Objects/Shovel");
+                var pickup = (Dalmelix.ToggableAudioReference)Field(shovel.GetComponent<Dalmelix.Audio.HoldableAudio>(), "m_PickupAudio");
+                pickup.Set(probe);
+                pickup.Enable(true);
+                shovel.OnInteract(Player);
+            }
+            else if (component == "Storage")
+            {
+                var storage = Object.FindAnyObjectByType<Dalmelix.Gameplay.Storage.StorageBehaviour>();
+                storage.gameObject.SetActive(false);
+                var audio = storage.gameObject.AddComponent<Dalmelix.Audio.StorageAudio>();
+                Set(audio, "_storage", storage);
+                Set(audio, "_insertAudio", probe);
+                storage.gameObject.SetActive(true);
+                Assert.True(storage.TryToInsertObject(new GameObject("Item")));
+            }
+            else
+            {
+                var cow = new GameObject("Cow");
+                cow.SetActive(false);
+                var audio = cow.AddComponent<Dalmelix.Audio.CowAudio>();
+                Set(audio, "_cowAudio", probe);
+                Set(audio, "_audioDelay", new Vector2(0.2f, 0.2f));
+                cow.SetActive(true);
+                TestGame.Frames(1);
+                Assert.DoesNotContain(Object.FindObjectsByType<AudioSource>(FindObjectsSortMode.None), s => s.clip?.name == "Probe");
+                TestGame.Seconds(0.3f);
+            }
+            TestGame.Frames(1);
+            Assert.Contains(Object.FindObjectsByType<AudioSource>(FindObjectsSortMode.None), s => s.clip?.name == "Probe" && s.isPlaying);
+        }
+
         [Fact]
         public void Shovel_DigsFromAPileAndThrowsBackOnlyOntoItsMaterial()
         {
