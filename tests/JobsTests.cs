@@ -177,6 +177,28 @@ namespace Tests
         }
 
         [Fact]
+        public void ReturnScreen_CompleteOfReadyJob_CompletesItAndCloses()
+        {
+            TestGame.Start();
+            JobData data = Spawn("job_battery", accept: true);
+            MountNew(data, "BatterySlot", "Battery");
+            var screen = Object.FindAnyObjectByType<JobReturnUI>();
+            var panel = screen.GetComponent<PolymindGames.UISystem.PanelUI>();
+
+            JobReturnUI.RequestPanel(data.Job);
+            Assert.True(panel.IsVisible);
+            Assert.True(screen.transform.Find("Complete").gameObject.activeSelf);
+            Assert.False(screen.transform.Find("Incomplete").gameObject.activeSelf);
+
+            screen.CompleteActiveJob();
+            TestGame.Frames(2);
+
+            Assert.False(panel.IsVisible);
+            Assert.DoesNotContain(data, Manager.Jobs);
+            Assert.Equal(1, Counter("jobs_completed"));
+        }
+
+        [Fact]
         public void Complete_MissingRequiredPart_IsBlockedUnlessForced()
         {
             TestGame.Start();
@@ -205,6 +227,31 @@ namespace Tests
             Assert.True(data.Car == null);
             Assert.Equal(1, Counter("jobs_completed"));
             Assert.True(Manager.IsJobPreparing);
+        }
+
+        [Fact]
+        public void Complete_OtherSalaries_GiveItemActivateQuestAndUnlockShopItem()
+        {
+            TestGame.Start();
+            var quests = GameplayManager.GetManager<Dalmelix.Quests.IQuestsManager>();
+            var shop = GameplayManager.GetManager<IShopManager>();
+            var lamp = Content.Load<ScriptableObject>("Shop/Items/WorkbenchLamp");
+            int Crates() => Object.FindObjectsByType<Dalmelix.Player.Holdable>(FindObjectsSortMode.None).Count(x => x.name.StartsWith("Crate"));
+            int crates = Crates();
+            Manager.SpawnJob(new JobSpawnConfig { Job = Content.Load<Job>("Jobs/GiftsJob"), IsGaragedJob = true });
+            TestGame.Frames(10);
+            DebugLogConsole.ExecuteCommand("job_accept");
+            TestGame.Seconds(1);
+            JobData data = Manager.GetGaragedJob();
+            MountNew(data, "BatterySlot", "Battery");
+            Assert.False(shop.IsUnlocked(lamp));
+
+            DebugLogConsole.ExecuteCommand("job_complete");
+            TestGame.Seconds(1.5f);
+
+            Assert.Equal(crates + 1, Crates());
+            Assert.Contains(quests.GetAcceptedQuests(), p => p.Quest.name == "quest_first_job");
+            Assert.True(shop.IsUnlocked(lamp));
         }
 
         [Theory]

@@ -169,6 +169,7 @@ namespace Tests
         [InlineData("Cutscene", 2.3f)]
         [InlineData("Attack", 4.85f)]
         [InlineData("BurningPotato", 3f)]
+        [InlineData("MortarShell", 0.85f)]
         public void GameplayEvent_PlaysItsSceneAndReportsStartAndFinish(string name, float seconds)
         {
             TestGame.Start();
@@ -177,7 +178,7 @@ namespace Tests
             var gameplayEvent = Room.transform.Find("World/Events/" + name).GetComponent<IGameplayEvent>();
             int completed = 0;
             gameplayEvent.Completed.AddListener(() => completed++);
-
+            Game.Instance.SaveManager.QuickSave();
             GameplayManager.GetManager<IGameplayEventsManager>().Invoke(Content.Load<UniqueIdentifierSO>("World/Events/" + name));
             TestGame.Frames(1);
             Assert.NotNull(PolymindGames.InputSystem.InputManager.ActiveContext);
@@ -186,8 +187,37 @@ namespace Tests
             TestGame.Seconds(0.4f);
 
             Assert.Equal(("started finished", 1), (events, completed));
+            if (name == "MortarShell")
+            {
+                Assert.Same(Game.Instance.SaveManager.QuickSaveSlot, Game.Instance.GameInitializationData.SaveData);
+                Game.Instance.SaveManager.SetupNewGame();
+                return;
+            }
             Assert.Null(PolymindGames.InputSystem.InputManager.ActiveContext);
             Assert.True(PolymindGames.UISystem.PlayerUIManager.IsUIEnabled);
+        }
+
+        [Fact]
+        public void CompleteStory_ShowsTheNoteTheDialogueTheMessageAndTheCredits_ThenReportsFinish()
+        {
+            TestGame.Start();
+            string events = "";
+            GameplayManager.GetManager<IEventBus>().Register<GameplayEventTriggeredEvent>(e => events += e.Started ? "started " : "finished");
+            int completed = 0;
+            Node<Component>("World/Events/CompleteStory").GetComponent<IGameplayEvent>().Completed.AddListener(() => completed++);
+
+            GameplayManager.GetManager<IGameplayEventsManager>().Invoke(Content.Load<UniqueIdentifierSO>("World/Events/CompleteStory"));
+            TestGame.Seconds(1);
+            PolymindGames.InputSystem.InputManager.PressEscape();
+            TestGame.Frames(1);
+            PolymindGames.InputSystem.InputManager.PressEscape();
+            TestGame.Seconds(6);
+            Assert.Equal(("started ", 0), (events, completed));
+            PolymindGames.InputSystem.InputManager.PressEscape();
+            TestGame.Seconds(0.5f);
+
+            Assert.Equal(("started finished", 1), (events, completed));
+            Assert.Null(PolymindGames.InputSystem.InputManager.ActiveContext);
         }
 
         [Fact]

@@ -87,6 +87,7 @@ namespace Tests
         public void HeldLocker_StopsQuickSaveUntilReleased_ThenQuickLoadRestoresAndDestroyedStaysDestroyed()
         {
             TestGame.Start();
+            Saves.Clear(Saves.QuickSaveSlot);
             var locker = new GameObject("Crane");
             Field(new SetSaveLocker(), "_locker", locker).Invoke();
             var save = Object.FindAnyObjectByType<AutoSave>().gameObject;
