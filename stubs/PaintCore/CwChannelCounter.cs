@@ -4,16 +4,10 @@ using UnityEngine;
 
 namespace PaintCore
 {
-    public class CwChannelCounter : MonoBehaviour
+    public class CwChannelCounter : CwTextureCounter
     {
-        [SerializeField] private CwPaintableTexture paintableTexture;
         [SerializeField] private Texture maskTexture;
         [SerializeField, Range(0f, 1f)] private float threshold = 0.5f;
-
-        private CwPaintableTexture m_Subscribed;
-        private bool m_Dirty = true;
-
-        public event Action OnUpdated;
 
         public CwPaintableTexture PaintableTexture => paintableTexture;
 
@@ -43,41 +37,8 @@ namespace PaintCore
 
         public void MarkMaskReaderAsDirty() => m_Dirty = true;
 
-        private void OnEnable() => Subscribe();
-
-        private void Subscribe()
+        protected override void Recount()
         {
-            OnDisable();
-            m_Subscribed = paintableTexture;
-            if (m_Subscribed != null)
-                m_Subscribed.OnModified += OnPaintableModified;
-            m_Dirty = true;
-        }
-
-        private void OnDisable()
-        {
-            if (m_Subscribed != null)
-                m_Subscribed.OnModified -= OnPaintableModified;
-            m_Subscribed = null;
-        }
-
-        private void Update()
-        {
-            if (m_Subscribed != paintableTexture)
-                Subscribe();
-            if (m_Dirty && paintableTexture && paintableTexture.Activated)
-                Recount();
-        }
-
-        private void OnPaintableModified(bool preview)
-        {
-            if (!preview)
-                m_Dirty = true;
-        }
-
-        private void Recount()
-        {
-            m_Dirty = false;
             CwPaintableTexture mask = CwPaintableTexture.Find(maskTexture);
             Color32[] pixels = paintableTexture.Pixels;
             int width = paintableTexture.StoredWidth;
@@ -106,7 +67,7 @@ namespace PaintCore
             CountG = g;
             CountB = b;
             CountA = a;
-            OnUpdated?.Invoke();
+            RaiseUpdated();
         }
     }
 }

@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace PaintCore
 {
-    public class CwColorCounter : MonoBehaviour
+    public class CwColorCounter : CwTextureCounter
     {
         public class Contribution
         {
@@ -19,13 +19,7 @@ namespace PaintCore
             public byte A;
         }
 
-        [SerializeField] private CwPaintableTexture paintableTexture;
-
         private readonly List<Contribution> m_Contributions = new List<Contribution>();
-        private CwPaintableTexture m_Subscribed;
-        private bool m_Dirty = true;
-
-        public event Action OnUpdated;
 
         public int Total { get; private set; }
 
@@ -39,38 +33,8 @@ namespace PaintCore
             return 0;
         }
 
-        private void OnEnable() => Subscribe();
-
-        private void Subscribe()
+        protected override void Recount()
         {
-            OnDisable();
-            m_Subscribed = paintableTexture;
-            if (m_Subscribed != null)
-                m_Subscribed.OnModified += OnPaintableModified;
-            m_Dirty = true;
-        }
-
-        private void OnDisable()
-        {
-            if (m_Subscribed != null)
-                m_Subscribed.OnModified -= OnPaintableModified;
-            m_Subscribed = null;
-        }
-
-        private void OnPaintableModified(bool preview)
-        {
-            if (!preview)
-                m_Dirty = true;
-        }
-
-        private void Update()
-        {
-            if (m_Subscribed != paintableTexture)
-                Subscribe();
-            if (!m_Dirty || !paintableTexture || !paintableTexture.Activated)
-                return;
-
-            m_Dirty = false;
             foreach (Contribution old in m_Contributions)
                 Contribution.Pool.Push(old);
             m_Contributions.Clear();
@@ -110,7 +74,7 @@ namespace PaintCore
                 }
             }
 
-            OnUpdated?.Invoke();
+            RaiseUpdated();
         }
     }
 }
