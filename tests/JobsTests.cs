@@ -42,6 +42,21 @@ namespace Tests
             TestGame.Seconds(0.5f);
         }
 
+        private static T Tool<T>(string key) where T : Component => Object.Instantiate(Content.Load<GameObject>("Body/Tools/" + key)).GetComponent<T>();
+
+        private static TaskState[] States(JobData data) => data.Car.GetModule<ICarJobsModule>().TasksTrackers.Select(t => t.CurrentState).ToArray();
+
+        /// <summary>Sweeps the tool over the hood from its left edge to <paramref name="right"/>.</summary>
+        private static void Work(JobData data, DecalsPaintingTool tool, float right)
+        {
+            Vector3 hood = data.Car.transform.Find("Body/Hood").position;
+            for (float y = -0.45f; y <= 0.45f; y += 0.1f)
+                for (float x = -0.45f; x <= right; x += 0.1f)
+                    if (Physics.Raycast(new Ray(hood + new Vector3(x, y, -1f), Vector3.forward), out RaycastHit hit, 2f))
+                        tool.HandleHit(hit);
+            TestGame.Seconds(0.3f);
+        }
+
         [Fact]
         public void Spawn_ByCommand_CarArrivesWithItsTasks()
         {
@@ -113,6 +128,64 @@ namespace Tests
         }
 
         [Fact]
+        public void Work_ChangingThePart_TrackerFollowsRemovalAndMountAndJobCompletes()
+        {
+            TestGame.Start();
+            JobData data = Spawn("job_mirror", accept: true);
+            var tracker = data.Car.GetModule<ICarJobsModule>().TasksTrackers.OfType<ChangePartTaskTracker>().Single();
+            Assert.Equal(TaskState.InProgress, tracker.CurrentState);
+
+            Slot(data, "MirrorSlot").Detach();
+            Assert.Equal(TaskState.Failed, tracker.CurrentState);
+
+            MountNew(data, "MirrorSlot", "Mirror");
+            Assert.Equal(TaskState.Completed, tracker.CurrentState);
+            MountNew(data, "BatterySlot", "Battery");
+            Manager.CompleteJob(data, new JobCompleteConfig(false, true));
+            Assert.Equal(1, Counter("jobs_completed"));
+        }
+
+        [Fact]
+        public void Work_FluidTasks_AddGradesTheLevelAndChangeOnlyAfterADrain()
+        {
+            TestGame.Start();
+            JobData data = Spawn("job_oil", accept: true);
+            var oil = data.Car.GetComponentInChildren<CarFluidContainer>();
+            var drain = data.Car.GetComponentInChildren<FlowingOutBehaviour>();
+            void Pour(float amount) => oil.PourIn(Content.Load<Dalmelix.Fluids.FluidData>("Fluids/EngineOil").GetFluid(amount));
+            Assert.Equal(1200, oil.Container.Amount, 3);
+            Assert.Equal(new[] { TaskState.Failed, TaskState.InProgress }, States(data));
+
+            oil.ChangeCapState(true);
+            Pour(1200);
+            Assert.Equal(new[] { TaskState.MessCompleted, TaskState.InProgress }, States(data));
+
+            drain.SetState(true);
+            TestGame.Seconds(1.5f);
+            drain.SetState(false);
+            Assert.Equal(new[] { TaskState.Failed, TaskState.Failed }, States(data));
+
+            Pour(3600);
+            Assert.Equal(new[] { TaskState.Completed, TaskState.Completed }, States(data));
+            Assert.True(data.AreTasksCompleted());
+        }
+
+        [Fact]
+        public void SkipTo_ByCommand_CompletesTheJobAndSpawnsTheChosenOneNext()
+        {
+            TestGame.Start();
+            JobData data = Spawn("job_battery", accept: true);
+
+            DebugLogConsole.ExecuteCommand("job_skip_to 1");
+            TestGame.Seconds(31);
+
+            Assert.Equal(1, Counter("jobs_completed"));
+            Assert.DoesNotContain(data, Manager.Jobs);
+            Assert.Equal("MirrorJob", Manager.GetGaragedJob().Job.name);
+            Assert.Equal(2, Manager.JobIndex);
+        }
+
+        [Fact]
         public void InfoScreen_AcceptButton_AcceptsTheOfferedJob()
         {
             TestGame.Start();
@@ -154,26 +227,36 @@ namespace Tests
             TestGame.Start();
             JobData data = Spawn("job_wash", accept: true);
             var tracker = data.Car.GetModule<ICarJobsModule>().TasksTrackers.Single();
-            Vector3 hood = data.Car.transform.Find("Body/Hood").position;
-            void Wash(float right)
-            {
-                var hose = Object.Instantiate(Content.Load<GameObject>("Body/Tools/Hose")).GetComponent<DecalsPaintingTool>();
-                for (float y = -0.45f; y <= 0.45f; y += 0.1f)
-                    for (float x = -0.45f; x <= right; x += 0.1f)
-                        if (Physics.Raycast(new Ray(hood + new Vector3(x, y, -1f), Vector3.forward), out RaycastHit hit, 2f))
-                            hose.HandleHit(hit);
-                TestGame.Seconds(0.3f);
-            }
             float Mess() => data.Car.GetModule<ICarMessModule>().CalculateMess().GetTotal();
 
-            Wash(0.05f);
+            Work(data, Tool<DecalsPaintingTool>("Hose"), 0.05f);
             Assert.Equal(TaskState.MessCompleted, tracker.CurrentState);
             Assert.True(Mess() > 0);
 
-            Wash(0.5f);
+            Work(data, Tool<DecalsPaintingTool>("Hose"), 0.5f);
             Assert.Equal(TaskState.Completed, tracker.CurrentState);
             Assert.Equal(0, Mess());
             Assert.Equal(CompleteGrade.Perfect, data.Job.Mess.CalculateGrade(Mess()));
+        }
+
+        [Fact]
+        public void Work_PaintingThenPolishing_EachTrackerFollowsItsLayer()
+        {
+            TestGame.Start();
+            JobData data = Spawn("job_paint", accept: true);
+            var spray = Tool<DecalsPaintingTool>("RedSpray");
+            var grinder = Tool<GrinderTool>("Grinder");
+            grinder.EquipDisc(Tool<GrinderDisc>("PolishDisc"));
+
+            Work(data, spray, 0.05f);
+            Assert.Equal(new[] { TaskState.MessCompleted, TaskState.InProgress }, States(data));
+            Work(data, spray, 0.5f);
+
+            // The paint tracker takes the colour count again on each polish-layer update.
+            Work(data, grinder, 0.25f);
+            Assert.Equal(new[] { TaskState.Completed, TaskState.MessCompleted }, States(data));
+            Work(data, grinder, 0.5f);
+            Assert.Equal(new[] { TaskState.Completed, TaskState.Completed }, States(data));
         }
 
         [Fact]

@@ -38,12 +38,43 @@ namespace Tests
 
         private static T Get<T>(object target, string field) => (T)FieldOf(target.GetType(), field).GetValue(target);
 
-        private static void Set(object target, string field, object value) => FieldOf(target.GetType(), field).SetValue(target, value);
+        private static void Set(object target, string field, object value)
+        {
+            var info = FieldOf(target.GetType(), field);
+            info.SetValue(target, info.FieldType.IsEnum && value is string name ? System.Enum.Parse(info.FieldType, name) : value);
+        }
 
         private static string Text(object ui, string field) => Get<TMP_Text>(ui, field).text;
 
         private static void Call(object target, string method) =>
             target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, null);
+
+        // A trigger placed in the room as a scene holds it: its serialized fields (name, value pairs) are set before
+        // it wakes; a reach trigger's required box is a trigger collider.
+        private static T Trigger<T>(string condition, params object[] fields) where T : BaseQuestConditionTrigger
+        {
+            var holder = new GameObject(condition);
+            holder.SetActive(false);
+            var trigger = holder.AddComponent<T>();
+            Set(trigger, "m_Condition", Asset<StageCondition>(condition));
+            Set(trigger, "m_Callback", new UnityEvent());
+            for (int i = 0; i < fields.Length; i += 2)
+                Set(trigger, (string)fields[i], fields[i + 1]);
+            if (holder.TryGetComponent(out BoxCollider box))
+                box.isTrigger = true;
+            holder.SetActive(true);
+            return trigger;
+        }
+
+        private static QuestProgressData Activate(string quest)
+        {
+            DebugLogConsole.ExecuteCommand("quest_activate " + quest);
+            TestGame.Seconds(1.5f);
+            return Quests.GetAcceptedQuests().Single(p => p.Quest.name == quest);
+        }
+
+        private static T Spawn<T>(string key, Vector3 position = default) where T : Component =>
+            Object.Instantiate(Content.Load<GameObject>(key), position, Quaternion.identity).GetComponent<T>();
 
         // The room's initial quest starts about 9.1 s in; the first-job quest is then started from the console.
         private static QuestsManager StartFirstJob()
@@ -252,8 +283,7 @@ namespace Tests
                 if (t != compact) children.Add(t);
             }
             Set(compact, "m_Triggers", children);
-            var modeField = FieldOf(typeof(CompactConditionTrigger), "m_Mode");
-            modeField.SetValue(compact, System.Enum.Parse(modeField.FieldType, mode));
+            Set(compact, "m_Mode", mode);
             Call(compact, "Enable");
 
             children[0].OnConditionMeet();
@@ -405,15 +435,9 @@ namespace Tests
             var station = Object.Instantiate(Content.Load<GameObject>("Fluids/CreatingStation")).GetComponent<Dalmelix.Interactables.FluidCreatingStation>();
             var triggers = new BaseQuestConditionTrigger[]
             {
-                new GameObject("Started").AddComponent<FluidCreationStartedConditionTrigger>(),
-                new GameObject("Finished").AddComponent<FluidCreationFinishedConditionTrigger>(),
+                Trigger<FluidCreationStartedConditionTrigger>("cond_brew_started", "_fluidCreatingStation", station),
+                Trigger<FluidCreationFinishedConditionTrigger>("cond_brew_finished", "_fluidCreatingStation", station),
             };
-            foreach (var (trigger, condition) in triggers.Zip(new[] { "cond_brew_started", "cond_brew_finished" }))
-            {
-                Set(trigger, "m_Condition", Asset<StageCondition>(condition));
-                Set(trigger, "m_Callback", new UnityEvent());
-                Set(trigger, "_fluidCreatingStation", station);
-            }
             DebugLogConsole.ExecuteCommand("quest_activate quest_brew");
             TestGame.Seconds(1.5f);
             station.PourIn(Content.Load<Dalmelix.Fluids.FluidData>("Fluids/Mash").GetFluid(1000));
@@ -466,6 +490,194 @@ namespace Tests
             PolymindGames.Player.LocalPlayer.GetModule<PolymindGames.ILookHandler>().SetZoom(true);
 
             Assert.True(Met(chores, "cond_chores_zoom"));
+        }
+
+        [Fact]
+        public void Bodywork_HosingGrindingFillingAndPolishingTheCarMeetTheBodyConditions()
+        {
+            TestGame.Start();
+            var car = Spawn<Dalmelix.Vehicles.Car>("Body/Car");
+            TestGame.Frames(2);
+            var body = (CarBodyModule)car.GetModule<Dalmelix.Vehicles.ICarBodyModule>();
+            var points = new Dalmelix.Vehicles.Procedural.DecalConfig(new List<int> { 0, 1 });
+            body.SpawnRust(points);
+            body.SpawnDirt(points);
+            body.SpawnDents(points);
+            var bodywork = Activate("quest_bodywork");
+            Trigger<ClearCarConditionTrigger>("cond_body_clean", "m_CarIdentifier", car.Identifier, "m_Percent", 1f);
+            Trigger<RustRemovedConditionTrigger>("cond_body_rust", "m_CarIdentifier", car.Identifier, "m_Percent", 1f);
+            Trigger<DentsRemovedConditionTrigger>("cond_body_dents", "m_CarIdentifier", car.Identifier, "m_Percent", 1f);
+            Trigger<FillPolishedConditionTrigger>("cond_body_polish", "m_CarIdentifier", car.Identifier, "m_Percent", 1f);
+            TestGame.Seconds(0.5f);
+
+            // Each tool is swept over the hood: its property's counter goes down and the body module reports it.
+            foreach (var (condition, tool) in new[] { ("cond_body_clean", "Hose"), ("cond_body_rust", "RustDisc"), ("cond_body_dents", "Filler"), ("cond_body_polish", "PolishDisc") })
+            {
+                Assert.False(Met(bodywork, condition), condition);
+                var worker = Spawn<Dalmelix.Interactables.DecalsPaintingTool>("Body/Tools/" + (tool.EndsWith("Disc") ? "Grinder" : tool));
+                if (worker is Dalmelix.Interactables.GrinderTool grinder)
+                    grinder.EquipDisc(Spawn<Dalmelix.Interactables.GrinderDisc>("Body/Tools/" + tool));
+                Vector3 hood = body.transform.Find("Hood").position;
+                for (float y = -0.45f; y <= 0.45f; y += 0.1f)
+                    for (float x = -0.45f; x <= 0.45f; x += 0.1f)
+                        if (Physics.Raycast(new Ray(hood + new Vector3(x, y, -1f), Vector3.forward), out RaycastHit hit, 2f))
+                            worker.HandleHit(hit);
+                TestGame.Seconds(0.5f);
+                Assert.True(Met(bodywork, condition), condition);
+            }
+        }
+
+        [Fact]
+        public void Yard_CarLeftParkedInsideTheAreaAndThePlayerWalkingIntoTheReachBoxMeetThePositionConditions()
+        {
+            TestGame.Start();
+            var car = Spawn<Dalmelix.Vehicles.Car>("World/Car", new Vector3(0f, 0f, 10f));
+            var player = PolymindGames.Player.LocalPlayer;
+            var area = new GameObject("Parking").AddComponent<MELRALIX.Utilities.BoundsArea>();
+            area.transform.position = car.transform.position;
+            Set(area, "m_Size", new Vector3(6f, 6f, 6f));
+            var yard = Activate("quest_yard");
+            Trigger<CarInsideBoundsConditionTrigger>("cond_yard_park", "_bounds", new List<MELRALIX.Utilities.BoundsArea> { area }, "_car", car.Identifier, "_hasToBeEmpty", true);
+            Trigger<CarExitConditionTrigger>("cond_yard_exit");
+            Trigger<PlayerReachedConditionTrigger>("cond_yard_reach").transform.position = car.transform.Find("Leave").position;
+            var interaction = player.GetModule<PolymindGames.InteractionHandler>();
+            interaction.SetHoverTarget(car.GetComponentInChildren<Dalmelix.Vehicles.VehiclePossessionInteractable>());
+            interaction.Interact();
+            interaction.SetHoverTarget(null);
+            TestGame.Seconds(1.5f);
+            Assert.False(Met(yard, "cond_yard_park") || Met(yard, "cond_yard_exit"));
+
+            player.GetModule<Dalmelix.Vehicles.DrivingModule>().LeaveVehicle();
+            Assert.True(Met(yard, "cond_yard_exit"));
+            TestGame.Seconds(1.1f);
+            Assert.True(Met(yard, "cond_yard_park"));
+
+            // The engine's part: a trigger collider that the player's collider overlaps gets OnTriggerEnter.
+            var body = player.gameObject.AddComponent<BoxCollider>();
+            foreach (var other in Physics.OverlapBox(player.transform.position, Vector3.one * 0.3f, Quaternion.identity, ~0, QueryTriggerInteraction.Collide))
+                if (other.isTrigger)
+                    other.SendMessage("OnTriggerEnter", body, SendMessageOptions.DontRequireReceiver);
+            Assert.True(Met(yard, "cond_yard_reach"));
+        }
+
+        [Fact]
+        public void Yard_ReadingTheNoteAndRewritingTheSignMeetTheirConditionsAndTheOneForUsingBoth()
+        {
+            TestGame.Start();
+            var player = PolymindGames.Player.LocalPlayer;
+            var note = Spawn<Dalmelix.Interactables.ReadingInteractable>("World/Objects/Note");
+            var sign = Spawn<Dalmelix.Interactables.InteractableSign>("World/Objects/Sign");
+            var yard = Activate("quest_yard");
+            Trigger<OnInteractionConditionTrigger>("cond_yard_use", "_mode", "All", "_interactables", new Dalmelix.Interactables.ExtendedInteractable[] { note, sign });
+            Trigger<OnReadableClosedConditionTrigger>("cond_yard_note", "_readable", note);
+            Trigger<InteractableSignTextChangedConditionTrigger>("cond_yard_sign", "_sign", sign);
+            TestGame.Frames(1);
+
+            note.OnInteract(player);
+            TestGame.Seconds(1f);
+            Assert.False(Met(yard, "cond_yard_note") || Met(yard, "cond_yard_use"));
+            PolymindGames.InputSystem.InputManager.PressEscape();
+            TestGame.Frames(2);
+            PolymindGames.InputSystem.InputManager.PressEscape();
+            Assert.True(Met(yard, "cond_yard_note"));
+
+            sign.OnInteract(player);
+            var ui = Object.FindAnyObjectByType<SignUI>();
+            ui.transform.Find("Text").GetComponent<TMP_InputField>().text = "CLOSED";
+            ui.transform.Find("Save").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            TestGame.Seconds(0.3f);
+            Assert.True(Met(yard, "cond_yard_sign") && Met(yard, "cond_yard_use"));
+        }
+
+        [Fact]
+        public void Yard_WashedDoorsAndSandShovelledIntoTheAreaMeetTheirConditions_TheirProgressSummed()
+        {
+            TestGame.Start();
+            var doors = Spawn<Dalmelix.Interactables.WashableDoors>("World/Objects/WashableDoors", new Vector3(0f, 1f, 40f));
+            var outside = Spawn<Dalmelix.Interactables.DiggableMaterialPile>("World/Objects/SandPile", new Vector3(0f, 0f, 45f));
+            var inside = Spawn<Dalmelix.Interactables.DiggableMaterialPile>("World/Objects/SandPile", new Vector3(0f, 0f, 50f));
+            var shovel = Spawn<Dalmelix.Interactables.ShovelTool>("World/Objects/Shovel", new Vector3(0f, 1f, 47f));
+            var area = new GameObject("SandArea").AddComponent<BoxCollider>();
+            area.transform.position = inside.transform.position;
+            var yard = Activate("quest_yard");
+            Trigger<MaterialPilesInsideConditionTrigger>("cond_yard_sand", "_amount", 4, "_colliders", new List<BoxCollider> { area }, "_material", inside.Material);
+            Trigger<WashableDoorsClearedConditionTrigger>("cond_yard_doors", "_target", doors, "_mode", "Lower", "_amount", 0.95f);
+            TestGame.Frames(2);
+
+            outside.Use(shovel, PolymindGames.InputSystem.Behaviours.UseAction.Use);
+            Assert.False(Met(yard, "cond_yard_sand"));
+            inside.Use(shovel, PolymindGames.InputSystem.Behaviours.UseAction.Use);
+            Assert.True(Met(yard, "cond_yard_sand"));
+            Assert.Equal("Work the yard 4/104", Text(Object.FindAnyObjectByType<QuestPanelUI>(), "m_Stage"));
+
+            Assert.True(Physics.Raycast(new Ray(new Vector3(0f, 1f, 39f), Vector3.forward), out RaycastHit hit, 2f));
+            Spawn<Dalmelix.Interactables.Hose>("Body/Tools/Hose").HandleHit(hit);
+            TestGame.Frames(2);
+            Assert.True(Met(yard, "cond_yard_doors"));
+        }
+
+        [Theory]
+        [InlineData("GeneralWindowOpenCondition")]
+        [InlineData("ItemInsertedToStorageCondition")]
+        [InlineData("PlayerDroppedItemCondition")]
+        [InlineData("PlayerZoomedCondition")]
+        public void Tutorial_CompletesOnTheGameEventItsConditionWaitsFor(string condition)
+        {
+            TestGame.Start();
+            var player = PolymindGames.Player.LocalPlayer;
+            var hands = player.GetModule<Dalmelix.Player.IHoldingModule>();
+            var tutorials = (TutorialsManager)GameplayManager.GetManager<ITutorialsManager>();
+            var tutorial = ScriptableObject.CreateInstance<TutorialData>();
+            Set(tutorial, "m_Message", new LocalizedString("Quests", "Tutorial talk"));
+            Set(tutorial, "m_Condition", System.Activator.CreateInstance(typeof(TutorialData).Assembly.GetType("Dalmelix.Tutorials." + condition)));
+            TutorialData completed = null;
+            tutorials.OnTutorialCompleted += t => completed = t;
+            hands.Grab(Object.FindAnyObjectByType<Dalmelix.Interactables.ContainerTool>());
+            tutorials.SpawnTutorial(tutorial);
+            TestGame.Seconds(0.3f);
+            Assert.Null(completed);
+
+            if (condition == "GeneralWindowOpenCondition")
+                GeneralPanelUI.Toggle();
+            else if (condition == "ItemInsertedToStorageCondition")
+                Object.FindAnyObjectByType<Dalmelix.Gameplay.Storage.StorageBehaviour>().TryToInsertObject(new GameObject("Item"));
+            else if (condition == "PlayerDroppedItemCondition")
+                hands.Drop();
+            else
+                player.GetModule<PolymindGames.ILookHandler>().SetZoom(true);
+
+            Assert.Same(tutorial, completed);
+            Assert.Null(tutorials.CurrentTutorial);
+            if (GeneralPanelUI.IsVisible)
+            {
+                TestGame.Seconds(0.3f);
+                PolymindGames.InputSystem.InputManager.PressEscape();
+            }
+        }
+
+        [Fact]
+        public void MarkIndicator_EnabledLaterFollowsTheActiveMarks_AlsoOnesTurnedOffOrOnOutsideTheTrackedStage()
+        {
+            TestGame.Start();
+            TestGame.Seconds(9.5f);
+            var indicator = GameObject.Find("Mark");
+            var toggle = new Dalmelix.Gameplay.Actions.ToggleCustomMarkIndicator();
+            Set(toggle, "_questMark", Asset<QuestMark>("mark_mechanic"));
+            bool ShownAfterReenable()
+            {
+                indicator.SetActive(false);
+                indicator.SetActive(true);
+                return indicator.transform.GetChild(0).gameObject.activeSelf;
+            }
+
+            toggle.Invoke();
+            Assert.False(ShownAfterReenable());
+
+            DebugLogConsole.ExecuteCommand("quest_activate quest_first_job");
+            TestGame.Seconds(1.5f);
+            Set(toggle, "_activate", true);
+            toggle.Invoke();
+            Assert.True(ShownAfterReenable());
         }
     }
 }

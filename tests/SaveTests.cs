@@ -1,5 +1,7 @@
 using System.IO;
 using System.Linq;
+using Dalmelix.Gameplay.NPC;
+using Dalmelix.Interactables;
 using Dalmelix.Managers;
 using Dalmelix.Vehicles;
 using ES3Internal;
@@ -292,6 +294,147 @@ namespace Tests
             ES3Prefab stored = Assert.Single(Object.FindObjectsByType<ES3Prefab>(FindObjectsSortMode.None), x => x.prefabId == 4);
             Assert.Same(stored.gameObject, Assert.Single(shelf.StoredItems, x => !x.IsFree).Item);
             Assert.False(shelf.InteractionEnabled);
+        }
+
+        private static Transform Room => GameObject.Find("GameRoom").transform;
+
+        private static Component[] Npcs() => new Component[]
+        {
+            Room.Find("Quests/Mechanic").GetComponent<NpcInteractionBehaviour>(), Room.Find("Npcs/Shopkeeper").GetComponent<NpcInteractionBehaviour>(),
+            Room.Find("Quests/Mechanic").GetComponent<NpcDialoguesBehaviour>(), Room.Find("Quests/Mechanic").GetComponent<NpcQuestsBehaviour>(),
+            Room.Find("Npcs/Shopkeeper").GetComponent<NpcShopBehaviour>(), Room.Find("Npcs/Trader").GetComponent<Dalmelix.Gameplay.NPC.Trading.NpcTradingBehaviour>(),
+        };
+
+        private static bool InteractionEnabled(Component npc) => npc is NpcInteractionBehaviour interaction ? interaction.InteractionEnabled : ((NpcInteractableBehaviour)npc).InteractionEnabled;
+
+        [Fact]
+        public void Npcs_RoundTrip_InteractionsDialogueAndAnimatorComeBack()
+        {
+            TestGame.Start();
+            foreach (Component npc in Npcs())
+            {
+                if (npc is NpcInteractionBehaviour interaction)
+                    interaction.InteractionEnabled = false;
+                else
+                    ((NpcInteractableBehaviour)npc).InteractionEnabled = false;
+            }
+            Room.Find("Quests/Mechanic").GetComponent<NpcDialogue>().DisableDialogue();
+            var animator = Room.Find("Quests/Mechanic").GetComponent<NpcAnimatorController>();
+            animator.ToggleTalking(true);
+            animator.SetAnimationState(NpcAnimationState.Dazed);
+            animator.SetCarSitting(NpcAnimationSitting.FIAT_126);
+
+            Saves.Save(Slot(1));
+            Saves.Load(Slot(1));
+            WaitForLoad();
+
+            Assert.All(Npcs(), x => Assert.False(InteractionEnabled(x)));
+            Assert.True(Room.Find("Npcs/Trader").GetComponent<NpcInteractionBehaviour>().InteractionEnabled);
+            NpcDialogue dialogue = Room.Find("Quests/Mechanic").GetComponent<NpcDialogue>();
+            Assert.False(dialogue.IsRegistered);
+            Assert.True(dialogue.WasStartEnabled);
+            Animator loaded = Room.Find("Quests/Mechanic").GetComponent<NpcAnimatorController>().Animator;
+            Assert.True(loaded.GetBool(NpcAnimatorController.IsTalking) && loaded.GetBool(NpcAnimatorController.IsSitting));
+            Assert.Equal((int)NpcAnimationSitting.FIAT_126, loaded.GetInteger(NpcAnimatorController.InCar));
+            Assert.Equal(NpcAnimatorController.Dazed, loaded.GetCurrentAnimatorStateInfo(0).shortNameHash);
+        }
+
+        [Fact]
+        public void Interactables_RoundTrip_TheirStatesComeBackOnAnInstanceMadeAgain()
+        {
+            TestGame.Start();
+            Transform set = Object.Instantiate(Content.Load<GameObject>("Save/Interactables"), new Vector3(4f, 0f, -6f), Quaternion.identity).transform;
+            T Get<T>(string path) where T : Component => set.Find(path).GetComponent<T>();
+            var fuseBox = Get<FuseBox>("FuseBox");
+            fuseBox.Doors.InteractionEnabled = true;
+            fuseBox.Doors.SetState(true);
+            Get<ToggleInteractable>("Switch").SetState(true);
+            var radio = Get<Radio>("Radio");
+            radio.SetState(true);
+            radio.Volume = 0.4f;
+            Get<InteractableSign>("Sign").SetText("Open");
+            Get<InteractableSign>("Sign").SetColor(Color.red);
+            Get<InteractableSign>("Sign").transform.position = new Vector3(1f, 2f, 3f);
+            Get<ShovelTool>("Shovel").Fill(Content.Load<DiggingMaterialConfig>("World/Objects/Sand"));
+            Get<DiggableMaterialPile>("SandPile").SetAmount(4);
+            Get<MortarShell>("Shell").Damage(1000f);
+            foreach (string path in new[] { "Radio", "Note", "Sign", "Shovel", "Button", "Lever", "Phone", "Message" })
+                Get<PolymindGames.Interactable>(path).InteractionEnabled = false;
+            Get<PolymindGames.Interactable>("Lever").enabled = false;
+            foreach (SimpleToolInteractable tool in new[] { Get<SimpleToolInteractable>("Tool"), Get<SimpleToolInteractable>("DurableTool"), })
+                (tool.InteractionEnabled, tool.WasUsed) = (false, true);
+            Get<DiggableMaterialPile>("SandPile").WasUsed = true;
+
+            Saves.Save(Slot(1));
+            Saves.Load(Slot(1));
+            WaitForLoad();
+
+            set = Assert.Single(Object.FindObjectsByType<ES3Prefab>(FindObjectsSortMode.None), x => x.prefabId == 5).transform;
+            Assert.Equal(new Vector3(4f, 0f, -6f), set.position);
+            Assert.True(Get<FuseBox>("FuseBox").Doors.InteractionEnabled && Get<FuseBox>("FuseBox").Doors.IsActive);
+            Assert.True(Get<ToggleInteractable>("Switch").IsActive);
+            Assert.True(Get<Radio>("Radio").IsActive && Get<Radio>("Radio").IsPlaying);
+            Assert.Equal(0.4f, Get<Radio>("Radio").Volume);
+            Assert.Equal(("Open", Color.red), (Get<InteractableSign>("Sign").Text, Get<InteractableSign>("Sign").Color));
+            Assert.Equal(new Vector3(1f, 2f, 3f), Get<InteractableSign>("Sign").transform.position);
+            Assert.True(Get<ShovelTool>("Shovel").HasMaterial);
+            Assert.Equal(4, Get<DiggableMaterialPile>("SandPile").GetAmount());
+            Assert.False(Get<MortarShell>("Shell").IsActive || Get<MortarShell>("Shell").IsGrabbable);
+            Assert.All(new[] { "Radio", "Note", "Sign", "Shovel", "Button", "Lever", "Phone", "Message" }, x => Assert.False(Get<PolymindGames.Interactable>(x).InteractionEnabled));
+            Assert.False(Get<PolymindGames.Interactable>("Lever").enabled);
+            Assert.All(new[] { "Tool", "DurableTool" }, x => Assert.True(!Get<SimpleToolInteractable>(x).InteractionEnabled && Get<SimpleToolInteractable>(x).WasUsed));
+            Assert.True(Get<DiggableMaterialPile>("SandPile").WasUsed);
+        }
+
+        private static Dalmelix.Quests.Conditions.BaseQuestConditionTrigger Trigger(string name) => Room.Find("Quests/Triggers/" + name).GetComponent<Dalmelix.Quests.Conditions.BaseQuestConditionTrigger>();
+
+        [Fact]
+        public void QuestTriggers_RoundTrip_MetOnesStayMetAndTheStagesUnmetOnesListenAgain()
+        {
+            TestGame.Start();
+            DebugLogConsole.ExecuteCommand("quest_activate quest_chores");
+            TestGame.Seconds(1.5f);
+            DebugLogConsole.ExecuteCommand("add_money 100");
+            var shop = GameplayManager.GetManager<IShopManager>();
+            GameObject crate = null;
+            shop.ItemBought += (item, spawned) => crate = spawned;
+            shop.Buy(Content.Load<Dalmelix.UI.Shop.ShopItem>("Shop/Items/Crate"), 1f, Vector3.zero, Quaternion.identity);
+            Object.FindAnyObjectByType<Dalmelix.Gameplay.Storage.StorageBehaviour>().TryToInsertObject(crate);
+            Assert.True(Trigger("ChoresBuy").IsConditionMeet && Trigger("ChoresStorage").IsConditionMeet);
+
+            Saves.Save(Slot(1));
+            Saves.Load(Slot(1));
+            WaitForLoad();
+
+            QuestProgressData chores = GameplayManager.GetManager<IQuestsManager>().GetAcceptedQuests().Single(x => x.Quest.name == "quest_chores");
+            Assert.All(new[] { "ChoresBuy", "ChoresStorage" }, x => Assert.True(Trigger(x).IsConditionMeet && !Trigger(x).IsEnabled));
+            Assert.DoesNotContain(chores.Conditions, x => x.name == "cond_chores_buy" || x.name == "cond_chores_storage");
+            Assert.All(new[] { "ChoresZoom", "ChoresGrab" }, x => Assert.True(!Trigger(x).IsConditionMeet && Trigger(x).IsEnabled));
+            Assert.False(Trigger("FirstJobSpawned").IsEnabled);
+        }
+
+        [Fact]
+        public void PlayerAndBike_RoundTrip_HeldCrateAlcoholSlurringAndLockedBikeComeBack()
+        {
+            TestGame.Start();
+            var player = PolymindGames.Player.LocalPlayer;
+            var crate = Content.Load<Dalmelix.UI.Shop.ShopItem>("Shop/Items/Crate").SpawnPrefab(Vector3.zero, Quaternion.identity);
+            Assert.True(player.GetModule<Dalmelix.Player.HoldingModule>().Grab(crate.GetComponent<Dalmelix.Player.Holdable>()));
+            player.GetModule<Dalmelix.Player.DrugsModule>().AddAlcohol(20f);
+            player.GetModule<Dalmelix.Player.SlursModule>().IsActive = true;
+            Room.Find("World/Bike").GetComponent<BicycleVehicle>().CanBePossessed = false;
+            float alcohol = player.GetModule<Dalmelix.Player.DrugsModule>().AlcoholAmount;
+
+            Saves.Save(Slot(1));
+            Saves.Load(Slot(1));
+            WaitForLoad();
+
+            player = PolymindGames.Player.LocalPlayer;
+            var holding = player.GetModule<Dalmelix.Player.HoldingModule>();
+            Assert.Same(Assert.Single(Object.FindObjectsByType<ES3Prefab>(FindObjectsSortMode.None), x => x.prefabId == 4).gameObject, ((Component)holding.Holding).gameObject);
+            Assert.InRange(player.GetModule<Dalmelix.Player.DrugsModule>().AlcoholAmount, alcohol - 1f, alcohol);
+            Assert.True(player.GetModule<Dalmelix.Player.SlursModule>().IsActive);
+            Assert.False(Room.Find("World/Bike").GetComponent<BicycleVehicle>().CanBePossessed);
         }
     }
 }

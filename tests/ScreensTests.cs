@@ -24,6 +24,16 @@ namespace Tests
 
         private static TMP_Text Text(Component root, string path) => root.transform.Find(path).GetComponent<TMP_Text>();
 
+        private static void Set(object target, string field, object value)
+        {
+            for (var type = target.GetType(); ; type = type.BaseType)
+                if (type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly) is { } info)
+                {
+                    info.SetValue(target, value);
+                    return;
+                }
+        }
+
         [Fact]
         public void DebugWindows_CarsWindowListsTheJobCarAndObjectsWindowTogglesByName()
         {
@@ -173,6 +183,160 @@ namespace Tests
             TestGame.Seconds(0.3f);
             InputManager.PressEscape();
             Assert.False(GeneralPanelUI.IsVisible);
+        }
+
+        [Fact]
+        public void Journal_JobsTabListsTheAcceptedJobAndItsDetailsTrackIt()
+        {
+            TestGame.Start();
+            DebugLogConsole.ExecuteCommand("job_spawn job_battery");
+            TestGame.Frames(10);
+            DebugLogConsole.ExecuteCommand("job_accept");
+            TestGame.Seconds(1);
+            var jobs = GameplayManager.GetManager<IJobsManager>();
+            JobData data = jobs.GetTrackedJob();
+            jobs.SetTrackedJob(null);
+
+            GeneralPanelUI.Toggle();
+            var journal = Find<GeneralPanelUI>();
+            journal.transform.Find("JobsTab").GetComponent<Toggle>().isOn = true;
+            var label = journal.transform.Find("Jobs/List").GetComponentsInChildren<Dalmelix.UI.Quests.DetailsLabelUI>().Single();
+            Assert.Equal(data.Job, label.Job);
+            label.Select();
+            var details = Find<DetailedJobInfoUI>();
+            Assert.True(details.IsVisible);
+            Assert.Equal(data.Job.Title, Text(details, "Title").text);
+            Assert.Equal(data.Car.GetModule<Dalmelix.Vehicles.ICarJobsModule>().TasksTrackers.Single().GetTaskDescription(), details.transform.Find("Tasks").GetComponentInChildren<TaskTrackerUI>().GetComponentInChildren<TMP_Text>().text);
+            Assert.Equal("0%", Text(details, "Progress").text);
+            Assert.Equal("Track", Text(details, "Track/Label").text);
+
+            details.transform.Find("Track").GetComponent<Button>().onClick.Invoke();
+            Assert.Same(data, jobs.GetTrackedJob());
+            Assert.Equal(("Tracked", false), (Text(details, "Track/Label").text, details.transform.Find("Track").GetComponent<Button>().interactable));
+            TestGame.Seconds(0.3f);
+            GeneralPanelUI.Toggle();
+        }
+
+        [Fact]
+        public void Hud_PauseEventShowsTheIndicatorAndRidingTheBikeShowsOnlyTheBikeHints()
+        {
+            TestGame.Start();
+            var pause = Find<PauseIndicator>().GetComponent<CanvasGroup>();
+            var vehicle = Find<VehicleUI>().transform;
+            var bus = GameplayManager.GetManager<IEventBus>();
+            var handler = PolymindGames.Player.LocalPlayer.GetModule<PolymindGames.InteractionHandler>();
+
+            bus.Rise(new PauseChangedEvent(true));
+            Assert.Equal(1f, pause.alpha);
+            bus.Rise(new PauseChangedEvent(false));
+            Assert.Equal(0f, pause.alpha);
+
+            handler.SetHoverTarget(Find<Dalmelix.Vehicles.BicycleVehicle>().GetComponentInChildren<Dalmelix.Vehicles.VehiclePossessionInteractable>());
+            handler.Interact();
+            Assert.True(vehicle.Find("Bike").gameObject.activeSelf && !vehicle.Find("Car").gameObject.activeSelf);
+            TestGame.Seconds(0.3f);
+            PolymindGames.Player.LocalPlayer.GetModule<Dalmelix.Vehicles.IDrivingModule>().LeaveVehicle();
+            Assert.False(vehicle.Find("Bike").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void Hud_BrewingTimerCountsDownAndFillsItsBar()
+        {
+            TestGame.Start();
+            var station = Object.Instantiate(Content.Load<GameObject>("Fluids/CreatingStation")).GetComponent<Dalmelix.Interactables.FluidCreatingStation>();
+            var timer = station.GetComponentInChildren<TimerUI>();
+            station.PourIn(Content.Load<Dalmelix.Fluids.FluidData>("Fluids/Mash").GetFluid(1000));
+            station.PourIn(Content.Load<Dalmelix.Fluids.FluidData>("Fluids/Water").GetFluid(500));
+
+            station.StartProcess();
+            TestGame.Frames(1);
+            Assert.Equal("00:02", timer.GetComponent<TMP_Text>().text);
+            TestGame.Seconds(1);
+
+            Assert.Equal("00:01", timer.GetComponent<TMP_Text>().text);
+            Assert.InRange(timer.GetComponent<Image>().fillAmount, 0.4f, 0.6f);
+        }
+
+        [Fact]
+        public void Hud_DismantleShowsItsStagesMarksThoseReachedAndItsTimerEndsTheCondition()
+        {
+            TestGame.Start();
+            DebugLogConsole.ExecuteCommand("job_spawn job_battery");
+            TestGame.Frames(10);
+            DebugLogConsole.ExecuteCommand("job_accept");
+            DebugLogConsole.ExecuteCommand("quest_activate quest_brew");
+            TestGame.Seconds(1.5f);
+            var holder = new GameObject("Dismantle");
+            holder.SetActive(false);
+            var trigger = holder.AddComponent<Dalmelix.Quests.Conditions.DismantleCarConditionTrigger>();
+            Set(trigger, "m_Condition", Game.Instance.Database.Scriptables.Get<Dalmelix.Quests.Conditions.StageCondition>("cond_brew_started"));
+            Set(trigger, "m_Callback", new UnityEngine.Events.UnityEvent());
+            var config = new Dalmelix.Quests.Conditions.DismantleQuestConfig { Duration = 2f };
+            config.Stages.Add(new() { Progress = 0.5f, Money = 10 });
+            config.Stages.Add(new() { Progress = 1f, Money = 50 });
+            Set(trigger, "_config", config);
+            holder.SetActive(true);
+            TestGame.Frames(1);
+
+            var ui = Find<DismantleUI>();
+            var stages = ui.transform.Find("Stages").GetComponentsInChildren<TMP_Text>();
+            Assert.True(ui.GetComponent<PolymindGames.UISystem.PanelUI>().IsVisible);
+            Assert.Equal(new[] { "+10 $", "+50 $" }, stages.Select(t => t.text));
+            Assert.Equal(("00:02", "0%"), (Text(ui, "Time").text, Text(ui, "Progress").text));
+            GameplayManager.GetManager<IJobsManager>().GetGaragedJob().Car.transform.Find("Mirror").GetComponent<Dalmelix.Vehicles.CarPartSlot>().DestroyPart();
+            TestGame.Frames(1);
+            Assert.Equal("100%", Text(ui, "Progress").text);
+            Assert.Equal(new Color(0.2f, 0.9f, 0.2f, 1f), stages[1].color);
+            TestGame.Seconds(1.5f);
+            Assert.Equal("00:01", Text(ui, "Time").text);
+            Assert.False(trigger.IsConditionMeet);
+
+            TestGame.Seconds(1f);
+            Assert.Equal("00:00", Text(ui, "Time").text);
+            Assert.True(trigger.IsConditionMeet);
+        }
+
+        [Fact]
+        public void Hud_ShellBarFollowsAndDrainsAndEdgeIndicatorPointsOnlyAtATargetOffScreen()
+        {
+            TestGame.Start();
+            var shell = Find<Dalmelix.Interactables.MortarShell>();
+            var bar = Find<MortarShellUI>();
+            Transform camera = Camera.main.transform;
+            var behind = new GameObject("Behind").transform;
+            behind.position = camera.position - camera.forward * 10f + camera.right * 2f;
+            var ahead = new GameObject("Ahead").transform;
+            ahead.position = camera.position + camera.forward * 10f;
+
+            MortarShellUI.Show(shell);
+            shell.Damage(40f);
+            ScreenIndicatorsUI.AddIndicator(behind, QuestMarkerStyle.SideQuest);
+            ScreenIndicatorsUI.AddIndicator(ahead, QuestMarkerStyle.SideQuest);
+            TestGame.Seconds(0.5f);
+
+            Assert.True(bar.GetComponent<Canvas>().enabled);
+            Assert.Equal(0.6f, bar.transform.Find("Bar").GetComponent<Image>().fillAmount, 3);
+            Assert.Equal(shell.transform.position + new Vector3(0f, 0.5f, 0f), bar.transform.position);
+            var indicators = Find<ScreenIndicatorsUI>().GetComponentsInChildren<ScreenBorderIndicatorUI>();
+            Assert.Equal(new[] { 1f, 0f }, indicators.Select(i => i.GetComponent<CanvasGroup>().alpha));
+            Assert.Equal(new Vector3(Screen.width - 50f, Screen.height / 2f, 0f), indicators[0].transform.position);
+        }
+
+        [Fact]
+        public void Vignette_AnimatedWhileEnabledAndRestoredWhenDisabled()
+        {
+            TestGame.Start();
+            var vignette = ScriptableObject.CreateInstance<Vignette>();
+            vignette.roundness.overrideState = true;
+            Object.FindAnyObjectByType<Volume>().profile.components.Add(vignette);
+            var animate = new GameObject("Vignette").AddComponent<Dalmelix.Effects.AnimateVignette>();
+
+            animate.Intensity = 0.7f;
+            TestGame.Frames(1);
+            Assert.Equal((0.7f, false), (vignette.intensity.value, vignette.roundness.overrideState));
+            animate.enabled = false;
+
+            Assert.Equal((0f, true), (vignette.intensity.value, vignette.roundness.overrideState));
         }
 
         [Fact]

@@ -45,7 +45,7 @@ namespace Dalmelix.Effects
                 m_OriginalSmoothness = Smoothness = m_Vignette.smoothness.value;
                 m_OriginalRoundness = Roundness = m_Vignette.roundness.value;
                 m_OriginalEnableSmoothness = m_Vignette.smoothness.overrideState;
-                m_OriginalEnableRoundness = m_Vignette.rounded.overrideState;
+                m_OriginalEnableRoundness = m_Vignette.roundness.overrideState;
             }
         }
 

@@ -308,10 +308,9 @@ namespace Dalmelix.Quests
         }
 
         /// <summary>
-        /// True only for marks of the tracked quest's current stage, regardless of
-        /// ActiveQuestMarks.
+        /// True for marks in ActiveQuestMarks, which the tracked stage and the mark calls fill.
         /// </summary>
-        public bool IsMarkActive(QuestMark identifier) => this._trackedQuestProgress != null ? this._trackedQuestProgress.Stage.Questmarks.Contains(identifier) : false;
+        public bool IsMarkActive(QuestMark identifier) => identifier && this.ActiveQuestMarks.Contains(identifier.UniqueID);
 
         public void ActivateQuestMark(QuestMark identifier)
         {

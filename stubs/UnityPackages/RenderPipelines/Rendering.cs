@@ -57,14 +57,6 @@ namespace UnityEngine.Rendering
     }
 
     [Serializable]
-    public class BoolParameter : VolumeParameter<bool>
-    {
-        public BoolParameter(bool value, bool overrideState = false) : base(value, overrideState)
-        {
-        }
-    }
-
-    [Serializable]
     public class ClampedFloatParameter : VolumeParameter<float>
     {
         public float min;
@@ -133,7 +125,6 @@ namespace UnityEngine.Rendering.HighDefinition
         public ClampedFloatParameter intensity = new ClampedFloatParameter(0f, 0f, 1f);
         public ClampedFloatParameter smoothness = new ClampedFloatParameter(0.2f, 0.01f, 1f);
         public ClampedFloatParameter roundness = new ClampedFloatParameter(1f, 0f, 1f);
-        public BoolParameter rounded = new BoolParameter(false);
     }
 
     public sealed class CloudLayer : VolumeComponent

@@ -59,10 +59,8 @@ namespace Dalmelix.Quests.Conditions
         {
             if (m_PaintShapeTracker == null)
             {
-                // Without a tracker, the stage still gains 100 total units but its completed count
-                // is reset to zero.
+                // Without a tracker, the stage still gains 100 total units and none completed.
                 progress.Total += 100;
-                progress.Completed = 0;
 
                 return;
             }

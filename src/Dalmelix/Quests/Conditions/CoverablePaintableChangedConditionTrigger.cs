@@ -34,8 +34,7 @@ namespace Dalmelix.Quests.Conditions
       float max = _amount;
 
       progress.Total += 100;
-      // Completed is assigned, not added, so it replaces any value summed by other triggers.
-      progress.Completed = Mathf.FloorToInt(Mathf.InverseLerp(min, max, progressValue) * 100f);
+      progress.Completed += Mathf.FloorToInt(Mathf.InverseLerp(min, max, progressValue) * 100f);
     }
 
     private void OnSignPaintChanged()

@@ -39,7 +39,7 @@ namespace Dalmelix.Quests.Conditions
             
             // Reports whole percent of the target, not of the body: with a target of 0.5 and
             // coverage 0.25, progress is 50 of 100.
-            progress.Completed = Mathf.FloorToInt(m_NormalizedProgress * 100f);
+            progress.Completed += Mathf.FloorToInt(m_NormalizedProgress * 100f);
         }
 
         private void OnPaintUpdated()
