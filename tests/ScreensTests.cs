@@ -352,7 +352,7 @@ namespace Tests
             TestGame.Frames(1);
             Assert.True(tool.GetComponent<PolymindGames.UISystem.PanelUI>().IsVisible);
             Assert.Equal(wrench.InteractTitle, Text(tool, "Title").text);
-            Assert.Equal(wrench.GetInteractions().Count(), tool.GetComponentInChildren<PolymindGames.UISystem.InteractionsInfoDisplayUI>().Interactions.Count);
+            Assert.Equal(wrench.GetInteractions().Count(), tool.GetComponentInChildren<Dalmelix.UI.Interaction.InteractionsInfoDisplayUI>().Interactions.Count);
             Assert.False(Find<Dalmelix.UI.Interaction.UIGenericInteractableInfoDisplayUI>().GetComponent<PolymindGames.UISystem.PanelUI>().IsVisible);
 
             handler.SetHoverTarget(null);

@@ -1,5 +1,4 @@
-// Stand-in for PolymindGames' small UI pieces (framework): selectable, blur, message display and hover-info displays.
-using System.Collections.Generic;
+// Stand-in for PolymindGames' small UI pieces (framework): selectable, blur, message display and the hover-info display interface.
 using UnityEngine;
 
 namespace PolymindGames.UISystem
@@ -64,28 +63,5 @@ namespace PolymindGames.UISystem
         void UpdateInfo(IHoverable hoverable);
         void HideInfo();
         void SetInteractionProgress(float progress);
-    }
-
-    // Lists the interactions (input hints) of the hovered object; the list is plain state.
-    public class InteractionsInfoDisplayUI : MonoBehaviour
-    {
-        private readonly List<InteractionData> m_Interactions = new();
-
-        public IReadOnlyList<InteractionData> Interactions => m_Interactions;
-
-        public void Show(IHoverable hoverable) => Show(hoverable?.GetInteractions());
-
-        public void Show(IEnumerable<InteractionData> interactions)
-        {
-            m_Interactions.Clear();
-            if (interactions == null)
-                return;
-
-            foreach (InteractionData interaction in interactions)
-            {
-                if (interaction != null)
-                    m_Interactions.Add(interaction);
-            }
-        }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using PolymindGames;
@@ -348,5 +349,31 @@ namespace Dalmelix.UI.Interaction
         }
         
     
+    }
+
+    /// <summary>
+    /// Lists the interactions (input hints) that the hovered object offers; the other info panels
+    /// hand it the hoverable or its interactions.
+    /// </summary>
+    public class InteractionsInfoDisplayUI : MonoBehaviour
+    {
+        private readonly List<InteractionData> m_Interactions = new();
+
+        public IReadOnlyList<InteractionData> Interactions => m_Interactions;
+
+        public void Show(IHoverable hoverable) => Show(hoverable?.GetInteractions());
+
+        public void Show(IEnumerable<InteractionData> interactions)
+        {
+            m_Interactions.Clear();
+            if (interactions == null)
+                return;
+
+            foreach (InteractionData interaction in interactions)
+            {
+                if (interaction != null)
+                    m_Interactions.Add(interaction);
+            }
+        }
     }
 }
