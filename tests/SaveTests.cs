@@ -436,5 +436,100 @@ namespace Tests
             Assert.True(player.GetModule<Dalmelix.Player.SlursModule>().IsActive);
             Assert.False(Room.Find("World/Bike").GetComponent<BicycleVehicle>().CanBePossessed);
         }
+
+        [Fact]
+        public void Tools_RoundTrip_EquippedDiscSlottedWrenchAndToolSettingsComeBackByReference()
+        {
+            TestGame.Start();
+            Transform set = Object.Instantiate(Content.Load<GameObject>("Save/Tools")).transform;
+            T Get<T>(string path) where T : Component => set.Find(path).GetComponent<T>();
+            foreach (string path in new[] { "Filler", "WD40", "ToolBoard/Bin" })
+                Get<PolymindGames.Interactable>(path).InteractionEnabled = false;
+            Get<GrinderTool>("Grinder").EquipDisc(Get<GrinderDisc>("RustDisc"));
+            Get<HoldableSlot>("ToolBoard/WrenchSlot").InsertHoldable(Get<ToolWrench>("Wrench"));
+            Get<PaintSprayTool>("RedSpray").SetSize(1.75f);
+
+            Saves.Save(Slot(1));
+            Saves.Load(Slot(1));
+            WaitForLoad();
+
+            set = Assert.Single(Object.FindObjectsByType<ES3Prefab>(FindObjectsSortMode.None), x => x.prefabId == 6).transform;
+            GrinderDisc disc = Assert.Single(set.GetComponentsInChildren<GrinderDisc>());
+            Assert.Same(disc, Get<GrinderTool>("Grinder").Disc);
+            ToolWrench wrench = Assert.Single(set.GetComponentsInChildren<ToolWrench>());
+            Assert.Same(wrench, Get<HoldableSlot>("ToolBoard/WrenchSlot").Holdable);
+            Assert.Equal(1.75f, Get<PaintSprayTool>("RedSpray").Size);
+            Assert.All(new PolymindGames.Interactable[] { Get<DurableDecalsPaintingTool>("Filler"), Get<WD40Tool>("WD40"), Get<Dalmelix.Interactables.Slots.DestroyHoldableSlot>("ToolBoard/Bin") },
+                x => Assert.False(x.InteractionEnabled));
+        }
+
+        [Fact]
+        public void Fluids_RoundTrip_AMixtureAndABrewInProgressComeBack()
+        {
+            TestGame.Start();
+            Transform set = Object.Instantiate(Content.Load<GameObject>("Save/Fluids")).transform;
+            T Get<T>(string path) where T : Component => set.Find(path).GetComponent<T>();
+            Dalmelix.Fluids.Fluid Fluid(string key, float amount) => Content.Load<Dalmelix.Fluids.FluidData>("Fluids/" + key).GetFluid(amount);
+            Get<FluidContainerBehaviour>("Barrel").Add(Fluid("Water", 500));
+            Get<FluidContainerBehaviour>("Barrel").Add(Fluid("Mash", 1000));
+            var station = Get<FluidCreatingStation>("CreatingStation");
+            station.PourIn(Fluid("Mash", 1000));
+            station.PourIn(Fluid("Water", 500));
+            station.StartProcess();
+            TestGame.Seconds(0.5f);
+            float left = station.CreateTimeLeft;
+
+            Saves.Save(Slot(1));
+            Saves.Load(Slot(1));
+            WaitForLoad();
+
+            set = Assert.Single(Object.FindObjectsByType<ES3Prefab>(FindObjectsSortMode.None), x => x.prefabId == 7).transform;
+            var barrel = Get<FluidContainerBehaviour>("Barrel").Fluid;
+            Assert.Equal(new[] { ("Water", 500f), ("Mash", 1000f) }, barrel.Builders.Select(x => (x.FluidData.name, x.Amount)));
+            Assert.Equal(1500f, barrel.Amount);
+            station = Get<FluidCreatingStation>("CreatingStation");
+            Assert.True(station.IsCreating);
+            Assert.InRange(station.CreateTimeLeft, left - 0.1f, left);
+            TestGame.Seconds(left + 0.5f);
+            Assert.True(station.HasCreatedFluid);
+        }
+
+        [Fact]
+        public void Bucket_RoundTrip_GatheredPebbleFilledHopperAndSpawnerCountdownComeBack()
+        {
+            TestGame.Start();
+            var player = PolymindGames.Player.LocalPlayer;
+            var bucket = Object.FindAnyObjectByType<ContainerTool>();
+            var spawner = Object.FindAnyObjectByType<CollectablesSpawner>();
+            void Gather(Vector3 target)
+            {
+                player.transform.position = target - player.ViewTransform.localPosition - Vector3.forward;
+                TestGame.Frames(2);
+                bucket.Use(PolymindGames.WieldableSystem.UsePhase.Start, PolymindGames.InputSystem.Behaviours.UseAction.Primary);
+                TestGame.Frames(1);
+            }
+            player.GetModule<Dalmelix.Player.IHoldingModule>().Grab(bucket);
+            Gather(spawner.Spawned.transform.position);
+            Gather(Object.FindAnyObjectByType<ContainerToolSlot>().transform.position);
+            Time.timeScale = 30f;
+            TestGame.Seconds(2f);
+            Time.timeScale = 1f;
+            Gather(spawner.Spawned.transform.position);
+            Assert.Null(spawner.Spawned);
+
+            Saves.Save(Slot(1));
+            Saves.Load(Slot(1));
+            WaitForLoad();
+
+            Assert.Equal(1, Object.FindAnyObjectByType<ContainerTool>().Count);
+            var hopper = Object.FindAnyObjectByType<ContainerToolSlot>();
+            Assert.True(hopper.InsertedAmount == 1 && hopper.transform.Find("Filled").gameObject.activeSelf);
+            spawner = Object.FindAnyObjectByType<CollectablesSpawner>();
+            Assert.Null(spawner.Spawned);
+            Time.timeScale = 30f;
+            TestGame.Seconds(2f);
+            Time.timeScale = 1f;
+            Assert.IsType<Collectable>(spawner.Spawned);
+        }
     }
 }
