@@ -248,6 +248,10 @@ namespace Tests
             var grinder = Tool<GrinderTool>("Grinder");
             grinder.EquipDisc(Tool<GrinderDisc>("PolishDisc"));
 
+            // Two strokes: the colour count is taken at a stroke's first dab and held 0.1 s, and the polish-layer
+            // update (batched every 0.25 s, its phase set by Time.time) may come within that; the second stroke's
+            // update is sure to count the whole first.
+            Work(data, spray, -0.25f);
             Work(data, spray, 0.05f);
             Assert.Equal(new[] { TaskState.MessCompleted, TaskState.InProgress }, States(data));
             Work(data, spray, 0.5f);
