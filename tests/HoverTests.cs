@@ -20,6 +20,9 @@ namespace Tests
 
         private static bool Visible(Component root, string path = "") => root.transform.Find(path).GetComponent<PanelUI>().IsVisible;
 
+        // The control text of each interaction row the panel shows.
+        private static string[] Rows(Component root) => root.transform.Find("Interactions").GetComponentsInChildren<Dalmelix.UI.LocalizedControlUI>().Select(row => row.GetComponent<TMP_Text>().text).ToArray();
+
         // Plays the view raycast of the local player's interaction module.
         private static void Hover(IHoverable target)
         {
@@ -47,7 +50,7 @@ namespace Tests
             Assert.True(Visible(panel));
             Assert.Equal(("Battery", "Hatchback"), (Text(panel, "Title"), Text(panel, "Description/Content")));
             Assert.False(panel.transform.Find("Decoration").gameObject.activeSelf);
-            Assert.Equal(part.GetInteractions().Count(), panel.GetComponentInChildren<InteractionsInfoDisplayUI>().Interactions.Count);
+            Assert.Equal(new[] { "" }, Rows(panel));
             Assert.Equal(0.45f, quality.fillAmount, 3);
             Assert.Equal(new Color(0.9f, 0.8f, 0.2f, 1f), quality.color);
 
@@ -141,7 +144,7 @@ namespace Tests
             Assert.True(Visible(panel));
             Assert.Equal(car.Identifier.CarName, Text(panel, "Title"));
             Assert.False(warning.activeSelf);
-            Assert.Equal(seat.GetInteractions().Count(), panel.GetComponentInChildren<InteractionsInfoDisplayUI>().Interactions.Count);
+            Assert.Equal(new[] { "", "" }, Rows(panel));
 
             var oil = Spawn<CarFluidContainer>("Fluids/ServiceCar");
             oil.Container.Flush();
@@ -160,19 +163,21 @@ namespace Tests
             var shelf = Object.FindAnyObjectByType<Dalmelix.Gameplay.Storage.StorageBehaviour>();
             var storage = Object.FindAnyObjectByType<StorageInfoDisplayUI>();
             var items = Object.FindAnyObjectByType<ItemsContainerInfoDisplayUI>();
-            var offered = storage.GetComponentInChildren<InteractionsInfoDisplayUI>().Interactions;
 
             Hover(shelf);
             Assert.True(Visible(storage));
             Assert.False(storage.transform.Find("Title").gameObject.activeSelf);
-            Assert.Empty(offered);
+            Assert.Empty(Rows(storage));
             Hover(null);
             shelf.TryToInsertObject(new GameObject("Item"));
             Hover(shelf);
             Assert.True(storage.transform.Find("Title").gameObject.activeSelf);
             Assert.Equal("Open", Text(storage, "Title/Text"));
-            Assert.Equal(shelf.GetInteractions().Count(), offered.Count);
-            Assert.NotEmpty(offered);
+            Assert.Equal(new[] { "" }, Rows(storage));
+            shelf.TryToRetrieveObject(0);
+            Hover(null);
+            Hover(shelf);
+            Assert.Empty(Rows(storage));
 
             Hover(Object.FindAnyObjectByType<ContainerTool>());
             Assert.True(Visible(items) && !Visible(storage));

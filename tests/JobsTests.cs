@@ -46,11 +46,11 @@ namespace Tests
 
         private static TaskState[] States(JobData data) => data.Car.GetModule<ICarJobsModule>().TasksTrackers.Select(t => t.CurrentState).ToArray();
 
-        /// <summary>Sweeps the tool over the hood from its left edge to <paramref name="right"/>.</summary>
-        private static void Work(JobData data, DecalsPaintingTool tool, float right)
+        /// <summary>Sweeps the tool over the hood from its left edge to <paramref name="right"/>, bottom up to <paramref name="top"/>.</summary>
+        private static void Work(JobData data, DecalsPaintingTool tool, float right, float top = 0.45f)
         {
             Vector3 hood = data.Car.transform.Find("Body/Hood").position;
-            for (float y = -0.45f; y <= 0.45f; y += 0.1f)
+            for (float y = -0.45f; y <= top; y += 0.1f)
                 for (float x = -0.45f; x <= right; x += 0.1f)
                     if (Physics.Raycast(new Ray(hood + new Vector3(x, y, -1f), Vector3.forward), out RaycastHit hit, 2f))
                         tool.HandleHit(hit);
@@ -143,6 +143,21 @@ namespace Tests
             MountNew(data, "BatterySlot", "Battery");
             Manager.CompleteJob(data, new JobCompleteConfig(false, true));
             Assert.Equal(1, Counter("jobs_completed"));
+        }
+
+        [Fact]
+        public void Work_ChangingTheTire_TrackerFollowsTheTireOnTheRim()
+        {
+            TestGame.Start();
+            JobData data = Spawn("job_tires", accept: true);
+            var tracker = data.Car.GetModule<ICarJobsModule>().TasksTrackers.OfType<ChangeTiresTaskTracker>().Single();
+
+            Slot(data, "TireSlot").Detach();
+            Assert.Equal(TaskState.Failed, tracker.CurrentState);
+
+            MountNew(data, "TireSlot", "Tire");
+            Assert.Equal(TaskState.Completed, tracker.CurrentState);
+            Assert.True(data.AreTasksCompleted());
         }
 
         [Fact]
@@ -261,6 +276,42 @@ namespace Tests
             Assert.Equal(new[] { TaskState.Completed, TaskState.MessCompleted }, States(data));
             Work(data, grinder, 0.5f);
             Assert.Equal(new[] { TaskState.Completed, TaskState.Completed }, States(data));
+        }
+
+        [Fact]
+        public void Work_PaintingThePart_TrackerFollowsFreshPaintOnIt()
+        {
+            TestGame.Start();
+            JobData data = Spawn("job_paint_part", accept: true);
+            var spray = Tool<DecalsPaintingTool>("RedSpray");
+            Assert.Equal(new[] { TaskState.InProgress }, States(data));
+
+            Work(data, spray, -0.25f);
+            Work(data, spray, 0.05f);
+            Assert.Equal(new[] { TaskState.MessCompleted }, States(data));
+
+            // A stroke's colour count is taken at its first dab that changes the paint (held 0.1 s), so
+            // the last stroke, which only adds the top right corner, counts all the rest.
+            Work(data, spray, 0.5f, 0.3f);
+            Work(data, spray, 0.5f);
+            Assert.Equal(new[] { TaskState.Completed }, States(data));
+        }
+
+        [Fact]
+        public void Work_PaintingTheShape_TrackerFollowsTheMatchAndShowsThePreview()
+        {
+            TestGame.Start();
+            JobData data = Spawn("job_paint_shape", accept: true);
+            var spray = Object.Instantiate(Content.Load<GameObject>("Jobs/Shape/WhiteSpray")).GetComponent<DecalsPaintingTool>();
+            var hood = data.Car.transform.Find("Body/Hood").GetComponent<MeshRenderer>();
+            Assert.Equal(new[] { Content.Load<Material>("Jobs/Shape/Preview") }, hood.sharedMaterials);
+
+            Work(data, spray, -0.25f);
+            Work(data, spray, 0.05f);
+            Assert.Equal(new[] { TaskState.MessCompleted }, States(data));
+
+            Work(data, spray, 0.5f);
+            Assert.Equal(new[] { TaskState.Completed }, States(data));
         }
 
         [Fact]

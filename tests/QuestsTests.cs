@@ -616,6 +616,139 @@ namespace Tests
             Assert.True(Met(yard, "cond_yard_doors"));
         }
 
+        private static void Interact(IHoverable target)
+        {
+            var interaction = PolymindGames.Player.LocalPlayer.GetModule<PolymindGames.InteractionHandler>();
+            interaction.SetHoverTarget(target);
+            interaction.Interact();
+            interaction.SetHoverTarget(null);
+            TestGame.Frames(30);
+        }
+
+        [Fact]
+        public void Bench_DiscsSwappedInTheGrinderAndTheWrenchPutOnTheBoardMeetTheSlotConditions()
+        {
+            TestGame.Start();
+            var grinder = Spawn<Dalmelix.Interactables.GrinderTool>("Body/Tools/Grinder");
+            var discSlot = grinder.transform.Find("DiscSlot").GetComponent<Dalmelix.Interactables.Slots.ItemSlot>();
+            var wrench = Spawn<Dalmelix.Interactables.ToolWrench>("Hands/Wrench", new Vector3(0f, 1f, 1f));
+            var board = Spawn<Transform>("Hands/ToolBoard", new Vector3(2f, 1f, 1f)).Find("WrenchSlot").GetComponent<Dalmelix.Interactables.HoldableSlot>();
+            var bench = Activate("quest_bench");
+            Trigger<ItemSlotsStateConditionTrigger>("cond_bench_disc", "_mode", "Occupied", "_slots", new List<Dalmelix.Interactables.Slots.ItemSlot> { discSlot });
+            Trigger<GrabbableSlotStateChangedConditionTrigger>("cond_bench_swap", "_grabbableSlotHolder", discSlot.gameObject, "_mode", "Detached");
+            Trigger<ToolSlotOccupiedConditionTrigger>("cond_bench_rack", "m_Slot", board);
+            TestGame.Frames(2);
+
+            grinder.EquipDisc(Spawn<Dalmelix.Interactables.GrinderDisc>("Body/Tools/RustDisc"));
+            Assert.True(Met(bench, "cond_bench_disc"));
+            Assert.False(Met(bench, "cond_bench_swap"));
+            grinder.EquipDisc(Spawn<Dalmelix.Interactables.GrinderDisc>("Body/Tools/PolishDisc"));
+            Assert.True(Met(bench, "cond_bench_swap"));
+
+            Interact(wrench);
+            Assert.False(Met(bench, "cond_bench_rack"));
+            Interact(board);
+            Assert.True(Met(bench, "cond_bench_rack"));
+        }
+
+        [Fact]
+        public void Bench_AToolSpotWorkedUntilDepletedAndASprayedSignMeetTheirConditions()
+        {
+            TestGame.Start();
+            var view = PolymindGames.Player.LocalPlayer.ViewTransform;
+            var spot = new GameObject("Bolt");
+            spot.transform.position = view.position + view.forward;
+            spot.AddComponent<BoxCollider>();
+            var tool = spot.AddComponent<Dalmelix.Interactables.SimpleToolInteractable>();
+            var wrench = Spawn<Dalmelix.Interactables.ToolWrench>("Hands/Wrench", new Vector3(0f, 1f, 1f));
+            var sign = Spawn<Dalmelix.Interactables.InteractableSign>("World/Objects/Sign", new Vector3(0f, 1f, 30f));
+            var bench = Activate("quest_bench");
+            Trigger<OnToolInteractableUsedConditionTrigger>("cond_bench_tool", "_mode", "Used", "_interactables", new List<Dalmelix.Interactables.SimpleToolInteractable> { tool });
+            Trigger<InteractableSignPaintedConditionTrigger>("cond_bench_sign", "_sign", sign);
+            Interact(wrench);
+
+            wrench.Use(PolymindGames.WieldableSystem.UsePhase.Start, PolymindGames.InputSystem.Behaviours.UseAction.Primary);
+            Assert.True(tool.WasUsed && !Met(bench, "cond_bench_tool"));
+            for (int i = 0; i < 70; i++, TestGame.Frames(1))
+                wrench.Use(PolymindGames.WieldableSystem.UsePhase.Hold, PolymindGames.InputSystem.Behaviours.UseAction.Primary);
+            Assert.True(Met(bench, "cond_bench_tool"));
+
+            // The spray's coverage decal marks fresh paint in blue: one dab paints less than half the sign, a sweep over it more.
+            var spray = Spawn<Dalmelix.Interactables.DecalsPaintingTool>("Body/Tools/RedSpray");
+            void Spray(float x, float y)
+            {
+                Assert.True(Physics.Raycast(new Ray(new Vector3(x, y, 29f), Vector3.forward), out RaycastHit hit, 2f));
+                spray.HandleHit(hit);
+                TestGame.Frames(2);
+            }
+            Spray(0f, 1f);
+            Assert.False(Met(bench, "cond_bench_sign"));
+            for (float x = -0.45f; x < 0.5f; x += 0.15f)
+                for (float y = 0.75f; y < 1.3f; y += 0.15f)
+                    Spray(x, y);
+            Assert.True(Met(bench, "cond_bench_sign"));
+        }
+
+        [Fact]
+        public void Bench_OnlyTheNamedPartDroppedOntoTheSellingSpotMeetsTheSaleCondition_BothArePaid()
+        {
+            TestGame.Start();
+            var currency = GameplayManager.GetManager<ICurrencyManager>();
+            int money = currency.Money;
+            var spot = new GameObject("Buyer");
+            spot.AddComponent<BoxCollider>().isTrigger = true;
+            var buyer = spot.AddComponent<Dalmelix.Interactables.SellingBehaviour>();
+            var bench = Activate("quest_bench");
+            Trigger<SellItemConditionTrigger>("cond_bench_sell", "_any", false, "_sellingBehaviour", buyer, "_soldPart", Content.Load<Dalmelix.Vehicles.CarPart>("Hands/Parts/Hood"));
+            TestGame.Frames(1);
+
+            // The engine's part: a loose part's collider entering the spot's trigger.
+            foreach (string part in new[] { "Hands/ForeignHood", "Hands/SpareHood" })
+            {
+                Assert.False(Met(bench, "cond_bench_sell"));
+                spot.SendMessage("OnTriggerEnter", Spawn<BoxCollider>(part), SendMessageOptions.DontRequireReceiver);
+            }
+
+            Assert.True(Met(bench, "cond_bench_sell"));
+            Assert.Equal(money + 10, currency.Money);
+            currency.SetMoney(money);
+        }
+
+        [Fact]
+        public void Bench_ATireFittedOnTheWheelMeetsTheTiresCondition_AfterTheStageItsSlotIsNoLongerMarked()
+        {
+            TestGame.Start();
+            var car = Spawn<Dalmelix.Vehicles.Car>("Quests/Tires/Car", new Vector3(0f, 1f, -10f));
+            var bench = Activate("quest_bench");
+            Trigger<TiresMountedConditionTrigger>("cond_bench_tires", "m_CarIdentifier", car.Identifier, "_wheelsMask", "FL", "_mode", "Occupied");
+            TestGame.Frames(2);
+            var slot = car.transform.Find("WheelSlot/Wheel/TireSlot").GetComponent<Dalmelix.Vehicles.CarPartSlot>();
+            var view = slot.GetComponent<Dalmelix.Vehicles.CarPartSlotView>();
+            Assert.True(Get<bool>(view, "m_IsQuest") && !Met(bench, "cond_bench_tires"));
+
+            slot.Attach(Content.Load<Dalmelix.Vehicles.CarPart>("Quests/Tires/TirePart").SpawnPrefab(Vector3.zero, Quaternion.identity).GetComponent<Dalmelix.Vehicles.CarPartBehaviour>());
+            TestGame.Seconds(0.5f);
+            Assert.True(Met(bench, "cond_bench_tires"));
+            DebugLogConsole.ExecuteCommand("quest_stage_skip");
+            TestGame.Frames(2);
+
+            slot.DestroyPart();
+            TestGame.Frames(2);
+            Assert.False(Get<bool>(view, "m_IsQuest"));
+        }
+
+        [Fact]
+        public void Bench_TiresOfACarNotInTheRoomAreTakenAsMounted_TheStageProgressStillShows()
+        {
+            TestGame.Start();
+            var bench = Activate("quest_bench");
+            Trigger<TiresMountedConditionTrigger>("cond_bench_tires", "m_CarIdentifier", Content.Load<Dalmelix.Vehicles.CarIdentifier>("Hands/CarId"), "_wheelsMask", "FL", "_mode", "Occupied");
+            TestGame.Frames(2);
+
+            Assert.True(Met(bench, "cond_bench_tires"));
+            Assert.Equal("Set up the bench 1/1", Text(Object.FindAnyObjectByType<QuestPanelUI>(), "m_Stage"));
+        }
+
         [Theory]
         [InlineData("GeneralWindowOpenCondition")]
         [InlineData("ItemInsertedToStorageCondition")]

@@ -57,6 +57,7 @@ namespace Tests
             DebugLogConsole.ExecuteCommand("add_money 250");
             quests.StartQuest(quest);
             QuestStage stage = quests.GetAcceptedQuests().First(x => x.Quest == quest).Stage;
+            quests.SetQuestAdditionalData(quests.GetAcceptedQuests().First(x => x.Quest == quest).Conditions.First(), "additional_money", 40);
             int saved = currency.Money;
             SaveSlotData slot = Slot(0);
 
@@ -82,7 +83,9 @@ namespace Tests
             Assert.Equal(new[] { "loading True", "objects", "after", "finished" }, phases);
             Assert.False(GameplayManager.IsLoading);
             Assert.Equal(saved, GameplayManager.GetManager<ICurrencyManager>().Money);
-            Assert.Equal(stage, GameplayManager.GetManager<IQuestsManager>().GetAcceptedQuests().First(x => x.Quest == quest).Stage);
+            QuestProgressData loaded = GameplayManager.GetManager<IQuestsManager>().GetAcceptedQuests().First(x => x.Quest == quest);
+            Assert.Equal(stage, loaded.Stage);
+            Assert.Equal(40, loaded.AdditionalData["additional_money"]);
         }
 
         [Fact]
@@ -464,7 +467,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Fluids_RoundTrip_AMixtureAndABrewInProgressComeBack()
+        public void Fluids_RoundTrip_AMixtureABrewInProgressAndACanisterSlottedInTheMixingStationComeBack()
         {
             TestGame.Start();
             Transform set = Object.Instantiate(Content.Load<GameObject>("Save/Fluids")).transform;
@@ -478,6 +481,11 @@ namespace Tests
             station.StartProcess();
             TestGame.Seconds(0.5f);
             float left = station.CreateTimeLeft;
+            var canister = Get<FluidContainerTool>("Canister");
+            canister.Container.Add(Fluid("Water", 800));
+            Get<HoldableSlot>("MixingStation/Slot").InsertHoldable(canister);
+            (canister.InteractionEnabled, Get<FluidsHoseTool>("Hose").InteractionEnabled) = (false, false);
+            Get<Dalmelix.Stations.FluidsMixingStation>("MixingStation").Interactable = false;
 
             Saves.Save(Slot(1));
             Saves.Load(Slot(1));
@@ -492,6 +500,65 @@ namespace Tests
             Assert.InRange(station.CreateTimeLeft, left - 0.1f, left);
             TestGame.Seconds(left + 0.5f);
             Assert.True(station.HasCreatedFluid);
+            canister = Assert.Single(set.GetComponentsInChildren<FluidContainerTool>());
+            var mixing = Get<Dalmelix.Stations.FluidsMixingStation>("MixingStation");
+            Assert.True(mixing.FluidContainer == canister && !mixing.Interactable && !canister.InteractionEnabled && !Get<FluidsHoseTool>("Hose").InteractionEnabled);
+            Assert.Equal(800f, canister.Container.Amount);
+            Assert.Single(set.GetComponentsInChildren<Hose>());
+        }
+
+        [Fact]
+        public void CarExtras_RoundTrip_JackWheelPlateDrivingCapHoseDrainAndPaintComeBack()
+        {
+            TestGame.Start();
+            Transform set = Object.Instantiate(Content.Load<GameObject>("Save/Cars")).transform;
+            T Get<T>(string path) where T : Component => set.Find(path).GetComponent<T>();
+            TestGame.Frames(2);
+            var jack = Get<CarJackTool>("CarJack");
+            Get<CarJackToolSlot>("HandsCar/JackSlot").InsertHoldable(jack);
+            Get<Car>("HandsCar").GetModule<ICarJackModule>().ConnectJack(Get<CarJackToolSlot>("HandsCar/JackSlot"));
+            for (int i = 0; i < 10; i++, TestGame.Frames(1))
+                jack.Use(Dalmelix.Player.InteractionAction.Primary);
+            float progress = jack.NormalizedProgress;
+            Get<CarWheelSlot>("HandsCar/WheelSlot").DestroyPart();
+            Get<RegistrationPlate>("Plate").SetPlates(2);
+            Get<Car>("DrivableCar").GetModule<ICarJackModule>().SetJackRequirements(false);
+            Get<Car>("DrivableCar").GetModule<ICarDrivingModule>().SetPossessionAvailability(false);
+            var oil = Get<CarFluidContainer>("ServiceCar/OilContainer");
+            oil.ChangeCapState(true);
+            oil.InsertHoldable(Get<FluidsHoseTool>("Hose"));
+            oil.InteractionEnabled = false;
+            Get<FlowingOutBehaviour>("ServiceCar/Drain").InteractionEnabled = false;
+            Get<FlowingOutBehaviour>("ServiceCar/Drain").SetState(true);
+            var body = Get<CarBodyModule>("Paint/BodyTestCar/Body");
+            body.Paint(Content.Load<PaintColorData>("Colors/Blue").Color);
+            body.SpawnRust(new Dalmelix.Vehicles.Procedural.DecalConfig(new List<int> { 0, 1 }));
+            TestGame.Seconds(0.3f);
+            long rust = body.CalculatePixels(PaintableProperty.RustRemoved);
+            Assert.True(rust > 0);
+
+            Saves.Save(Slot(1));
+            Saves.Load(Slot(1));
+            WaitForLoad();
+
+            set = Assert.Single(Object.FindObjectsByType<ES3Prefab>(FindObjectsSortMode.None), x => x.prefabId == 8).transform;
+            var jacks = Get<Car>("HandsCar").GetModule<ICarJackModule>();
+            Assert.Same(Get<CarJackToolSlot>("HandsCar/JackSlot"), jacks.MountedCarJackSlot);
+            jack = Assert.Single(set.GetComponentsInChildren<CarJackTool>());
+            Assert.Same(jack, jacks.MountedCarJackSlot.CarJack);
+            Assert.Equal(progress, jack.NormalizedProgress, 3);
+            Assert.False(Get<CarWheelSlot>("HandsCar/WheelSlot").HadOriginalPart || Get<CarWheelSlot>("HandsCar/WheelSlot").IsOccupied);
+            Assert.Equal(2, Get<RegistrationPlate>("Plate").ActiveRegistrationIndex);
+            Assert.True(Get<Car>("DrivableCar").GetModule<ICarJackModule>().IsWheelInAir(WheelIdentifier.FL));
+            Assert.False(Get<Car>("DrivableCar").GetModule<ICarDrivingModule>().CanBePossessed);
+            oil = Get<CarFluidContainer>("ServiceCar/OilContainer");
+            Assert.True(oil.IsCapOpen() && !oil.InteractionEnabled);
+            Assert.Same(Assert.Single(set.GetComponentsInChildren<FluidsHoseTool>()), oil.Tool);
+            Assert.True(!Get<FlowingOutBehaviour>("ServiceCar/Drain").InteractionEnabled && Get<FlowingOutBehaviour>("ServiceCar/Drain").IsActive);
+            body = Get<CarBodyModule>("Paint/BodyTestCar/Body");
+            TestGame.Seconds(0.3f);
+            Assert.Equal(body.GetTotalPixels(), body.GetPaintPixels(Content.Load<PaintColorData>("Colors/Blue")));
+            Assert.Equal(rust, body.CalculatePixels(PaintableProperty.RustRemoved));
         }
 
         [Fact]

@@ -21,6 +21,7 @@ namespace ES3Types
 			writer.WriteProperty("Quest", instance.Quest.UniqueID.Identifier);
 			writer.WriteProperty("Stage", instance.Stage.UniqueID.Identifier);
 			writer.WriteProperty("Conditions", instance.Conditions.Select(x => x.UniqueID.Identifier).ToList());
+			writer.WriteProperty("AdditionalData", instance.AdditionalData);
 		}
 
 		protected override async System.Threading.Tasks.Task WriteObjectAsync(object obj, ES3Writer writer)
@@ -29,6 +30,7 @@ namespace ES3Types
 			await writer.WritePropertyAsync("Quest", instance.Quest.UniqueID.Identifier);
 			await writer.WritePropertyAsync("Stage", instance.Stage.UniqueID.Identifier);
 			await writer.WritePropertyAsync("Conditions", instance.Conditions.Select(x => x.UniqueID.Identifier).ToList());
+			await writer.WritePropertyAsync("AdditionalData", instance.AdditionalData);
 		}
 
 		protected override void ReadObject<T>(ES3Reader reader, object obj)
@@ -53,6 +55,10 @@ namespace ES3Types
 						foreach (var ___cond in ___cond_ids)
 							Conditions.Add(MELRALIX.Game.Instance.Database.Scriptables.Get<Dalmelix.Quests.Conditions.StageCondition>(___cond));
 						instance.Conditions = Conditions;
+						break;
+					case "AdditionalData":
+						foreach (var pair in reader.Read<System.Collections.Generic.Dictionary<string, object>>())
+							instance.AdditionalData[pair.Key] = pair.Value;
 						break;
 					default:
 						reader.Skip();

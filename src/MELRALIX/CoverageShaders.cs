@@ -5,7 +5,7 @@ namespace MELRALIX
 {
     /// <summary>
     /// The kernels of the body's compute shaders (coverage detection, coverage statistics, colour
-    /// counting), run by the engine on the CPU over the paintable textures' pixels.
+    /// counting, texture comparing), run by the engine on the CPU over the paintable textures' pixels.
     /// Coverage texture channels: R original paint, G fresh fill, B fresh paint; none of them is bare metal.
     /// </summary>
     public static class CoverageShaders
@@ -72,18 +72,35 @@ namespace MELRALIX
             shader.Get<ComputeBuffer>(kernel, "_TotalMaskedPixels").SetData(totals);
         }
 
+        /// <summary>
+        /// The paint-shape comparer's kernel: counts the pixels inside the mask (result[0]) and those whose every
+        /// channel is within the threshold of the target's (result[1]).
+        /// </summary>
+        public static void CompareTextures(ComputeShader shader, int kernel, int x, int y, int z)
+        {
+            Texture2D target = shader.Get<Texture>(kernel, "_targetTexture") as Texture2D;
+            float threshold = shader.Get<float>("_threshold");
+            Run(shader, kernel, CwPaintableTexture.Find(shader.Get<Texture>(kernel, "_baseTexture")), 2, (u, v, pixel, r) =>
+            {
+                Color wanted = target != null ? target.GetPixelBilinear(u, v) : Color.clear;
+                if (Mathf.Abs(pixel.r / 255f - wanted.r) <= threshold && Mathf.Abs(pixel.g / 255f - wanted.g) <= threshold &&
+                    Mathf.Abs(pixel.b / 255f - wanted.b) <= threshold && Mathf.Abs(pixel.a / 255f - wanted.a) <= threshold)
+                    r[1]++;
+            }, "_result", true, "_maskTexture");
+        }
+
         private static float Sq(float value) => value * value;
 
         /// <summary>
         /// Visits every pixel of the source inside the bound mask (its red channel), counting the
         /// visited ones in result[0] when asked, and writes the result buffer back.
         /// </summary>
-        private static void Run(ComputeShader shader, int kernel, CwPaintableTexture source, int size, System.Action<float, float, Color32, uint[]> pixelKernel, string buffer = "_Result", bool countTotal = true)
+        private static void Run(ComputeShader shader, int kernel, CwPaintableTexture source, int size, System.Action<float, float, Color32, uint[]> pixelKernel, string buffer = "_Result", bool countTotal = true, string maskName = "_MaskTexture")
         {
             uint[] result = new uint[size];
             if (source != null && source.Activated)
             {
-                CwPaintableTexture mask = CwPaintableTexture.Find(shader.Get<Texture>(kernel, "_MaskTexture"));
+                CwPaintableTexture mask = CwPaintableTexture.Find(shader.Get<Texture>(kernel, maskName));
                 int width = source.StoredWidth, height = source.StoredHeight;
                 for (int py = 0; py < height; py++)
                 {

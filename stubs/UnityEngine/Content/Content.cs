@@ -78,7 +78,7 @@ namespace UnityEngine
             return root;
         }
 
-        // $path inside an included node file counts from that node (or else from the prefab's root).
+        // $path inside an included node file counts from that node (or else from its nearest ancestor that has the path).
         private static GameObject Build(JObject json, Transform parent, List<(object, JObject, GameObject)> fills, GameObject pathRoot)
         {
             bool included = json["$include"] != null;
@@ -192,7 +192,10 @@ namespace UnityEngine
             else
             {
                 string path = (string)token["$path"] ?? "";
-                Transform t = path.Length == 0 ? prefab.transform : prefab.transform.Find(path) ?? prefab.transform.root.Find(path);
+                // Not found from the node: from its nearest ancestor that has it (an included file's paths may count from the prefab it was written for).
+                Transform t = prefab.transform;
+                for (Transform from = t; path.Length > 0 && from != null; from = from.parent)
+                    if ((t = from.Find(path)) != null) break;
                 found = t ? t.gameObject : null;
                 if (token["$component"] != null && found is GameObject go) found = go.GetComponent(FindType((string)token["$component"]));
             }

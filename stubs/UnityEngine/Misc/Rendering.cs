@@ -208,11 +208,16 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
+        private Texture2D() { }
+
         public Texture2D(int width, int height)
         {
             this.width = width;
             this.height = height;
         }
+
+        /// <summary>A texture here is a blank placeholder without pixels: every pixel reads as white.</summary>
+        public Color GetPixelBilinear(float u, float v) => Color.white;
     }
 
     public class RenderTexture : Texture

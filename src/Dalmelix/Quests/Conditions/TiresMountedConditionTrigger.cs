@@ -281,8 +281,8 @@ namespace Dalmelix.Quests.Conditions
         }
         
         /// <summary>
-        /// Restores the mask to all four wheels for the next setup; the trackers and their
-        /// subscriptions are left as they are.
+        /// Restores the mask to all four wheels for the next setup and clears the trackers, so a
+        /// disabled trigger no longer marks tire slots.
         /// </summary>
         public override void OnTriggerDisabled()
         {
@@ -290,6 +290,7 @@ namespace Dalmelix.Quests.Conditions
                           | WheelIdentifier.FR
                           | WheelIdentifier.BL
                           | WheelIdentifier.BR;
+            _trackers?.ForEach(x => x.Clear());
         }
 
         private void UpdateSlotsQuestMark()
@@ -326,10 +327,16 @@ namespace Dalmelix.Quests.Conditions
         }
         
         /// <summary>
-        /// Each tracked wheel adds one to the total, e.g. 4 wheels with 3 done gives 3 of 4.
+        /// Each tracked wheel adds one to the total, e.g. 4 wheels with 3 done gives 3 of 4. Without
+        /// a car (met on enable, no trackers) it counts as one met condition.
         /// </summary>
         public override void UpdateStageProgress(ref StageProgress progress)
         {
+            if (_trackers == null)
+            {
+                base.UpdateStageProgress(ref progress);
+                return;
+            }
             progress.Total += _trackers.Count;
             progress.Completed += _trackers.Count(x => x.IsCompleted());
         }

@@ -357,23 +357,32 @@ namespace Dalmelix.UI.Interaction
     /// </summary>
     public class InteractionsInfoDisplayUI : MonoBehaviour
     {
-        private readonly List<InteractionData> m_Interactions = new();
+        [SerializeField]
+        LocalizedControlUI m_RowTemplate;
 
-        public IReadOnlyList<InteractionData> Interactions => m_Interactions;
+        private readonly List<LocalizedControlUI> m_Rows = new();
 
         public void Show(IHoverable hoverable) => Show(hoverable?.GetInteractions());
 
+        // One row per interaction, made from the template under this transform; rows left over
+        // from a longer list are hidden.
         public void Show(IEnumerable<InteractionData> interactions)
         {
-            m_Interactions.Clear();
-            if (interactions == null)
-                return;
-
-            foreach (InteractionData interaction in interactions)
+            int count = 0;
+            foreach (InteractionData interaction in interactions ?? new InteractionData[0])
             {
-                if (interaction != null)
-                    m_Interactions.Add(interaction);
+                if (interaction == null)
+                    continue;
+
+                if (count == m_Rows.Count)
+                    m_Rows.Add(Instantiate(m_RowTemplate, transform));
+
+                m_Rows[count].gameObject.SetActive(true);
+                m_Rows[count++].Set(interaction.InputAction);
             }
+
+            for (int i = count; i < m_Rows.Count; i++)
+                m_Rows[i].gameObject.SetActive(false);
         }
     }
 }
