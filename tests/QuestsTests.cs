@@ -718,15 +718,17 @@ namespace Tests
         public void Bench_ATireFittedOnTheWheelMeetsTheTiresCondition_AfterTheStageItsSlotIsNoLongerMarked()
         {
             TestGame.Start();
-            var car = Spawn<Dalmelix.Vehicles.Car>("Quests/Tires/Car", new Vector3(0f, 1f, -10f));
+            // The tires job's car, its front-left tire taken off.
+            var car = Spawn<Dalmelix.Vehicles.Car>("Jobs/Cars/TireCar", new Vector3(0f, 1f, -10f));
+            var slot = car.transform.Find("Wheel/Rim/TireSlot").GetComponent<Dalmelix.Vehicles.CarPartSlot>();
+            slot.DestroyPart();
             var bench = Activate("quest_bench");
             Trigger<TiresMountedConditionTrigger>("cond_bench_tires", "m_CarIdentifier", car.Identifier, "_wheelsMask", "FL", "_mode", "Occupied");
             TestGame.Frames(2);
-            var slot = car.transform.Find("WheelSlot/Wheel/TireSlot").GetComponent<Dalmelix.Vehicles.CarPartSlot>();
             var view = slot.GetComponent<Dalmelix.Vehicles.CarPartSlotView>();
             Assert.True(Get<bool>(view, "m_IsQuest") && !Met(bench, "cond_bench_tires"));
 
-            slot.Attach(Content.Load<Dalmelix.Vehicles.CarPart>("Quests/Tires/TirePart").SpawnPrefab(Vector3.zero, Quaternion.identity).GetComponent<Dalmelix.Vehicles.CarPartBehaviour>());
+            slot.Attach(Content.Load<Dalmelix.Vehicles.CarPart>("Jobs/Cars/Tire").SpawnPrefab(Vector3.zero, Quaternion.identity).GetComponent<Dalmelix.Vehicles.CarPartBehaviour>());
             TestGame.Seconds(0.5f);
             Assert.True(Met(bench, "cond_bench_tires"));
             DebugLogConsole.ExecuteCommand("quest_stage_skip");

@@ -521,7 +521,7 @@ namespace Tests
                 jack.Use(Dalmelix.Player.InteractionAction.Primary);
             float progress = jack.NormalizedProgress;
             Get<CarWheelSlot>("HandsCar/WheelSlot").DestroyPart();
-            Get<RegistrationPlate>("Plate").SetPlates(2);
+            Get<RegistrationPlate>("HandsCar/Plate").SetPlates(2);
             Get<Car>("DrivableCar").GetModule<ICarJackModule>().SetJackRequirements(false);
             Get<Car>("DrivableCar").GetModule<ICarDrivingModule>().SetPossessionAvailability(false);
             var oil = Get<CarFluidContainer>("ServiceCar/OilContainer");
@@ -548,7 +548,7 @@ namespace Tests
             Assert.Same(jack, jacks.MountedCarJackSlot.CarJack);
             Assert.Equal(progress, jack.NormalizedProgress, 3);
             Assert.False(Get<CarWheelSlot>("HandsCar/WheelSlot").HadOriginalPart || Get<CarWheelSlot>("HandsCar/WheelSlot").IsOccupied);
-            Assert.Equal(2, Get<RegistrationPlate>("Plate").ActiveRegistrationIndex);
+            Assert.Equal(2, Get<RegistrationPlate>("HandsCar/Plate").ActiveRegistrationIndex);
             Assert.True(Get<Car>("DrivableCar").GetModule<ICarJackModule>().IsWheelInAir(WheelIdentifier.FL));
             Assert.False(Get<Car>("DrivableCar").GetModule<ICarDrivingModule>().CanBePossessed);
             oil = Get<CarFluidContainer>("ServiceCar/OilContainer");

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -96,9 +97,9 @@ namespace Dalmelix.Managers
         /// <summary>
         /// Sets every manager up once (they may look each other up inside Setup), raises
         /// Initialized, then, for a loaded game, reads the state through readState and raises the
-        /// load phases, and last raises SetupFinished.
+        /// load phases, and last raises SetupFinished. Runs as the scene's coroutine.
         /// </summary>
-        public static void Setup(Action readState = null)
+        public static IEnumerator Setup(Action readState = null)
         {
             CollectSceneManagers();
 
@@ -114,6 +115,9 @@ namespace Dalmelix.Managers
             if (IsLoading)
             {
                 readState?.Invoke();
+                // The objects the state made again start before the next frame and must still
+                // see IsLoading there, so the phases wait for it.
+                yield return null;
 
                 Raise(ref LoadingObjectsState);
                 Raise(ref AfterObjectsStateLoaded);

@@ -1,3 +1,4 @@
+using System.Collections;
 using MELRALIX;
 using MELRALIX.Saving;
 using UnityEngine;
@@ -8,7 +9,8 @@ namespace Dalmelix.Managers.SaveManagement
     /// Starts the gameplay scene it belongs to. Awake decides whether a saved game is loaded (a
     /// slot with data waits in the initialization data), so every object of the scene sees
     /// GameplayManager.IsLoading from its own Awake; Start sets the managers up and, for a loaded
-    /// game, reads the slot and raises the load phases. Destroying it ends the scene.
+    /// game, reads the slot and raises the load phases once the objects it made have started.
+    /// Destroying it ends the scene.
     /// </summary>
     public class GameplaySceneSetup : MonoBehaviour
     {
@@ -21,9 +23,9 @@ namespace Dalmelix.Managers.SaveManagement
             GameplayManager.BeginScene(_slot != null && _slot.HasData);
         }
 
-        private void Start()
+        private IEnumerator Start()
         {
-            GameplayManager.Setup(() => Game.Instance.SaveManager.ReadSceneState(_slot));
+            return GameplayManager.Setup(() => Game.Instance.SaveManager.ReadSceneState(_slot));
         }
 
         private void OnDestroy()
