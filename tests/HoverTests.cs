@@ -144,7 +144,7 @@ namespace Tests
             Assert.True(Visible(panel));
             Assert.Equal(car.Identifier.CarName, Text(panel, "Title"));
             Assert.False(warning.activeSelf);
-            Assert.Equal(new[] { "", "" }, Rows(panel));
+            Assert.Equal(new[] { "LeftButton", "R" }, Rows(panel));
 
             var oil = Spawn<CarFluidContainer>("Fluids/ServiceCar");
             oil.Container.Flush();

@@ -561,6 +561,117 @@ namespace Tests
             Assert.Equal(rust, body.CalculatePixels(PaintableProperty.RustRemoved));
         }
 
+        private static JobsManager JobsManager => (JobsManager)GameplayManager.GetManager<IJobsManager>();
+
+        private static JobData[] Loaded(string[] ids) => ids.Select(id => JobsManager.Jobs.Single(x => x.Job.UniqueID.Identifier == id)).ToArray();
+
+        // Each job is accepted at its own stop beside the garage, so that all are in progress at once.
+        private static JobData[] SpawnAccepted(params string[] ids)
+        {
+            for (int i = 0; i < ids.Length; i++)
+            {
+                var stop = new GameObject("Stop").transform;
+                stop.position = new Vector3(10f + 5f * i, 0f, 5f);
+                JobsManager.SpawnJob(new JobSpawnConfig { Job = Game.Instance.Database.Scriptables.Get<Dalmelix.Jobs.Job>(ids[i]), SpawnTransform = stop, AutoAccept = true });
+            }
+            TestGame.Seconds(1);
+            return Loaded(ids);
+        }
+
+        private static TaskState[] States(JobData data) => data.Car.GetModule<ICarJobsModule>().TasksTrackers.Select(t => t.CurrentState).ToArray();
+
+        private static CarPartSlot PartSlot(JobData data, string slot)
+        {
+            data.Car.GetModule<ICarStructureModule>().TryGetSlot(Content.Load<CarSlotIdentifier>("Jobs/Cars/" + slot), out var found);
+            return found;
+        }
+
+        [Fact]
+        public void PartAndFluidJobs_RoundTrip_TrackersComeBackFailedWithThePartsOffAndTheOilDrained()
+        {
+            TestGame.Start();
+            string[] ids = { "job_mirror", "job_oil", "job_tires" };
+            JobData[] jobs = SpawnAccepted(ids);
+            PartSlot(jobs[0], "MirrorSlot").Detach();
+            PartSlot(jobs[2], "TireSlot").Detach();
+            var drain = jobs[1].Car.GetComponentInChildren<FlowingOutBehaviour>();
+            drain.SetState(true);
+            TestGame.Seconds(1.5f);
+            drain.SetState(false);
+            var states = jobs.Select(States).ToArray();
+            Assert.Equal(new[] { new[] { TaskState.Failed, TaskState.InProgress }, new[] { TaskState.Failed, TaskState.Failed }, new[] { TaskState.Failed } }, states);
+            var positions = jobs.Select(x => x.Car.transform.position).ToArray();
+
+            Saves.Save(Slot(1));
+            Saves.Load(Slot(1));
+            WaitForLoad();
+
+            jobs = Loaded(ids);
+            Assert.All(jobs, x => Assert.True(x.IsAccepted));
+            Assert.Equal(positions, jobs.Select(x => x.Car.transform.position));
+            Assert.Equal(states, jobs.Select(States));
+            Assert.False(PartSlot(jobs[0], "MirrorSlot").IsOccupied || PartSlot(jobs[2], "TireSlot").IsOccupied);
+            // The change task counts the new oil only after a drain: a full pour now completes both.
+            var oil = jobs[1].Car.GetComponentInChildren<CarFluidContainer>();
+            Assert.Equal(0f, oil.Container.Amount, 3);
+            oil.ChangeCapState(true);
+            oil.PourIn(Content.Load<Dalmelix.Fluids.FluidData>("Fluids/EngineOil").GetFluid(3600));
+            Assert.Equal(new[] { TaskState.Completed, TaskState.Completed }, States(jobs[1]));
+        }
+
+        /// <summary>Sweeps the tool over the hood from its left edge to <paramref name="right"/> (as JobsTests does).</summary>
+        private static void Work(JobData data, DecalsPaintingTool tool, float right)
+        {
+            Vector3 hood = data.Car.transform.Find("Body/Hood").position;
+            for (float y = -0.45f; y <= 0.45f; y += 0.1f)
+                for (float x = -0.45f; x <= right; x += 0.1f)
+                    if (Physics.Raycast(new Ray(hood + new Vector3(x, y, -1f), Vector3.forward), out RaycastHit hit, 2f))
+                        tool.HandleHit(hit);
+            TestGame.Seconds(0.3f);
+        }
+
+        [Fact]
+        public void PaintAndWashJobs_RoundTrip_TrackersComeBackWithTheirLayersAndTheShapePreview()
+        {
+            TestGame.Start();
+            string[] ids = { "job_wash", "job_paint", "job_paint_part", "job_paint_shape" };
+            JobData[] jobs = SpawnAccepted(ids);
+            T Tool<T>(string key) where T : Component => Object.Instantiate(Content.Load<GameObject>(key)).GetComponent<T>();
+            Work(jobs[0], Tool<DecalsPaintingTool>("Body/Tools/Hose"), 0.05f);
+            var red = Tool<DecalsPaintingTool>("Body/Tools/RedSpray");
+            var white = Tool<DecalsPaintingTool>("Jobs/Shape/WhiteSpray");
+            foreach (float right in new[] { -0.25f, 0.05f, 0.5f })
+            {
+                Work(jobs[1], red, right);
+                Work(jobs[3], white, right);
+            }
+            var grinder = Tool<GrinderTool>("Body/Tools/Grinder");
+            grinder.EquipDisc(Tool<GrinderDisc>("Body/Tools/PolishDisc"));
+            Work(jobs[1], grinder, 0.25f);
+            Work(jobs[2], red, -0.25f);
+            Work(jobs[2], red, 0.05f);
+            var states = jobs.Select(States).ToArray();
+            Assert.Equal(new[] { new[] { TaskState.MessCompleted }, new[] { TaskState.Completed, TaskState.MessCompleted }, new[] { TaskState.MessCompleted }, new[] { TaskState.Completed } }, states);
+            float Painted(JobData data) => data.Car.GetModule<ICarBodyModule>().CalculatePartPaintProgress(Content.Load<CarSlotIdentifier>("Jobs/Cars/HoodSlot"), Content.Load<PaintColorData>("Colors/Red"));
+            float[] painted = jobs.Select(Painted).ToArray();
+
+            Saves.Save(Slot(1));
+            Saves.Load(Slot(1));
+            WaitForLoad();
+
+            jobs = Loaded(ids);
+            Assert.All(jobs, x => Assert.True(x.IsAccepted));
+            // The paint counts are taken on demand, at most once an interval; the paint trackers grade the loaded
+            // paint again on the count after the one that follows the load.
+            for (int i = 0; i < 2; i++)
+            {
+                TestGame.Seconds(0.5f);
+                Assert.Equal(painted, jobs.Select(Painted));
+            }
+            Assert.Equal(states, jobs.Select(States));
+            Assert.Equal(new[] { Content.Load<Material>("Jobs/Shape/Preview") }, jobs[3].Car.transform.Find("Body/Hood").GetComponent<MeshRenderer>().sharedMaterials);
+        }
+
         [Fact]
         public void Bucket_RoundTrip_GatheredPebbleFilledHopperAndSpawnerCountdownComeBack()
         {
@@ -597,6 +708,61 @@ namespace Tests
             TestGame.Seconds(2f);
             Time.timeScale = 1f;
             Assert.IsType<Collectable>(spawner.Spawned);
+        }
+
+        [Fact]
+        public void Lockers_RoundTrip_TriggeredOnesDoNotApplyTheirDefaultAgainAfterALoad()
+        {
+            TestGame.Start();
+            Transform set = Object.Instantiate(Content.Load<GameObject>("Save/Lockers")).transform;
+            T Get<T>(string path) where T : Component => set.Find(path).GetComponent<T>();
+            foreach (Dalmelix.Gameplay.Lockers.IStateLocker locker in set.GetComponentsInChildren<Dalmelix.Gameplay.Lockers.IStateLocker>())
+            {
+                locker.StartTriggered = true;
+                locker.Trigger();
+            }
+            Assert.True(GameplayManager.GetManager<IJobsManager>().SpawnLocker.IsLocked);
+
+            Saves.Save(Slot(1));
+            Saves.Load(Slot(1));
+            WaitForLoad();
+
+            set = Assert.Single(Object.FindObjectsByType<ES3Prefab>(FindObjectsSortMode.None), x => x.prefabId == 11).transform;
+            Assert.False(Get<Dalmelix.Stations.FluidsMixingStation>("MixingStation").Interactable);
+            Assert.False(Get<MortarShell>("Shell").InteractionEnabled);
+            Assert.True(GameplayManager.GetManager<IJobsManager>().SpawnLocker.IsLocked);
+        }
+
+        [Fact]
+        public void SaversBikeTriggerAndPaintingTools_RoundTrip_TheirStatesComeBack()
+        {
+            TestGame.Start();
+            Transform set = Object.Instantiate(Content.Load<GameObject>("Save/Savers")).transform;
+            T Get<T>(string path) where T : Component => set.Find(path).GetComponent<T>();
+            Get<Simplicity.SaveSystem.SaveBehaviourState>("Lamp").State = false;
+            Get<Simplicity.SaveSystem.SaveSkinnedMeshBlendShapes>("Skin").SetBlendShapes(new List<float> { 0.25f, 0.75f });
+            set.Find("Objects/B").gameObject.SetActive(false);
+            Get<ParticleSystem>("Particles").Play();
+            Get<Dalmelix.Vehicles.BikeVehicleController>("Bike").CanBePossessed = false;
+            Get<PolymindGames.CharacterTriggerHandler>("Trigger").IsActive = false;
+            Get<DecalsPaintingTool>("Decals").InteractionEnabled = false;
+            var holding = PolymindGames.Player.LocalPlayer.GetModule<Dalmelix.Player.HoldingModule>();
+            holding.Grab(Get<RefillableDecalsPaintingTool>("Refillable"));
+            Get<RefillToolContainer>("Container").HandleInteraction(PolymindGames.Player.LocalPlayer);
+
+            Saves.Save(Slot(1));
+            Saves.Load(Slot(1));
+            WaitForLoad();
+
+            set = Assert.Single(Object.FindObjectsByType<ES3Prefab>(FindObjectsSortMode.None), x => x.prefabId == 12).transform;
+            Assert.False(Get<Simplicity.SaveSystem.SaveBehaviourState>("Lamp").State);
+            Assert.Equal(new List<float> { 0.25f, 0.75f }, Get<Simplicity.SaveSystem.SaveSkinnedMeshBlendShapes>("Skin").GetBlendShapes());
+            Assert.True(set.Find("Objects/A").gameObject.activeSelf && !set.Find("Objects/B").gameObject.activeSelf);
+            Assert.True(Get<ParticleSystem>("Particles").isPlaying);
+            Assert.False(Get<Dalmelix.Vehicles.BikeVehicleController>("Bike").CanBePossessed || Get<ExtendedInteractable>("Bike/Seat").InteractionEnabled);
+            Assert.False(Get<PolymindGames.CharacterTriggerHandler>("Trigger").IsActive);
+            Assert.False(Get<DecalsPaintingTool>("Decals").InteractionEnabled);
+            Assert.Equal((30f, 100f), (Get<RefillToolContainer>("Container").Amount, Object.FindAnyObjectByType<RefillableDecalsPaintingTool>().Durability));
         }
     }
 }

@@ -98,6 +98,8 @@ namespace ES3Types
 			// Slot state is applied once after all keys are read, so key order in the file does
 			// not matter.
 			instance.LoadState(defaultAttachedID, attachedPartID);
+			// Start skips Initialize while loading, so the slot registers with its car here.
+			instance.Initialize();
 		}
 	}
 	

@@ -94,6 +94,8 @@ namespace ES3Types
 			// Applied after the loop so both IDs are known regardless of the order they were read
 			// in.
 			instance.LoadState(defaultAttachedID, attachedPartID);
+			// Start skips Initialize while loading, so the slot registers with its car here.
+			instance.Initialize();
 		}
 	}
 	

@@ -109,8 +109,9 @@ namespace ES3Types
 				}
 			}
 			// Runs after the loop, so all four values reach the module together, whatever order
-			// the keys had in the file.
-			instance.LoadSavedData(job, trackers, interactableState, isNpcSpawned);
+			// the keys had in the file. The trackers grade the car at once, so this waits for
+			// LoadingObjectsState, when the car made again has started.
+			Dalmelix.Managers.GameplayManager.LoadingObjectsState += () => instance.LoadSavedData(job, trackers, interactableState, isNpcSpawned);
 		}
 	}
 

@@ -15,8 +15,7 @@ namespace Dalmelix.Vehicles
         private ICarBodyModule m_CarBodyModule;
         private long m_TaskRefId;
         /// <summary>
-        /// This flag is not saved, so after a load it starts as false until the next evaluation
-        /// sets it.
+        /// This flag is not saved; LoadState sets it again from the saved state.
         /// </summary>
         private bool wasCompleted = false;
         
@@ -77,6 +76,7 @@ namespace Dalmelix.Vehicles
         {
             CurrentState = state;
             m_TaskRefId = taskRefId;
+            wasCompleted = state.IsCompleted();
         }
         
         /// <summary>
