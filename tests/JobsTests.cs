@@ -315,6 +315,47 @@ namespace Tests
         }
 
         [Fact]
+        public void Work_MountingAndChangingMultipleParts_EachTrackerFollowsItsSlots()
+        {
+            TestGame.Start();
+            JobData data = Spawn("job_parts", accept: true);
+            Assert.False(Slot(data, "BatterySlot").IsOccupied);
+            Assert.Equal(new[] { TaskState.InProgress, TaskState.InProgress }, States(data));
+
+            MountNew(data, "BatterySlot", "Battery");
+            Slot(data, "MirrorSlot").Detach();
+            Assert.Equal(new[] { TaskState.Completed, TaskState.Failed }, States(data));
+
+            MountNew(data, "MirrorSlot", "Mirror");
+            Assert.Equal(new[] { TaskState.Completed, TaskState.Completed }, States(data));
+            Assert.True(data.AreTasksCompleted());
+        }
+
+        [Fact]
+        public void Work_RustDentsAndFiller_EachBodyTrackerFollowsItsLayer()
+        {
+            TestGame.Start();
+            JobData data = Spawn("job_bodywork", accept: true);
+            var grinder = Tool<GrinderTool>("Grinder");
+            grinder.EquipDisc(Tool<GrinderDisc>("RustDisc"));
+            var filler = Tool<DecalsPaintingTool>("Filler");
+
+            Work(data, grinder, 0.05f);
+            Assert.Equal(new[] { TaskState.MessCompleted, TaskState.InProgress, TaskState.InProgress }, States(data));
+            Work(data, grinder, 0.5f);
+            Work(data, filler, 0.05f);
+            Assert.Equal(new[] { TaskState.Completed, TaskState.MessCompleted, TaskState.InProgress }, States(data));
+
+            // The filler leaves the whole stroke to polish; its progress counts only once under a tenth is left.
+            Work(data, filler, 0.5f);
+            grinder.EquipDisc(Tool<GrinderDisc>("PolishDisc"));
+            Work(data, grinder, 0.5f, 0.25f);
+            Assert.Equal(new[] { TaskState.Completed, TaskState.Completed, TaskState.MessCompleted }, States(data));
+            Work(data, grinder, 0.5f);
+            Assert.True(data.AreTasksCompleted());
+        }
+
+        [Fact]
         public void ReturnScreen_CompleteOfReadyJob_CompletesItAndCloses()
         {
             TestGame.Start();

@@ -590,16 +590,17 @@ namespace Tests
         public void PartAndFluidJobs_RoundTrip_TrackersComeBackFailedWithThePartsOffAndTheOilDrained()
         {
             TestGame.Start();
-            string[] ids = { "job_mirror", "job_oil", "job_tires" };
+            string[] ids = { "job_mirror", "job_oil", "job_tires", "job_parts" };
             JobData[] jobs = SpawnAccepted(ids);
             PartSlot(jobs[0], "MirrorSlot").Detach();
             PartSlot(jobs[2], "TireSlot").Detach();
+            PartSlot(jobs[3], "MirrorSlot").Detach();
             var drain = jobs[1].Car.GetComponentInChildren<FlowingOutBehaviour>();
             drain.SetState(true);
             TestGame.Seconds(1.5f);
             drain.SetState(false);
             var states = jobs.Select(States).ToArray();
-            Assert.Equal(new[] { new[] { TaskState.Failed, TaskState.InProgress }, new[] { TaskState.Failed, TaskState.Failed }, new[] { TaskState.Failed } }, states);
+            Assert.Equal(new[] { new[] { TaskState.Failed, TaskState.InProgress }, new[] { TaskState.Failed, TaskState.Failed }, new[] { TaskState.Failed }, new[] { TaskState.InProgress, TaskState.Failed } }, states);
             var positions = jobs.Select(x => x.Car.transform.position).ToArray();
 
             Saves.Save(Slot(1));
@@ -610,7 +611,7 @@ namespace Tests
             Assert.All(jobs, x => Assert.True(x.IsAccepted));
             Assert.Equal(positions, jobs.Select(x => x.Car.transform.position));
             Assert.Equal(states, jobs.Select(States));
-            Assert.False(PartSlot(jobs[0], "MirrorSlot").IsOccupied || PartSlot(jobs[2], "TireSlot").IsOccupied);
+            Assert.False(PartSlot(jobs[0], "MirrorSlot").IsOccupied || PartSlot(jobs[2], "TireSlot").IsOccupied || PartSlot(jobs[3], "MirrorSlot").IsOccupied);
             // The change task counts the new oil only after a drain: a full pour now completes both.
             var oil = jobs[1].Car.GetComponentInChildren<CarFluidContainer>();
             Assert.Equal(0f, oil.Container.Amount, 3);
@@ -634,7 +635,7 @@ namespace Tests
         public void PaintAndWashJobs_RoundTrip_TrackersComeBackWithTheirLayersAndTheShapePreview()
         {
             TestGame.Start();
-            string[] ids = { "job_wash", "job_paint", "job_paint_part", "job_paint_shape" };
+            string[] ids = { "job_wash", "job_paint", "job_paint_part", "job_paint_shape", "job_bodywork" };
             JobData[] jobs = SpawnAccepted(ids);
             T Tool<T>(string key) where T : Component => Object.Instantiate(Content.Load<GameObject>(key)).GetComponent<T>();
             Work(jobs[0], Tool<DecalsPaintingTool>("Body/Tools/Hose"), 0.05f);
@@ -650,8 +651,12 @@ namespace Tests
             Work(jobs[1], grinder, 0.25f);
             Work(jobs[2], red, -0.25f);
             Work(jobs[2], red, 0.05f);
+            grinder.EquipDisc(Tool<GrinderDisc>("Body/Tools/RustDisc"));
+            Work(jobs[4], grinder, 0.5f);
+            Work(jobs[4], Tool<DecalsPaintingTool>("Body/Tools/Filler"), 0.05f);
             var states = jobs.Select(States).ToArray();
-            Assert.Equal(new[] { new[] { TaskState.MessCompleted }, new[] { TaskState.Completed, TaskState.MessCompleted }, new[] { TaskState.MessCompleted }, new[] { TaskState.Completed } }, states);
+            Assert.Equal(new[] { new[] { TaskState.MessCompleted }, new[] { TaskState.Completed, TaskState.MessCompleted }, new[] { TaskState.MessCompleted }, new[] { TaskState.Completed },
+                new[] { TaskState.Completed, TaskState.MessCompleted, TaskState.InProgress } }, states);
             float Painted(JobData data) => data.Car.GetModule<ICarBodyModule>().CalculatePartPaintProgress(Content.Load<CarSlotIdentifier>("Jobs/Cars/HoodSlot"), Content.Load<PaintColorData>("Colors/Red"));
             float[] painted = jobs.Select(Painted).ToArray();
 
