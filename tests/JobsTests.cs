@@ -44,10 +44,10 @@ namespace Tests
 
         private static T Tool<T>(string key) where T : Component => Object.Instantiate(Content.Load<GameObject>("Body/Tools/" + key)).GetComponent<T>();
 
-        private static TaskState[] States(JobData data) => data.Car.GetModule<ICarJobsModule>().TasksTrackers.Select(t => t.CurrentState).ToArray();
+        internal static TaskState[] States(JobData data) => data.Car.GetModule<ICarJobsModule>().TasksTrackers.Select(t => t.CurrentState).ToArray();
 
         /// <summary>Sweeps the tool over the hood from its left edge to <paramref name="right"/>, bottom up to <paramref name="top"/>.</summary>
-        private static void Work(JobData data, DecalsPaintingTool tool, float right, float top = 0.45f)
+        internal static void Work(JobData data, DecalsPaintingTool tool, float right, float top = 0.45f)
         {
             Vector3 hood = data.Car.transform.Find("Body/Hood").position;
             for (float y = -0.45f; y <= top; y += 0.1f)

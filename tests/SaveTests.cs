@@ -578,7 +578,7 @@ namespace Tests
             return Loaded(ids);
         }
 
-        private static TaskState[] States(JobData data) => data.Car.GetModule<ICarJobsModule>().TasksTrackers.Select(t => t.CurrentState).ToArray();
+        private static TaskState[] States(JobData data) => JobsTests.States(data);
 
         private static CarPartSlot PartSlot(JobData data, string slot)
         {
@@ -620,16 +620,7 @@ namespace Tests
             Assert.Equal(new[] { TaskState.Completed, TaskState.Completed }, States(jobs[1]));
         }
 
-        /// <summary>Sweeps the tool over the hood from its left edge to <paramref name="right"/> (as JobsTests does).</summary>
-        private static void Work(JobData data, DecalsPaintingTool tool, float right)
-        {
-            Vector3 hood = data.Car.transform.Find("Body/Hood").position;
-            for (float y = -0.45f; y <= 0.45f; y += 0.1f)
-                for (float x = -0.45f; x <= right; x += 0.1f)
-                    if (Physics.Raycast(new Ray(hood + new Vector3(x, y, -1f), Vector3.forward), out RaycastHit hit, 2f))
-                        tool.HandleHit(hit);
-            TestGame.Seconds(0.3f);
-        }
+        private static void Work(JobData data, DecalsPaintingTool tool, float right) => JobsTests.Work(data, tool, right);
 
         [Fact]
         public void PaintAndWashJobs_RoundTrip_TrackersComeBackWithTheirLayersAndTheShapePreview()
