@@ -120,13 +120,6 @@ public abstract class ES3Reader : IDisposable
         ReadKeySuffix();
     }
 
-    public void SkipKey()
-    {
-        ReadKeyPrefix(true);
-        Skip();
-        ReadKeySuffix();
-    }
-
     public object SetPrivateField(string name, object value, object objectContainingField)
     {
         ES3Reflection.GetField(objectContainingField.GetType(), name).SetValue(objectContainingField, value);

@@ -48,12 +48,6 @@ namespace IngameDebugConsole
                 Add(command, description, new[] { typeof(T1), typeof(T2) }, args => method((T1)args[0], (T2)args[1]));
         }
 
-        public static void RemoveCommand(string command)
-        {
-            if (!string.IsNullOrWhiteSpace(command))
-                s_Commands.Remove(command.Trim());
-        }
-
         public static void ExecuteCommand(string command)
         {
             if (command == null)

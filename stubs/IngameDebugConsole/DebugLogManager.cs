@@ -44,7 +44,6 @@ namespace IngameDebugConsole
                 Console.Out.WriteLine(stackTrace);
         }
 
-        public void ShowLogWindow() => IsLogWindowVisible = true;
 
         public void HideLogWindow() => IsLogWindowVisible = false;
     }

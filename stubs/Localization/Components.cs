@@ -12,7 +12,6 @@ namespace UnityEngine.Localization.Components
         [SerializeField] private LocalizedString m_StringReference = new LocalizedString();
         [SerializeField] private UnityEvent<string> m_UpdateString = new UnityEvent<string>();
 
-        public UnityEvent<string> OnUpdateString { get => m_UpdateString; set => m_UpdateString = value; }
 
         public LocalizedString StringReference
         {

@@ -23,7 +23,6 @@ namespace UnityEngine.Localization.Tables
         [SerializeField] private string m_Key;
 
         public string Key => m_Key;
-        public long KeyId => m_KeyId;
 
         internal string Name => !string.IsNullOrEmpty(m_Key) ? m_Key : m_KeyId != 0 ? m_KeyId.ToString(CultureInfo.InvariantCulture) : string.Empty;
 

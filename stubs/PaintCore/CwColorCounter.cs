@@ -23,16 +23,6 @@ namespace PaintCore
 
         public int Total { get; private set; }
 
-        public int GetCount(CwColor color)
-        {
-            foreach (Contribution contribution in m_Contributions)
-            {
-                if (contribution.Color == color)
-                    return contribution.Count;
-            }
-            return 0;
-        }
-
         protected override void Recount()
         {
             foreach (Contribution old in m_Contributions)

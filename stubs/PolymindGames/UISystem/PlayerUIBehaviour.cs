@@ -8,7 +8,6 @@ namespace PolymindGames.UISystem
     public abstract class PlayerUIBehaviour : MonoBehaviour
     {
         public Player Player { get; private set; }
-        public bool IsAttached => Player != null;
 
         protected T GetModule<T>() where T : class => Player != null ? Player.GetModule<T>() : null;
 

@@ -56,13 +56,6 @@ namespace PolymindGames.UISystem
             return false;
         }
 
-        // Registers UI behaviours under a root, inactive ones too (Unity wakes only active objects).
-        public static void RegisterHierarchy(GameObject root)
-        {
-            foreach (PlayerUIBehaviour behaviour in root.GetComponentsInChildren<PlayerUIBehaviour>(true))
-                Register(behaviour);
-        }
-
         internal static void Register(PlayerUIBehaviour behaviour)
         {
             if (!s_Listening)

@@ -47,9 +47,7 @@ namespace UnityEngine
         public static string dataPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Data");
         public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
         public static bool isPlaying { get; internal set; }
-        public static bool isEditor => false;
         public static bool isFocused { get; internal set; } = true;
-        public static bool runInBackground { get; set; } = true;
         public static int targetFrameRate { get; set; } = -1;
         public static string version { get; set; } = "1.0";
         public static RuntimePlatform platform =>

@@ -43,21 +43,6 @@ namespace UnityEngine
         public static void LogException(Exception exception, Object context) =>
             Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, context, exception.StackTrace);
 
-        public static void Assert(bool condition)
-        {
-            if (!condition) Write(LogType.Assert, "Assertion failed", null);
-        }
-
-        public static void Assert(bool condition, object message)
-        {
-            if (!condition) Write(LogType.Assert, message, null);
-        }
-
-        public static void Assert(bool condition, object message, Object context)
-        {
-            if (!condition) Write(LogType.Assert, message, context);
-        }
-
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }

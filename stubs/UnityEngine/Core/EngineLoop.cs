@@ -86,7 +86,6 @@ namespace UnityEngine
             Coroutines.Reset();
             Invokes.Reset();
             Time.Reset();
-            PlayerPrefs.Reset();
             SceneManager.Reset();
             Application.ResetEvents();
             IsQuitting = false;
@@ -109,7 +108,6 @@ namespace UnityEngine
             {
                 if (!mb.m_Destroyed) Messages.Invoke(mb, Messages.Table(mb.GetType()).OnApplicationQuit);
             }
-            PlayerPrefs.SaveIfLoaded();
         }
 
         private static IEnumerable<MonoBehaviour> Eligible()

@@ -31,7 +31,6 @@ namespace UnityEngine.Events
 
         public void RemoveAllListeners() => m_Listeners.Clear();
 
-        public int GetPersistentEventCount() => 0;
     }
 
     [Serializable]

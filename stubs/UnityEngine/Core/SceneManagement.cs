@@ -20,8 +20,6 @@ namespace UnityEngine.SceneManagement
         public int handle => m_Handle;
         public string name => SceneManager.Data(this)?.Name;
         public string path => SceneManager.Data(this)?.Name;
-        public bool isLoaded => SceneManager.Data(this)?.Loaded ?? false;
-        public int rootCount => GetRootGameObjects().Length;
         public bool IsValid() => SceneManager.Data(this) != null;
 
         public GameObject[] GetRootGameObjects()

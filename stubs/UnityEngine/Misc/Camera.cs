@@ -24,7 +24,6 @@ namespace UnityEngine
     {
         [SerializeField] private float m_FieldOfView = 60f;
 
-        public float fieldOfView { get => m_FieldOfView; set => m_FieldOfView = value; }
 
         // The enabled camera tagged "MainCamera" that was created first.
         public static Camera main => FindObjectsByType<Camera>(FindObjectsSortMode.InstanceID)

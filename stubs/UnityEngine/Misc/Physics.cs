@@ -172,24 +172,8 @@ namespace UnityEngine
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
         private const bool QueriesHitTriggers = true;
 
-        // Rows of the layer collision matrix: bit j of row i set means layers i and j ignore each other.
-        private static readonly int[] s_IgnoredLayers = new int[32];
-
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            if (ignore)
-            {
-                s_IgnoredLayers[layer1] |= 1 << layer2;
-                s_IgnoredLayers[layer2] |= 1 << layer1;
-            }
-            else
-            {
-                s_IgnoredLayers[layer1] &= ~(1 << layer2);
-                s_IgnoredLayers[layer2] &= ~(1 << layer1);
-            }
-        }
-
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => (s_IgnoredLayers[layer1] & (1 << layer2)) != 0;
+        // No pair of layers is set to ignore each other here.
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => false;
 
         private static IEnumerable<Collider> Candidates(int layerMask, QueryTriggerInteraction triggers)
         {
