@@ -4,11 +4,17 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
+using System.Globalization;
 using IngameDebugConsole;
 using MELRALIX;
 using Newtonsoft.Json;
+using PolymindGames;
+using PolymindGames.InputSystem;
+using TMPro;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
+using UnityEngine.InputSystem;
+using UnityEngine.UI;
 using UnityEngine.Localization.Settings;
 using UnityEngine.SceneManagement;
 
@@ -75,6 +81,109 @@ namespace Host
             return File.Exists(path) ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(path)) : null;
         }
 
+        /// <summary>Runs one typed line: the player's input or a console command, then two seconds of play.</summary>
+        public static void RunLine(string line)
+        {
+            if (!PlayInput(line))
+                DebugLogConsole.ExecuteCommand(line);
+            EngineLoop.Run(FramesPerLine);
+        }
+
+        /// <summary>
+        /// Plays the player's keys, mouse and UI clicks, as the Unity player turns them into the game's input:
+        /// look &lt;path&gt;, interact, press &lt;input&gt; [seconds], click &lt;path&gt;, type &lt;path&gt; &lt;text&gt;,
+        /// set &lt;path&gt; &lt;value&gt;, escape, wait &lt;seconds&gt;. Any other line is a console command (false).
+        /// </summary>
+        private static bool PlayInput(string line)
+        {
+            string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            string arg = words.Length > 1 ? words[1] : null;
+            string rest = words.Length > 2 ? words[2] : null;
+            float seconds = 0f;
+            switch (words[0])
+            {
+                case "look":
+                    Look(arg);
+                    return true;
+                case "interact":
+                    if (!Player.LocalPlayer.GetModule<InteractionHandler>().Interact())
+                        Debug.LogWarning("Nothing to interact with");
+                    return true;
+                case "press" when arg != null && (rest == null || Number(rest, out seconds)):
+                    Press(arg, seconds);
+                    return true;
+                case "click" when arg != null:
+                    if (Find<Button>(arg) is { } button && button.interactable)
+                        button.onClick.Invoke();
+                    return true;
+                case "type" when arg != null:
+                    if (Find<TMP_InputField>(arg) is { } field)
+                        field.text = rest ?? string.Empty;
+                    return true;
+                case "set" when rest != null:
+                    Set(arg, rest);
+                    return true;
+                case "escape":
+                    InputManager.PressEscape();
+                    return true;
+                case "wait" when Number(arg, out seconds):
+                    EngineLoop.Run(Mathf.CeilToInt(seconds * 60f));
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        // The view turns to the object, and the player hovers its hoverable (its own or its nearest parent's).
+        private static void Look(string path)
+        {
+            GameObject target = path == null ? null : Find<Transform>(path)?.gameObject;
+            if (path != null && target == null)
+                return;
+            Player player = Player.LocalPlayer;
+            if (target != null && target.transform.position != player.ViewTransform.position)
+                player.ViewTransform.rotation = Quaternion.LookRotation(target.transform.position - player.ViewTransform.position);
+            player.GetModule<InteractionHandler>().SetHoverTarget(target == null ? null : target.GetComponentInParent<IHoverable>());
+        }
+
+        private static void Press(string input, float seconds)
+        {
+            if (!Content.Exists(input) || Content.Load<InputActionReference>(input) is not { } reference)
+            {
+                Debug.LogWarning($"No input named {input}");
+                return;
+            }
+            InputAction action = reference.action;
+            action.Fire(InputActionPhase.Started);
+            action.Fire(InputActionPhase.Performed);
+            EngineLoop.Run(Math.Max(1, Mathf.CeilToInt(seconds * 60f)));
+            action.Fire(InputActionPhase.Canceled);
+        }
+
+        // As a drag or click on a slider, toggle or dropdown would.
+        private static void Set(string path, string value)
+        {
+            if (Find<Slider>(path, false) is { } slider && Number(value, out float number))
+                slider.value = number;
+            else if (Find<Toggle>(path, false) is { } toggle && bool.TryParse(value, out bool on))
+                toggle.isOn = on;
+            else if (Find<TMP_Dropdown>(path, false) is { } dropdown && int.TryParse(value, out int index))
+                dropdown.value = index;
+            else
+                Debug.LogWarning($"No slider, toggle or dropdown at {path} takes {value}");
+        }
+
+        private static bool Number(string text, out float value) =>
+            float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
+
+        private static T Find<T>(string path, bool report = true) where T : Component
+        {
+            T found = GameObject.Find(path) is { } go ? go.GetComponent<T>() : null;
+            if (found == null && report)
+                Debug.LogWarning($"No {typeof(T).Name} at {path}");
+            return found;
+        }
+
         /// <summary>Runs the queued console lines between frames; ends with the input or the game.</summary>
         public static void Run(BlockingCollection<string> lines)
         {
@@ -84,8 +193,7 @@ namespace Host
                 // seeing the game answer; piped input then runs like typed input.
                 if (lines.TryTake(out string line) && !string.IsNullOrWhiteSpace(line))
                 {
-                    DebugLogConsole.ExecuteCommand(line);
-                    EngineLoop.Run(FramesPerLine);
+                    RunLine(line);
                     continue;
                 }
                 EngineLoop.Step();

@@ -173,9 +173,31 @@ namespace UnityEngine
                     ? Activator.CreateInstance(actual, true)
                     : RuntimeHelpers.GetUninitializedObject(actual);
                 Fill(value, obj, prefab);
+                if (value is Events.UnityEventBase unityEvent)
+                    foreach (JObject call in obj["$calls"]?.Children<JObject>() ?? Enumerable.Empty<JObject>())
+                        unityEvent.AddPersistentCall(PersistentCall(call, prefab));
                 return value;
             }
             return token.ToObject(type);
+        }
+
+        // {"target": <reference>, "method": "Name", "argument": <number, string, bool or reference>}
+        private static Events.PersistentCall PersistentCall(JObject call, GameObject prefab)
+        {
+            JToken argument = call["argument"];
+            return new Events.PersistentCall
+            {
+                Target = Reference((JObject)call["target"], typeof(Object), prefab),
+                Method = (string)call["method"],
+                HasArgument = argument != null,
+                Argument = argument switch
+                {
+                    null => null,
+                    JObject reference => Reference(reference, typeof(Object), prefab),
+                    { Type: JTokenType.Integer or JTokenType.Float } => (float)argument,
+                    _ => ((JValue)argument).Value
+                }
+            };
         }
 
         // A list item {"$items": "<key>"} stands for the items of the array in assets/<key>.json.
