@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
 using Dalmelix.Managers;
+using Dalmelix.Player;
+using PolymindGames;
 using MELRALIX;
 using MELRALIX.Encryption;
 using MELRALIX.Progress;
@@ -41,6 +43,27 @@ namespace Tests
             Assert.Equal(90, saved.Settings.Screen.FieldOfView);
             Assert.Equal("en", saved.Settings.Language);
             Assert.Equal(Screen.currentResolution.width, saved.Settings.Screen.Width);
+        }
+
+        [Fact]
+        public void TypedInput_LooksInteractsClicksAndPressesAsThePlayer()
+        {
+            TestGame.Start();
+            var holding = Player.LocalPlayer.GetModule<HoldingModule>();
+            Host.Program.RunLine("job_spawn job_npc_customer");
+            var job = GameplayManager.GetManager<IJobsManager>().GetGaragedJob();
+
+            Host.Program.RunLine("look Hatchback(Clone)/Customer(Clone)");
+            Host.Program.RunLine("interact");
+            Host.Program.RunLine("click GameRoom/Jobs/JobInfoUI/Accept");
+            Assert.True(job.IsAccepted);
+
+            var bucket = GameObject.Find("GameRoom/Shop/Bucket").GetComponent<IHoldable>();
+            Host.Program.RunLine("look GameRoom/Shop/Bucket");
+            Host.Program.RunLine("interact");
+            Assert.Same(bucket, holding.Holding);
+            Host.Program.RunLine("press Player/Input/Drop");
+            Assert.False(holding.IsHolding);
         }
     }
 }
