@@ -211,7 +211,7 @@ namespace Tests
         private static void Click(Transform slot, string button) => slot.Find(button).GetComponent<Button>().onClick.Invoke();
 
         [Fact]
-        public void MainMenu_ButtonsFollowSaves_PlayAndLoadWindowSlotLoadTheSave_NewGameStartsFresh()
+        public void MainMenu_ButtonsFollowSaves_ContinueClickAndLoadWindowSlotLoadTheSave_NewGameStartsFresh()
         {
             TestGame.Start();
             var money = GameplayManager.GetManager<ICurrencyManager>();
@@ -227,7 +227,8 @@ namespace Tests
             Saves.Save(Slot(4));
             menu = OpenMainMenu();
             Assert.True(menu.transform.Find("Continue").gameObject.activeSelf);
-            menu.OnPlay();
+            // The scene's persistent call on the button runs MainMenuUI.OnContinue.
+            Host.Program.RunLine("click MainMenu/Menu/Continue");
             WaitForLoad();
             Assert.Equal(fresh + 300, GameplayManager.GetManager<ICurrencyManager>().Money);
 
