@@ -550,5 +550,28 @@ namespace Tests
             Assert.False(menu.IsActive);
             Assert.Equal(escapes, InputManager.EscapeCallbacksCount);
         }
+
+        [Fact]
+        public void PauseMenu_EscapeStopsTimeUntilResumed_AndTheSaveWindowReturnsToIt()
+        {
+            TestGame.Start();
+            var indicator = GameObject.Find("GameRoom/Screens/Pause").GetComponent<CanvasGroup>();
+            var menu = GameObject.Find("GameRoom/Pause/Menu").GetComponent<PolymindGames.UISystem.PanelUI>();
+
+            Host.Program.RunLine("escape");
+            Assert.True(menu.IsVisible);
+            Assert.Equal((0f, 1f), (Time.timeScale, indicator.alpha));
+
+            Host.Program.RunLine("click GameRoom/Pause/Menu/Save");
+            Assert.True(Simplicity.SaveSystem.UI.SaveGameWindowUI.Instance.IsActive);
+            Assert.False(menu.IsVisible);
+            Host.Program.RunLine("escape");
+            Assert.False(Simplicity.SaveSystem.UI.SaveGameWindowUI.Instance.IsActive);
+            Assert.True(menu.IsVisible);
+
+            Host.Program.RunLine("escape");
+            Assert.False(menu.IsVisible);
+            Assert.Equal((1f, 0f), (Time.timeScale, indicator.alpha));
+        }
     }
 }
