@@ -47,6 +47,28 @@ namespace Tests
             Assert.Equal(2, Shop.BoughtItems["shop_crate"]);
         }
 
+        [Fact]
+        public void ShopScreen_TheShopkeeperOpensIt_AClickedRowBuysAtTheSpawnPoint_EscapeClosesIt()
+        {
+            TestGame.Start();
+            SetMoney(100);
+            var screen = GameObject.Find("GameRoom/Npcs/ShopPanel").transform;
+            Vector3 spawn = GameObject.Find("GameRoom/Npcs/Shopkeeper/SpawnPoint").transform.position;
+
+            Host.Program.RunLine("look GameRoom/Npcs/Shopkeeper");
+            Host.Program.RunLine("interact");
+            Assert.True(screen.GetComponent<PolymindGames.UISystem.PanelUI>().IsVisible);
+            Transform row = screen.Find("Items").GetChild(0);
+            Assert.Equal(("Crate", "19"), (row.Find("Name").GetComponent<TMPro.TMP_Text>().text, row.Find("Price").GetComponent<TMPro.TMP_Text>().text));
+
+            Host.Program.RunLine("click GameRoom/Npcs/ShopPanel/Items/Item(Clone)");
+            Assert.Equal(81, Money);
+            Assert.Single(Object.FindObjectsByType<Dalmelix.Player.Holdable>(FindObjectsSortMode.None), x => x.name.StartsWith("Crate") && x.transform.position == spawn);
+
+            Host.Program.RunLine("escape");
+            Assert.False(screen.GetComponent<PolymindGames.UISystem.PanelUI>().IsVisible);
+        }
+
         [Theory]
         [InlineData(1f, 15)]
         [InlineData(1.01f, 16)]
