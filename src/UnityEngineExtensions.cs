@@ -110,15 +110,11 @@ public static class UnityEngineExtensions
     public static Vector3 Direction(this Vector3 from, Vector3 to) => (to - from).normalized;
 
     /// <summary>
-    /// The object of the rigidbody that was hit, else that of the collider.
+    /// The object of the collider that was hit, also under a rigidbody (a car's own containers).
     /// </summary>
     public static GameObject GetTarget(this RaycastHit hit)
     {
-        if (hit.collider == null)
-            return null;
-
-        Rigidbody body = hit.collider.GetComponentInParent<Rigidbody>();
-        return body != null ? body.gameObject : hit.collider.gameObject;
+        return hit.collider != null ? hit.collider.gameObject : null;
     }
 
     public static Color WithAlpha(this Color color, float alpha)

@@ -59,5 +59,16 @@ namespace Tests
             Assert.Contains(split, l => l.Contains("audio_mixer") && l.Contains("2"));
             Assert.DoesNotContain(overloads, l => l.Contains("body_info") || l.Contains("colors_info"));
         }
+
+        [Fact]
+        public void Ls_LoadsASceneOfTheBuildThatIsNotLoadedYet()
+        {
+            TestGame.Start();
+
+            RunLines("ls MainMenu");
+
+            Assert.True(UnityEngine.SceneManagement.SceneManager.GetSceneByName("MainMenu").IsValid());
+            Assert.NotNull(Dalmelix.UI.MainMenuUI.Instance);
+        }
     }
 }

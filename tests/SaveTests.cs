@@ -280,6 +280,22 @@ namespace Tests
         }
 
         [Fact]
+        public void SaveWindow_AFilledSlotAsksBeforeItIsOverwritten()
+        {
+            TestGame.Start();
+            Saves.Save(Slot(0));
+            System.DateTime saved = Slot(0).SaveTime;
+            SaveGameWindowUI.ShowPanel(new SaveGameWindowUI.Config(null));
+
+            Host.Program.RunLine("click GameRoom/Save/SaveWindow/List/Container/SaveSlot(Clone)/Save/Select");
+            Assert.True(SaveGameWindowUI.Instance.transform.Find("OverrideConfirm").GetComponent<ModalWindowUI>().IsActive);
+            Assert.Equal(saved, Slot(0).SaveTime);
+
+            Host.Program.RunLine("click GameRoom/Save/SaveWindow/OverrideConfirm/Accept");
+            Assert.True(Slot(0).SaveTime > saved);
+        }
+
+        [Fact]
         public void StorageShelf_RoundTrip_StoredCrateAndLockedInteractionComeBack()
         {
             TestGame.Start();

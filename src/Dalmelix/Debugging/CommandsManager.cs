@@ -138,12 +138,11 @@ namespace Dalmelix.Debugging
         }
 
         /// <summary>
-        /// GetSceneByName only finds scenes that are already loaded, so a scene that is only in
-        /// build settings fails this check and nothing loads.
+        /// Loads any scene of the build by name, loaded or not.
         /// </summary>
         private void LoadScene(string sceneName)
         {
-            if (SceneManager.GetSceneByName(sceneName).IsValid())
+            if (Application.CanStreamedLevelBeLoaded(sceneName))
             {
                 Game.Instance.SceneLoader.LoadSceneHidden(sceneName);
             }

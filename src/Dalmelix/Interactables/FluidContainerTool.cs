@@ -96,9 +96,12 @@ namespace Dalmelix.Interactables
                 return false;
 
             // Drinking is checked first, so while m_IsDrinking is set the primary action never
-            // reaches pouring or the base behaviour.
+            // reaches pouring; its release still reaches the base behaviour, which ends the use so
+            // the vessel can be dropped again.
             if (HandleDrinking(usePhase, useAction))
             {
+                if (usePhase == PolymindGames.WieldableSystem.UsePhase.Finished)
+                    base.Use(usePhase, useAction);
                 return true;
             }
 

@@ -10,7 +10,7 @@ namespace Dalmelix.Player
 {
     /// <summary>
     /// Routes the primary, secondary and drop buttons to the held object at priority
-    /// _inputPriority.
+    /// _inputPriority; with nothing usable held, primary and secondary go to the using module.
     /// </summary>
     public class HoldingInput : CharacterInputBehaviour
     {
@@ -21,6 +21,7 @@ namespace Dalmelix.Player
         private IHoldingModule _holdingModule;
         private IInteractionsInputHandler _interactionsInputHandler;
         private IUseInputHandler _useInputHandler;
+        private IUsingModule _usingModule;
 
         private System.Collections.Generic.Dictionary<InteractionAction, ActionInputHandler> _inputHandlers;
 
@@ -28,6 +29,7 @@ namespace Dalmelix.Player
         {
             character.GetModule(out _holdingModule);
             character.GetModule(out _interactionsInputHandler);
+            character.GetModule(out _usingModule);
             _holdingModule.OnGrab += OnGrab;
             _holdingModule.OnDrop += OnDrop;
 
@@ -84,7 +86,7 @@ namespace Dalmelix.Player
         private bool HandlePrimaryAction(UsePhase phase)
         {
             // Primary consumes the press only when the held object reports that it used it.
-            return _useInputHandler != null && _useInputHandler.Use(phase, UseAction.Primary);
+            return _useInputHandler != null ? _useInputHandler.Use(phase, UseAction.Primary) : Use(phase, InteractionAction.Primary);
         }
 
         private bool HandleSecondaryAction(UsePhase phase)
@@ -97,7 +99,16 @@ namespace Dalmelix.Player
                 return true;
             }
 
-            return false;
+            return Use(phase, InteractionAction.Secondary);
+        }
+
+        /// <summary>
+        /// The press and every held frame use the usable object (a looked-at jack raises or lowers
+        /// a step per frame); the press is consumed only when something was used.
+        /// </summary>
+        private bool Use(UsePhase phase, InteractionAction action)
+        {
+            return phase != UsePhase.Cancel && _usingModule.Use(action);
         }
 
         private bool HandleDropAction(UsePhase phase)

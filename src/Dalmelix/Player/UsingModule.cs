@@ -5,7 +5,8 @@ namespace Dalmelix.Player
 {
     /// <summary>
     /// Character module with the pouring and drinking points of held vessels; Use forwards an
-    /// action to the held IUsable when it can be used.
+    /// action to the held IUsable, else to the looked-at one (a jack in its slot), when it can be
+    /// used.
     /// </summary>
     public class UsingModule : CharacterBehaviour, IUsingModule
     {
@@ -17,10 +18,10 @@ namespace Dalmelix.Player
 
         public bool Use(InteractionAction useAction)
         {
-            if (!Character.TryGetModule<IHoldingModule>(out var holding) || !holding.IsHolding)
-                return false;
+            IUsable usable = Character.TryGetModule<IHoldingModule>(out var holding) && holding.IsHolding ? holding.Holding as IUsable : null;
+            usable ??= Character.GetModule<IInteractionHandler>().Hoverable as IUsable;
 
-            if (holding.Holding is not IUsable usable || !usable.IsUsable)
+            if (usable == null || !usable.IsUsable)
                 return false;
 
             usable.Use(useAction);

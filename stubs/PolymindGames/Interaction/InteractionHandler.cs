@@ -6,6 +6,7 @@ namespace PolymindGames
 {
     public interface IInteractionHandler : ICharacterModule
     {
+        IHoverable Hoverable { get; }
         void AddInteractionFilter(IInteractionFilter filter);
         void RemoveInteractionFilter(IInteractionFilter filter);
         void AddHoverLocker(UnityEngine.Object locker);

@@ -54,6 +54,9 @@ namespace UnityEngine
             OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer :
             OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
 
+        // The build's scenes are the scene prefabs assets/Scenes/<name>.json.
+        public static bool CanStreamedLevelBeLoaded(string levelName) => Content.Exists("Scenes/" + levelName);
+
         // Nothing is opened: the link is recorded and logged.
         public static readonly List<string> OpenedURLs = new List<string>();
 

@@ -168,8 +168,9 @@ namespace Simplicity.SaveSystem.UI
         private void UpdateSavesList()
         {
             var savesData = GetSavesData();
-            // Choosing a slot here saves directly; the overwrite check is in RequestSaveData.
-            _savesListUI.Setup(savesData, OnSaveGame, RequestSaveRemove);
+            // Choosing a slot goes through RequestSaveData, so a filled slot asks before it is
+            // overwritten.
+            _savesListUI.Setup(savesData, RequestSaveData, RequestSaveRemove);
         }
         
         private void OnSaveCompleted(ISaveData saveData)
