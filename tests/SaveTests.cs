@@ -216,7 +216,7 @@ namespace Tests
             TestGame.Start();
             var money = GameplayManager.GetManager<ICurrencyManager>();
             int fresh = money.Money;
-            foreach (SaveSlotData slot in Saves.SavesData.OfType<SaveSlotData>())
+            foreach (SaveSlotData slot in Saves.SavesData.OfType<SaveSlotData>().Where(s => s.HasData))
                 Saves.Clear(slot);
             MainMenuUI menu = OpenMainMenu();
             Assert.True(menu.transform.Find("ContinueDisabled").gameObject.activeSelf);
