@@ -70,6 +70,7 @@ namespace Tests
             Assert.False(Slot(data, "BatterySlot").IsOccupied);
             Assert.Equal(1, data.Car.GetModule<ICarJobsModule>().TotalTasks);
             Assert.Equal(1, Counter("jobs_spawned"));
+            Assert.Same(Game.Instance.Database.RegistrationPlates.List[0], data.Car.transform.Find("Plate").GetComponent<MeshRenderer>().sharedMaterials[1]);
         }
 
         [Fact]
@@ -115,16 +116,22 @@ namespace Tests
         }
 
         [Fact]
-        public void Work_MountingThePart_CompletesTheTask()
+        public void Work_MountingThePart_CompletesTheTaskAndTheProgressPanelShowsIt()
         {
             TestGame.Start();
             JobData data = Spawn("job_battery", accept: true);
+            // The room's progress panel follows the tracked job.
+            var progress = Object.FindAnyObjectByType<JobProgressPanelUI>();
+            string Shown() => progress.transform.Find("Progress").GetComponent<TMPro.TMP_Text>().text;
+            Assert.True(progress.GetComponent<PolymindGames.UISystem.PanelUI>().IsVisible);
             Assert.False(data.AreTasksCompleted());
+            Assert.Equal("0%", Shown());
 
             MountNew(data, "BatterySlot", "Battery");
 
             Assert.True(data.AreTasksCompleted());
             Assert.True(Manager.IsJobReadyToComplete(data));
+            Assert.Equal("100%", Shown());
         }
 
         [Fact]
@@ -417,11 +424,7 @@ namespace Tests
             var lamp = Content.Load<ScriptableObject>("Shop/Items/WorkbenchLamp");
             int Crates() => Object.FindObjectsByType<Dalmelix.Player.Holdable>(FindObjectsSortMode.None).Count(x => x.name.StartsWith("Crate"));
             int crates = Crates();
-            Manager.SpawnJob(new JobSpawnConfig { Job = Content.Load<Job>("Jobs/GiftsJob"), IsGaragedJob = true });
-            TestGame.Frames(10);
-            DebugLogConsole.ExecuteCommand("job_accept");
-            TestGame.Seconds(1);
-            JobData data = Manager.GetGaragedJob();
+            JobData data = Spawn("job_gifts", accept: true);
             MountNew(data, "BatterySlot", "Battery");
             Assert.False(shop.IsUnlocked(lamp));
 

@@ -5,7 +5,6 @@ using Dalmelix.Jobs;
 using Dalmelix.Managers;
 using Dalmelix.UI;
 using Dalmelix.UI.Shop;
-using IngameDebugConsole;
 using PolymindGames;
 using UnityEngine;
 using Xunit;
@@ -49,11 +48,11 @@ namespace Tests
         [Fact]
         public void Job_TheCustomerArrivesInTheCar_OffersTheJob_AndOnceAcceptedTakesItBack()
         {
+            // The room's first job comes by itself after the spawn delay.
             TestGame.Start();
-            DebugLogConsole.ExecuteCommand("job_spawn job_npc_customer");
-            TestGame.Frames(10);
+            TestGame.Seconds(30.5f);
             var job = GameplayManager.GetManager<IJobsManager>().GetGaragedJob();
-            var customer = Npc("npc_customer");
+            var customer = Object.FindObjectsByType<NpcPlayer>(FindObjectsSortMode.None).Single(n => n.NpcData == job.Job.Customer);
             var info = Object.FindAnyObjectByType<JobInfoUI>();
             Assert.Same(job.Car.transform, customer.transform.parent);
 

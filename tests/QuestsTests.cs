@@ -206,8 +206,6 @@ namespace Tests
             Assert.Equal("quest_first_job", Quests.GetTrackedQuest().Quest.name);
             Assert.True(GameplayManager.GetManager<IDialoguesManager>().IsDialogueRunning);
 
-            var killer = TEST_NPC_Killer.Instance != null ? TEST_NPC_Killer.Instance : new GameObject("Killer").AddComponent<TEST_NPC_Killer>();
-            killer.GetAllNPCS();
             DebugLogConsole.ExecuteCommand("kill_npcs");
             TestGame.Frames(2);
             Assert.False(npcs.TryFindNpc(npc.NpcData, out _));
