@@ -49,20 +49,13 @@ namespace Tests
         private static void Call(object target, string method) =>
             target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, null);
 
-        // A trigger placed in the room as a scene holds it: its serialized fields (name, value pairs) are set before
-        // it wakes; a reach trigger's required box is a trigger collider.
-        private static T Trigger<T>(string condition, params object[] fields) where T : BaseQuestConditionTrigger
+        // The room's trigger of the condition; the fields (name, value pairs) point it, before its stage starts, at
+        // objects that the room does not hold yet.
+        private static T Room<T>(string condition, params object[] fields) where T : BaseQuestConditionTrigger
         {
-            var holder = new GameObject(condition);
-            holder.SetActive(false);
-            var trigger = holder.AddComponent<T>();
-            Set(trigger, "m_Condition", Asset<StageCondition>(condition));
-            Set(trigger, "m_Callback", new UnityEvent());
+            var trigger = Object.FindObjectsByType<T>(FindObjectsSortMode.None).Single(t => t.Condition?.name == condition);
             for (int i = 0; i < fields.Length; i += 2)
                 Set(trigger, (string)fields[i], fields[i + 1]);
-            if (holder.TryGetComponent(out BoxCollider box))
-                box.isTrigger = true;
-            holder.SetActive(true);
             return trigger;
         }
 
@@ -433,11 +426,12 @@ namespace Tests
             var station = Object.Instantiate(Content.Load<GameObject>("Fluids/CreatingStation")).GetComponent<Dalmelix.Interactables.FluidCreatingStation>();
             var triggers = new BaseQuestConditionTrigger[]
             {
-                Trigger<FluidCreationStartedConditionTrigger>("cond_brew_started", "_fluidCreatingStation", station),
-                Trigger<FluidCreationFinishedConditionTrigger>("cond_brew_finished", "_fluidCreatingStation", station),
+                Room<FluidCreationStartedConditionTrigger>("cond_brew_started", "_fluidCreatingStation", station),
+                Room<FluidCreationFinishedConditionTrigger>("cond_brew_finished", "_fluidCreatingStation", station),
             };
             DebugLogConsole.ExecuteCommand("quest_activate quest_brew");
             TestGame.Seconds(1.5f);
+            Assert.Equal("Brew the recipe 0/2", Text(Object.FindAnyObjectByType<QuestPanelUI>(), "m_Stage"));
             station.PourIn(Content.Load<Dalmelix.Fluids.FluidData>("Fluids/Mash").GetFluid(1000));
             station.PourIn(Content.Load<Dalmelix.Fluids.FluidData>("Fluids/Water").GetFluid(500));
 
@@ -501,12 +495,10 @@ namespace Tests
             body.SpawnRust(points);
             body.SpawnDirt(points);
             body.SpawnDents(points);
+            foreach (string condition in new[] { "cond_body_clean", "cond_body_rust", "cond_body_dents", "cond_body_polish" })
+                Room<BaseCarConditionTrigger>(condition, "m_CarIdentifier", car.Identifier);
             var bodywork = Activate("quest_bodywork");
-            Trigger<ClearCarConditionTrigger>("cond_body_clean", "m_CarIdentifier", car.Identifier, "m_Percent", 1f);
-            Trigger<RustRemovedConditionTrigger>("cond_body_rust", "m_CarIdentifier", car.Identifier, "m_Percent", 1f);
-            Trigger<DentsRemovedConditionTrigger>("cond_body_dents", "m_CarIdentifier", car.Identifier, "m_Percent", 1f);
-            Trigger<FillPolishedConditionTrigger>("cond_body_polish", "m_CarIdentifier", car.Identifier, "m_Percent", 1f);
-            TestGame.Seconds(0.5f);
+            Assert.Equal("Do the bodywork 0/4", Text(Object.FindAnyObjectByType<QuestPanelUI>(), "m_Stage"));
 
             // Each tool is swept over the hood: its property's counter goes down and the body module reports it.
             foreach (var (condition, tool) in new[] { ("cond_body_clean", "Hose"), ("cond_body_rust", "RustDisc"), ("cond_body_dents", "Filler"), ("cond_body_polish", "PolishDisc") })
@@ -525,19 +517,28 @@ namespace Tests
             }
         }
 
+        // The yard quest over the room's triggers; the note, the sign and the washable doors stand in for the room's
+        // until it holds them.
+        private static (QuestProgressData, Dalmelix.Interactables.ReadingInteractable, Dalmelix.Interactables.InteractableSign, Dalmelix.Interactables.WashableDoors) StartYard()
+        {
+            TestGame.Start();
+            var note = Spawn<Dalmelix.Interactables.ReadingInteractable>("World/Objects/Note");
+            var sign = Spawn<Dalmelix.Interactables.InteractableSign>("World/Objects/Sign");
+            var doors = Spawn<Dalmelix.Interactables.WashableDoors>("World/Objects/WashableDoors", new Vector3(0f, 1f, 40f));
+            Room<OnInteractionConditionTrigger>("cond_yard_use", "_interactables", new Dalmelix.Interactables.ExtendedInteractable[] { note, sign });
+            Room<OnReadableClosedConditionTrigger>("cond_yard_note", "_readable", note);
+            Room<InteractableSignTextChangedConditionTrigger>("cond_yard_sign", "_sign", sign);
+            Room<WashableDoorsClearedConditionTrigger>("cond_yard_doors", "_target", doors);
+            return (Activate("quest_yard"), note, sign, doors);
+        }
+
         [Fact]
         public void Yard_CarLeftParkedInsideTheAreaAndThePlayerWalkingIntoTheReachBoxMeetThePositionConditions()
         {
-            TestGame.Start();
-            var car = Spawn<Dalmelix.Vehicles.Car>("World/Car", new Vector3(0f, 0f, 10f));
+            var (yard, _, _, _) = StartYard();
+            var car = Spawn<Dalmelix.Vehicles.Car>("World/Car", Room<CarInsideBoundsConditionTrigger>("cond_yard_park").transform.Find("Parking").position);
+            TestGame.Frames(1);
             var player = PolymindGames.Player.LocalPlayer;
-            var area = new GameObject("Parking").AddComponent<MELRALIX.Utilities.BoundsArea>();
-            area.transform.position = car.transform.position;
-            Set(area, "m_Size", new Vector3(6f, 6f, 6f));
-            var yard = Activate("quest_yard");
-            Trigger<CarInsideBoundsConditionTrigger>("cond_yard_park", "_bounds", new List<MELRALIX.Utilities.BoundsArea> { area }, "_car", car.Identifier, "_hasToBeEmpty", true);
-            Trigger<CarExitConditionTrigger>("cond_yard_exit");
-            Trigger<PlayerReachedConditionTrigger>("cond_yard_reach").transform.position = car.transform.Find("Leave").position;
             var interaction = player.GetModule<PolymindGames.InteractionHandler>();
             interaction.SetHoverTarget(car.GetComponentInChildren<Dalmelix.Vehicles.VehiclePossessionInteractable>());
             interaction.Interact();
@@ -561,15 +562,8 @@ namespace Tests
         [Fact]
         public void Yard_ReadingTheNoteAndRewritingTheSignMeetTheirConditionsAndTheOneForUsingBoth()
         {
-            TestGame.Start();
+            var (yard, note, sign, _) = StartYard();
             var player = PolymindGames.Player.LocalPlayer;
-            var note = Spawn<Dalmelix.Interactables.ReadingInteractable>("World/Objects/Note");
-            var sign = Spawn<Dalmelix.Interactables.InteractableSign>("World/Objects/Sign");
-            var yard = Activate("quest_yard");
-            Trigger<OnInteractionConditionTrigger>("cond_yard_use", "_mode", "All", "_interactables", new Dalmelix.Interactables.ExtendedInteractable[] { note, sign });
-            Trigger<OnReadableClosedConditionTrigger>("cond_yard_note", "_readable", note);
-            Trigger<InteractableSignTextChangedConditionTrigger>("cond_yard_sign", "_sign", sign);
-            TestGame.Frames(1);
 
             note.OnInteract(player);
             TestGame.Seconds(1f);
@@ -590,23 +584,17 @@ namespace Tests
         [Fact]
         public void Yard_WashedDoorsAndSandShovelledIntoTheAreaMeetTheirConditions_TheirProgressSummed()
         {
-            TestGame.Start();
-            var doors = Spawn<Dalmelix.Interactables.WashableDoors>("World/Objects/WashableDoors", new Vector3(0f, 1f, 40f));
-            var outside = Spawn<Dalmelix.Interactables.DiggableMaterialPile>("World/Objects/SandPile", new Vector3(0f, 0f, 45f));
-            var inside = Spawn<Dalmelix.Interactables.DiggableMaterialPile>("World/Objects/SandPile", new Vector3(0f, 0f, 50f));
+            var (yard, _, _, doors) = StartYard();
+            // The room's sand pile, and one the player dumped into the room's sand area.
+            var outside = GameObject.Find("GameRoom/WorldObjects/SandPile").GetComponent<Dalmelix.Interactables.DiggableMaterialPile>();
+            var inside = Spawn<Dalmelix.Interactables.DiggableMaterialPile>("World/Objects/SandPile", Room<MaterialPilesInsideConditionTrigger>("cond_yard_sand").transform.Find("Area").position);
             var shovel = Spawn<Dalmelix.Interactables.ShovelTool>("World/Objects/Shovel", new Vector3(0f, 1f, 47f));
-            var area = new GameObject("SandArea").AddComponent<BoxCollider>();
-            area.transform.position = inside.transform.position;
-            var yard = Activate("quest_yard");
-            Trigger<MaterialPilesInsideConditionTrigger>("cond_yard_sand", "_amount", 4, "_colliders", new List<BoxCollider> { area }, "_material", inside.Material);
-            Trigger<WashableDoorsClearedConditionTrigger>("cond_yard_doors", "_target", doors, "_mode", "Lower", "_amount", 0.95f);
-            TestGame.Frames(2);
 
             outside.Use(shovel, PolymindGames.InputSystem.Behaviours.UseAction.Use);
             Assert.False(Met(yard, "cond_yard_sand"));
             inside.Use(shovel, PolymindGames.InputSystem.Behaviours.UseAction.Use);
             Assert.True(Met(yard, "cond_yard_sand"));
-            Assert.Equal("Work the yard 4/104", Text(Object.FindAnyObjectByType<QuestPanelUI>(), "m_Stage"));
+            Assert.Equal("Work the yard 4/110", Text(Object.FindAnyObjectByType<QuestPanelUI>(), "m_Stage"));
 
             Assert.True(Physics.Raycast(new Ray(new Vector3(0f, 1f, 39f), Vector3.forward), out RaycastHit hit, 2f));
             Spawn<Dalmelix.Interactables.Hose>("Body/Tools/Hose").HandleHit(hit);
@@ -623,19 +611,29 @@ namespace Tests
             TestGame.Frames(30);
         }
 
+        // The bench quest over the room's triggers; the grinder, the tool board and the sign stand in for the room's
+        // until it holds them. The tires' car, when given, stands in for the room's car.
+        private static (QuestProgressData, Dalmelix.Interactables.GrinderTool, Dalmelix.Interactables.HoldableSlot, Dalmelix.Interactables.InteractableSign) StartBench(Dalmelix.Vehicles.CarIdentifier tiresCar = null)
+        {
+            var grinder = Spawn<Dalmelix.Interactables.GrinderTool>("Body/Tools/Grinder");
+            var discSlot = grinder.transform.Find("DiscSlot").GetComponent<Dalmelix.Interactables.Slots.ItemSlot>();
+            var board = Spawn<Transform>("Hands/ToolBoard", new Vector3(2f, 1f, 1f)).Find("WrenchSlot").GetComponent<Dalmelix.Interactables.HoldableSlot>();
+            var sign = Spawn<Dalmelix.Interactables.InteractableSign>("World/Objects/Sign", new Vector3(0f, 1f, 30f));
+            Room<ItemSlotsStateConditionTrigger>("cond_bench_disc", "_slots", new List<Dalmelix.Interactables.Slots.ItemSlot> { discSlot });
+            Room<GrabbableSlotStateChangedConditionTrigger>("cond_bench_swap", "_grabbableSlotHolder", discSlot.gameObject);
+            Room<ToolSlotOccupiedConditionTrigger>("cond_bench_rack", "m_Slot", board);
+            Room<InteractableSignPaintedConditionTrigger>("cond_bench_sign", "_sign", sign);
+            if (tiresCar != null)
+                Room<TiresMountedConditionTrigger>("cond_bench_tires", "m_CarIdentifier", tiresCar);
+            return (Activate("quest_bench"), grinder, board, sign);
+        }
+
         [Fact]
         public void Bench_DiscsSwappedInTheGrinderAndTheWrenchPutOnTheBoardMeetTheSlotConditions()
         {
             TestGame.Start();
-            var grinder = Spawn<Dalmelix.Interactables.GrinderTool>("Body/Tools/Grinder");
-            var discSlot = grinder.transform.Find("DiscSlot").GetComponent<Dalmelix.Interactables.Slots.ItemSlot>();
+            var (bench, grinder, board, _) = StartBench();
             var wrench = Spawn<Dalmelix.Interactables.ToolWrench>("Hands/Wrench", new Vector3(0f, 1f, 1f));
-            var board = Spawn<Transform>("Hands/ToolBoard", new Vector3(2f, 1f, 1f)).Find("WrenchSlot").GetComponent<Dalmelix.Interactables.HoldableSlot>();
-            var bench = Activate("quest_bench");
-            Trigger<ItemSlotsStateConditionTrigger>("cond_bench_disc", "_mode", "Occupied", "_slots", new List<Dalmelix.Interactables.Slots.ItemSlot> { discSlot });
-            Trigger<GrabbableSlotStateChangedConditionTrigger>("cond_bench_swap", "_grabbableSlotHolder", discSlot.gameObject, "_mode", "Detached");
-            Trigger<ToolSlotOccupiedConditionTrigger>("cond_bench_rack", "m_Slot", board);
-            TestGame.Frames(2);
 
             grinder.EquipDisc(Spawn<Dalmelix.Interactables.GrinderDisc>("Body/Tools/RustDisc"));
             Assert.True(Met(bench, "cond_bench_disc"));
@@ -650,19 +648,16 @@ namespace Tests
         }
 
         [Fact]
-        public void Bench_AToolSpotWorkedUntilDepletedAndASprayedSignMeetTheirConditions()
+        public void Bench_TheBoltWorkedUntilDepletedAndASprayedSignMeetTheirConditions()
         {
             TestGame.Start();
-            var view = PolymindGames.Player.LocalPlayer.ViewTransform;
-            var spot = new GameObject("Bolt");
-            spot.transform.position = view.position + view.forward;
-            spot.AddComponent<BoxCollider>();
-            var tool = spot.AddComponent<Dalmelix.Interactables.SimpleToolInteractable>();
+            var (bench, _, _, sign) = StartBench();
+            // The player walks up to the room's bolt and looks at it.
+            var tool = Room<OnToolInteractableUsedConditionTrigger>("cond_bench_tool").GetComponentInChildren<Dalmelix.Interactables.SimpleToolInteractable>();
+            var player = PolymindGames.Player.LocalPlayer;
+            player.transform.position += tool.transform.position + Vector3.back - player.ViewTransform.position;
+            player.ViewTransform.rotation = Quaternion.LookRotation(tool.transform.position - player.ViewTransform.position);
             var wrench = Spawn<Dalmelix.Interactables.ToolWrench>("Hands/Wrench", new Vector3(0f, 1f, 1f));
-            var sign = Spawn<Dalmelix.Interactables.InteractableSign>("World/Objects/Sign", new Vector3(0f, 1f, 30f));
-            var bench = Activate("quest_bench");
-            Trigger<OnToolInteractableUsedConditionTrigger>("cond_bench_tool", "_mode", "Used", "_interactables", new List<Dalmelix.Interactables.SimpleToolInteractable> { tool });
-            Trigger<InteractableSignPaintedConditionTrigger>("cond_bench_sign", "_sign", sign);
             Interact(wrench);
 
             wrench.Use(PolymindGames.WieldableSystem.UsePhase.Start, PolymindGames.InputSystem.Behaviours.UseAction.Primary);
@@ -693,12 +688,8 @@ namespace Tests
             TestGame.Start();
             var currency = GameplayManager.GetManager<ICurrencyManager>();
             int money = currency.Money;
-            var spot = new GameObject("Buyer");
-            spot.AddComponent<BoxCollider>().isTrigger = true;
-            var buyer = spot.AddComponent<Dalmelix.Interactables.SellingBehaviour>();
-            var bench = Activate("quest_bench");
-            Trigger<SellItemConditionTrigger>("cond_bench_sell", "_any", false, "_sellingBehaviour", buyer, "_soldPart", Content.Load<Dalmelix.Vehicles.CarPart>("Hands/Parts/Hood"));
-            TestGame.Frames(1);
+            var (bench, _, _, _) = StartBench();
+            var spot = Room<SellItemConditionTrigger>("cond_bench_sell").transform.Find("Buyer").gameObject;
 
             // The engine's part: a loose part's collider entering the spot's trigger.
             foreach (string part in new[] { "Hands/ForeignHood", "Hands/SpareHood" })
@@ -720,9 +711,7 @@ namespace Tests
             var car = Spawn<Dalmelix.Vehicles.Car>("Jobs/Cars/TireCar", new Vector3(0f, 1f, -10f));
             var slot = car.transform.Find("Wheel/Rim/TireSlot").GetComponent<Dalmelix.Vehicles.CarPartSlot>();
             slot.DestroyPart();
-            var bench = Activate("quest_bench");
-            Trigger<TiresMountedConditionTrigger>("cond_bench_tires", "m_CarIdentifier", car.Identifier, "_wheelsMask", "FL", "_mode", "Occupied");
-            TestGame.Frames(2);
+            var (bench, _, _, _) = StartBench(car.Identifier);
             var view = slot.GetComponent<Dalmelix.Vehicles.CarPartSlotView>();
             Assert.True(Get<bool>(view, "m_IsQuest") && !Met(bench, "cond_bench_tires"));
 
@@ -741,12 +730,10 @@ namespace Tests
         public void Bench_TiresOfACarNotInTheRoomAreTakenAsMounted_TheStageProgressStillShows()
         {
             TestGame.Start();
-            var bench = Activate("quest_bench");
-            Trigger<TiresMountedConditionTrigger>("cond_bench_tires", "m_CarIdentifier", Content.Load<Dalmelix.Vehicles.CarIdentifier>("Hands/CarId"), "_wheelsMask", "FL", "_mode", "Occupied");
-            TestGame.Frames(2);
+            var (bench, _, _, _) = StartBench(Content.Load<Dalmelix.Vehicles.CarIdentifier>("Body/BodyTestCar"));
 
             Assert.True(Met(bench, "cond_bench_tires"));
-            Assert.Equal("Set up the bench 1/1", Text(Object.FindAnyObjectByType<QuestPanelUI>(), "m_Stage"));
+            Assert.Equal("Set up the bench 1/7", Text(Object.FindAnyObjectByType<QuestPanelUI>(), "m_Stage"));
         }
 
         [Theory]
