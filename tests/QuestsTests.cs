@@ -69,6 +69,17 @@ namespace Tests
         private static T Spawn<T>(string key, Vector3 position = default) where T : Component =>
             Object.Instantiate(Content.Load<GameObject>(key), position, Quaternion.identity).GetComponent<T>();
 
+        // The room's car of the identifier; while the room does not hold it, the test brings it from its prefab.
+        private static Dalmelix.Vehicles.Car RoomCar(string identifier, string prefab, Vector3 position)
+        {
+            if (!GameplayManager.GetManager<ILevelManager>().TryGetCar(Content.Load<Dalmelix.Vehicles.CarIdentifier>(identifier), out var car))
+            {
+                car = Spawn<Dalmelix.Vehicles.Car>(prefab, position);
+                TestGame.Frames(1);
+            }
+            return car;
+        }
+
         // The room's initial quest starts about 9.1 s in; the first-job quest is then started from the console.
         private static QuestsManager StartFirstJob()
         {
@@ -310,7 +321,7 @@ namespace Tests
         private static QuestProgressData StartChores(string job = null)
         {
             TestGame.Start();
-            Object.Instantiate(Content.Load<GameObject>("Hands/Car"), new Vector3(0f, 1.2f, 2f), Quaternion.identity);
+            RoomCar("Hands/CarId", "Hands/Car", new Vector3(0f, 1.2f, 2f));
             if (job != null)
             {
                 DebugLogConsole.ExecuteCommand("job_spawn " + job);
@@ -381,7 +392,7 @@ namespace Tests
         public void Chores_RemovedHoodAndRaisedJackMeetTheCarConditions()
         {
             var chores = StartChores();
-            var car = Object.FindAnyObjectByType<Dalmelix.Vehicles.Car>();
+            var car = RoomCar("Hands/CarId", "Hands/Car", default);
             var interaction = PolymindGames.Player.LocalPlayer.GetModule<PolymindGames.InteractionHandler>();
             var jack = Object.Instantiate(Content.Load<GameObject>("Hands/CarJack")).GetComponent<Dalmelix.Interactables.CarJackTool>();
             Assert.False(Met(chores, "cond_chores_hood") || Met(chores, "cond_chores_jack"));
@@ -536,8 +547,9 @@ namespace Tests
         public void Yard_CarLeftParkedInsideTheAreaAndThePlayerWalkingIntoTheReachBoxMeetThePositionConditions()
         {
             var (yard, _, _, _) = StartYard();
-            var car = Spawn<Dalmelix.Vehicles.Car>("World/Car", Room<CarInsideBoundsConditionTrigger>("cond_yard_park").transform.Find("Parking").position);
-            TestGame.Frames(1);
+            // The room's drivable car, driven into the parking area.
+            var car = RoomCar("World/CarId", "World/Car", default);
+            car.transform.position = Room<CarInsideBoundsConditionTrigger>("cond_yard_park").transform.Find("Parking").position;
             var player = PolymindGames.Player.LocalPlayer;
             var interaction = player.GetModule<PolymindGames.InteractionHandler>();
             interaction.SetHoverTarget(car.GetComponentInChildren<Dalmelix.Vehicles.VehiclePossessionInteractable>());
