@@ -50,7 +50,7 @@ namespace Tests
         {
             TestGame.Start();
             var holding = Player.LocalPlayer.GetModule<HoldingModule>();
-            Host.Program.RunLine("job_spawn job_npc_customer");
+            Host.Program.RunLine("job_spawn job_battery");
             var job = GameplayManager.GetManager<IJobsManager>().GetGaragedJob();
 
             Host.Program.RunLine("look Hatchback(Clone)/Customer(Clone)");
