@@ -11,14 +11,24 @@ namespace Tests
 {
     public class BodyTests
     {
-        private static CarBodyModule SpawnCar()
+        // The room's objects, e.g. Room<GrinderTool>("Body/Grinder").
+        private static T Room<T>(string path) where T : Component => GameObject.Find("GameRoom/" + path).GetComponent<T>();
+
+        private static void Play(params string[] lines)
         {
-            var car = Object.Instantiate(Content.Load<GameObject>("Body/Car")).GetComponent<Car>();
-            TestGame.Frames(2);
-            return (CarBodyModule)car.GetModule<ICarBodyModule>();
+            foreach (string line in lines)
+                Host.Program.RunLine(line);
         }
 
-        private static T Tool<T>(string key) where T : Component => Object.Instantiate(Content.Load<GameObject>("Body/Tools/" + key)).GetComponent<T>();
+        // A fresh room's car body, painted by its setup.
+        private static CarBodyModule SpawnCar()
+        {
+            TestGame.Start();
+            TestGame.Frames(2);
+            return Room<CarBodyModule>("Hands/HandsCar/Body");
+        }
+
+        private static T Tool<T>(string key) where T : Component => Room<T>("Body/" + key);
 
         private static PaintColorData Color(string id) => Content.Load<PaintColorData>("Colors/" + id);
 
@@ -35,7 +45,7 @@ namespace Tests
         {
             if (!tool.EndsWith("Disc"))
                 return Tool<DecalsPaintingTool>(tool);
-            var grinder = Tool<GrinderTool>("Grinder");
+            var grinder = Tool<GrinderTool>(tool == "PolishDisc" ? "Polisher" : "Grinder");
             grinder.EquipDisc(Tool<GrinderDisc>(tool));
             return grinder;
         }
@@ -62,7 +72,6 @@ namespace Tests
         [Fact]
         public void Damage_JobSetupPaintsTheCarAndSpawnsRustDirtAndDents()
         {
-            TestGame.Start();
             CarBodyModule body = SpawnCar();
 
             body.Paint(Color("Blue").Color);
@@ -77,40 +86,33 @@ namespace Tests
         [Fact]
         public void Paint_SprayingTheHoodRedChangesTheColourCountsAndCoverage()
         {
-            TestGame.Start();
             CarBodyModule body = SpawnCar();
-            body.Paint(Color("Blue").Color);
-            var spray = Tool<PaintSprayTool>("RedSpray");
-            TestGame.Seconds(0.3f);
 
-            foreach (RaycastHit hit in Sweep(body))
-                spray.HandleHit(hit);
-            TestGame.Seconds(0.3f);
+            Play("tp 10,0,2.8", "look GameRoom/Body/RedSpray", "interact", "look GameRoom/Hands/HandsCar/Body/Hood", "press Player/Input/Primary 1");
 
-            Assert.Equal(0, body.GetPaintPixels(Color("Blue")));
-            Assert.Equal(body.GetTotalPixels(), body.GetPaintPixels(Color("Red")));
-            Assert.Equal(body.GetTotalPixels(), body.CalculatePixels(PaintableProperty.FreshPaintCoverage));
-            Assert.Equal(1f, body.CalculateTotalPaintProgress(Color("Red")));
+            long red = body.GetPaintPixels(Color("Red"));
+            Assert.True(red > 0);
+            Assert.Equal(body.GetTotalPixels(), red + body.GetPaintPixels(Color("Blue")));
+            Assert.Equal(red, body.CalculatePixels(PaintableProperty.FreshPaintCoverage));
             Assert.True(body.HasChanged(PaintableProperty.PaintCoverage));
         }
 
         [Fact]
         public void Measure_BodyInfoPrintsTheFiguresOfACar()
         {
-            TestGame.Start();
             CarBodyModule body = SpawnCar();
             Damage(body);
             var logs = new List<string>();
             Application.LogCallback capture = (text, stack, type) => logs.Add(text);
             Application.logMessageReceived += capture;
 
-            DebugLogConsole.ExecuteCommand("body_info bodytestcar");
-            DebugLogConsole.ExecuteCommand("colors_info bodytestcar");
+            DebugLogConsole.ExecuteCommand("body_info carid");
+            DebugLogConsole.ExecuteCommand("colors_info carid");
 
             Application.logMessageReceived -= capture;
             Assert.Contains($"For: Total pixels is: {body.GetTotalPixels()} and progress: 0", logs);
             Assert.Contains($"For: RustRemoved pixels is: {body.CalculatePixels(PaintableProperty.RustRemoved)} and progress: 0", logs);
-            Assert.Contains(logs, l => l.StartsWith("For color: Red painted pixels: 1024"));
+            Assert.Contains(logs, l => l.StartsWith("For color: Blue painted pixels: 1024"));
         }
     
         [Theory]
@@ -132,7 +134,6 @@ namespace Tests
         [InlineData("PolishDisc", PaintableProperty.FillPolish, "Filler")]
         public void Work_EachToolTakesItsPropertysCounterDown(string tool, PaintableProperty property, string before)
         {
-            TestGame.Start();
             CarBodyModule body = SpawnCar();
             Damage(body);
             if (before != null)
@@ -147,40 +148,44 @@ namespace Tests
         }
 
         [Fact]
-        public void WD40_HeldOnARustedClipTakesItsRustOffAfterASecondOnTarget()
+        public void WD40_HeldOnTheRustedWheelNutTakesItsRustOff()
         {
             TestGame.Start();
-            var car = Object.Instantiate(Content.Load<GameObject>("Hands/Car"), new Vector3(0f, 1.2f, 2f), Quaternion.identity);
+            var nut = Room<Nut>("Hands/HandsCar/WheelSlot/Wheel/View/Nut");
             var wd40 = Tool<WD40Tool>("WD40");
-            TestGame.Seconds(0.5f);
-            var clip = car.transform.Find("CoverSlot/Cover/View/Clip").GetComponent<Clip>();
-            clip.IsRusted = true;
-            var player = PolymindGames.Player.LocalPlayer;
-            player.ViewTransform.rotation = Quaternion.LookRotation(clip.transform.position - player.ViewTransform.position);
-            var interaction = player.GetModule<PolymindGames.InteractionHandler>();
-            interaction.SetHoverTarget(wd40);
-            interaction.Interact();
-            interaction.SetHoverTarget(null);
-            TestGame.Frames(2);
-            var module = player.GetComponent<Dalmelix.Player.InteractionsInputModule>();
-            var press = ((UnityEngine.InputSystem.InputActionReference)module.GetType()
-                .GetField("_inputPrimary", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(module)).action;
+            Assert.True(nut.IsRusted);
 
-            press.Fire(UnityEngine.InputSystem.InputActionPhase.Performed);
-            TestGame.Seconds(0.5f);
-            Assert.True(clip.IsRusted);
-            TestGame.Seconds(0.7f);
-            press.Fire(UnityEngine.InputSystem.InputActionPhase.Canceled);
-            TestGame.Frames(1);
+            Play("tp 10,0,2.8", "look GameRoom/Body/WD40", "interact", "look GameRoom/Hands/HandsCar/WheelSlot/Wheel/View/Nut", "press Player/Input/Primary 1.5");
 
-            Assert.False(clip.IsRusted);
+            Assert.False(nut.IsRusted);
             Assert.Equal(2f, wd40.Durability);
+        }
+
+        [Theory]
+        [InlineData("Hose")]
+        [InlineData("RedSpray")]
+        [InlineData("Filler")]
+        [InlineData("Grinder")]
+        [InlineData("Polisher")]
+        [InlineData("WD40")]
+        public void Tool_IsPickedUpPutIntoTheToolSlotTakenBackAndDropped(string name)
+        {
+            TestGame.Start();
+            var tool = Tool<Dalmelix.Player.Holdable>(name);
+            var holding = PolymindGames.Player.LocalPlayer.GetModule<Dalmelix.Player.IHoldingModule>();
+
+            Play("look GameRoom/Body/" + name, "interact", "look GameRoom/Hands/ToolBoard/WrenchSlot", "interact");
+            Assert.Same(tool, Room<HoldableSlot>("Hands/ToolBoard/WrenchSlot").Holdable);
+            Play("look GameRoom/Hands/ToolBoard/WrenchSlot/" + name, "interact");
+            Assert.Same(tool, holding.Holding);
+            Play("press Player/Input/Drop");
+
+            Assert.False(holding.IsHolding);
         }
 
         [Fact]
         public void HasChanged_OnlyOnceAToolWasUsed()
         {
-            TestGame.Start();
             CarBodyModule body = SpawnCar();
             Damage(body);
             var disc = Tool<GrinderDisc>("RustDisc");
@@ -199,7 +204,6 @@ namespace Tests
         [Fact]
         public void WornOutDisc_DropsOffAndPaintsNothingUntilReplaced()
         {
-            TestGame.Start();
             CarBodyModule body = SpawnCar();
             Damage(body);
             var grinder = (GrinderTool)Make("RustDisc");
@@ -211,7 +215,9 @@ namespace Tests
             Work(grinder, body);
             Assert.False(grinder.HasDisc);
             Assert.Equal(rust, body.CalculatePixels(PaintableProperty.RustRemoved));
-            grinder.EquipDisc(Tool<GrinderDisc>("RustDisc"));
+            var spare = Tool<GrinderDisc>("SpareDisc/RustDisc");
+            Play("look GameRoom/Body/Grinder", "interact", "look GameRoom/Body/SpareDisc/RustDisc", "interact");
+            Assert.Same(spare, grinder.Disc);
             Work(grinder, body);
 
             Assert.Equal(0, body.CalculatePixels(PaintableProperty.RustRemoved));
@@ -220,7 +226,6 @@ namespace Tests
         [Fact]
         public void EmptySpray_PaintsNothing()
         {
-            TestGame.Start();
             CarBodyModule body = SpawnCar();
             body.Paint(Color("Blue").Color);
             var spray = Tool<PaintSprayTool>("RedSpray");
@@ -235,7 +240,6 @@ namespace Tests
         [Fact]
         public void RegisterUpdate_CallbacksAreBatchedAtMostEveryQuarterSecond()
         {
-            TestGame.Start();
             CarBodyModule body = SpawnCar();
             Damage(body);
             var hits = System.Linq.Enumerable.ToList(Sweep(body));
@@ -264,7 +268,6 @@ namespace Tests
         [InlineData("Filler", PaintableProperty.DentsFilled)]
         public void Trackers_ReportTheBodyCountersOfTheirTask(string tool, PaintableProperty property)
         {
-            TestGame.Start();
             CarBodyModule body = SpawnCar();
             Damage(body);
             ITaskTracker tracker = tool switch

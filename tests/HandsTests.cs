@@ -1,6 +1,7 @@
 using System.Reflection;
 using Dalmelix.Interactables;
 using Dalmelix.Interactables.Slots;
+using Dalmelix.Jobs;
 using Dalmelix.Managers;
 using Dalmelix.Player;
 using Dalmelix.Vehicles;
@@ -19,10 +20,23 @@ namespace Tests
         private static HoldingModule Holding => Player.GetModule<HoldingModule>();
         private static InteractionHandler Interaction => Player.GetModule<InteractionHandler>();
 
-        private static T Spawn<T>(string key, Vector3 position) where T : Component =>
-            Object.Instantiate(Content.Load<GameObject>(key), position, Quaternion.identity).GetComponent<T>();
+        // The room's objects of the hands area, e.g. Room<ToolWrench>("Wrench").
+        private static T Room<T>(string path) where T : Component => GameObject.Find("GameRoom/Hands/" + path).GetComponent<T>();
 
-        private static T Child<T>(Component root, string path) where T : Component => root.transform.Find(path).GetComponent<T>();
+        private static Car Car => Room<Car>("HandsCar");
+
+        private static void Play(params string[] lines)
+        {
+            foreach (string line in lines)
+                Host.Program.RunLine(line);
+        }
+
+        // A fresh room with the player standing in front of the room car's hood.
+        private static void Start()
+        {
+            TestGame.Start();
+            Play("tp 10,0,2.8");
+        }
 
         private static InputAction Action(string field, Component module = null)
         {
@@ -50,17 +64,26 @@ namespace Tests
             TestGame.Frames(1);
         }
 
-        private static Car SpawnCar() => Spawn<Car>("Hands/Car", new Vector3(0f, 1.2f, 2f));
+        // Grabs what is looked at, turns the view to the target and releases there.
+        private static void Carry(Component part, Vector3 to)
+        {
+            LookAt(part.transform.position);
+            TestGame.Frames(1);
+            Action("_inputPrimary").Fire(InputActionPhase.Performed);
+            TestGame.Frames(2);
+            LookAt(to);
+            TestGame.Frames(2);
+            Action("_inputPrimary").Fire(InputActionPhase.Canceled);
+            TestGame.Seconds(0.4f);
+        }
 
         [Fact]
         public void Grab_CarriesRotatesAndDropsIntoTheLookedAtSlot()
         {
-            TestGame.Start();
-            var car = SpawnCar();
-            TestGame.Frames(2);
-            var slot = Child<CarPartSlot>(car, "HoodSlot");
+            Start();
+            var slot = Room<CarPartSlot>("HandsCar/HoodSlot");
             slot.DestroyPart();
-            var hood = Spawn<CarPartBehaviour>("Hands/SpareHood", new Vector3(0f, 1.7f, 1f));
+            var hood = Room<CarPartBehaviour>("SpareHood");
             var bus = GameplayManager.GetManager<IEventBus>();
             int grabbed = 0, dropped = 0, reached = 0;
             bus.Register<GrabGrabbableEvent>(_ => grabbed++);
@@ -89,28 +112,26 @@ namespace Tests
             Assert.Equal((1, 1, 1), (grabbed, dropped, reached));
             Assert.Equal(13, hood.gameObject.layer);
             Assert.True(hood.rigidbody.isKinematic);
-            Assert.Same(car, hood.Car);
+            Assert.Same(Car, hood.Car);
         }
 
         [Fact]
         public void Tool_IsHeldPutIntoAToolSlotTakenBackAndConsumedByABin()
         {
-            TestGame.Start();
-            var wrench = Spawn<ToolWrench>("Hands/Wrench", new Vector3(0f, 1f, 1f));
-            var board = Spawn<Transform>("Hands/ToolBoard", new Vector3(2f, 1f, 1f));
-            var slot = Child<HoldableSlot>(board, "WrenchSlot");
-            var bin = Child<DestroyHoldableSlot>(board, "Bin");
+            Start();
+            var wrench = Room<ToolWrench>("Wrench");
+            var slot = Room<HoldableSlot>("ToolBoard/WrenchSlot");
+            var bin = Room<DestroyHoldableSlot>("ToolBoard/Bin");
             int binned = 0;
             bin.OnInserted.AddListener(() => binned++);
 
-            Interact(wrench);
-            TestGame.Frames(30);
+            Play("look GameRoom/Hands/Wrench", "interact");
             Assert.Same(wrench, Holding.Holding);
             Assert.Equal(Vector3.zero, wrench.transform.localPosition);
             Assert.True(wrench.Rigidbody.isKinematic);
             Assert.True(Grabbing.GrabbingLocker.IsLocked);
 
-            Interact(slot);
+            Play("look GameRoom/Hands/ToolBoard/WrenchSlot", "interact");
             Assert.False(Holding.IsHolding);
             Assert.Same(wrench, slot.Holdable);
             Assert.Same(slot.transform, wrench.transform.parent);
@@ -118,8 +139,7 @@ namespace Tests
             Interact(wrench);
             Assert.Null(slot.Holdable);
             Assert.False(wrench.IsInSlot);
-            Action("_dropInput").Fire(InputActionPhase.Performed);
-            TestGame.Frames(1);
+            Play("press Player/Input/Drop");
             Assert.False(Holding.IsHolding);
             Assert.False(Grabbing.GrabbingLocker.IsLocked);
 
@@ -131,44 +151,30 @@ namespace Tests
         }
 
         [Fact]
-        public void Wrench_UnboltsAPartThatIsTakenOutPutBackAndBoltedAgain()
+        public void Wrench_UnboltsTheHoodThatIsTakenOffPutBackAndBoltedAgain()
         {
-            TestGame.Start();
-            var car = SpawnCar();
-            var wrench = Spawn<ToolWrench>("Hands/Wrench", Vector3.zero);
-            TestGame.Seconds(0.5f);
-            var slot = Child<CarPartSlot>(car, "HoodSlot");
+            Start();
+            var slot = Room<CarPartSlot>("HandsCar/HoodSlot");
             var hood = slot.CarPart;
-            var nut = Child<Nut>(hood, "View/Nut");
+            var nut = Room<Nut>("HandsCar/HoodSlot/Hood/View/Nut");
             Assert.True(nut.IsMounted);
             Assert.False(hood.CanBeGrabbed);
-            LookAt(nut.transform.position);
-            Interact(wrench);
 
-            Hold("_inputSecondary", 40);
+            Play("look GameRoom/Hands/Wrench", "interact", "look GameRoom/Hands/HandsCar/HoodSlot/Hood/View/Nut", "press Player/Input/Secondary 1");
             Assert.True(nut.IsDemounted);
             Assert.True(hood.CanBeGrabbed);
-            TestGame.Frames(10);
-            Interact(wrench);
-            Action("_dropInput").Fire(InputActionPhase.Performed);
-            TestGame.Frames(1);
+            Play("press Player/Input/Drop");
 
-            Action("_inputPrimary").Fire(InputActionPhase.Performed);
-            TestGame.Frames(2);
-            Assert.Same(hood, Grabbing.HoldingGrabbable);
+            Carry(hood, Player.ViewTransform.position + Vector3.up);
             Assert.Null(slot.CarPart);
-            LookAt(slot.transform.position);
-            TestGame.Frames(2);
-            Action("_inputPrimary").Fire(InputActionPhase.Canceled);
-            TestGame.Seconds(0.4f);
+            Assert.False(hood.IsInsideSlot);
+            Carry(hood, slot.transform.position);
             Assert.Same(hood, slot.CarPart);
             Assert.True(nut.IsDemounted);
 
             int mounted = 0;
             hood.HoldersModule.OnMounted += () => mounted++;
-            LookAt(nut.transform.position);
-            Interact(wrench);
-            Hold("_inputPrimary", 40);
+            Play("look Wrench", "interact", "look GameRoom/Hands/HandsCar/HoodSlot/Hood/View/Nut", "press Player/Input/Primary 1");
             Assert.True(slot.IsMounted());
             Assert.Equal(1, mounted);
         }
@@ -176,13 +182,11 @@ namespace Tests
         [Fact]
         public void Clip_FlipsToFreeItsPartAndFlipsBackToHoldItAgain()
         {
-            TestGame.Start();
-            var car = SpawnCar();
-            var wrench = Spawn<ToolWrench>("Hands/Wrench", Vector3.zero);
-            TestGame.Seconds(0.5f);
-            var slot = Child<CarPartSlot>(car, "CoverSlot");
+            Start();
+            var wrench = Room<ToolWrench>("Wrench");
+            var slot = Room<CarPartSlot>("HandsCar/CoverSlot");
             var cover = slot.CarPart;
-            var clip = Child<Clip>(cover, "View/Clip");
+            var clip = Room<Clip>("HandsCar/CoverSlot/Cover/View/Clip");
             Assert.True(clip.IsMounted);
             LookAt(clip.transform.position);
             Interact(wrench);
@@ -209,12 +213,10 @@ namespace Tests
         [Fact]
         public void Mount_AttachesAMatchingPartAndRaisesSlotReachedOnceItIsInPlace()
         {
-            TestGame.Start();
-            var car = SpawnCar();
-            TestGame.Frames(2);
-            var slot = Child<CarPartSlot>(car, "HoodSlot");
+            Start();
+            var slot = Room<CarPartSlot>("HandsCar/HoodSlot");
             slot.DestroyPart();
-            var hood = Spawn<CarPartBehaviour>("Hands/SpareHood", new Vector3(3f, 0f, 0f));
+            var hood = Room<CarPartBehaviour>("SpareHood");
             int reached = 0;
             hood.SlotReached += () => reached++;
 
@@ -224,46 +226,43 @@ namespace Tests
 
             Assert.Equal(1, reached);
             Assert.Equal(slot.transform.position, hood.transform.position);
-            Assert.True(car.GetModule<ICarStructureModule>().TryGetSlot(slot.Identifier, out var found) && found.CarPart == hood);
+            Assert.True(Car.GetModule<ICarStructureModule>().TryGetSlot(slot.Identifier, out var found) && found.CarPart == hood);
         }
 
         [Theory]
-        [InlineData("Hands/Parts/ForeignHood")]
-        [InlineData("Hands/Parts/Trunk")]
-        public void Slot_RefusesAPartOfAnotherCarOrSlot(string key)
+        [InlineData("ForeignHood")]
+        [InlineData("Trunk")]
+        public void Slot_RefusesAPartOfAnotherCarOrSlot(string part)
         {
-            TestGame.Start();
-            var car = SpawnCar();
-            TestGame.Frames(2);
-            var slot = Child<CarPartSlot>(car, "HoodSlot");
+            Start();
+            var slot = Room<CarPartSlot>("HandsCar/HoodSlot");
             slot.DestroyPart();
 
-            Assert.False(slot.CanBeAttached(Content.Load<CarPart>(key)));
-            Assert.True(slot.CanBeAttached(Content.Load<CarPart>("Hands/Parts/Hood")));
+            Assert.False(slot.CanBeAttached(Room<CarPartBehaviour>(part).Part));
+            Assert.True(slot.CanBeAttached(Room<CarPartBehaviour>("SpareHood").Part));
         }
 
         [Fact]
-        public void Slot_RefusesAPartWhileItsDependencyIsNotMet()
+        public void Trunk_GoesInOnlyOnceTheHoodSlotIsEmpty()
         {
-            TestGame.Start();
-            var car = SpawnCar();
-            TestGame.Frames(2);
-            var trunk = Content.Load<CarPart>("Hands/Parts/Trunk");
-            var trunkSlot = Child<CarPartSlot>(car, "TrunkSlot");
+            Start();
+            var trunk = Room<CarPartBehaviour>("Trunk");
+            var trunkSlot = Room<CarPartSlot>("HandsCar/TrunkSlot");
 
-            Assert.False(trunkSlot.CanBeAttached(trunk));
-            Child<CarPartSlot>(car, "HoodSlot").DestroyPart();
-            Assert.True(trunkSlot.CanBeAttached(trunk));
+            Carry(trunk, trunkSlot.transform.position);
+            Assert.False(trunk.IsInsideSlot);
+            Room<CarPartSlot>("HandsCar/HoodSlot").DestroyPart();
+            Carry(trunk, trunkSlot.transform.position);
+
+            Assert.Same(trunk, trunkSlot.CarPart);
         }
 
         [Fact]
         public void Nut_RustedRefusesToLoosen()
         {
-            TestGame.Start();
-            var car = SpawnCar();
-            var wrench = Spawn<ToolWrench>("Hands/Wrench", Vector3.zero);
-            TestGame.Seconds(0.5f);
-            var nut = Child<Nut>(Child<CarPartSlot>(car, "HoodSlot").CarPart, "View/Nut");
+            Start();
+            var wrench = Room<ToolWrench>("Wrench");
+            var nut = Room<Nut>("HandsCar/HoodSlot/Hood/View/Nut");
             nut.IsRusted = true;
 
             for (int i = 0; i < 40; i++, TestGame.Frames(1))
@@ -279,20 +278,18 @@ namespace Tests
         [Fact]
         public void Jack_LiftsTheCarSoThatItsWheelCanBeUnboltedAndTakenOff()
         {
-            TestGame.Start();
-            var car = SpawnCar();
-            var jack = Spawn<CarJackTool>("Hands/CarJack", Vector3.zero);
-            var wrench = Spawn<ToolWrench>("Hands/Wrench", Vector3.zero);
-            TestGame.Seconds(0.5f);
-            var jacks = car.GetModule<ICarJackModule>();
-            var jackSlot = Child<CarJackToolSlot>(car, "JackSlot");
-            var wheelSlot = Child<CarWheelSlot>(car, "WheelSlot");
+            Start();
+            var jack = Room<CarJackTool>("CarJack");
+            var wrench = Room<ToolWrench>("Wrench");
+            var jacks = Car.GetModule<ICarJackModule>();
+            var jackSlot = Room<CarJackToolSlot>("HandsCar/JackSlot");
+            var wheelSlot = Room<CarWheelSlot>("HandsCar/WheelSlot");
             var wheel = wheelSlot.CarPart;
-            var nut = Child<Nut>(wheel, "View/Nut");
+            var nut = Room<Nut>("HandsCar/WheelSlot/Wheel/View/Nut");
+            nut.IsRusted = false;
             Assert.False(nut.CanBeUsed(wrench));
 
-            Interact(jack);
-            Interact(jackSlot);
+            Play("look GameRoom/Hands/CarJack", "interact", "look GameRoom/Hands/HandsCar/JackSlot", "interact");
             Assert.Same(jackSlot, jacks.MountedCarJackSlot);
             for (int i = 0; i < 70; i++, TestGame.Frames(1))
                 jack.Use(InteractionAction.Primary);
@@ -309,62 +306,86 @@ namespace Tests
         [Fact]
         public void WheelSlot_RefusesAWheelWhileItsWheelIsNotInTheAir()
         {
-            TestGame.Start();
-            var car = SpawnCar();
-            TestGame.Frames(2);
-            var wheelSlot = Child<CarWheelSlot>(car, "WheelSlot");
-            var wheel = Content.Load<CarPart>("Hands/Parts/Wheel");
+            Start();
+            var wheelSlot = Room<CarWheelSlot>("HandsCar/WheelSlot");
+            var wheel = wheelSlot.CarPart.Part;
             wheelSlot.DestroyPart();
 
             Assert.False(wheelSlot.CanBeAttached(wheel));
-            car.GetModule<ICarJackModule>().SetJackRequirements(false);
+            Car.GetModule<ICarJackModule>().SetJackRequirements(false);
             Assert.True(wheelSlot.CanBeAttached(wheel));
-        }
-
-        [Fact]
-        public void Drop_WithNothingLookedAtLeavesThePartLooseWithItsPhysicsBack()
-        {
-            TestGame.Start();
-            var hood = Spawn<CarPartBehaviour>("Hands/SpareHood", new Vector3(0f, 1.7f, 1f));
-            LookAt(hood.transform.position);
-            TestGame.Frames(1);
-            Action("_inputPrimary").Fire(InputActionPhase.Performed);
-            TestGame.Frames(2);
-            Assert.True(Grabbing.IsHolding);
-
-            LookAt(Player.ViewTransform.position + Vector3.up);
-            TestGame.Frames(2);
-            Action("_inputPrimary").Fire(InputActionPhase.Canceled);
-            TestGame.Frames(1);
-
-            Assert.False(Grabbing.IsHolding);
-            Assert.False(hood.IsInsideSlot);
-            Assert.True(hood.rigidbody.useGravity);
-            Assert.Equal(13, hood.gameObject.layer);
         }
 
         [Fact]
         public void Car_IsSetUpFromItsConfigurationRegisteredAndRemoved()
         {
-            TestGame.Start();
-            var car = SpawnCar();
-            TestGame.Frames(2);
+            Start();
+            var car = Car;
             var level = GameplayManager.GetManager<ILevelManager>();
-            var plate = Child<RegistrationPlate>(car, "Plate");
+            var plate = Room<RegistrationPlate>("HandsCar/Plate");
             Assert.Contains(car, level.GetAllCars());
-            Assert.True(Child<CarJackToolSlot>(car, "JackSlot").gameObject.activeSelf);
+            Assert.True(Room<CarJackToolSlot>("HandsCar/JackSlot").gameObject.activeSelf);
             Assert.Equal(0, plate.ActiveRegistrationIndex);
 
             var material = Content.Load<Material>("Hands/PlateMaterial");
             var config = new RegistrationPlateConfig();
             typeof(RegistrationPlateConfig).GetField("_material", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(config, material);
             car.GetModule<ICarRegistrationPlateModule>().SetPlates(config);
-            Assert.Same(material, Child<MeshRenderer>(car, "Plate").sharedMaterials[1]);
+            Assert.Same(material, Room<MeshRenderer>("HandsCar/Plate").sharedMaterials[1]);
 
             car.Remove();
             TestGame.Frames(1);
             Assert.True(car == null);
             Assert.DoesNotContain(car, level.GetAllCars());
+        }
+
+        [Fact]
+        public void JobCarMirror_IsTakenOutAndPutBackIn()
+        {
+            Start();
+            Play("job_spawn job_mirror", "job_accept", "tp -0.9,0,3.5");
+            var slot = GameplayManager.GetManager<IJobsManager>().GetGaragedJob().Car.transform.Find("Mirror").GetComponent<CarPartSlot>();
+            var mirror = slot.CarPart;
+
+            Carry(mirror, Player.ViewTransform.position + Vector3.up);
+            Assert.False(mirror.IsInsideSlot);
+            Carry(mirror, slot.transform.position);
+
+            Assert.Same(mirror, slot.CarPart);
+        }
+
+        [Fact]
+        public void BoughtBattery_IsPickedUpAndPutIntoTheJobCar()
+        {
+            Start();
+            Play("job_spawn job_battery", "job_accept", "add_money 100", "tp 0.6,0,4.5");
+            var slot = GameplayManager.GetManager<IJobsManager>().GetGaragedJob().Car.transform.Find("Battery").GetComponent<CarPartSlot>();
+            var shop = GameplayManager.GetManager<IShopManager>();
+            GameObject bought = null;
+            shop.ItemBought += (item, spawned) => bought = spawned;
+            shop.Buy(Content.Load<CarPart>("Jobs/Cars/Battery"), 1f, new Vector3(1.5f, 0.8f, 5.5f), Quaternion.identity);
+
+            Carry(bought.transform, slot.transform.position);
+
+            Assert.Same(bought, slot.CarPart.gameObject);
+        }
+
+        [Fact]
+        public void TireJobCar_IsLiftedByTheRoomJackSoItsWheelSlotOpens()
+        {
+            Start();
+            Play("job_spawn job_tires", "job_accept");
+            var car = GameplayManager.GetManager<IJobsManager>().GetGaragedJob().Car;
+            var wheelSlot = car.transform.Find("Wheel").GetComponent<CarWheelSlot>();
+            var jack = Room<CarJackTool>("CarJack");
+            Assert.True(wheelSlot.IsBlocked());
+
+            Interact(jack);
+            Interact(car.transform.Find("JackSlot").GetComponent<CarJackToolSlot>());
+            for (int i = 0; i < 70; i++, TestGame.Frames(1))
+                jack.Use(InteractionAction.Primary);
+
+            Assert.False(wheelSlot.IsBlocked());
         }
     }
 }

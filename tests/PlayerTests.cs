@@ -65,7 +65,7 @@ namespace Tests
         {
             TestGame.Start();
             var holding = Player.GetModule<IHoldingModule>();
-            var wrench = Object.Instantiate(Content.Load<GameObject>("Hands/Wrench")).GetComponent<ToolWrench>();
+            var wrench = GameObject.Find("GameRoom/Hands/Wrench").GetComponent<ToolWrench>();
             holding.Grab(wrench);
             int drinks = 0, passOuts = 0;
             Drugs.OnDrinking += () => drinks++;

@@ -319,7 +319,6 @@ namespace Tests
         private static QuestProgressData StartChores(string job = null)
         {
             TestGame.Start();
-            Object.Instantiate(Content.Load<GameObject>("Hands/Car"), new Vector3(0f, 1.2f, 2f), Quaternion.identity);
             if (job != null)
             {
                 DebugLogConsole.ExecuteCommand("job_spawn " + job);
@@ -390,9 +389,9 @@ namespace Tests
         public void Chores_RemovedHoodAndRaisedJackMeetTheCarConditions()
         {
             var chores = StartChores();
-            var car = Object.FindAnyObjectByType<Dalmelix.Vehicles.Car>();
+            var car = GameObject.Find("GameRoom/Hands/HandsCar").GetComponent<Dalmelix.Vehicles.Car>();
             var interaction = PolymindGames.Player.LocalPlayer.GetModule<PolymindGames.InteractionHandler>();
-            var jack = Object.Instantiate(Content.Load<GameObject>("Hands/CarJack")).GetComponent<Dalmelix.Interactables.CarJackTool>();
+            var jack = GameObject.Find("GameRoom/Hands/CarJack").GetComponent<Dalmelix.Interactables.CarJackTool>();
             Assert.False(Met(chores, "cond_chores_hood") || Met(chores, "cond_chores_jack"));
 
             car.transform.Find("HoodSlot").GetComponent<Dalmelix.Vehicles.CarPartSlot>().DestroyPart();

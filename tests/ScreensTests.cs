@@ -46,7 +46,7 @@ namespace Tests
             DebugLogConsole.ExecuteCommand("objects_debug true");
             TestGame.Frames(2);
             var cars = Find<CarsInfoDebugWindow>();
-            Button header = cars.transform.Find("Cars").GetComponentsInChildren<Button>().First();
+            Button header = cars.transform.Find("Cars").GetComponentsInChildren<Button>().First(b => b.GetComponentInChildren<TMP_Text>().text == "Hatchback");
             header.onClick.Invoke();
             TestGame.Frames(1);
             var rows = Find<DisableObjectsDebugWindow>().transform.Find("Rows");
@@ -343,7 +343,7 @@ namespace Tests
         public void HoverInfo_ToolPanelShowsTheHoveredToolAndHidesWhenNothingIsHovered()
         {
             TestGame.Start();
-            var wrench = Object.Instantiate(Content.Load<GameObject>("Hands/Wrench")).GetComponent<Dalmelix.Interactables.ToolWrench>();
+            var wrench = GameObject.Find("GameRoom/Hands/Wrench").GetComponent<Dalmelix.Interactables.ToolWrench>();
             var handler = PolymindGames.Player.LocalPlayer.GetModule<PolymindGames.InteractionHandler>();
             var tool = Find<Dalmelix.UI.Interaction.ToolsInfoDisplayUI>();
             TestGame.Frames(1);
