@@ -321,7 +321,6 @@ namespace Tests
         private static QuestProgressData StartChores(string job = null)
         {
             TestGame.Start();
-            RoomCar("Hands/CarId", "Hands/Car", new Vector3(0f, 1.2f, 2f));
             if (job != null)
             {
                 DebugLogConsole.ExecuteCommand("job_spawn " + job);
@@ -392,9 +391,9 @@ namespace Tests
         public void Chores_RemovedHoodAndRaisedJackMeetTheCarConditions()
         {
             var chores = StartChores();
-            var car = RoomCar("Hands/CarId", "Hands/Car", default);
+            var car = GameObject.Find("GameRoom/Hands/HandsCar").GetComponent<Dalmelix.Vehicles.Car>();
             var interaction = PolymindGames.Player.LocalPlayer.GetModule<PolymindGames.InteractionHandler>();
-            var jack = Object.Instantiate(Content.Load<GameObject>("Hands/CarJack")).GetComponent<Dalmelix.Interactables.CarJackTool>();
+            var jack = GameObject.Find("GameRoom/Hands/CarJack").GetComponent<Dalmelix.Interactables.CarJackTool>();
             Assert.False(Met(chores, "cond_chores_hood") || Met(chores, "cond_chores_jack"));
 
             car.transform.Find("HoodSlot").GetComponent<Dalmelix.Vehicles.CarPartSlot>().DestroyPart();
