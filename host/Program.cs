@@ -91,7 +91,7 @@ namespace Host
 
         /// <summary>
         /// Plays the player's keys, mouse and UI clicks, as the Unity player turns them into the game's input:
-        /// look &lt;path&gt;, interact, press &lt;input&gt; [seconds], click &lt;path&gt;, type &lt;path&gt; &lt;text&gt;,
+        /// look &lt;path&gt;, interact, press &lt;input&gt; [seconds], hold/release &lt;input&gt;, click &lt;path&gt;, type &lt;path&gt; &lt;text&gt;,
         /// set &lt;path&gt; &lt;value&gt;, escape, wait &lt;seconds&gt;. Any other line is a console command (false).
         /// </summary>
         private static bool PlayInput(string line)
@@ -110,7 +110,20 @@ namespace Host
                         Debug.LogWarning("Nothing to interact with");
                     return true;
                 case "press" when arg != null && (rest == null || Number(rest, out seconds)):
-                    Press(arg, seconds);
+                    if (Input(arg) is { } pressed)
+                    {
+                        Hold(pressed);
+                        EngineLoop.Run(Math.Max(1, Mathf.CeilToInt(seconds * 60f)));
+                        pressed.Fire(InputActionPhase.Canceled);
+                    }
+                    return true;
+                // Held over the lines that follow (the player looks elsewhere meanwhile) until released.
+                case "hold" when arg != null:
+                    if (Input(arg) is { } held)
+                        Hold(held);
+                    return true;
+                case "release" when arg != null:
+                    Input(arg)?.Fire(InputActionPhase.Canceled);
                     return true;
                 case "click" when arg != null:
                     if (Find<Button>(arg) is { } button && button.interactable)
@@ -146,18 +159,18 @@ namespace Host
             player.GetModule<InteractionHandler>().SetHoverTarget(target == null ? null : target.GetComponentInParent<IHoverable>());
         }
 
-        private static void Press(string input, float seconds)
+        private static InputAction Input(string input)
         {
-            if (!Content.Exists(input) || Content.Load<InputActionReference>(input) is not { } reference)
-            {
-                Debug.LogWarning($"No input named {input}");
-                return;
-            }
-            InputAction action = reference.action;
+            if (input != null && Content.Exists(input) && Content.Load<InputActionReference>(input) is { } reference)
+                return reference.action;
+            Debug.LogWarning($"No input named {input}");
+            return null;
+        }
+
+        private static void Hold(InputAction action)
+        {
             action.Fire(InputActionPhase.Started);
             action.Fire(InputActionPhase.Performed);
-            EngineLoop.Run(Math.Max(1, Mathf.CeilToInt(seconds * 60f)));
-            action.Fire(InputActionPhase.Canceled);
         }
 
         // As a drag or click on a slider, toggle or dropdown would.
