@@ -165,7 +165,7 @@ namespace Tests
             Assert.True(hood.CanBeGrabbed);
             Play("press Player/Input/Drop");
 
-            Carry(hood, Player.ViewTransform.position + Vector3.up);
+            Play("look GameRoom/Hands/HandsCar/HoodSlot/Hood", "hold Player/Input/Primary", "look GameRoom/Hands/Trunk", "release Player/Input/Primary");
             Assert.Null(slot.CarPart);
             Assert.False(hood.IsInsideSlot);
             Carry(hood, slot.transform.position);
