@@ -46,7 +46,8 @@ namespace Tests
             DebugLogConsole.ExecuteCommand("objects_debug true");
             TestGame.Frames(2);
             var cars = Find<CarsInfoDebugWindow>();
-            Button header = cars.transform.Find("Cars").GetComponentsInChildren<Button>().First();
+            string name = GameplayManager.GetManager<IJobsManager>().GetGaragedJob().Car.Identifier.CarName;
+            Button header = cars.transform.Find("Cars").GetComponentsInChildren<Button>().First(b => b.GetComponentInChildren<TMP_Text>().text == name);
             header.onClick.Invoke();
             TestGame.Frames(1);
             var rows = Find<DisableObjectsDebugWindow>().transform.Find("Rows");
@@ -54,7 +55,7 @@ namespace Tests
             plotToggle.isOn = false;
 
             Assert.True(cars.GetComponent<Canvas>().enabled);
-            Assert.Equal(GameplayManager.GetManager<IJobsManager>().GetGaragedJob().Car.Identifier.CarName, Text(cars, "Name").text);
+            Assert.Equal(name, Text(cars, "Name").text);
             Assert.Contains("pixels", Text(cars, "Info").text);
             Assert.False(plot.activeSelf);
             DebugLogConsole.ExecuteCommand("car_debug false");
