@@ -390,7 +390,7 @@ namespace Tests
         public void Chores_RemovedHoodAndRaisedJackMeetTheCarConditions()
         {
             var chores = StartChores();
-            var car = Object.FindAnyObjectByType<Dalmelix.Vehicles.Car>();
+            var car = Object.FindObjectsByType<Dalmelix.Vehicles.Car>(FindObjectsSortMode.None).Single(c => c.transform.Find("HoodSlot"));
             var interaction = PolymindGames.Player.LocalPlayer.GetModule<PolymindGames.InteractionHandler>();
             var jack = Object.Instantiate(Content.Load<GameObject>("Hands/CarJack")).GetComponent<Dalmelix.Interactables.CarJackTool>();
             Assert.False(Met(chores, "cond_chores_hood") || Met(chores, "cond_chores_jack"));
@@ -531,7 +531,7 @@ namespace Tests
         public void Yard_CarLeftParkedInsideTheAreaAndThePlayerWalkingIntoTheReachBoxMeetThePositionConditions()
         {
             TestGame.Start();
-            var car = Spawn<Dalmelix.Vehicles.Car>("World/Car", new Vector3(0f, 0f, 10f));
+            var car = GameObject.Find("GameRoom/WorldObjects/Parking/DrivableCar").GetComponent<Dalmelix.Vehicles.Car>();
             var player = PolymindGames.Player.LocalPlayer;
             var area = new GameObject("Parking").AddComponent<MELRALIX.Utilities.BoundsArea>();
             area.transform.position = car.transform.position;

@@ -155,7 +155,7 @@ namespace Tests
             Assert.Equal(job.Job, loaded.Job);
             Assert.True(loaded.IsAccepted);
             Assert.Equal(position, loaded.Car.transform.position);
-            Assert.Single(Object.FindObjectsByType<Car>(FindObjectsSortMode.None));
+            Assert.Single(Object.FindObjectsByType<Car>(FindObjectsSortMode.None), c => c.Identifier == loaded.Car.Identifier);
             CarPartSlot[] slots = loaded.Car.GetComponentsInChildren<CarPartSlot>();
             Assert.False(slots.First(x => x.name == "Battery").IsOccupied);
             CarPartSlot loadedMirror = slots.First(x => x.name == "Mirror");
