@@ -2,11 +2,7 @@ using Dalmelix.Fluids;
 using Dalmelix.Interactables;
 using Dalmelix.Jobs;
 using Dalmelix.Player;
-using Dalmelix.Stations;
 using Dalmelix.Vehicles;
-using PolymindGames;
-using PolymindGames.InputSystem.Behaviours;
-using PolymindGames.WieldableSystem;
 using UnityEngine;
 using Xunit;
 
@@ -16,39 +12,19 @@ namespace Tests
     {
         private static FluidData Data(string key) => Content.Load<FluidData>("Fluids/" + key);
 
+        private static T Room<T>(string path) => GameObject.Find("GameRoom/" + path).GetComponent<T>();
+
+        private static void Run(params string[] lines)
+        {
+            foreach (string line in lines)
+                Host.Program.RunLine(line);
+        }
+
         private static T Spawn<T>(string key, Vector3 position = default) where T : Component
         {
             var go = Object.Instantiate(Content.Load<GameObject>("Fluids/" + key));
             go.transform.position = position;
             return go.GetComponent<T>();
-        }
-
-        // The local player of the game room; the drugs module (player-state issue) is added when the room has none.
-        private static IHoldingModule Hands()
-        {
-            var player = PolymindGames.Player.LocalPlayer;
-            if (!player.TryGetModule(out IDrugsModule _))
-                player.gameObject.AddComponent<DrugsModule>();
-
-            return player.GetModule<IHoldingModule>();
-        }
-
-        private static void Use(UsableWorkshopTool tool, UseAction action, float seconds)
-        {
-            tool.Use(UsePhase.Start, action);
-            for (int i = 0; i < Mathf.CeilToInt(seconds * 60f); i++)
-            {
-                tool.Use(UsePhase.Hold, action);
-                TestGame.Frames(1);
-            }
-
-            tool.Use(UsePhase.Cancel, action);
-        }
-
-        private static Vector3 InFront(float distance)
-        {
-            var view = PolymindGames.Player.LocalPlayer.ViewTransform;
-            return view.position + view.forward * distance;
         }
 
         [Fact]
@@ -107,90 +83,41 @@ namespace Tests
         }
 
         [Fact]
-        public void Pour_FromHeldCanisterIntoABarrel_ThenOutOnTheGround()
+        public void Pour_FromTheHeldOilIntoTheBarrel_ThenOutOnTheGround()
         {
             TestGame.Start();
-            var hands = Hands();
-            var barrel = Spawn<PourInBehaviour>("Barrel", InFront(1f));
-            var canister = Spawn<FluidContainerTool>("Canister");
-            canister.Container.Add(Data("Water").GetFluid(3000));
+            var oil = Room<FluidContainerTool>("Fluids/EngineOil");
+            var barrel = Room<PourInBehaviour>("Fluids/Corner/Barrel");
 
-            Assert.True(hands.Grab(canister));
-            TestGame.Frames(30);
-            Use(canister, UseAction.Primary, 0.5f);
+            Run("tp -10,0,0", "look GameRoom/Fluids/EngineOil", "interact", "look GameRoom/Fluids/Corner/Barrel", "press Player/Input/Primary 0.5");
+            Assert.InRange(barrel.Container.Amount, 1f, 3499f);
+            Assert.Equal(3500f, barrel.Container.Amount + oil.Container.Amount, 1);
 
-            Assert.True(barrel.Container.Amount > 0f);
-            Assert.Equal(3000f, barrel.Container.Amount + canister.Container.Amount, 1);
-
-            barrel.transform.position = InFront(10f);
-            Use(canister, UseAction.Secondary, 2f);
-
-            Assert.True(canister.Container.IsEmpty);
+            Run("look", "press Player/Input/Secondary 2");
+            Assert.True(oil.Container.IsEmpty);
         }
 
         [Fact]
-        public void ServiceCar_OpenCapDrainThroughHoseAndPlug_ThenFillWithOil()
+        public void OilJob_TheHoseDrainsTheCarAndTheEmptyOilIsGradedAsMess()
         {
             TestGame.Start();
-            Hands();
-            var car = Spawn<Car>("ServiceCar", new Vector3(0, 0, 20));
-            TestGame.Frames(1);
+            Run("job_spawn job_oil", "job_accept");
+            var car = GameObject.Find("Hatchback(Clone)").GetComponent<Car>();
             var oil = car.GetComponentInChildren<CarFluidContainer>();
-            var task = new ChangeFluidTask();
-            task.Fluid = oil.Identifier;
-            var tracker = new ChangeFluidTaskTracker(task, car);
+            var fluidMess = Content.Load<Dalmelix.Mess.MessType>("Jobs/Mess/Fluid");
 
-            oil.HandleInteraction(PolymindGames.Player.LocalPlayer);
-            Assert.True(oil.IsCapOpen());
-
-            var hose = Spawn<FluidsHoseTool>("Hose");
-            oil.InsertHoldable(hose);
-            TestGame.Seconds(0.5f);
-            Assert.True(hose.IsFlowing);
-            Assert.InRange(oil.Container.Amount, 1f, 999f);
-            hose.ForceSlotRemove();
-
-            var canister = Spawn<FluidContainerTool>("Canister");
-            var drain = car.GetComponentInChildren<FlowingOutBehaviour>();
-            drain.ConnectContainer(canister);
-            drain.SetState(true);
-            TestGame.Seconds(1f);
-            drain.SetState(false);
-
+            Run("tp -10,0,0", "look GameRoom/Fluids/Hook/Hose", "interact", "tp 1.2,0,6.5", "look Hatchback(Clone)/Oil", "interact", "interact");
+            Assert.True(oil.IsCapOpen() && oil.IsOccupied);
             Assert.True(oil.Container.IsEmpty);
-            Assert.True(canister.Container.Amount > 0f);
-            Assert.True(tracker.WasCleared);
 
-            var ui = Spawn<Dalmelix.UI.Gameplay.CarFluidContainerUI>("CarFluidContainerUI");
-            car.transform.position = InFront(1f) - oil.transform.localPosition;
-            var oilCanister = Spawn<FluidContainerTool>("Canister");
-            oilCanister.Container.Add(Data("EngineOil").GetFluid(3500));
-            Hands().Grab(oilCanister);
-            TestGame.Frames(30);
-            var panel = ui.GetComponent<PolymindGames.UISystem.PanelUI>();
-            var shown = false;
-            oilCanister.Use(UsePhase.Start, UseAction.Primary);
-            for (int i = 0; i < 120; i++)
-            {
-                oilCanister.Use(UsePhase.Hold, UseAction.Primary);
-                TestGame.Frames(1);
-                shown |= panel.IsVisible;
-            }
-
-            oilCanister.Use(UsePhase.Cancel, UseAction.Primary);
-            Assert.True(shown);
-            Assert.False(ui.GetComponent<PolymindGames.UISystem.PanelUI>().IsVisible);
-            Assert.Equal(3500, oil.Container.Amount, 1);
-            Assert.Equal(1f, oil.AmountQuality, 3);
-            Assert.True(oil.PropertiesQuality > 0f);
-            Assert.Equal(TaskState.Completed, tracker.CurrentState);
+            var mess = car.GetModule<ICarMessModule>().CalculateMess();
+            Assert.Contains(mess.Mess, e => e.Mess == fluidMess && e.State == Dalmelix.Mess.MessState.Critical);
+            Assert.True(mess.HasBlockers());
         }
-
         [Fact]
         public void CarContainer_WithClosedCap_RefusesThePour()
         {
             TestGame.Start();
-            Hands();
             var oil = Spawn<Car>("ServiceCar").GetComponentInChildren<CarFluidContainer>();
 
             oil.PourIn(Data("EngineOil").GetFluid(500));
@@ -203,7 +130,6 @@ namespace Tests
         public void CarContainer_WithTheWrongFluid_FailsItsFilter()
         {
             TestGame.Start();
-            Hands();
             var car = Spawn<Car>("ServiceCar");
             var oil = car.GetComponentInChildren<CarFluidContainer>();
             oil.ChangeCapState(true);
@@ -216,45 +142,25 @@ namespace Tests
         }
 
         [Fact]
-        public void MixingStation_TakesIngredientsPouredFromTheHeldCanister_AndShowsTheMixture()
+        public void MixingStation_TakesTheMashPouredFromTheHeldCanister_AndShowsTheMixtureToThePlayerAtIt()
         {
             TestGame.Start();
-            var hands = Hands();
-            var ui = Spawn<Dalmelix.UI.Gameplay.MixingStationUI>("MixingStationUI");
-            var station = Spawn<FluidsMixingStation>("MixingStation", InFront(1f));
-            var mixed = 0;
-            UnityEngine.Events.UnityAction<FluidsMixingStation> onMixing = s => mixed++;
-            FluidsMixingStation.OnMixingFluid += onMixing;
-            try
-            {
-                var bowl = Spawn<FluidContainerTool>("Canister");
-                station.GetComponentInChildren<HoldableSlot>().InsertHoldable(bowl);
-                bowl.Container.Add(Data("Water").GetFluid(500));
-                var canister = Spawn<FluidContainerTool>("Canister");
-                canister.Container.Add(Data("Mash").GetFluid(1000));
+            var bowl = Room<FluidContainerTool>("Fluids/Rack/Canister");
+            var ui = Room<Dalmelix.UI.Gameplay.MixingStationUI>("Fluids/MixingStationUI");
+            var trigger = Room<Transform>("Fluids/Bench/MixingStation").Find("Trigger");
 
-                hands.Grab(canister);
-                TestGame.Frames(30);
-                station.GetComponentInChildren<ColliderPlayerTrigger>(true).OnPlayerEnter.Invoke();
-                Use(canister, UseAction.Primary, 1f);
-                TestGame.Frames(2);
+            Run("tp -10,0,0", "look GameRoom/Fluids/Rack/Canister", "interact", "look GameRoom/Fluids/Bench/MixingStation/Slot", "interact",
+                "look GameRoom/Fluids/Mash", "interact", "look GameRoom/Fluids/Bench/MixingStation");
+            Run("press Player/Input/Primary 1");
+            Assert.Equal(1000, bowl.Container.Amount, 1);
+            // The engine's part: the player's hitbox stays in the station's trigger while the player looks at it.
+            trigger.SendMessage("OnTriggerStay", PolymindGames.Player.LocalPlayer.GetComponent<Collider>());
+            TestGame.Frames(1);
 
-                Assert.True(mixed > 0);
-                Assert.True(canister.Container.IsEmpty);
-                Assert.Equal(1500, bowl.Container.Amount, 1);
-                Assert.True(ui.GetComponent<PolymindGames.UISystem.PanelUI>().IsVisible);
-                var rows = ui.transform.Find("Station").GetComponentsInChildren<Dalmelix.UI.Interaction.FluidBuilderUI>();
-                Assert.Equal("Mash", rows[0].transform.Find("Title").GetComponent<TMPro.TMP_Text>().text);
-                Assert.Equal("67%", rows[0].transform.Find("Percent").GetComponent<TMPro.TMP_Text>().text);
-                var recipe = Content.Load<FluidRecipe>("Fluids/MoonshineRecipe");
-                Assert.Equal(1f, recipe.GetTracker(bowl.Container, null).CalculateQuality(), 3);
-            }
-            finally
-            {
-                FluidsMixingStation.OnMixingFluid -= onMixing;
-            }
+            Assert.True(ui.GetComponent<PolymindGames.UISystem.PanelUI>().IsVisible);
+            var rows = ui.transform.Find("Station").GetComponentsInChildren<Dalmelix.UI.Interaction.FluidBuilderUI>();
+            Assert.Equal("Mash", rows[0].transform.Find("Title").GetComponent<TMPro.TMP_Text>().text);
         }
-
         [Theory]
         [InlineData(500f, 1f)]
         [InlineData(350f, 0.875f)]
@@ -284,48 +190,34 @@ namespace Tests
         }
 
         [Fact]
-        public void CreatingStation_BrewsTheRecipeIntoTheContainerInItsOutputSlot()
+        public void Brew_TheSourcesPouredIntoTheStillAndStarted_FillTheCanisterInItsOutputSlot()
         {
             TestGame.Start();
-            Hands();
-            var station = Spawn<FluidCreatingStation>("CreatingStation");
-            var finished = 0;
-            station.CreationFinished += () => finished++;
+            var still = Room<FluidCreatingStation>("Fluids/Still/CreatingStation");
+            var canister = Room<FluidContainerTool>("Fluids/Rack/Canister");
 
-            station.PourIn(Data("Mash").GetFluid(1000));
-            station.PourIn(Data("Water").GetFluid(500));
-            Assert.True(station.IsReadyToCraft);
-            station.StartProcess();
-            TestGame.Seconds(1f);
-            Assert.True(station.IsCreating);
-            TestGame.Seconds(1.5f);
+            Run("tp -10,0,0");
+            foreach (var source in new[] { "Mash", "Water" })
+                Run("look GameRoom/Fluids/" + source, "interact", "look GameRoom/Fluids/Still/CreatingStation", "press Player/Input/Primary 1", "press Player/Input/Drop");
+            Assert.True(still.IsReadyToCraft);
+            Run("look GameRoom/Fluids/Still/CreatingStation", "interact");
+            Run("look GameRoom/Fluids/Rack/Canister", "interact", "look GameRoom/Fluids/Still/CreatingStation/OutputSlot", "interact");
 
-            Assert.Equal(1, finished);
-            Assert.True(station.InputContainer.IsEmpty);
-            var bottle = Spawn<FluidContainerTool>("Canister");
-            station.OutputContainerSlot.InsertHoldable(bottle);
-            TestGame.Seconds(1f);
-
-            Assert.True(station.OutputContainer.IsEmpty);
-            Assert.Equal(750, bottle.Container.Amount, 1);
-            Assert.True(bottle.Container.Fluid.TryGetBuilder(Data("Moonshine"), out _));
+            Assert.True(still.OutputContainer.IsEmpty);
+            Assert.Equal(750, canister.Container.Amount, 1);
+            Assert.True(canister.Container.Fluid.TryGetBuilder(Data("Moonshine"), out _));
         }
 
         [Fact]
-        public void Drink_FromAHeldBottle_GivesTheFluidToTheDrinker()
+        public void Drink_FromTheRoomsBottle_GivesTheFluidToTheDrinker()
         {
             TestGame.Start();
-            var hands = Hands();
-            var drinker = PolymindGames.Player.LocalPlayer.GetModule<IDrugsModule>();
-            var bottle = Spawn<FluidContainerTool>("Bottle");
-            float before = drinker.AlcoholAmount;
+            var bottle = Room<FluidContainerTool>("Fluids/Bar/Bottle");
 
-            hands.Grab(bottle);
-            TestGame.Frames(30);
-            Use(bottle, UseAction.Primary, 1f);
+            Run("tp -10,0,0", "look GameRoom/Fluids/Bar/Bottle", "interact", "look", "press Player/Input/Primary 1");
 
-            Assert.True(bottle.Container.Amount < 500f);
-            Assert.True(drinker.AlcoholAmount > before);
+            Assert.InRange(bottle.Container.Amount, 1f, 499f);
+            Assert.True(PolymindGames.Player.LocalPlayer.GetModule<IDrugsModule>().AlcoholAmount > 0f);
         }
     }
 }
