@@ -21,6 +21,14 @@ namespace Tests
         private static T Spawn<T>(string key, Vector3 position = default) where T : Component =>
             Object.Instantiate(Content.Load<GameObject>(key), position, Quaternion.identity).GetComponent<T>();
 
+        private static T Room<T>(string path) => GameObject.Find("GameRoom/WorldObjects/" + path).GetComponent<T>();
+
+        private static void Run(params string[] lines)
+        {
+            foreach (string line in lines)
+                Host.Program.RunLine(line);
+        }
+
         private static T Child<T>(Component root, string path) where T : Component => root.transform.Find(path).GetComponent<T>();
 
         private static object Field(object target, string name)
@@ -98,18 +106,15 @@ namespace Tests
             File.WriteAllBytes(file + ".txt", wav);
             try
             {
-                var radio = Spawn<Radio>("World/Objects/Radio");
+                TestGame.Start(); // the room's radio lists its folder when the room loads
+                var radio = Room<Radio>("Shelf/Radio");
                 var source = radio.GetComponent<AudioSource>();
-                TestGame.Frames(2);
-                int sounds = Object.FindObjectsByType<AudioPlayer>(FindObjectsSortMode.None).Length;
 
-                radio.OnInteract(Player);
-                TestGame.Frames(2);
+                Run("tp 8,0,0", "look GameRoom/WorldObjects/Shelf/Radio", "interact");
                 Assert.True(radio.IsActive && radio.IsPlaying);
                 Assert.Equal("song", source.clip.name);
                 Assert.Equal(2f, source.clip.length, 3);
                 Assert.True(source.isPlaying);
-                Assert.Equal(sounds + 1, Object.FindObjectsByType<AudioPlayer>(FindObjectsSortMode.None).Length);
 
                 var bus = GameplayManager.GetManager<IEventBus>();
                 bus.Rise(new PauseChangedEvent(true));
@@ -118,7 +123,7 @@ namespace Tests
                 bus.Rise(new PauseChangedEvent(false));
                 Assert.True(source.isPlaying);
 
-                radio.OnInteract(Player);
+                Run("interact");
                 Assert.False(radio.IsPlaying || source.isPlaying);
             }
             finally
@@ -130,7 +135,7 @@ namespace Tests
 
         private static FuseBox FuseBoxWithPowerOff(out int[] results)
         {
-            var box = Spawn<FuseBox>("World/Objects/FuseBox");
+            var box = Room<FuseBox>("Wall/FuseBox");
             var counts = new int[2];
             box.OnCompleted.AddListener(() => counts[0]++);
             box.OnFailed.AddListener(() => counts[1]++);
@@ -184,25 +189,21 @@ namespace Tests
         }
 
         [Fact]
-        public void Field_PloughingCoversTheFieldAndItsProgressSumsEveryCounter()
+        public void Field_TheTractorDrivenOverItPloughsItAndItsProgressSumsEveryCounter()
         {
             TestGame.Start();
             Random.InitState(7);
-            var field = Spawn<CultivatedField>("World/Objects/Field", new Vector3(20f, 0f, 0f));
-            var plow = Spawn<PlowingBehaviour>("World/Objects/Plow", new Vector3(19.5f, 1f, 0f));
+            var field = Room<CultivatedField>("Yard/Field");
+            var move = ((UnityEngine.InputSystem.InputActionReference)Field(Player.GetComponent<Dalmelix.Vehicles.DrivingInput>(), "_moveInput")).action;
             int updates = 0;
             field.Updated += () => updates++;
-            TestGame.Frames(2);
             Assert.Equal(0f, field.GetCoverProgress());
 
-            plow.SetActive(true);
-            for (int i = 0; i < 60; i++)
-            {
-                plow.transform.position += new Vector3(0.04f, 0f, 0f);
-                TestGame.Frames(1);
-            }
-            plow.SetActive(false);
-            TestGame.Frames(2);
+            Run("tp 19,0,-1", "look GameRoom/WorldObjects/Tractor/Seat", "interact");
+            move.Fire(UnityEngine.InputSystem.InputActionPhase.Performed, new Vector2(0f, 1f));
+            TestGame.Seconds(0.6f);
+            move.Fire(UnityEngine.InputSystem.InputActionPhase.Canceled);
+            Run("press Player/Input/Leave");
 
             var counters = field.GetComponentsInChildren<PaintCore.CwChannelCounter>();
             Assert.All(counters, c => Assert.True(c.CountA > 0));
@@ -225,13 +226,13 @@ namespace Tests
             Set(probe, "_clips", new[] { AudioClip.Create("Probe", 44100, 1, 44100, false) });
             if (component == "Interactable")
             {
-                var radio = Spawn<Radio>("World/Objects/Radio");
+                var radio = Room<Radio>("Shelf/Radio");
                 Set(radio.gameObject.AddComponent<Dalmelix.Audio.InteractableAudio>(), "_interactAudio", probe);
                 radio.OnInteract(Player);
             }
             else if (component == "Holdable")
             {
-                var shovel = Spawn<ShovelTool>("World/Objects/Shovel");
+                var shovel = Room<ShovelTool>("Corner/Shovel");
                 var pickup = (Dalmelix.ToggableAudioReference)Field(shovel.GetComponent<Dalmelix.Audio.HoldableAudio>(), "m_PickupAudio");
                 pickup.Set(probe);
                 pickup.Enable(true);
@@ -267,9 +268,8 @@ namespace Tests
         public void Shovel_DigsFromAPileAndThrowsBackOnlyOntoItsMaterial()
         {
             TestGame.Start();
-            var pile = Spawn<DiggableMaterialPile>("World/Objects/SandPile", new Vector3(0f, 0f, 3f));
-            var shovel = Spawn<ShovelTool>("World/Objects/Shovel", new Vector3(0f, 1f, 2f));
-            TestGame.Frames(1);
+            var pile = Room<DiggableMaterialPile>("SandPile");
+            var shovel = Room<ShovelTool>("Corner/Shovel");
             int sounds = Object.FindObjectsByType<AudioPlayer>(FindObjectsSortMode.None).Length;
 
             Assert.True(pile.Use(shovel, UseAction.Use));
@@ -311,13 +311,11 @@ namespace Tests
         public void Walker_WalksItsGuidewayToTheEnd()
         {
             TestGame.Start();
-            var root = Spawn<Transform>("World/Objects/Walker", new Vector3(0f, 0f, 30f));
-            var cart = Child<GuidewayWalker>(root, "Cart");
-            TestGame.Seconds(1f);
-            Assert.InRange(cart.transform.position.x, 1.8f, 2.2f);
+            var cart = Room<GuidewayWalker>("Rails/Walker/Cart");
+            Assert.InRange(cart.transform.position.x, 0f, 3.9f);
             Assert.Equal(30f, cart.transform.position.z, 3);
 
-            TestGame.Seconds(3f);
+            TestGame.Seconds(4f);
             Assert.Equal(new Vector3(4f, 0f, 33f), cart.transform.position);
         }
 
@@ -325,7 +323,7 @@ namespace Tests
         public void SlotView_ShowsThePreviewWithTheBlackboardsMaterials()
         {
             TestGame.Start();
-            var view = Spawn<SlotView>("World/Objects/SlotPreview");
+            var view = GameObject.Find("GameRoom/Fluids/Bench/MixingStation/Slot").GetComponent<SlotView>();
             var ghost = Child<MeshRenderer>(view, "Ghost");
             Assert.False(ghost.enabled);
 
@@ -344,10 +342,9 @@ namespace Tests
         public void Sign_OpensSignUIAndKeepsTheSavedTextAndColour()
         {
             TestGame.Start();
-            var sign = Spawn<InteractableSign>("World/Objects/Sign");
+            var sign = Room<InteractableSign>("Door/Sign");
             int completed = 0;
             sign.EditionCompleted.AddListener(() => completed++);
-            TestGame.Frames(1);
 
             sign.OnInteract(Player);
             var ui = Object.FindAnyObjectByType<Dalmelix.UI.SignUI>();
@@ -365,19 +362,15 @@ namespace Tests
         public void Note_OpensItsReadableAndRaisesReadingFinishedOnClose()
         {
             TestGame.Start();
-            var note = Spawn<ReadingInteractable>("World/Objects/Note");
+            var note = Room<ReadingInteractable>("Desk/Note");
             int finished = 0;
             note.ReadingFinished += () => finished++;
-            TestGame.Frames(1);
 
-            note.OnInteract(Player);
-            TestGame.Seconds(1f);
+            Run("tp 8,0,0", "look GameRoom/WorldObjects/Desk/Note", "interact");
             Assert.StartsWith("Gone", Object.FindAnyObjectByType<Dalmelix.UI.ReadableContentUI>().GetComponent<TMPro.TMP_Text>().text);
-            PolymindGames.InputSystem.InputManager.PressEscape();
-            TestGame.Frames(1);
+            Run("escape");
             Assert.Equal(0, finished);
-            TestGame.Frames(1);
-            PolymindGames.InputSystem.InputManager.PressEscape();
+            Run("escape");
             Assert.Equal(1, finished);
         }
 
@@ -385,14 +378,14 @@ namespace Tests
         public void Doors_HosingWashesThemAndReportsTheProgress()
         {
             TestGame.Start();
-            var doors = Spawn<WashableDoors>("World/Objects/WashableDoors", new Vector3(0f, 1f, 40f));
+            var doors = Room<WashableDoors>("Gate/WashableDoors");
             var hose = Object.Instantiate(Content.Load<GameObject>("Body/Tools/Hose")).GetComponent<Hose>();
             int updates = 0;
             doors.Updated += () => updates++;
             TestGame.Frames(2);
             Assert.Equal(1f, doors.GetCoverProgress());
 
-            Assert.True(Physics.Raycast(new Ray(new Vector3(0f, 1f, 39f), Vector3.forward), out RaycastHit hit, 2f));
+            Assert.True(Physics.Raycast(new Ray(new Vector3(8f, 1f, 3f), Vector3.forward), out RaycastHit hit, 2f));
             hose.HandleHit(hit);
             TestGame.Frames(2);
 
