@@ -53,9 +53,11 @@ namespace Tests
             TestGame.Frames(1);
         }
 
-        private static Car SpawnCar(Vector3 position)
+        // The room's drivable car, moved to the position.
+        private static Car RoomCar(Vector3 position)
         {
-            var car = Object.Instantiate(Content.Load<GameObject>("World/Car"), position, Quaternion.identity).GetComponent<Car>();
+            var car = Node<Car>("WorldObjects/Parking/DrivableCar");
+            car.transform.position = position;
             TestGame.Seconds(1.1f);
             return car;
         }
@@ -224,7 +226,7 @@ namespace Tests
         public void Actions_ChangeTheCarThePlayerAndTheScene()
         {
             TestGame.Start();
-            var car = SpawnCar(new Vector3(0, 0, 10));
+            var car = RoomCar(new Vector3(0, 0, 10));
             var driving = car.GetModule<ICarDrivingModule>();
             var carId = Content.Load<CarIdentifier>("World/CarId");
             int invoked = 0;
@@ -285,7 +287,7 @@ namespace Tests
         public void Drive_PossessesTheCarDrivesItAndLeavesItAtTheExit()
         {
             TestGame.Start();
-            var car = SpawnCar(new Vector3(0, 0, 10));
+            var car = RoomCar(new Vector3(0, 0, 10));
             var driving = car.GetModule<ICarDrivingModule>();
             var controller = car.GetComponent<PG.CarController>();
             var seat = car.GetComponentInChildren<VehiclePossessionInteractable>();
@@ -357,8 +359,7 @@ namespace Tests
         public void Leave_WhenTheExitIsBlocked_PutsThePlayerNextToTheObstacle()
         {
             TestGame.Start();
-            var car = SpawnCar(new Vector3(200, 0, 200));
-            Player.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.6f, 1.8f, 0.6f);
+            var car = RoomCar(new Vector3(200, 0, 200));
             Vector3 exit = car.transform.Find("Leave").position;
             var wall = new GameObject("Wall").AddComponent<BoxCollider>();
             wall.transform.position = exit;
@@ -370,7 +371,19 @@ namespace Tests
             Assert.False(car.GetModule<ICarDrivingModule>().IsPossessed);
             Assert.NotEqual(exit, Player.transform.position);
             Assert.InRange(Vector3.Distance(exit, Player.transform.position), 0.5f, 2f);
-            Assert.DoesNotContain(wall, Physics.OverlapBox(Player.transform.position, new Vector3(0.29f, 0.89f, 0.29f), Quaternion.identity));
+            Bounds body = Player.GetComponent<BoxCollider>().bounds;
+            Assert.DoesNotContain(wall, Physics.OverlapBox(body.center, body.extents * 0.98f, Quaternion.identity));
+        }
+
+        [Fact]
+        public void JournalKey_OpensAndClosesTheJournal()
+        {
+            TestGame.Start();
+
+            Host.Program.RunLine("press Screens/Input/Journal");
+            Assert.True(Dalmelix.UI.GeneralPanelUI.IsVisible);
+            Host.Program.RunLine("press Screens/Input/Journal");
+            Assert.False(Dalmelix.UI.GeneralPanelUI.IsVisible);
         }
     }
 }
