@@ -394,6 +394,19 @@ namespace Tests
         }
 
         [Fact]
+        public void Shelf_StoresAPartReleasedInFrontOfIt()
+        {
+            TestGame.Start();
+            var shelf = Object.FindAnyObjectByType<Dalmelix.Gameplay.Storage.StorageBehaviour>();
+            var part = Object.Instantiate(Content.Load<GameObject>("Hands/SpareHood"), new Vector3(3.5f, 1.2f, 0f), Quaternion.identity);
+            part.name = "Part";
+
+            Run("tp 3,0,0", "look Part", "press Player/Input/Primary 0.5");
+
+            Assert.Contains(shelf.StoredItems, x => x.Item == part);
+        }
+
+        [Fact]
         public void Storage_TakenItemIsPlacedClearOfAnObstacle()
         {
             TestGame.Start();
