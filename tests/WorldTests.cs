@@ -101,7 +101,7 @@ namespace Tests
             string file = Path.Combine(MusicPlayerBehaviour.STREAMING_PATH, "song.wav");
             var wav = new byte[1044];
             "RIFF"u8.ToArray().CopyTo(wav, 0);
-            System.BitConverter.GetBytes(500).CopyTo(wav, 28);
+            System.BitConverter.GetBytes(100).CopyTo(wav, 28);
             File.WriteAllBytes(file, wav);
             File.WriteAllBytes(file + ".txt", wav);
             try
@@ -113,7 +113,7 @@ namespace Tests
                 Run("tp 8,0,0", "look GameRoom/WorldObjects/Shelf/Radio", "interact");
                 Assert.True(radio.IsActive && radio.IsPlaying);
                 Assert.Equal("song", source.clip.name);
-                Assert.Equal(2f, source.clip.length, 3);
+                Assert.Equal(10f, source.clip.length, 3);
                 Assert.True(source.isPlaying);
 
                 var bus = GameplayManager.GetManager<IEventBus>();
