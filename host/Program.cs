@@ -3,6 +3,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Globalization;
 using IngameDebugConsole;
@@ -126,8 +127,11 @@ namespace Host
                     Input(arg)?.Fire(InputActionPhase.Canceled);
                     return true;
                 case "click" when arg != null:
-                    if (Find<Button>(arg) is { } button && button.interactable)
+                    Button button = Find<Button>(arg);
+                    if (button != null && button.interactable)
                         button.onClick.Invoke();
+                    else if (button != null)
+                        Debug.LogWarning($"{arg} cannot be clicked now");
                     return true;
                 case "type" when arg != null:
                     if (Find<TMP_InputField>(arg) is { } field)
@@ -191,9 +195,25 @@ namespace Host
 
         private static T Find<T>(string path, bool report = true) where T : Component
         {
-            T found = GameObject.Find(path) is { } go ? go.GetComponent<T>() : null;
+            T found = FindObject(path) is { } go ? go.GetComponent<T>() : null;
             if (found == null && report)
                 Debug.LogWarning($"No {typeof(T).Name} at {path}");
+            return found;
+        }
+
+        // A path from a root object; "Name[n]" is the n-th (from 0) active child of that name, as rows made from one template share it.
+        private static GameObject FindObject(string path)
+        {
+            string[] names = path.Split('/');
+            GameObject found = GameObject.Find(names[0]);
+            for (int i = 1; i < names.Length && found != null; i++)
+            {
+                int open = names[i].EndsWith("]") ? names[i].LastIndexOf('[') : -1;
+                string name = open > 0 ? names[i].Substring(0, open) : names[i];
+                int index = open > 0 && int.TryParse(names[i][(open + 1)..^1], out int n) ? n : 0;
+                found = Enumerable.Range(0, found.transform.childCount).Select(found.transform.GetChild)
+                    .Where(child => child.name == name && child.gameObject.activeInHierarchy).Skip(index).FirstOrDefault()?.gameObject;
+            }
             return found;
         }
 
