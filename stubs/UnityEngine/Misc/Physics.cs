@@ -1,4 +1,4 @@
-// Stand-in for Unity's physics module (engine): colliders, rigidbodies and queries against colliders' world bounds; no simulation.
+// Stand-in for Unity's physics module (engine): colliders, rigidbodies, queries against colliders' world bounds and trigger messages by overlapping bounds; no simulation.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -54,6 +54,11 @@ namespace UnityEngine
     {
         [SerializeField] private bool m_Enabled = true;
         [SerializeField] private bool m_IsTrigger;
+
+        // Every collider made, for the physics step's trigger messages.
+        internal static readonly List<Collider> s_All = new List<Collider>();
+
+        public Collider() => s_All.Add(this);
 
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public bool isTrigger { get => m_IsTrigger; set => m_IsTrigger = value; }
@@ -174,6 +179,47 @@ namespace UnityEngine
 
         // No pair of layers is set to ignore each other here.
         public static bool GetIgnoreLayerCollision(int layer1, int layer2) => false;
+
+        private static HashSet<(Collider trigger, Collider other)> s_Touching = new();
+
+        // The physics step's trigger messages: a live trigger and a live solid collider of another body whose bounds
+        // overlap get OnTriggerEnter, then OnTriggerStay each step, and OnTriggerExit once they part; both objects get them.
+        internal static void SendTriggerMessages()
+        {
+            Collider.s_All.RemoveAll(c => c.m_Destroyed);
+            Collider[] live = Collider.s_All.Where(c => c.gameObject && c.IsLive && !c.transform.root.gameObject.m_IsAsset && c.LocalShape.size != Vector3.zero).ToArray();
+            Collider[] receiving = live.Where(c => !c.isTrigger && Receives(c)).ToArray();
+            var touching = new HashSet<(Collider, Collider)>();
+            foreach (Collider trigger in live.Where(c => c.isTrigger))
+            {
+                Bounds bounds = trigger.bounds;
+                // Only pairs where one side has a receiver of the messages matter.
+                foreach (Collider other in Receives(trigger) ? live : receiving)
+                {
+                    if (!other.isTrigger && other.gameObject != trigger.gameObject && bounds.Intersects(other.bounds) &&
+                        (other.GetComponentInParent<Rigidbody>() is not { } body || body != trigger.GetComponentInParent<Rigidbody>()))
+                        touching.Add((trigger, other));
+                }
+            }
+            foreach ((Collider, Collider) pair in touching)
+                Send(pair, s_Touching.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");
+            foreach ((Collider trigger, Collider other) pair in s_Touching)
+            {
+                if (!touching.Contains(pair) && pair.trigger.IsLive && pair.other.IsLive)
+                    Send(pair, "OnTriggerExit");
+            }
+            s_Touching = touching;
+        }
+
+        private static bool Receives(Collider collider) =>
+            collider.gameObject.m_Components.Any(c => c is MonoBehaviour &&
+                new[] { "OnTriggerEnter", "OnTriggerStay", "OnTriggerExit" }.Any(name => Messages.Find(c.GetType(), name, 1) != null));
+
+        private static void Send((Collider trigger, Collider other) pair, string message)
+        {
+            pair.trigger.gameObject.SendMessage(message, pair.other, SendMessageOptions.DontRequireReceiver);
+            pair.other.gameObject.SendMessage(message, pair.trigger, SendMessageOptions.DontRequireReceiver);
+        }
 
         private static IEnumerable<Collider> Candidates(int layerMask, QueryTriggerInteraction triggers)
         {
