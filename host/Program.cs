@@ -110,10 +110,11 @@ namespace Host
                     if (!Player.LocalPlayer.GetModule<InteractionHandler>().Interact())
                         Debug.LogWarning("Nothing to interact with");
                     return true;
-                case "press" when arg != null && (rest == null || Number(rest, out seconds)):
+                // press <input> [seconds] [value]: a value "x,y" is a stick or keys' direction, a number an axis.
+                case "press" when arg != null && (rest == null || Number(rest.Split(' ')[0], out seconds)):
                     if (Input(arg) is { } pressed)
                     {
-                        Hold(pressed);
+                        Hold(pressed, rest?.Split(' ').ElementAtOrDefault(1));
                         EngineLoop.Run(Math.Max(1, Mathf.CeilToInt(seconds * 60f)));
                         pressed.Fire(InputActionPhase.Canceled);
                     }
@@ -171,10 +172,12 @@ namespace Host
             return null;
         }
 
-        private static void Hold(InputAction action)
+        private static void Hold(InputAction action, string value = null)
         {
-            action.Fire(InputActionPhase.Started);
-            action.Fire(InputActionPhase.Performed);
+            float[] axes = value?.Split(',').Select(v => Number(v, out float n) ? n : 0f).ToArray();
+            object read = axes == null ? null : axes.Length == 1 ? axes[0] : new Vector2(axes[0], axes[1]);
+            action.Fire(InputActionPhase.Started, read);
+            action.Fire(InputActionPhase.Performed, read);
         }
 
         // As a drag or click on a slider, toggle or dropdown would.
