@@ -205,7 +205,19 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (Ready(c, phase)) Advance(c);
+                bool ready;
+                try
+                {
+                    ready = Ready(c, phase);
+                }
+                catch (Exception e)
+                {
+                    // As Unity: a wait condition that throws is logged and its coroutine ends.
+                    Debug.LogException(e, c.m_Owner);
+                    Stop(c);
+                    continue;
+                }
+                if (ready) Advance(c);
             }
         }
 
