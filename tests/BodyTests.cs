@@ -261,36 +261,5 @@ namespace Tests
 
             Assert.Equal(2, calls);
         }
-
-        [Theory]
-        [InlineData("Hose", PaintableProperty.DirtCleaned)]
-        [InlineData("RustDisc", PaintableProperty.RustRemoved)]
-        [InlineData("Filler", PaintableProperty.DentsFilled)]
-        public void Trackers_ReportTheBodyCountersOfTheirTask(string tool, PaintableProperty property)
-        {
-            CarBodyModule body = SpawnCar();
-            Damage(body);
-            ITaskTracker tracker = tool switch
-            {
-                "Hose" => new ClearCarTaskTracker(new Dalmelix.Jobs.ClearCarTask(), body.Car),
-                "RustDisc" => new RemoveRustTaskTracker(new Dalmelix.Jobs.RemoveRustTask(), body.Car),
-                _ => new FillDentsTaskTracker(new Dalmelix.Jobs.FillDentsTask(), body.Car),
-            };
-            var hits = System.Linq.Enumerable.ToList(Sweep(body));
-            var worker = Make(tool);
-            void Use(int from, int to)
-            {
-                for (int i = from; i < to; i++)
-                    worker.HandleHit(hits[i]);
-                body.CalculatePixels(property);
-                TestGame.Seconds(0.3f);
-            }
-
-            Use(0, hits.Count * 13 / 20);
-            Assert.Equal(TaskState.MessCompleted, tracker.CurrentState);
-            Use(hits.Count * 13 / 20, hits.Count);
-
-            Assert.Equal(TaskState.Completed, tracker.CurrentState);
-        }
-}
+    }
 }

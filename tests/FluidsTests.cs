@@ -20,11 +20,11 @@ namespace Tests
                 Host.Program.RunLine(line);
         }
 
-        private static T Spawn<T>(string key, Vector3 position = default) where T : Component
+        // The oil job's car, brought by its customer.
+        private static Car OilCar()
         {
-            var go = Object.Instantiate(Content.Load<GameObject>("Fluids/" + key));
-            go.transform.position = position;
-            return go.GetComponent<T>();
+            Run("job_spawn job_oil");
+            return GameObject.Find("Hatchback(Clone)").GetComponent<Car>();
         }
 
         [Fact]
@@ -83,15 +83,22 @@ namespace Tests
         }
 
         [Fact]
-        public void Pour_FromTheHeldOilIntoTheBarrel_ThenOutOnTheGround()
+        public void Pour_FromTheHeldOilIntoTheOilJobsCarAndTheBarrel_ThenOutOnTheGround()
         {
             TestGame.Start();
             var oil = Room<FluidContainerTool>("Fluids/EngineOil");
             var barrel = Room<PourInBehaviour>("Fluids/Corner/Barrel");
+            Run("job_spawn job_oil", "job_accept");
+            var car = GameObject.Find("Hatchback(Clone)").GetComponentInChildren<CarFluidContainer>();
+            float before = car.Container.Amount;
 
-            Run("tp -10,0,0", "look GameRoom/Fluids/EngineOil", "interact", "look GameRoom/Fluids/Corner/Barrel", "press Player/Input/Primary 0.5");
-            Assert.InRange(barrel.Container.Amount, 1f, 3499f);
-            Assert.Equal(3500f, barrel.Container.Amount + oil.Container.Amount, 1);
+            Run("tp -10,0,0", "look GameRoom/Fluids/EngineOil", "interact", "tp 1.2,0,6.5", "look Hatchback(Clone)/Oil", "interact", "press Player/Input/Primary 0.3");
+            Assert.True(car.Container.Amount > before);
+            Assert.Equal(3500f + before, car.Container.Amount + oil.Container.Amount, 1);
+
+            Run("tp -10,0,0", "look GameRoom/Fluids/Corner/Barrel", "press Player/Input/Primary 0.3");
+            Assert.True(barrel.Container.Amount > 0f);
+            Assert.Equal(3500f + before, car.Container.Amount + barrel.Container.Amount + oil.Container.Amount, 1);
 
             Run("look", "press Player/Input/Secondary 2");
             Assert.True(oil.Container.IsEmpty);
@@ -114,23 +121,24 @@ namespace Tests
             Assert.Contains(mess.Mess, e => e.Mess == fluidMess && e.State == Dalmelix.Mess.MessState.Critical);
             Assert.True(mess.HasBlockers());
         }
+
         [Fact]
         public void CarContainer_WithClosedCap_RefusesThePour()
         {
             TestGame.Start();
-            var oil = Spawn<Car>("ServiceCar").GetComponentInChildren<CarFluidContainer>();
+            var oil = OilCar().GetComponentInChildren<CarFluidContainer>();
 
             oil.PourIn(Data("EngineOil").GetFluid(500));
 
             Assert.False(oil.CanBePourIn);
-            Assert.Equal(1000, oil.Container.Amount, 3);
+            Assert.Equal(1200, oil.Container.Amount, 3);
         }
 
         [Fact]
         public void CarContainer_WithTheWrongFluid_FailsItsFilter()
         {
             TestGame.Start();
-            var car = Spawn<Car>("ServiceCar");
+            var car = OilCar();
             var oil = car.GetComponentInChildren<CarFluidContainer>();
             oil.ChangeCapState(true);
             oil.Container.Flush();
@@ -147,20 +155,16 @@ namespace Tests
             TestGame.Start();
             var bowl = Room<FluidContainerTool>("Fluids/Rack/Canister");
             var ui = Room<Dalmelix.UI.Gameplay.MixingStationUI>("Fluids/MixingStationUI");
-            var trigger = Room<Transform>("Fluids/Bench/MixingStation").Find("Trigger");
 
             Run("tp -10,0,0", "look GameRoom/Fluids/Rack/Canister", "interact", "look GameRoom/Fluids/Bench/MixingStation/Slot", "interact",
                 "look GameRoom/Fluids/Mash", "interact", "look GameRoom/Fluids/Bench/MixingStation");
             Run("press Player/Input/Primary 1");
             Assert.Equal(1000, bowl.Container.Amount, 1);
-            // The engine's part: the player's hitbox stays in the station's trigger while the player looks at it.
-            trigger.SendMessage("OnTriggerStay", PolymindGames.Player.LocalPlayer.GetComponent<Collider>());
-            TestGame.Frames(1);
-
             Assert.True(ui.GetComponent<PolymindGames.UISystem.PanelUI>().IsVisible);
             var rows = ui.transform.Find("Station").GetComponentsInChildren<Dalmelix.UI.Interaction.FluidBuilderUI>();
             Assert.Equal("Mash", rows[0].transform.Find("Title").GetComponent<TMPro.TMP_Text>().text);
         }
+
         [Theory]
         [InlineData(500f, 1f)]
         [InlineData(350f, 0.875f)]
@@ -209,15 +213,18 @@ namespace Tests
         }
 
         [Fact]
-        public void Drink_FromTheRoomsBottle_GivesTheFluidToTheDrinker()
+        public void Drink_FromTheRoomsBottle_GivesTheFluidToTheDrinker_ThenItIsPutDown()
         {
             TestGame.Start();
             var bottle = Room<FluidContainerTool>("Fluids/Bar/Bottle");
+            var hands = PolymindGames.Player.LocalPlayer.GetModule<IHoldingModule>();
 
             Run("tp -10,0,0", "look GameRoom/Fluids/Bar/Bottle", "interact", "look", "press Player/Input/Primary 1");
-
             Assert.InRange(bottle.Container.Amount, 1f, 499f);
             Assert.True(PolymindGames.Player.LocalPlayer.GetModule<IDrugsModule>().AlcoholAmount > 0f);
+
+            Run("press Player/Input/Drop");
+            Assert.False(hands.IsHolding);
         }
     }
 }

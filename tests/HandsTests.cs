@@ -110,9 +110,11 @@ namespace Tests
             TestGame.Seconds(0.4f);
 
             Assert.Equal((1, 1, 1), (grabbed, dropped, reached));
+            Assert.Equal(slot.transform.position, hood.transform.position);
             Assert.Equal(13, hood.gameObject.layer);
             Assert.True(hood.rigidbody.isKinematic);
             Assert.Same(Car, hood.Car);
+            Assert.True(Car.GetModule<ICarStructureModule>().TryGetSlot(slot.Identifier, out var found) && found.CarPart == hood);
         }
 
         [Fact]
@@ -210,25 +212,6 @@ namespace Tests
             Assert.Null(slot.CarPart);
         }
 
-        [Fact]
-        public void Mount_AttachesAMatchingPartAndRaisesSlotReachedOnceItIsInPlace()
-        {
-            Start();
-            var slot = Room<CarPartSlot>("HandsCar/HoodSlot");
-            slot.DestroyPart();
-            var hood = Room<CarPartBehaviour>("SpareHood");
-            int reached = 0;
-            hood.SlotReached += () => reached++;
-
-            Assert.True(slot.Attach(hood));
-            Assert.Equal(0, reached);
-            TestGame.Seconds(0.4f);
-
-            Assert.Equal(1, reached);
-            Assert.Equal(slot.transform.position, hood.transform.position);
-            Assert.True(Car.GetModule<ICarStructureModule>().TryGetSlot(slot.Identifier, out var found) && found.CarPart == hood);
-        }
-
         [Theory]
         [InlineData("ForeignHood")]
         [InlineData("Trunk")]
@@ -276,7 +259,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Jack_LiftsTheCarSoThatItsWheelCanBeUnboltedAndTakenOff()
+        public void Jack_HoldingPrimaryRaisesTheCar_SecondaryLowersIt_ItsLiftedWheelIsUnboltedAndTakenOff()
         {
             Start();
             var jack = Room<CarJackTool>("CarJack");
@@ -291,14 +274,17 @@ namespace Tests
 
             Play("look GameRoom/Hands/CarJack", "interact", "look GameRoom/Hands/HandsCar/JackSlot", "interact");
             Assert.Same(jackSlot, jacks.MountedCarJackSlot);
-            for (int i = 0; i < 70; i++, TestGame.Frames(1))
-                jack.Use(InteractionAction.Primary);
+            Play("look GameRoom/Hands/HandsCar/JackSlot/CarJack", "press Player/Input/Primary 0.5");
+            Assert.InRange(jack.NormalizedProgress, 0.4f, 0.6f);
+            Play("press Player/Input/Secondary 1");
+            Assert.True(jack.IsClosed);
+            Play("press Player/Input/Primary 1");
 
             Assert.True(jack.IsOpened);
             Assert.True(jacks.IsWheelInAir(WheelIdentifier.FL));
             Assert.NotEqual(0f, jackSlot.RotationPivot.localEulerAngles.z);
-            for (int i = 0; i < 40; i++, TestGame.Frames(1))
-                nut.Use(wrench, UseAction.AltUse);
+            Play("look GameRoom/Hands/Wrench", "interact", "look GameRoom/Hands/HandsCar/WheelSlot/Wheel/View/Nut", "press Player/Input/Secondary 1", "press Player/Input/Drop");
+            Assert.True(nut.IsDemounted);
             Assert.True(wheel.TryGrab(Grabbing));
             Assert.Null(wheelSlot.CarPart);
         }

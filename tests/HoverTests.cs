@@ -14,7 +14,14 @@ namespace Tests
 {
     public class HoverTests
     {
-        private static T Spawn<T>(string key) where T : Component => Object.Instantiate(Content.Load<GameObject>(key)).GetComponentInChildren<T>();
+        private static T Room<T>(string path) => GameObject.Find("GameRoom/" + path).GetComponentInChildren<T>();
+
+        // The oil job's car, brought by its customer.
+        private static GameObject OilCar()
+        {
+            Host.Program.RunLine("job_spawn job_oil");
+            return GameObject.Find("Hatchback(Clone)");
+        }
 
         private static string Text(Component root, string path) => root.transform.Find(path).GetComponent<TMP_Text>().text;
 
@@ -41,7 +48,7 @@ namespace Tests
         public void CarPartPanel_ShowsNameFittingCarsAndAQualityBarThatFollowsThePart()
         {
             TestGame.Start();
-            var part = Spawn<CarPartBehaviour>("Jobs/Cars/BatteryPart");
+            var part = Object.Instantiate(Content.Load<GameObject>("Jobs/Cars/BatteryPart")).GetComponent<CarPartBehaviour>();
             var panel = Object.FindAnyObjectByType<CarPartInfoDisplayUI>();
             var quality = panel.transform.Find("Quality/Fill").GetComponent<Image>();
             part.Quality = 40f;
@@ -67,16 +74,16 @@ namespace Tests
         public void FluidPanel_ShowsTheDrainedCarContainerWithTheCanisterUnderIt_ThenTheContainerAlone()
         {
             TestGame.Start();
-            var car = Object.Instantiate(Content.Load<GameObject>("Fluids/ServiceCar"));
+            var car = OilCar();
             var drain = car.GetComponentInChildren<FlowingOutBehaviour>();
-            var canister = Spawn<FluidContainerTool>("Fluids/Canister");
+            var canister = Room<FluidContainerTool>("Fluids/Rack/Canister");
             canister.Container.Add(Mixture(1500f, 500f));
             drain.ConnectContainer(canister);
             var panel = Object.FindAnyObjectByType<FluidContainerInfoDisplayUI>();
 
             Hover(drain);
             Assert.True(Visible(panel, "Main") && Visible(panel, "Additional"));
-            Assert.Equal(("1.00 / 4.00 l", "Engine oil", "100%"), (Text(panel, "Main/Container/Amount"), Text(panel, "Main/Container/Row0/Title"), Text(panel, "Main/Container/Row0/Percent")));
+            Assert.Equal(("1.20 / 4.00 l", "Engine oil", "100%"), (Text(panel, "Main/Container/Amount"), Text(panel, "Main/Container/Row0/Title"), Text(panel, "Main/Container/Row0/Percent")));
             Assert.Equal((0.8f, 1f), (panel.transform.Find("Main/Container/Min").GetComponent<RectTransform>().anchorMin.x, panel.transform.Find("Main/Container/Max").GetComponent<RectTransform>().anchorMin.x));
             Assert.Equal(("2.00 / 5.00 l", "75%", "25%"), (Text(panel, "Additional/Container/Amount"), Text(panel, "Additional/Container/Row0/Percent"), Text(panel, "Additional/Container/Row1/Percent")));
             Assert.False(panel.transform.Find("Additional/Container/Row2").gameObject.activeSelf);
@@ -91,8 +98,8 @@ namespace Tests
         public void HosePanel_ALooseHoseShowsAsAToolAndAnInsertedOneAsTheCarContainer()
         {
             TestGame.Start();
-            var oil = Spawn<CarFluidContainer>("Fluids/ServiceCar");
-            var hose = Spawn<FluidsHoseTool>("Fluids/Hose");
+            var oil = OilCar().GetComponentInChildren<CarFluidContainer>();
+            var hose = Room<FluidsHoseTool>("Fluids/Hook/Hose");
             var tool = Object.FindAnyObjectByType<ToolsInfoDisplayUI>();
             var fluid = Object.FindAnyObjectByType<FluidContainerInfoDisplayUI>();
 
@@ -106,14 +113,14 @@ namespace Tests
             Hover(hose);
             Assert.False(Visible(tool));
             Assert.True(Visible(fluid, "Main"));
-            Assert.Equal("1.00 / 4.00 l", Text(fluid, "Main/Container/Amount"));
+            Assert.Equal("1.20 / 4.00 l", Text(fluid, "Main/Container/Amount"));
         }
 
         [Fact]
         public void StationPanel_ShowsTheMixtureAndOnlyItsMostPressingProblem()
         {
             TestGame.Start();
-            var station = Spawn<FluidCreatingStation>("Fluids/CreatingStation");
+            var station = Room<FluidCreatingStation>("Fluids/Still/CreatingStation");
             var panel = Object.FindAnyObjectByType<FluidCreatingStationInfoDisplayUI>();
             var messages = panel.transform.Find("Messages");
             string[] Shown() => messages.GetComponentsInChildren<Transform>().Where(t => t != messages).Select(t => t.name).ToArray();
@@ -134,8 +141,7 @@ namespace Tests
         public void VehiclePanel_ShowsTheCarsNameAndItsInteractions_OrWhyItCannotBeDriven()
         {
             TestGame.Start();
-            var car = Object.Instantiate(Content.Load<GameObject>("World/Car")).GetComponent<Car>();
-            TestGame.Seconds(1.1f);
+            var car = Room<Car>("WorldObjects/Parking/DrivableCar");
             var seat = car.GetComponentInChildren<VehiclePossessionInteractable>();
             var panel = Object.FindAnyObjectByType<CarPossessionInfoDisplayUI>();
             var warning = panel.transform.Find("Warning").gameObject;
@@ -146,7 +152,8 @@ namespace Tests
             Assert.False(warning.activeSelf);
             Assert.Equal(new[] { "LeftButton", "R" }, Rows(panel));
 
-            var oil = Spawn<CarFluidContainer>("Fluids/ServiceCar");
+            // The oil job car's drained container, counted as the car's.
+            var oil = OilCar().GetComponentInChildren<CarFluidContainer>();
             oil.Container.Flush();
             car.GetModule<ICarStructureModule>().RegisterFluidContainer(oil);
             Hover(null);

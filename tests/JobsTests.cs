@@ -42,7 +42,8 @@ namespace Tests
             TestGame.Seconds(0.5f);
         }
 
-        private static T Tool<T>(string key) where T : Component => Object.Instantiate(Content.Load<GameObject>("Body/Tools/" + key)).GetComponent<T>();
+        // The room's body tools, e.g. Tool<GrinderTool>("Grinder").
+        private static T Tool<T>(string key) where T : Component => GameObject.Find("GameRoom/Body/" + key).GetComponent<T>();
 
         internal static TaskState[] States(JobData data) => data.Car.GetModule<ICarJobsModule>().TasksTrackers.Select(t => t.CurrentState).ToArray();
 

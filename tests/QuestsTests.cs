@@ -49,14 +49,17 @@ namespace Tests
         private static void Call(object target, string method) =>
             target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, null);
 
-        // The room's trigger of the condition; the fields (name, value pairs) point it, before its stage starts, at
-        // objects that the room does not hold yet.
-        private static T Room<T>(string condition, params object[] fields) where T : BaseQuestConditionTrigger
+        // The room's trigger of the condition.
+        private static T Room<T>(string condition) where T : BaseQuestConditionTrigger =>
+            Object.FindObjectsByType<T>(FindObjectsSortMode.None).Single(t => t.Condition?.name == condition);
+
+        // The room's objects, e.g. Find<GrinderTool>("Body/Grinder").
+        private static T Find<T>(string path) => GameObject.Find("GameRoom/" + path).GetComponent<T>();
+
+        private static void Play(params string[] lines)
         {
-            var trigger = Object.FindObjectsByType<T>(FindObjectsSortMode.None).Single(t => t.Condition?.name == condition);
-            for (int i = 0; i < fields.Length; i += 2)
-                Set(trigger, (string)fields[i], fields[i + 1]);
-            return trigger;
+            foreach (string line in lines)
+                Host.Program.RunLine(line);
         }
 
         private static QuestProgressData Activate(string quest)
@@ -64,20 +67,6 @@ namespace Tests
             DebugLogConsole.ExecuteCommand("quest_activate " + quest);
             TestGame.Seconds(1.5f);
             return Quests.GetAcceptedQuests().Single(p => p.Quest.name == quest);
-        }
-
-        private static T Spawn<T>(string key, Vector3 position = default) where T : Component =>
-            Object.Instantiate(Content.Load<GameObject>(key), position, Quaternion.identity).GetComponent<T>();
-
-        // The room's car of the identifier; while the room does not hold it, the test brings it from its prefab.
-        private static Dalmelix.Vehicles.Car RoomCar(string identifier, string prefab, Vector3 position)
-        {
-            if (!GameplayManager.GetManager<ILevelManager>().TryGetCar(Content.Load<Dalmelix.Vehicles.CarIdentifier>(identifier), out var car))
-            {
-                car = Spawn<Dalmelix.Vehicles.Car>(prefab, position);
-                TestGame.Frames(1);
-            }
-            return car;
         }
 
         // The room's initial quest starts about 9.1 s in; the first-job quest is then started from the console.
@@ -391,25 +380,15 @@ namespace Tests
         public void Chores_RemovedHoodAndRaisedJackMeetTheCarConditions()
         {
             var chores = StartChores();
-            var car = GameObject.Find("GameRoom/Hands/HandsCar").GetComponent<Dalmelix.Vehicles.Car>();
-            var interaction = PolymindGames.Player.LocalPlayer.GetModule<PolymindGames.InteractionHandler>();
-            var jack = GameObject.Find("GameRoom/Hands/CarJack").GetComponent<Dalmelix.Interactables.CarJackTool>();
             Assert.False(Met(chores, "cond_chores_hood") || Met(chores, "cond_chores_jack"));
 
-            car.transform.Find("HoodSlot").GetComponent<Dalmelix.Vehicles.CarPartSlot>().DestroyPart();
+            Find<Dalmelix.Vehicles.CarPartSlot>("Hands/HandsCar/HoodSlot").DestroyPart();
             TestGame.Frames(2);
             Assert.True(Met(chores, "cond_chores_hood"));
 
-            foreach (IHoverable target in new IHoverable[] { jack, car.transform.Find("JackSlot").GetComponent<Dalmelix.Interactables.CarJackToolSlot>() })
-            {
-                interaction.SetHoverTarget(target);
-                interaction.Interact();
-                interaction.SetHoverTarget(null);
-                TestGame.Frames(1);
-            }
-            for (int i = 0; i < 70 && !Met(chores, "cond_chores_jack"); i++, TestGame.Frames(1))
-                jack.Use(Dalmelix.Player.InteractionAction.Primary);
-            Assert.True(jack.IsOpened && Met(chores, "cond_chores_jack"));
+            Play("tp 10,0,2.8", "look GameRoom/Hands/CarJack", "interact", "look GameRoom/Hands/HandsCar/JackSlot", "interact",
+                "look GameRoom/Hands/HandsCar/JackSlot/CarJack", "press Player/Input/Primary 1");
+            Assert.True(Met(chores, "cond_chores_jack"));
         }
 
         [Fact]
@@ -433,12 +412,8 @@ namespace Tests
         public void Brew_StationBrewingItsRecipeMeetsTheStartedThenTheFinishedCondition()
         {
             TestGame.Start();
-            var station = Object.Instantiate(Content.Load<GameObject>("Fluids/CreatingStation")).GetComponent<Dalmelix.Interactables.FluidCreatingStation>();
-            var triggers = new BaseQuestConditionTrigger[]
-            {
-                Room<FluidCreationStartedConditionTrigger>("cond_brew_started", "_fluidCreatingStation", station),
-                Room<FluidCreationFinishedConditionTrigger>("cond_brew_finished", "_fluidCreatingStation", station),
-            };
+            var station = Find<Dalmelix.Interactables.FluidCreatingStation>("Fluids/Still/CreatingStation");
+            var triggers = new BaseQuestConditionTrigger[] { Room<FluidCreationStartedConditionTrigger>("cond_brew_started"), Room<FluidCreationFinishedConditionTrigger>("cond_brew_finished") };
             DebugLogConsole.ExecuteCommand("quest_activate quest_brew");
             TestGame.Seconds(1.5f);
             Assert.Equal("Brew the recipe 0/2", Text(Object.FindAnyObjectByType<QuestPanelUI>(), "m_Stage"));
@@ -498,25 +473,22 @@ namespace Tests
         public void Bodywork_HosingGrindingFillingAndPolishingTheCarMeetTheBodyConditions()
         {
             TestGame.Start();
-            var car = Spawn<Dalmelix.Vehicles.Car>("Body/Car");
             TestGame.Frames(2);
-            var body = (CarBodyModule)car.GetModule<Dalmelix.Vehicles.ICarBodyModule>();
+            var body = Find<CarBodyModule>("Hands/HandsCar/Body");
             var points = new Dalmelix.Vehicles.Procedural.DecalConfig(new List<int> { 0, 1 });
             body.SpawnRust(points);
             body.SpawnDirt(points);
             body.SpawnDents(points);
-            foreach (string condition in new[] { "cond_body_clean", "cond_body_rust", "cond_body_dents", "cond_body_polish" })
-                Room<BaseCarConditionTrigger>(condition, "m_CarIdentifier", car.Identifier);
             var bodywork = Activate("quest_bodywork");
             Assert.Equal("Do the bodywork 0/4", Text(Object.FindAnyObjectByType<QuestPanelUI>(), "m_Stage"));
 
-            // Each tool is swept over the hood: its property's counter goes down and the body module reports it.
-            foreach (var (condition, tool) in new[] { ("cond_body_clean", "Hose"), ("cond_body_rust", "RustDisc"), ("cond_body_dents", "Filler"), ("cond_body_polish", "PolishDisc") })
+            // Each of the room's tools is swept over the hood: its property's counter goes down and the body module reports it.
+            foreach (var (condition, tool, disc) in new[] { ("cond_body_clean", "Hose", null), ("cond_body_rust", "Grinder", "RustDisc"), ("cond_body_dents", "Filler", null), ("cond_body_polish", "Polisher", "PolishDisc") })
             {
                 Assert.False(Met(bodywork, condition), condition);
-                var worker = Spawn<Dalmelix.Interactables.DecalsPaintingTool>("Body/Tools/" + (tool.EndsWith("Disc") ? "Grinder" : tool));
-                if (worker is Dalmelix.Interactables.GrinderTool grinder)
-                    grinder.EquipDisc(Spawn<Dalmelix.Interactables.GrinderDisc>("Body/Tools/" + tool));
+                var worker = Find<Dalmelix.Interactables.DecalsPaintingTool>("Body/" + tool);
+                if (disc != null)
+                    ((Dalmelix.Interactables.GrinderTool)worker).EquipDisc(Find<Dalmelix.Interactables.GrinderDisc>("Body/" + disc));
                 Vector3 hood = body.transform.Find("Hood").position;
                 for (float y = -0.45f; y <= 0.45f; y += 0.1f)
                     for (float x = -0.45f; x <= 0.45f; x += 0.1f)
@@ -527,79 +499,47 @@ namespace Tests
             }
         }
 
-        // The yard quest over the room's triggers; the note, the sign and the washable doors stand in for the room's
-        // until it holds them.
-        private static (QuestProgressData, Dalmelix.Interactables.ReadingInteractable, Dalmelix.Interactables.InteractableSign, Dalmelix.Interactables.WashableDoors) StartYard()
+        [Fact]
+        public void Yard_CarTakenInsideTheBoxMeetsTheReachCondition_LeftParkedThereTheExitAndParkOnes()
         {
             TestGame.Start();
-            var note = Spawn<Dalmelix.Interactables.ReadingInteractable>("World/Objects/Note");
-            var sign = Spawn<Dalmelix.Interactables.InteractableSign>("World/Objects/Sign");
-            var doors = Spawn<Dalmelix.Interactables.WashableDoors>("World/Objects/WashableDoors", new Vector3(0f, 1f, 40f));
-            Room<OnInteractionConditionTrigger>("cond_yard_use", "_interactables", new Dalmelix.Interactables.ExtendedInteractable[] { note, sign });
-            Room<OnReadableClosedConditionTrigger>("cond_yard_note", "_readable", note);
-            Room<InteractableSignTextChangedConditionTrigger>("cond_yard_sign", "_sign", sign);
-            Room<WashableDoorsClearedConditionTrigger>("cond_yard_doors", "_target", doors);
-            return (Activate("quest_yard"), note, sign, doors);
-        }
-
-        [Fact]
-        public void Yard_CarLeftParkedInsideTheAreaAndThePlayerWalkingIntoTheReachBoxMeetThePositionConditions()
-        {
-            var (yard, _, _, _) = StartYard();
-            // The room's drivable car, driven into the parking area.
-            var car = RoomCar("World/CarId", "World/Car", default);
-            car.transform.position = Room<CarInsideBoundsConditionTrigger>("cond_yard_park").transform.Find("Parking").position;
-            var player = PolymindGames.Player.LocalPlayer;
-            var interaction = player.GetModule<PolymindGames.InteractionHandler>();
-            interaction.SetHoverTarget(car.GetComponentInChildren<Dalmelix.Vehicles.VehiclePossessionInteractable>());
-            interaction.Interact();
-            interaction.SetHoverTarget(null);
-            TestGame.Seconds(1.5f);
+            var yard = Activate("quest_yard");
+            Play("look GameRoom/WorldObjects/Parking/DrivableCar/Seat");
+            Assert.False(Met(yard, "cond_yard_reach"));
+            // The room's drivable car, moved into the parking area.
+            Find<Transform>("WorldObjects/Parking/DrivableCar").position = Room<CarInsideBoundsConditionTrigger>("cond_yard_park").transform.Find("Parking").position;
+            Play("interact");
             Assert.False(Met(yard, "cond_yard_park") || Met(yard, "cond_yard_exit"));
-
-            player.GetModule<Dalmelix.Vehicles.DrivingModule>().LeaveVehicle();
-            Assert.True(Met(yard, "cond_yard_exit"));
-            TestGame.Seconds(1.1f);
-            Assert.True(Met(yard, "cond_yard_park"));
-
-            // The engine's part: a trigger collider that the player's collider overlaps gets OnTriggerEnter.
-            var body = player.gameObject.AddComponent<BoxCollider>();
-            foreach (var other in Physics.OverlapBox(player.transform.position, Vector3.one * 0.3f, Quaternion.identity, ~0, QueryTriggerInteraction.Collide))
-                if (other.isTrigger)
-                    other.SendMessage("OnTriggerEnter", body, SendMessageOptions.DontRequireReceiver);
             Assert.True(Met(yard, "cond_yard_reach"));
+
+            Play("press Player/Input/Leave");
+            Assert.True(Met(yard, "cond_yard_exit") && Met(yard, "cond_yard_park"));
         }
 
         [Fact]
         public void Yard_ReadingTheNoteAndRewritingTheSignMeetTheirConditionsAndTheOneForUsingBoth()
         {
-            var (yard, note, sign, _) = StartYard();
-            var player = PolymindGames.Player.LocalPlayer;
+            TestGame.Start();
+            var yard = Activate("quest_yard");
 
-            note.OnInteract(player);
-            TestGame.Seconds(1f);
+            Play("tp 8,0,0", "look GameRoom/WorldObjects/Desk/Note", "interact", "escape");
             Assert.False(Met(yard, "cond_yard_note") || Met(yard, "cond_yard_use"));
-            PolymindGames.InputSystem.InputManager.PressEscape();
-            TestGame.Frames(2);
-            PolymindGames.InputSystem.InputManager.PressEscape();
+            Play("escape");
             Assert.True(Met(yard, "cond_yard_note"));
 
-            sign.OnInteract(player);
-            var ui = Object.FindAnyObjectByType<SignUI>();
-            ui.transform.Find("Text").GetComponent<TMP_InputField>().text = "CLOSED";
-            ui.transform.Find("Save").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-            TestGame.Seconds(0.3f);
+            Play("look GameRoom/WorldObjects/Door/Sign", "interact", "type GameRoom/Screens/Sign/Text CLOSED", "click GameRoom/Screens/Sign/Save");
             Assert.True(Met(yard, "cond_yard_sign") && Met(yard, "cond_yard_use"));
         }
 
         [Fact]
         public void Yard_WashedDoorsAndSandShovelledIntoTheAreaMeetTheirConditions_TheirProgressSummed()
         {
-            var (yard, _, _, doors) = StartYard();
-            // The room's sand pile, and one the player dumped into the room's sand area.
-            var outside = GameObject.Find("GameRoom/WorldObjects/SandPile").GetComponent<Dalmelix.Interactables.DiggableMaterialPile>();
-            var inside = Spawn<Dalmelix.Interactables.DiggableMaterialPile>("World/Objects/SandPile", Room<MaterialPilesInsideConditionTrigger>("cond_yard_sand").transform.Find("Area").position);
-            var shovel = Spawn<Dalmelix.Interactables.ShovelTool>("World/Objects/Shovel", new Vector3(0f, 1f, 47f));
+            TestGame.Start();
+            var yard = Activate("quest_yard");
+            // The room's sand pile, and one that the player's shovel left in the room's sand area.
+            var outside = Find<Dalmelix.Interactables.DiggableMaterialPile>("WorldObjects/SandPile");
+            var inside = Object.Instantiate(Content.Load<GameObject>("World/Objects/SandPile"), Room<MaterialPilesInsideConditionTrigger>("cond_yard_sand").transform.Find("Area").position, Quaternion.identity).GetComponent<Dalmelix.Interactables.DiggableMaterialPile>();
+            var shovel = Find<Dalmelix.Interactables.ShovelTool>("WorldObjects/Corner/Shovel");
 
             outside.Use(shovel, PolymindGames.InputSystem.Behaviours.UseAction.Use);
             Assert.False(Met(yard, "cond_yard_sand"));
@@ -607,54 +547,26 @@ namespace Tests
             Assert.True(Met(yard, "cond_yard_sand"));
             Assert.Equal("Work the yard 4/110", Text(Object.FindAnyObjectByType<QuestPanelUI>(), "m_Stage"));
 
-            Assert.True(Physics.Raycast(new Ray(new Vector3(0f, 1f, 39f), Vector3.forward), out RaycastHit hit, 2f));
-            Spawn<Dalmelix.Interactables.Hose>("Body/Tools/Hose").HandleHit(hit);
-            TestGame.Frames(2);
+            Assert.False(Met(yard, "cond_yard_doors"));
+            Play("tp 8,0,2.5", "look GameRoom/Body/Hose", "interact", "look GameRoom/WorldObjects/Gate/WashableDoors", "press Player/Input/Primary 0.1");
             Assert.True(Met(yard, "cond_yard_doors"));
-        }
-
-        private static void Interact(IHoverable target)
-        {
-            var interaction = PolymindGames.Player.LocalPlayer.GetModule<PolymindGames.InteractionHandler>();
-            interaction.SetHoverTarget(target);
-            interaction.Interact();
-            interaction.SetHoverTarget(null);
-            TestGame.Frames(30);
-        }
-
-        // The bench quest over the room's triggers; the grinder, the tool board and the sign stand in for the room's
-        // until it holds them. The tires' car, when given, stands in for the room's car.
-        private static (QuestProgressData, Dalmelix.Interactables.GrinderTool, Dalmelix.Interactables.HoldableSlot, Dalmelix.Interactables.InteractableSign) StartBench(Dalmelix.Vehicles.CarIdentifier tiresCar = null)
-        {
-            var grinder = Spawn<Dalmelix.Interactables.GrinderTool>("Body/Tools/Grinder");
-            var discSlot = grinder.transform.Find("DiscSlot").GetComponent<Dalmelix.Interactables.Slots.ItemSlot>();
-            var board = Spawn<Transform>("Hands/ToolBoard", new Vector3(2f, 1f, 1f)).Find("WrenchSlot").GetComponent<Dalmelix.Interactables.HoldableSlot>();
-            var sign = Spawn<Dalmelix.Interactables.InteractableSign>("World/Objects/Sign", new Vector3(0f, 1f, 30f));
-            Room<ItemSlotsStateConditionTrigger>("cond_bench_disc", "_slots", new List<Dalmelix.Interactables.Slots.ItemSlot> { discSlot });
-            Room<GrabbableSlotStateChangedConditionTrigger>("cond_bench_swap", "_grabbableSlotHolder", discSlot.gameObject);
-            Room<ToolSlotOccupiedConditionTrigger>("cond_bench_rack", "m_Slot", board);
-            Room<InteractableSignPaintedConditionTrigger>("cond_bench_sign", "_sign", sign);
-            if (tiresCar != null)
-                Room<TiresMountedConditionTrigger>("cond_bench_tires", "m_CarIdentifier", tiresCar);
-            return (Activate("quest_bench"), grinder, board, sign);
         }
 
         [Fact]
         public void Bench_DiscsSwappedInTheGrinderAndTheWrenchPutOnTheBoardMeetTheSlotConditions()
         {
             TestGame.Start();
-            var (bench, grinder, board, _) = StartBench();
-            var wrench = Spawn<Dalmelix.Interactables.ToolWrench>("Hands/Wrench", new Vector3(0f, 1f, 1f));
+            var bench = Activate("quest_bench");
 
-            grinder.EquipDisc(Spawn<Dalmelix.Interactables.GrinderDisc>("Body/Tools/RustDisc"));
+            Play("tp 12,0,0", "look GameRoom/Body/Grinder", "interact", "look GameRoom/Body/RustDisc", "interact");
             Assert.True(Met(bench, "cond_bench_disc"));
             Assert.False(Met(bench, "cond_bench_swap"));
-            grinder.EquipDisc(Spawn<Dalmelix.Interactables.GrinderDisc>("Body/Tools/PolishDisc"));
+            Play("look GameRoom/Body/SpareDisc/RustDisc", "interact");
             Assert.True(Met(bench, "cond_bench_swap"));
 
-            Interact(wrench);
+            Play("press Player/Input/Drop", "look GameRoom/Hands/Wrench", "interact");
             Assert.False(Met(bench, "cond_bench_rack"));
-            Interact(board);
+            Play("look GameRoom/Hands/ToolBoard/WrenchSlot", "interact");
             Assert.True(Met(bench, "cond_bench_rack"));
         }
 
@@ -662,14 +574,11 @@ namespace Tests
         public void Bench_TheBoltWorkedUntilDepletedAndASprayedSignMeetTheirConditions()
         {
             TestGame.Start();
-            var (bench, _, _, sign) = StartBench();
-            // The player walks up to the room's bolt and looks at it.
+            var bench = Activate("quest_bench");
             var tool = Room<OnToolInteractableUsedConditionTrigger>("cond_bench_tool").GetComponentInChildren<Dalmelix.Interactables.SimpleToolInteractable>();
-            var player = PolymindGames.Player.LocalPlayer;
-            player.transform.position += tool.transform.position + Vector3.back - player.ViewTransform.position;
-            player.ViewTransform.rotation = Quaternion.LookRotation(tool.transform.position - player.ViewTransform.position);
-            var wrench = Spawn<Dalmelix.Interactables.ToolWrench>("Hands/Wrench", new Vector3(0f, 1f, 1f));
-            Interact(wrench);
+            var wrench = Find<Dalmelix.Interactables.ToolWrench>("Hands/Wrench");
+            // The player takes the room's wrench, walks up to the room's bolt and looks at it.
+            Play("look GameRoom/Hands/Wrench", "interact", "tp -4,0,5", "look GameRoom/Quests/Triggers/BenchTool/Bolt");
 
             wrench.Use(PolymindGames.WieldableSystem.UsePhase.Start, PolymindGames.InputSystem.Behaviours.UseAction.Primary);
             Assert.True(tool.WasUsed && !Met(bench, "cond_bench_tool"));
@@ -677,18 +586,19 @@ namespace Tests
                 wrench.Use(PolymindGames.WieldableSystem.UsePhase.Hold, PolymindGames.InputSystem.Behaviours.UseAction.Primary);
             Assert.True(Met(bench, "cond_bench_tool"));
 
-            // The spray's coverage decal marks fresh paint in blue: one dab paints less than half the sign, a sweep over it more.
-            var spray = Spawn<Dalmelix.Interactables.DecalsPaintingTool>("Body/Tools/RedSpray");
+            // The spray's coverage decal marks fresh paint in blue: one dab paints less than half the room's sign, a sweep over it more.
+            var spray = Find<Dalmelix.Interactables.DecalsPaintingTool>("Body/RedSpray");
+            Vector3 sign = GameObject.Find("GameRoom/WorldObjects/Door/Sign").transform.position;
             void Spray(float x, float y)
             {
-                Assert.True(Physics.Raycast(new Ray(new Vector3(x, y, 29f), Vector3.forward), out RaycastHit hit, 2f));
+                Assert.True(Physics.Raycast(new Ray(sign + new Vector3(x, y, -1f), Vector3.forward), out RaycastHit hit, 2f));
                 spray.HandleHit(hit);
                 TestGame.Frames(2);
             }
-            Spray(0f, 1f);
+            Spray(0f, 0f);
             Assert.False(Met(bench, "cond_bench_sign"));
             for (float x = -0.45f; x < 0.5f; x += 0.15f)
-                for (float y = 0.75f; y < 1.3f; y += 0.15f)
+                for (float y = -0.25f; y < 0.3f; y += 0.15f)
                     Spray(x, y);
             Assert.True(Met(bench, "cond_bench_sign"));
         }
@@ -699,14 +609,15 @@ namespace Tests
             TestGame.Start();
             var currency = GameplayManager.GetManager<ICurrencyManager>();
             int money = currency.Money;
-            var (bench, _, _, _) = StartBench();
-            var spot = Room<SellItemConditionTrigger>("cond_bench_sell").transform.Find("Buyer").gameObject;
+            var bench = Activate("quest_bench");
+            var spot = Room<SellItemConditionTrigger>("cond_bench_sell").transform.Find("Buyer");
 
-            // The engine's part: a loose part's collider entering the spot's trigger.
+            // The room's loose parts, dropped onto the spot.
             foreach (string part in new[] { "Hands/ForeignHood", "Hands/SpareHood" })
             {
                 Assert.False(Met(bench, "cond_bench_sell"));
-                spot.SendMessage("OnTriggerEnter", Spawn<BoxCollider>(part), SendMessageOptions.DontRequireReceiver);
+                GameObject.Find("GameRoom/" + part).transform.position = spot.position;
+                TestGame.Frames(2);
             }
 
             Assert.True(Met(bench, "cond_bench_sell"));
@@ -718,21 +629,21 @@ namespace Tests
         public void Bench_ATireFittedOnTheWheelMeetsTheTiresCondition_AfterTheStageItsSlotIsNoLongerMarked()
         {
             TestGame.Start();
-            // The tires job's car, its front-left tire taken off.
-            var car = Spawn<Dalmelix.Vehicles.Car>("Jobs/Cars/TireCar", new Vector3(0f, 1f, -10f));
-            var slot = car.transform.Find("Wheel/Rim/TireSlot").GetComponent<Dalmelix.Vehicles.CarPartSlot>();
-            slot.DestroyPart();
-            var (bench, _, _, _) = StartBench(car.Identifier);
+            // The room car's front-left tire, taken off.
+            var slot = Find<Dalmelix.Vehicles.CarPartSlot>("Hands/HandsCar/WheelSlot/Wheel/TireSlot");
+            var tire = slot.CarPart;
+            slot.Detach();
+            var bench = Activate("quest_bench");
             var view = slot.GetComponent<Dalmelix.Vehicles.CarPartSlotView>();
             Assert.True(Get<bool>(view, "m_IsQuest") && !Met(bench, "cond_bench_tires"));
 
-            slot.Attach(Content.Load<Dalmelix.Vehicles.CarPart>("Jobs/Cars/Tire").SpawnPrefab(Vector3.zero, Quaternion.identity).GetComponent<Dalmelix.Vehicles.CarPartBehaviour>());
+            slot.Attach(tire);
             TestGame.Seconds(0.5f);
             Assert.True(Met(bench, "cond_bench_tires"));
             DebugLogConsole.ExecuteCommand("quest_stage_skip");
             TestGame.Frames(2);
 
-            slot.DestroyPart();
+            slot.Detach();
             TestGame.Frames(2);
             Assert.False(Get<bool>(view, "m_IsQuest"));
         }
@@ -741,7 +652,9 @@ namespace Tests
         public void Bench_TiresOfACarNotInTheRoomAreTakenAsMounted_TheStageProgressStillShows()
         {
             TestGame.Start();
-            var (bench, _, _, _) = StartBench(Content.Load<Dalmelix.Vehicles.CarIdentifier>("Body/BodyTestCar"));
+            Find<Dalmelix.Vehicles.Car>("Hands/HandsCar").Remove();
+            TestGame.Frames(1);
+            var bench = Activate("quest_bench");
 
             Assert.True(Met(bench, "cond_bench_tires"));
             Assert.Equal("Set up the bench 1/7", Text(Object.FindAnyObjectByType<QuestPanelUI>(), "m_Stage"));

@@ -244,7 +244,7 @@ namespace Tests
         public void Hud_BrewingTimerCountsDownAndFillsItsBar()
         {
             TestGame.Start();
-            var station = Object.Instantiate(Content.Load<GameObject>("Fluids/CreatingStation")).GetComponent<Dalmelix.Interactables.FluidCreatingStation>();
+            var station = GameObject.Find("GameRoom/Fluids/Still/CreatingStation").GetComponent<Dalmelix.Interactables.FluidCreatingStation>();
             var timer = station.GetComponentInChildren<TimerUI>();
             station.PourIn(Content.Load<Dalmelix.Fluids.FluidData>("Fluids/Mash").GetFluid(1000));
             station.PourIn(Content.Load<Dalmelix.Fluids.FluidData>("Fluids/Water").GetFluid(500));

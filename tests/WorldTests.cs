@@ -53,7 +53,7 @@ namespace Tests
         public void Zone_AfterTheDebounceCrossfadesTheBackgroundAndPlaysOneShotsAroundThePlayer()
         {
             TestGame.Start();
-            var zone = Spawn<SoundZone>("World/Sound/WorkshopZoneArea");
+            var zone = Room<SoundZone>("WorkshopZone");
             Player.transform.position = new Vector3(1f, 0f, 1f);
             Assert.Equal(new[] { "Blank" }, Backgrounds());
 
@@ -77,7 +77,8 @@ namespace Tests
         public void Zone_OnlyAZoneStillHighestAfterTheDebounceWins()
         {
             TestGame.Start();
-            var workshop = Spawn<SoundZone>("World/Sound/WorkshopZoneArea");
+            var workshop = Room<SoundZone>("WorkshopZone");
+            // A second zone, of the yard, which the room does not hold.
             var yard = Spawn<SoundZone>("World/Sound/WorkshopZoneArea");
             yard.zoneProfile = Content.Load<SoundZoneProfile>("World/Sound/YardZone");
 
@@ -278,10 +279,11 @@ namespace Tests
             Assert.Equal(2, pile.GetAmount());
             Assert.Equal(sounds + 1, Object.FindObjectsByType<AudioPlayer>(FindObjectsSortMode.None).Length);
 
-            var other = Spawn<DiggableMaterialPile>("World/Objects/SandPile");
-            Set(other, "_material", ScriptableObject.CreateInstance<DiggingMaterialConfig>());
-            Assert.False(other.Use(shovel, UseAction.Use));
+            var sand = pile.Material;
+            Set(pile, "_material", ScriptableObject.CreateInstance<DiggingMaterialConfig>());
+            Assert.False(pile.Use(shovel, UseAction.Use));
 
+            Set(pile, "_material", sand);
             Assert.True(pile.Use(shovel, UseAction.Use));
             Assert.False(shovel.HasMaterial);
             Assert.Equal(3, pile.GetAmount());
@@ -291,7 +293,8 @@ namespace Tests
         public void DistanceTrigger_FiresOnCrossingItsRadius()
         {
             TestGame.Start();
-            var trigger = Spawn<PlayerDistanceTrigger>("World/Sound/WorkshopZoneArea", Player.transform.position + new Vector3(10f, 0f, 0f));
+            var trigger = Room<PlayerDistanceTrigger>("WorkshopZone");
+            trigger.transform.position = Player.transform.position + new Vector3(10f, 0f, 0f);
             int entered = 0, exited = 0;
             ((UnityEvent)Field(trigger, "_onEnter")).AddListener(() => entered++);
             ((UnityEvent)Field(trigger, "_onExit")).AddListener(() => exited++);
@@ -379,15 +382,12 @@ namespace Tests
         {
             TestGame.Start();
             var doors = Room<WashableDoors>("Gate/WashableDoors");
-            var hose = Object.Instantiate(Content.Load<GameObject>("Body/Tools/Hose")).GetComponent<Hose>();
             int updates = 0;
             doors.Updated += () => updates++;
             TestGame.Frames(2);
             Assert.Equal(1f, doors.GetCoverProgress());
 
-            Assert.True(Physics.Raycast(new Ray(new Vector3(8f, 1f, 3f), Vector3.forward), out RaycastHit hit, 2f));
-            hose.HandleHit(hit);
-            TestGame.Frames(2);
+            Run("tp 8,0,2.5", "look GameRoom/Body/Hose", "interact", "look GameRoom/WorldObjects/Gate/WashableDoors", "press Player/Input/Primary 0.1");
 
             Assert.InRange(doors.GetCoverProgress(), 0.5f, 0.99f);
             Assert.True(updates > 0);
@@ -398,10 +398,9 @@ namespace Tests
         {
             TestGame.Start();
             var shelf = Object.FindAnyObjectByType<Dalmelix.Gameplay.Storage.StorageBehaviour>();
-            var part = Object.Instantiate(Content.Load<GameObject>("Hands/SpareHood"), new Vector3(3.5f, 1.2f, 0f), Quaternion.identity);
-            part.name = "Part";
+            var part = GameObject.Find("GameRoom/Hands/SpareHood");
 
-            Run("tp 3,0,0", "look Part", "press Player/Input/Primary 0.5");
+            Run("tp 11,0,2", "look GameRoom/Hands/SpareHood", "hold Player/Input/Primary", "tp 3,0,0", "look GameRoom/Shop/Shelf", "release Player/Input/Primary");
 
             Assert.Contains(shelf.StoredItems, x => x.Item == part);
         }
