@@ -88,8 +88,8 @@ namespace Tests
             TestGame.Start();
             var oil = Room<FluidContainerTool>("Fluids/EngineOil");
             var barrel = Room<PourInBehaviour>("Fluids/Corner/Barrel");
-            Run("job_spawn job_oil", "job_accept");
-            var car = GameObject.Find("Hatchback(Clone)").GetComponentInChildren<CarFluidContainer>();
+            var car = OilCar().GetComponentInChildren<CarFluidContainer>();
+            Run("job_accept");
             float before = car.Container.Amount;
 
             Run("tp -10,0,0", "look GameRoom/Fluids/EngineOil", "interact", "tp 1.2,0,6.5", "look Hatchback(Clone)/Oil", "interact", "press Player/Input/Primary 0.3");

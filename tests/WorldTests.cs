@@ -349,13 +349,9 @@ namespace Tests
             int completed = 0;
             sign.EditionCompleted.AddListener(() => completed++);
 
-            sign.OnInteract(Player);
-            var ui = Object.FindAnyObjectByType<Dalmelix.UI.SignUI>();
-            Assert.Equal("OPEN", ui.transform.Find("Text").GetComponent<TMPro.TMP_InputField>().text);
-            ui.transform.Find("Text").GetComponent<TMPro.TMP_InputField>().text = "CLOSED";
-            ui.transform.Find("Colors").GetComponentsInChildren<UnityEngine.UI.Button>()[1].onClick.Invoke();
-            ui.transform.Find("Save").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-            TestGame.Seconds(0.3f);
+            Run("tp 8,0,0", "look GameRoom/WorldObjects/Door/Sign", "interact");
+            Assert.Equal("OPEN", GameObject.Find("GameRoom/Screens/Sign/Text").GetComponent<TMPro.TMP_InputField>().text);
+            Run("type GameRoom/Screens/Sign/Text CLOSED", "click GameRoom/Screens/Sign/Colors/ColorPicker(Clone)[1]", "click GameRoom/Screens/Sign/Save");
 
             Assert.Equal(("CLOSED", new Color(0.9f, 0.2f, 0.2f, 1f)), (sign.Text, sign.Color));
             Assert.Equal(1, completed);
