@@ -536,19 +536,20 @@ namespace Tests
         {
             TestGame.Start();
             var yard = Activate("quest_yard");
-            // The room's sand pile, and one that the player's shovel left in the room's sand area.
-            var outside = Find<Dalmelix.Interactables.DiggableMaterialPile>("WorldObjects/SandPile");
-            var inside = Object.Instantiate(Content.Load<GameObject>("World/Objects/SandPile"), Room<MaterialPilesInsideConditionTrigger>("cond_yard_sand").transform.Find("Area").position, Quaternion.identity).GetComponent<Dalmelix.Interactables.DiggableMaterialPile>();
-            var shovel = Find<Dalmelix.Interactables.ShovelTool>("WorldObjects/Corner/Shovel");
-
-            outside.Use(shovel, PolymindGames.InputSystem.Behaviours.UseAction.Use);
-            Assert.False(Met(yard, "cond_yard_sand"));
-            inside.Use(shovel, PolymindGames.InputSystem.Behaviours.UseAction.Use);
+            // All the sand of the room's pile, dug and thrown onto the ground of the room's sand area.
+            Play("look GameRoom/WorldObjects/Corner/Shovel", "interact");
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.False(Met(yard, "cond_yard_sand"));
+                Play("tp 0,0,1.5", "look GameRoom/WorldObjects/SandPile", "press Player/Input/Primary",
+                    "tp -6,0,2", "look GameRoom/Quests/Triggers/YardSand/Area", "press Player/Input/Primary");
+            }
             Assert.True(Met(yard, "cond_yard_sand"));
-            Assert.Equal("Work the yard 4/110", Text(Object.FindAnyObjectByType<QuestPanelUI>(), "m_Stage"));
+            var progress = yard.GetStageProgress();
+            Assert.Equal((3, 109), (progress.Completed, progress.Total));
 
             Assert.False(Met(yard, "cond_yard_doors"));
-            Play("tp 8,0,2.5", "look GameRoom/Body/Hose", "interact", "look GameRoom/WorldObjects/Gate/WashableDoors", "press Player/Input/Primary 0.1");
+            Play("press Player/Input/Drop", "tp 8,0,2.5", "look GameRoom/Body/Hose", "interact", "look GameRoom/WorldObjects/Gate/WashableDoors", "press Player/Input/Primary 0.1");
             Assert.True(Met(yard, "cond_yard_doors"));
         }
 
