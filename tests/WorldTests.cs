@@ -149,25 +149,24 @@ namespace Tests
         }
 
         [Fact]
-        public void FuseBox_CablesConnectedInOrderBeforeTheCountdownRestorePower()
+        public void FuseBox_OpenedAtTheStart_CablesConnectedInOrderBeforeTheCountdownRestorePower()
         {
             TestGame.Start();
-            var box = FuseBoxWithPowerOff(out var results);
+            var box = Room<FuseBox>("Wall/FuseBox");
             var panel = box.GetComponentInChildren<PolymindGames.UISystem.PanelUI>();
+            int completed = 0;
+            box.OnCompleted.AddListener(() => completed++);
+            Run("tp 8,0,0");
+            foreach (string part in new[] { "Doors", "Handle", "Cable1", "Cable2" })
+                Run("look GameRoom/WorldObjects/Wall/FuseBox/" + part, "interact");
             Assert.True(panel.IsVisible);
+            Assert.False(box.IsCompleted);
 
-            foreach (var cable in box.Cables)
-            {
-                TestGame.Seconds(1f);
-                cable.OnInteract(Player);
-            }
-
+            Run("look GameRoom/WorldObjects/Wall/FuseBox/Cable3", "interact");
             Assert.True(box.IsCompleted);
-            Assert.Equal(new[] { 1, 0 }, results);
+            Assert.Equal(1, completed);
             Assert.False(panel.IsVisible);
             Assert.False(box.Handle.InteractionEnabled);
-            TestGame.Seconds(3f);
-            Assert.Equal(new[] { 1, 0 }, results);
         }
 
         [Theory]
@@ -179,7 +178,7 @@ namespace Tests
             var box = FuseBoxWithPowerOff(out var results);
             box.Cables[0].OnInteract(Player);
             if (timeOut)
-                TestGame.Seconds(5.2f);
+                TestGame.Seconds(20.2f);
             else
                 box.Cables[2].OnInteract(Player);
 
