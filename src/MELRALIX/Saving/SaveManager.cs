@@ -188,7 +188,7 @@ namespace MELRALIX.Saving
         }
 
         /// <summary>
-        /// Writes, in this order, the prefab instances made at run time (to make again on load),
+        /// Writes, in this order, the prefab instances (to make again on load),
         /// the scene objects destroyed since the scene loaded, and once each component that an
         /// ES3AutoSave lists, keyed by its reference id (the game room's Save object lists the
         /// managers).
@@ -201,9 +201,6 @@ namespace MELRALIX.Saving
 
             foreach (ES3Prefab prefab in FindObjectsByType<ES3Prefab>(FindObjectsInactive.Include, FindObjectsSortMode.None))
             {
-                if (_sceneIds.Contains(refs.Get(prefab.gameObject)))
-                    continue;
-
                 var instance = new SavedPrefab
                 {
                     Prefab = prefab.prefabId,
@@ -284,6 +281,14 @@ namespace MELRALIX.Saving
 
             var parent = ES3ReferenceMgrBase.Current.Get(saved.Parent, true) as Transform;
             ES3Prefab instance = Instantiate(prefab, saved.Position, saved.Rotation, parent);
+
+            // An instance placed in the scene gives way, under its name, to the one made from its
+            // record (a part slot removes its default part while a game loads).
+            if (_sceneIds.Contains(saved.Ids[0]) && ES3ReferenceMgrBase.Current.Get(saved.Ids[0], true) is GameObject placed)
+            {
+                instance.name = placed.name;
+                Destroy(placed);
+            }
 
             for (int i = 0; i < instance.objects.Count && i < saved.Ids.Count; i++)
             {

@@ -78,9 +78,10 @@ namespace UnityEngine
             return root;
         }
 
-        // $path inside an included node file counts from that node (or else from its nearest ancestor that has the path).
+        // $path inside an included node file (and in the components its include node adds) counts from that node (or else from its nearest ancestor that has the path).
         private static GameObject Build(JObject json, Transform parent, List<(object, JObject, GameObject)> fills, GameObject pathRoot)
         {
+            JObject node = json;
             bool included = json["$include"] != null;
             if (included)
                 json = JObject.Parse(File.ReadAllText(PathOf((string)json["$include"])));
@@ -93,7 +94,9 @@ namespace UnityEngine
             if (json["position"] != null) go.transform.localPosition = (Vector3)Convert(json["position"], typeof(Vector3), null);
             if (json["rotation"] != null) go.transform.localEulerAngles = (Vector3)Convert(json["rotation"], typeof(Vector3), null);
             if (json["scale"] != null) go.transform.localScale = (Vector3)Convert(json["scale"], typeof(Vector3), null);
-            foreach (JObject c in json["components"]?.Children<JObject>() ?? Enumerable.Empty<JObject>())
+            // An include node's own components are added to the included node, as a scene adds components to a prefab instance.
+            IEnumerable<JObject> added = included ? node["components"]?.Children<JObject>() ?? Enumerable.Empty<JObject>() : Enumerable.Empty<JObject>();
+            foreach (JObject c in (json["components"]?.Children<JObject>() ?? Enumerable.Empty<JObject>()).Concat(added))
             {
                 Type type = FindType((string)c["$type"]);
                 Component component = go.GetComponent(type) ?? go.AddComponent(type);
