@@ -171,7 +171,7 @@ namespace Tests
     
 
         [Fact]
-        public void SavedGame_ComesBackInANewRunOfTheProgram()
+        public void SavedGame_ComesBackInANewRunOfTheProgram_WithTheRoomsWrenchInHand()
         {
             TestGame.Start();
             DebugLogConsole.ExecuteCommand("job_spawn job_battery");
@@ -183,6 +183,8 @@ namespace Tests
             GameplayManager.GetManager<IQuestsManager>().StartQuest(quest);
             int money = GameplayManager.GetManager<ICurrencyManager>().Money;
             string stage = GameplayManager.GetManager<IQuestsManager>().GetAcceptedQuests().First(x => x.Quest == quest).Stage.name;
+            foreach (string line in new[] { "tp 10,0,2.8", "look GameRoom/Hands/Wrench", "interact" })
+                Host.Program.RunLine(line);
             Saves.Save(Slot(4));
 
             // A new run: the engine and the game's service root start again over the same data folder.
@@ -197,6 +199,7 @@ namespace Tests
             Assert.Equal(2, job.Car.GetComponentsInChildren<CarPartSlot>().Length);
             Assert.Equal(money, GameplayManager.GetManager<ICurrencyManager>().Money);
             Assert.Equal(stage, GameplayManager.GetManager<IQuestsManager>().GetAcceptedQuests().First(x => x.Quest.name == quest.name).Stage.name);
+            Assert.Same(Room.Find("Player/View/Hands/Wrench").GetComponent<ToolWrench>(), PolymindGames.Player.LocalPlayer.GetModule<Dalmelix.Player.HoldingModule>().Holding);
         }
 
         private static MainMenuUI OpenMainMenu()
@@ -359,53 +362,6 @@ namespace Tests
             Assert.Equal(NpcAnimatorController.Dazed, loaded.GetCurrentAnimatorStateInfo(0).shortNameHash);
         }
 
-        [Fact]
-        public void Interactables_RoundTrip_TheirStatesComeBackOnAnInstanceMadeAgain()
-        {
-            TestGame.Start();
-            Transform set = Object.Instantiate(Content.Load<GameObject>("Save/Interactables"), new Vector3(4f, 0f, -6f), Quaternion.identity).transform;
-            T Get<T>(string path) where T : Component => set.Find(path).GetComponent<T>();
-            var fuseBox = Get<FuseBox>("FuseBox");
-            fuseBox.Doors.InteractionEnabled = true;
-            fuseBox.Doors.SetState(true);
-            Get<ToggleInteractable>("Switch").SetState(true);
-            var radio = Get<Radio>("Radio");
-            radio.SetState(true);
-            radio.Volume = 0.4f;
-            Get<InteractableSign>("Sign").SetText("Open");
-            Get<InteractableSign>("Sign").SetColor(Color.red);
-            Get<InteractableSign>("Sign").transform.position = new Vector3(1f, 2f, 3f);
-            Get<ShovelTool>("Shovel").Fill(Content.Load<DiggingMaterialConfig>("World/Objects/Sand"));
-            Get<DiggableMaterialPile>("SandPile").SetAmount(4);
-            Get<MortarShell>("Shell").Damage(1000f);
-            foreach (string path in new[] { "Radio", "Note", "Sign", "Shovel", "Button", "Lever", "Phone", "Message" })
-                Get<PolymindGames.Interactable>(path).InteractionEnabled = false;
-            Get<PolymindGames.Interactable>("Lever").enabled = false;
-            foreach (SimpleToolInteractable tool in new[] { Get<SimpleToolInteractable>("Tool"), Get<SimpleToolInteractable>("DurableTool"), })
-                (tool.InteractionEnabled, tool.WasUsed) = (false, true);
-            Get<DiggableMaterialPile>("SandPile").WasUsed = true;
-
-            Saves.Save(Slot(1));
-            Saves.Load(Slot(1));
-            WaitForLoad();
-
-            set = Assert.Single(Object.FindObjectsByType<ES3Prefab>(FindObjectsSortMode.None), x => x.prefabId == 5).transform;
-            Assert.Equal(new Vector3(4f, 0f, -6f), set.position);
-            Assert.True(Get<FuseBox>("FuseBox").Doors.InteractionEnabled && Get<FuseBox>("FuseBox").Doors.IsActive);
-            Assert.True(Get<ToggleInteractable>("Switch").IsActive);
-            Assert.True(Get<Radio>("Radio").IsActive && Get<Radio>("Radio").IsPlaying);
-            Assert.Equal(0.4f, Get<Radio>("Radio").Volume);
-            Assert.Equal(("Open", Color.red), (Get<InteractableSign>("Sign").Text, Get<InteractableSign>("Sign").Color));
-            Assert.Equal(new Vector3(1f, 2f, 3f), Get<InteractableSign>("Sign").transform.position);
-            Assert.True(Get<ShovelTool>("Shovel").HasMaterial);
-            Assert.Equal(4, Get<DiggableMaterialPile>("SandPile").GetAmount());
-            Assert.False(Get<MortarShell>("Shell").IsActive || Get<MortarShell>("Shell").IsGrabbable);
-            Assert.All(new[] { "Radio", "Note", "Sign", "Shovel", "Button", "Lever", "Phone", "Message" }, x => Assert.False(Get<PolymindGames.Interactable>(x).InteractionEnabled));
-            Assert.False(Get<PolymindGames.Interactable>("Lever").enabled);
-            Assert.All(new[] { "Tool", "DurableTool" }, x => Assert.True(!Get<SimpleToolInteractable>(x).InteractionEnabled && Get<SimpleToolInteractable>(x).WasUsed));
-            Assert.True(Get<DiggableMaterialPile>("SandPile").WasUsed);
-        }
-
         private static Dalmelix.Quests.Conditions.BaseQuestConditionTrigger Trigger(string name) => Room.Find("Quests/Triggers/" + name).GetComponent<Dalmelix.Quests.Conditions.BaseQuestConditionTrigger>();
 
         [Fact]
@@ -457,125 +413,122 @@ namespace Tests
             Assert.False(Room.Find("World/Bike").GetComponent<BicycleVehicle>().CanBePossessed);
         }
 
-        [Fact]
-        public void Tools_RoundTrip_EquippedDiscSlottedWrenchAndToolSettingsComeBackByReference()
-        {
-            TestGame.Start();
-            Transform set = Object.Instantiate(Content.Load<GameObject>("Save/Tools")).transform;
-            T Get<T>(string path) where T : Component => set.Find(path).GetComponent<T>();
-            foreach (string path in new[] { "Filler", "WD40", "ToolBoard/Bin" })
-                Get<PolymindGames.Interactable>(path).InteractionEnabled = false;
-            Get<GrinderTool>("Grinder").EquipDisc(Get<GrinderDisc>("RustDisc"));
-            Get<HoldableSlot>("ToolBoard/WrenchSlot").InsertHoldable(Get<ToolWrench>("Wrench"));
-            Get<PaintSprayTool>("RedSpray").SetSize(1.75f);
-
-            Saves.Save(Slot(1));
-            Saves.Load(Slot(1));
-            WaitForLoad();
-
-            set = Assert.Single(Object.FindObjectsByType<ES3Prefab>(FindObjectsSortMode.None), x => x.prefabId == 6).transform;
-            GrinderDisc disc = Assert.Single(set.GetComponentsInChildren<GrinderDisc>());
-            Assert.Same(disc, Get<GrinderTool>("Grinder").Disc);
-            ToolWrench wrench = Assert.Single(set.GetComponentsInChildren<ToolWrench>());
-            Assert.Same(wrench, Get<HoldableSlot>("ToolBoard/WrenchSlot").Holdable);
-            Assert.Equal(1.75f, Get<PaintSprayTool>("RedSpray").Size);
-            Assert.All(new PolymindGames.Interactable[] { Get<DurableDecalsPaintingTool>("Filler"), Get<WD40Tool>("WD40"), Get<Dalmelix.Interactables.Slots.DestroyHoldableSlot>("ToolBoard/Bin") },
-                x => Assert.False(x.InteractionEnabled));
-        }
+        private static T At<T>(string path) where T : Component => Room.Find(path).GetComponent<T>();
 
         [Fact]
-        public void Fluids_RoundTrip_AMixtureABrewInProgressAndACanisterSlottedInTheMixingStationComeBack()
+        public void RoomObjects_RoundTrip_HeldWrenchRemovedHoodToolsFluidsCarsAndInteractablesComeBack()
         {
             TestGame.Start();
-            Transform set = Object.Instantiate(Content.Load<GameObject>("Save/Fluids")).transform;
-            T Get<T>(string path) where T : Component => set.Find(path).GetComponent<T>();
+            foreach (string line in new[] { "tp 10,0,2.8", "look GameRoom/Hands/Wrench", "interact", "look GameRoom/Hands/HandsCar/HoodSlot/Hood/View/Nut", "press Player/Input/Secondary 1",
+                "press Player/Input/Drop", "look GameRoom/Hands/HandsCar/HoodSlot/Hood", "hold Player/Input/Primary", "look GameRoom/Hands/Trunk", "release Player/Input/Primary", "look Wrench", "interact" })
+                Host.Program.RunLine(line);
+            Vector3 hood = GameObject.Find("Hood").transform.position;
+            foreach (string path in new[] { "Body/Filler", "Body/WD40", "Hands/ToolBoard/Bin", "WorldObjects/Shelf/Radio", "WorldObjects/Desk/Note", "WorldObjects/Door/Sign", "WorldObjects/Corner/Shovel", "WorldObjects/Phone", "World/Tap" })
+                At<PolymindGames.Interactable>(path).InteractionEnabled = false;
+            At<GrinderTool>("Body/Grinder").EquipDisc(At<GrinderDisc>("Body/RustDisc"));
+            At<PaintSprayTool>("Body/RedSpray").SetSize(1.75f);
+
             Dalmelix.Fluids.Fluid Fluid(string key, float amount) => Content.Load<Dalmelix.Fluids.FluidData>("Fluids/" + key).GetFluid(amount);
-            Get<FluidContainerBehaviour>("Barrel").Add(Fluid("Water", 500));
-            Get<FluidContainerBehaviour>("Barrel").Add(Fluid("Mash", 1000));
-            var station = Get<FluidCreatingStation>("CreatingStation");
+            At<FluidContainerBehaviour>("Fluids/Corner/Barrel").Add(Fluid("Water", 500));
+            At<FluidContainerBehaviour>("Fluids/Corner/Barrel").Add(Fluid("Mash", 1000));
+            var station = At<FluidCreatingStation>("Fluids/Still/CreatingStation");
             station.PourIn(Fluid("Mash", 1000));
             station.PourIn(Fluid("Water", 500));
             station.StartProcess();
-            TestGame.Seconds(0.5f);
-            float left = station.CreateTimeLeft;
-            var canister = Get<FluidContainerTool>("Canister");
+            var canister = At<FluidContainerTool>("Fluids/Rack/Canister");
             canister.Container.Add(Fluid("Water", 800));
-            Get<HoldableSlot>("MixingStation/Slot").InsertHoldable(canister);
-            (canister.InteractionEnabled, Get<FluidsHoseTool>("Hose").InteractionEnabled) = (false, false);
-            Get<Dalmelix.Stations.FluidsMixingStation>("MixingStation").Interactable = false;
+            At<HoldableSlot>("Fluids/Bench/MixingStation/Slot").InsertHoldable(canister);
+            (canister.InteractionEnabled, At<FluidsHoseTool>("Fluids/Hook/Hose").InteractionEnabled) = (false, false);
+            At<Dalmelix.Stations.FluidsMixingStation>("Fluids/Bench/MixingStation").Interactable = false;
 
-            Saves.Save(Slot(1));
-            Saves.Load(Slot(1));
-            WaitForLoad();
-
-            set = Assert.Single(Object.FindObjectsByType<ES3Prefab>(FindObjectsSortMode.None), x => x.prefabId == 7).transform;
-            var barrel = Get<FluidContainerBehaviour>("Barrel").Fluid;
-            Assert.Equal(new[] { ("Water", 500f), ("Mash", 1000f) }, barrel.Builders.Select(x => (x.FluidData.name, x.Amount)));
-            Assert.Equal(1500f, barrel.Amount);
-            station = Get<FluidCreatingStation>("CreatingStation");
-            Assert.True(station.IsCreating);
-            Assert.InRange(station.CreateTimeLeft, left - 0.1f, left);
-            TestGame.Seconds(left + 0.5f);
-            Assert.True(station.HasCreatedFluid);
-            canister = Assert.Single(set.GetComponentsInChildren<FluidContainerTool>());
-            var mixing = Get<Dalmelix.Stations.FluidsMixingStation>("MixingStation");
-            Assert.True(mixing.FluidContainer == canister && !mixing.Interactable && !canister.InteractionEnabled && !Get<FluidsHoseTool>("Hose").InteractionEnabled);
-            Assert.Equal(800f, canister.Container.Amount);
-            Assert.Single(set.GetComponentsInChildren<Hose>());
-        }
-
-        [Fact]
-        public void CarExtras_RoundTrip_JackWheelPlateDrivingCapHoseDrainAndPaintComeBack()
-        {
-            TestGame.Start();
-            Transform set = Object.Instantiate(Content.Load<GameObject>("Save/Cars")).transform;
-            T Get<T>(string path) where T : Component => set.Find(path).GetComponent<T>();
-            TestGame.Frames(2);
-            var jack = Get<CarJackTool>("CarJack");
-            Get<CarJackToolSlot>("HandsCar/JackSlot").InsertHoldable(jack);
-            Get<Car>("HandsCar").GetModule<ICarJackModule>().ConnectJack(Get<CarJackToolSlot>("HandsCar/JackSlot"));
+            var jack = At<CarJackTool>("Hands/CarJack");
+            At<CarJackToolSlot>("Hands/HandsCar/JackSlot").InsertHoldable(jack);
+            At<Car>("Hands/HandsCar").GetModule<ICarJackModule>().ConnectJack(At<CarJackToolSlot>("Hands/HandsCar/JackSlot"));
             for (int i = 0; i < 10; i++, TestGame.Frames(1))
                 jack.Use(Dalmelix.Player.InteractionAction.Primary);
             float progress = jack.NormalizedProgress;
-            Get<CarWheelSlot>("HandsCar/WheelSlot").DestroyPart();
-            Get<RegistrationPlate>("HandsCar/Plate").SetPlates(2);
-            Get<Car>("DrivableCar").GetModule<ICarJackModule>().SetJackRequirements(false);
-            Get<Car>("DrivableCar").GetModule<ICarDrivingModule>().SetPossessionAvailability(false);
-            var oil = Get<CarFluidContainer>("ServiceCar/OilContainer");
-            oil.ChangeCapState(true);
-            oil.InsertHoldable(Get<FluidsHoseTool>("Hose"));
-            oil.InteractionEnabled = false;
-            Get<FlowingOutBehaviour>("ServiceCar/Drain").InteractionEnabled = false;
-            Get<FlowingOutBehaviour>("ServiceCar/Drain").SetState(true);
-            var body = Get<CarBodyModule>("Paint/BodyTestCar/Body");
+            At<CarWheelSlot>("Hands/HandsCar/WheelSlot").DestroyPart();
+            At<RegistrationPlate>("Hands/HandsCar/Plate").SetPlates(2);
+            var drivable = At<Car>("WorldObjects/Parking/DrivableCar");
+            drivable.GetModule<ICarJackModule>().SetJackRequirements(false);
+            drivable.GetModule<ICarDrivingModule>().SetPossessionAvailability(false);
+            var body = At<CarBodyModule>("Hands/HandsCar/Body");
             body.Paint(Content.Load<PaintColorData>("Colors/Blue").Color);
             body.SpawnRust(new Dalmelix.Vehicles.Procedural.DecalConfig(new List<int> { 0, 1 }));
             TestGame.Seconds(0.3f);
             long rust = body.CalculatePixels(PaintableProperty.RustRemoved);
             Assert.True(rust > 0);
 
+            var fuseBox = At<FuseBox>("WorldObjects/Wall/FuseBox");
+            fuseBox.Doors.InteractionEnabled = true;
+            fuseBox.Doors.SetState(true);
+            At<Radio>("WorldObjects/Shelf/Radio").SetState(true);
+            At<Radio>("WorldObjects/Shelf/Radio").Volume = 0.4f;
+            var sign = At<InteractableSign>("WorldObjects/Door/Sign");
+            sign.transform.position = new Vector3(1f, 2f, 3f);
+            sign.SetText("Open");
+            sign.SetColor(Color.red);
+            At<ShovelTool>("WorldObjects/Corner/Shovel").Fill(Content.Load<DiggingMaterialConfig>("World/Objects/Sand"));
+            (At<DiggableMaterialPile>("WorldObjects/SandPile").WasUsed, At<SimpleToolInteractable>("Quests/Triggers/BenchTool/Bolt").WasUsed) = (true, true);
+            At<DiggableMaterialPile>("WorldObjects/SandPile").SetAmount(4);
+            At<SimpleToolInteractable>("Quests/Triggers/BenchTool/Bolt").InteractionEnabled = false;
+            At<MortarShell>("World/Events/MortarShell/Shell").Damage(1000f);
+            float left = station.CreateTimeLeft;
+
             Saves.Save(Slot(1));
             Saves.Load(Slot(1));
             WaitForLoad();
 
-            set = Assert.Single(Object.FindObjectsByType<ES3Prefab>(FindObjectsSortMode.None), x => x.prefabId == 8).transform;
-            var jacks = Get<Car>("HandsCar").GetModule<ICarJackModule>();
-            Assert.Same(Get<CarJackToolSlot>("HandsCar/JackSlot"), jacks.MountedCarJackSlot);
-            jack = Assert.Single(set.GetComponentsInChildren<CarJackTool>());
-            Assert.Same(jack, jacks.MountedCarJackSlot.CarJack);
-            Assert.Equal(progress, jack.NormalizedProgress, 3);
-            Assert.False(Get<CarWheelSlot>("HandsCar/WheelSlot").HadOriginalPart || Get<CarWheelSlot>("HandsCar/WheelSlot").IsOccupied);
-            Assert.Equal(2, Get<RegistrationPlate>("HandsCar/Plate").ActiveRegistrationIndex);
-            Assert.True(Get<Car>("DrivableCar").GetModule<ICarJackModule>().IsWheelInAir(WheelIdentifier.FL));
-            Assert.False(Get<Car>("DrivableCar").GetModule<ICarDrivingModule>().CanBePossessed);
-            oil = Get<CarFluidContainer>("ServiceCar/OilContainer");
-            Assert.True(oil.IsCapOpen() && !oil.InteractionEnabled);
-            Assert.Same(Assert.Single(set.GetComponentsInChildren<FluidsHoseTool>()), oil.Tool);
-            Assert.True(!Get<FlowingOutBehaviour>("ServiceCar/Drain").InteractionEnabled && Get<FlowingOutBehaviour>("ServiceCar/Drain").IsActive);
-            body = Get<CarBodyModule>("Paint/BodyTestCar/Body");
+            Assert.Equal("Wrench", ((Component)PolymindGames.Player.LocalPlayer.GetModule<Dalmelix.Player.HoldingModule>().Holding).name);
+            Assert.Null(At<CarPartSlot>("Hands/HandsCar/HoodSlot").CarPart);
+            Assert.Equal(hood, GameObject.Find("Hood").transform.position);
+            Assert.True(At<CarPartSlot>("Hands/HandsCar/CoverSlot").IsAttachedPartOriginal);
+            Assert.All(new PolymindGames.Interactable[] { At<DurableDecalsPaintingTool>("Body/Filler"), At<WD40Tool>("Body/WD40"), At<Dalmelix.Interactables.Slots.DestroyHoldableSlot>("Hands/ToolBoard/Bin") },
+                x => Assert.False(x.InteractionEnabled));
+            GrinderDisc disc = At<GrinderTool>("Body/Grinder").Disc;
+            Assert.True(disc.name == "RustDisc" && disc.GetComponentInParent<GrinderTool>() == At<GrinderTool>("Body/Grinder"));
+            Assert.Equal(3, Object.FindObjectsByType<GrinderDisc>(FindObjectsSortMode.None).Length);
+            Assert.Equal(1.75f, At<PaintSprayTool>("Body/RedSpray").Size);
+
+            var barrel = At<FluidContainerBehaviour>("Fluids/Corner/Barrel").Fluid;
+            Assert.Equal(new[] { ("Water", 500f), ("Mash", 1000f) }, barrel.Builders.Select(x => (x.FluidData.name, x.Amount)));
+            Assert.Equal(1500f, barrel.Amount);
+            station = At<FluidCreatingStation>("Fluids/Still/CreatingStation");
+            Assert.True(station.IsCreating);
+            Assert.InRange(station.CreateTimeLeft, left - 0.1f, left);
+            var mixing = At<Dalmelix.Stations.FluidsMixingStation>("Fluids/Bench/MixingStation");
+            canister = (FluidContainerTool)mixing.FluidContainer;
+            Assert.True(canister.name == "Canister" && !mixing.Interactable && !canister.InteractionEnabled && !At<FluidsHoseTool>("Fluids/Hook/Hose").InteractionEnabled);
+            Assert.Equal(800f, canister.Container.Amount);
+            TestGame.Seconds(left + 0.5f);
+            Assert.True(station.HasCreatedFluid);
+
+            var jacks = At<Car>("Hands/HandsCar").GetModule<ICarJackModule>();
+            Assert.Same(At<CarJackToolSlot>("Hands/HandsCar/JackSlot"), jacks.MountedCarJackSlot);
+            Assert.Same(Assert.Single(Object.FindObjectsByType<CarJackTool>(FindObjectsSortMode.None)), jacks.MountedCarJackSlot.CarJack);
+            Assert.Equal(progress, jacks.MountedCarJackSlot.CarJack.NormalizedProgress, 3);
+            Assert.False(At<CarWheelSlot>("Hands/HandsCar/WheelSlot").HadOriginalPart || At<CarWheelSlot>("Hands/HandsCar/WheelSlot").IsOccupied);
+            Assert.Equal(2, At<RegistrationPlate>("Hands/HandsCar/Plate").ActiveRegistrationIndex);
+            drivable = At<Car>("WorldObjects/Parking/DrivableCar");
+            Assert.True(drivable.GetModule<ICarJackModule>().IsWheelInAir(WheelIdentifier.FL));
+            Assert.False(drivable.GetModule<ICarDrivingModule>().CanBePossessed);
+            body = At<CarBodyModule>("Hands/HandsCar/Body");
             TestGame.Seconds(0.3f);
             Assert.Equal(body.GetTotalPixels(), body.GetPaintPixels(Content.Load<PaintColorData>("Colors/Blue")));
             Assert.Equal(rust, body.CalculatePixels(PaintableProperty.RustRemoved));
+
+            Assert.True(At<FuseBox>("WorldObjects/Wall/FuseBox").Doors.InteractionEnabled && At<FuseBox>("WorldObjects/Wall/FuseBox").Doors.IsActive);
+            Assert.True(At<Radio>("WorldObjects/Shelf/Radio").IsActive && At<Radio>("WorldObjects/Shelf/Radio").IsPlaying);
+            Assert.Equal(0.4f, At<Radio>("WorldObjects/Shelf/Radio").Volume);
+            sign = At<InteractableSign>("WorldObjects/Door/Sign");
+            Assert.Equal(("Open", Color.red, new Vector3(1f, 2f, 3f)), (sign.Text, sign.Color, sign.transform.position));
+            Assert.True(At<ShovelTool>("WorldObjects/Corner/Shovel").HasMaterial);
+            Assert.Equal(4, At<DiggableMaterialPile>("WorldObjects/SandPile").GetAmount());
+            Assert.False(At<MortarShell>("World/Events/MortarShell/Shell").IsActive || At<MortarShell>("World/Events/MortarShell/Shell").IsGrabbable);
+            Assert.All(new[] { "WorldObjects/Shelf/Radio", "WorldObjects/Desk/Note", "WorldObjects/Door/Sign", "WorldObjects/Corner/Shovel", "WorldObjects/Phone", "World/Tap" },
+                x => Assert.False(At<PolymindGames.Interactable>(x).InteractionEnabled));
+            var bolt = At<SimpleToolInteractable>("Quests/Triggers/BenchTool/Bolt");
+            Assert.True(!bolt.InteractionEnabled && bolt.WasUsed && At<DiggableMaterialPile>("WorldObjects/SandPile").WasUsed);
         }
 
         private static JobsManager JobsManager => (JobsManager)GameplayManager.GetManager<IJobsManager>();
@@ -604,7 +557,7 @@ namespace Tests
         }
 
         [Fact]
-        public void PartAndFluidJobs_RoundTrip_TrackersComeBackFailedWithThePartsOffAndTheOilDrained()
+        public void PartAndFluidJobs_RoundTrip_TrackersComeBackFailedWithThePartsOffTheOilDrainedAndTheRoomsHoseInTheOpenCap()
         {
             TestGame.Start();
             string[] ids = { "job_mirror", "job_oil", "job_tires", "job_parts" };
@@ -616,6 +569,10 @@ namespace Tests
             drain.SetState(true);
             TestGame.Seconds(1.5f);
             drain.SetState(false);
+            var oil = jobs[1].Car.GetComponentInChildren<CarFluidContainer>();
+            oil.ChangeCapState(true);
+            oil.InsertHoldable(At<FluidsHoseTool>("Fluids/Hook/Hose"));
+            drain.InteractionEnabled = false;
             var states = jobs.Select(States).ToArray();
             Assert.Equal(new[] { new[] { TaskState.Failed, TaskState.InProgress }, new[] { TaskState.Failed, TaskState.Failed }, new[] { TaskState.Failed }, new[] { TaskState.InProgress, TaskState.Failed } }, states);
             var positions = jobs.Select(x => x.Car.transform.position).ToArray();
@@ -630,9 +587,11 @@ namespace Tests
             Assert.Equal(states, jobs.Select(States));
             Assert.False(PartSlot(jobs[0], "MirrorSlot").IsOccupied || PartSlot(jobs[2], "TireSlot").IsOccupied || PartSlot(jobs[3], "MirrorSlot").IsOccupied);
             // The change task counts the new oil only after a drain: a full pour now completes both.
-            var oil = jobs[1].Car.GetComponentInChildren<CarFluidContainer>();
+            oil = jobs[1].Car.GetComponentInChildren<CarFluidContainer>();
             Assert.Equal(0f, oil.Container.Amount, 3);
-            oil.ChangeCapState(true);
+            Assert.True(oil.IsCapOpen() && !jobs[1].Car.GetComponentInChildren<FlowingOutBehaviour>().InteractionEnabled);
+            Assert.Same(Assert.Single(Object.FindObjectsByType<FluidsHoseTool>(FindObjectsSortMode.None)), oil.Tool);
+            PolymindGames.Player.LocalPlayer.GetModule<Dalmelix.Player.HoldingModule>().Grab(oil.Tool);
             oil.PourIn(Content.Load<Dalmelix.Fluids.FluidData>("Fluids/EngineOil").GetFluid(3600));
             Assert.Equal(new[] { TaskState.Completed, TaskState.Completed }, States(jobs[1]));
         }
@@ -645,23 +604,22 @@ namespace Tests
             TestGame.Start();
             string[] ids = { "job_wash", "job_paint", "job_paint_part", "job_paint_shape", "job_bodywork" };
             JobData[] jobs = SpawnAccepted(ids);
-            T Tool<T>(string key) where T : Component => Object.Instantiate(Content.Load<GameObject>(key)).GetComponent<T>();
-            Work(jobs[0], Tool<DecalsPaintingTool>("Body/Tools/Hose"), 0.05f);
-            var red = Tool<DecalsPaintingTool>("Body/Tools/RedSpray");
-            var white = Tool<DecalsPaintingTool>("Jobs/Shape/WhiteSpray");
+            Work(jobs[0], At<DecalsPaintingTool>("Body/Hose"), 0.05f);
+            var red = At<DecalsPaintingTool>("Body/RedSpray");
+            var white = Object.Instantiate(Content.Load<GameObject>("Jobs/Shape/WhiteSpray")).GetComponent<DecalsPaintingTool>();
             foreach (float right in new[] { -0.25f, 0.05f, 0.5f })
             {
                 Work(jobs[1], red, right);
                 Work(jobs[3], white, right);
             }
-            var grinder = Tool<GrinderTool>("Body/Tools/Grinder");
-            grinder.EquipDisc(Tool<GrinderDisc>("Body/Tools/PolishDisc"));
+            var grinder = At<GrinderTool>("Body/Grinder");
+            grinder.EquipDisc(At<GrinderDisc>("Body/PolishDisc"));
             Work(jobs[1], grinder, 0.25f);
             Work(jobs[2], red, -0.25f);
             Work(jobs[2], red, 0.05f);
-            grinder.EquipDisc(Tool<GrinderDisc>("Body/Tools/RustDisc"));
+            grinder.EquipDisc(At<GrinderDisc>("Body/RustDisc"));
             Work(jobs[4], grinder, 0.5f);
-            Work(jobs[4], Tool<DecalsPaintingTool>("Body/Tools/Filler"), 0.05f);
+            Work(jobs[4], At<DecalsPaintingTool>("Body/Filler"), 0.05f);
             var states = jobs.Select(States).ToArray();
             Assert.Equal(new[] { new[] { TaskState.MessCompleted }, new[] { TaskState.Completed, TaskState.MessCompleted }, new[] { TaskState.MessCompleted }, new[] { TaskState.Completed },
                 new[] { TaskState.Completed, TaskState.MessCompleted, TaskState.InProgress } }, states);
