@@ -482,7 +482,7 @@ namespace Tests
             Assert.Equal("Wrench", ((Component)PolymindGames.Player.LocalPlayer.GetModule<Dalmelix.Player.HoldingModule>().Holding).name);
             Assert.Null(At<CarPartSlot>("Hands/HandsCar/HoodSlot").CarPart);
             Assert.Equal(hood, GameObject.Find("Hood").transform.position);
-            Assert.True(At<CarPartSlot>("Hands/HandsCar/CoverSlot").IsAttachedPartOriginal);
+            Assert.True(At<CarPartSlot>("Hands/HandsCar/CoverSlot").IsAttachedPartOriginal && At<CarPartSlot>("WorldObjects/Tractor/Plough").IsAttachedPartOriginal);
             Assert.All(new PolymindGames.Interactable[] { At<DurableDecalsPaintingTool>("Body/Filler"), At<WD40Tool>("Body/WD40"), At<Dalmelix.Interactables.Slots.DestroyHoldableSlot>("Hands/ToolBoard/Bin") },
                 x => Assert.False(x.InteractionEnabled));
             GrinderDisc disc = At<GrinderTool>("Body/Grinder").Disc;
