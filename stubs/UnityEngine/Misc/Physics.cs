@@ -186,7 +186,8 @@ namespace UnityEngine
         // overlap get OnTriggerEnter, then OnTriggerStay each step, and OnTriggerExit once they part; both objects get them.
         internal static void SendTriggerMessages()
         {
-            Collider[] live = LiveColliders().Where(c => c.LocalShape.size != Vector3.zero).ToArray();
+            Collider.s_All.RemoveAll(c => c.m_Destroyed);
+            Collider[] live = Collider.s_All.Where(c => c.gameObject && c.IsLive && !c.transform.root.gameObject.m_IsAsset && c.LocalShape.size != Vector3.zero).ToArray();
             Collider[] receiving = live.Where(c => !c.isTrigger && Receives(c)).ToArray();
             var touching = new HashSet<(Collider, Collider)>();
             foreach (Collider trigger in live.Where(c => c.isTrigger))
@@ -224,14 +225,8 @@ namespace UnityEngine
         {
             bool hitTriggers = triggers == QueryTriggerInteraction.Collide ||
                                (triggers == QueryTriggerInteraction.UseGlobal && QueriesHitTriggers);
-            return LiveColliders().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0 && (hitTriggers || !c.isTrigger));
-        }
-
-        // The colliders in the scenes (not in assets) that are enabled on active objects, in the order they were made.
-        private static Collider[] LiveColliders()
-        {
-            Collider.s_All.RemoveAll(c => c.m_Destroyed);
-            return Collider.s_All.Where(c => c.gameObject && c.IsLive && !c.transform.root.gameObject.m_IsAsset).ToArray();
+            return Object.FindObjectsByType<Collider>(FindObjectsSortMode.InstanceID).Where(c =>
+                c.IsLive && (layerMask & (1 << c.gameObject.layer)) != 0 && (hitTriggers || !c.isTrigger));
         }
 
         private static List<RaycastHit> Cast(Ray ray, float maxDistance, int layerMask, QueryTriggerInteraction triggers)
