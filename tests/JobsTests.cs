@@ -310,7 +310,7 @@ namespace Tests
         {
             TestGame.Start();
             JobData data = Spawn("job_paint_shape", accept: true);
-            var spray = Object.Instantiate(Content.Load<GameObject>("Jobs/Shape/WhiteSpray")).GetComponent<DecalsPaintingTool>();
+            var spray = GameObject.Find("GameRoom/Body/WhiteSpray").GetComponent<DecalsPaintingTool>();
             var hood = data.Car.transform.Find("Body/Hood").GetComponent<MeshRenderer>();
             Assert.Equal(new[] { Content.Load<Material>("Jobs/Shape/Preview") }, hood.sharedMaterials);
 

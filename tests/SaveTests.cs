@@ -606,7 +606,7 @@ namespace Tests
             JobData[] jobs = SpawnAccepted(ids);
             Work(jobs[0], At<DecalsPaintingTool>("Body/Hose"), 0.05f);
             var red = At<DecalsPaintingTool>("Body/RedSpray");
-            var white = Object.Instantiate(Content.Load<GameObject>("Jobs/Shape/WhiteSpray")).GetComponent<DecalsPaintingTool>();
+            var white = At<DecalsPaintingTool>("Body/WhiteSpray");
             foreach (float right in new[] { -0.25f, 0.05f, 0.5f })
             {
                 Work(jobs[1], red, right);
