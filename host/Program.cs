@@ -92,7 +92,7 @@ namespace Host
 
         /// <summary>
         /// Plays the player's keys, mouse and UI clicks, as the Unity player turns them into the game's input:
-        /// look &lt;path&gt;, interact, press &lt;input&gt; [seconds], hold/release &lt;input&gt;, click &lt;path&gt;, type &lt;path&gt; &lt;text&gt;,
+        /// look &lt;path&gt; [x,y,z], interact, press &lt;input&gt; [seconds], hold/release &lt;input&gt;, click &lt;path&gt;, type &lt;path&gt; &lt;text&gt;,
         /// set &lt;path&gt; &lt;value&gt;, escape, wait &lt;seconds&gt;. Any other line is a console command (false).
         /// </summary>
         private static bool PlayInput(string line)
@@ -104,7 +104,7 @@ namespace Host
             switch (words[0])
             {
                 case "look":
-                    Look(arg);
+                    Look(arg, rest);
                     return true;
                 case "interact":
                     if (!Player.LocalPlayer.GetModule<InteractionHandler>().Interact())
@@ -152,15 +152,19 @@ namespace Host
             }
         }
 
-        // The view turns to the object, and the player hovers its hoverable (its own or its nearest parent's).
-        private static void Look(string path)
+        // The view turns to the object, or to a point "x,y,z" in its own space as a mouse aims at any point of a
+        // surface, and the player hovers its hoverable (its own or its nearest parent's).
+        private static void Look(string path, string point = null)
         {
             GameObject target = path == null ? null : Find<Transform>(path)?.gameObject;
             if (path != null && target == null)
                 return;
+            float[] xyz = point?.Split(',').Select(v => Number(v, out float n) ? n : 0f).ToArray();
+            Vector3 aim = target == null ? default
+                : xyz?.Length == 3 ? target.transform.TransformPoint(xyz[0], xyz[1], xyz[2]) : target.transform.position;
             Player player = Player.LocalPlayer;
-            if (target != null && target.transform.position != player.ViewTransform.position)
-                player.ViewTransform.rotation = Quaternion.LookRotation(target.transform.position - player.ViewTransform.position);
+            if (target != null && aim != player.ViewTransform.position)
+                player.ViewTransform.rotation = Quaternion.LookRotation(aim - player.ViewTransform.position);
             player.GetModule<InteractionHandler>().SetHoverTarget(target == null ? null : target.GetComponentInParent<IHoverable>());
         }
 
@@ -208,7 +212,7 @@ namespace Host
         private static GameObject FindObject(string path)
         {
             string[] names = path.Split('/');
-            GameObject found = GameObject.Find(names[0]);
+            GameObject found = GameObject.Find("/" + names[0]);
             for (int i = 1; i < names.Length && found != null; i++)
             {
                 int open = names[i].EndsWith("]") ? names[i].LastIndexOf('[') : -1;

@@ -306,6 +306,25 @@ namespace Tests
         }
 
         [Fact]
+        public void Aim_TheRedSprayDabbedOverPointsOfTheHoodCoversItAndCompletesThePaintTask()
+        {
+            TestGame.Start();
+            JobData data = Spawn("job_paint_part", accept: true);
+            foreach (string line in new[] { "tp 10,0,2.8", "look GameRoom/Body/RedSpray", "interact", "tp 0,0,4" })
+                Host.Program.RunLine(line);
+
+            // The spray's disc (radius 0.15 of the hood's unit square) dabbed every 0.2 over its near face.
+            string[] at = { "-0.4", "-0.2", "0", "0.2", "0.4" };
+            foreach (string y in at)
+                foreach (string x in at)
+                {
+                    Host.Program.RunLine($"look Hatchback(Clone)/Body/Hood {x},{y},-0.05");
+                    Host.Program.RunLine("press Player/Input/Primary 0.1");
+                }
+            Assert.Equal(new[] { TaskState.Completed }, States(data));
+        }
+
+        [Fact]
         public void Work_PaintingTheShape_TrackerFollowsTheMatchAndShowsThePreview()
         {
             TestGame.Start();
