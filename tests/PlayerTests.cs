@@ -385,5 +385,20 @@ namespace Tests
             Host.Program.RunLine("press Screens/Input/Journal");
             Assert.False(Dalmelix.UI.GeneralPanelUI.IsVisible);
         }
+
+        [Fact]
+        public void Move_WalksAlongTheViewAndTheSpeedModifierDoublesTheWay()
+        {
+            TestGame.Start();
+            Vector3 start = Player.transform.position;
+            Host.Program.RunLine("press Player/Input/Move 1 0,1");
+            Vector3 walked = Player.transform.position - start;
+            Host.Program.RunLine("set_speed_modifier 2");
+            Host.Program.RunLine("press Player/Input/Move 1 0,1");
+
+            Assert.True(walked.z > 1f);
+            Assert.Equal(Vector3.zero, new Vector3(walked.x, walked.y, 0f));
+            Assert.Equal(2f * walked.z, Player.transform.position.z - start.z - walked.z, 3);
+        }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for PolymindGames' player modules (framework): motor, look, camera FOV, movement, damage receiver and hitbox, as plain state holders.
+// Stand-in for PolymindGames' player modules (framework): motor, look, camera FOV, movement, damage receiver and hitbox, as plain state holders; on foot the motor walks the character by its movement controller's velocity.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -53,6 +53,13 @@ namespace PolymindGames
         }
 
         public void SetSimulationState(bool simulate) => IsSimulating = simulate;
+
+        // While it simulates, the character moves by the velocity its movement controller asks for.
+        private void FixedUpdate()
+        {
+            if (IsSimulating && GetModule<MovementSystem.MovementController>() is { } movement)
+                (Character != null ? Character.transform : transform).position += movement.Velocity * Time.fixedDeltaTime;
+        }
     }
 
     public class LookHandler : CharacterBehaviour, ILookHandler
@@ -134,8 +141,23 @@ namespace PolymindGames.MovementSystem
         }
     }
 
+    // Walks along the view's flattened forward and right by the move input, at the walking speed times the modifier.
     public class MovementController : CharacterBehaviour, IMovementController
     {
+        [SerializeField] private float m_WalkSpeed = 3f;
+
         public MovementModifierGroup VelocityModifier { get; } = new();
+        public Vector2 MoveInput { get; set; }
+
+        public Vector3 Velocity
+        {
+            get
+            {
+                Transform view = Character != null ? Character.ViewTransform : transform;
+                Vector3 forward = Vector3.ProjectOnPlane(view.forward, Vector3.up).normalized;
+                Vector3 right = Vector3.ProjectOnPlane(view.right, Vector3.up).normalized;
+                return (forward * MoveInput.y + right * MoveInput.x) * (m_WalkSpeed * VelocityModifier.EvaluateValue());
+            }
+        }
     }
 }
