@@ -118,13 +118,16 @@ namespace Tests
         }
 
         [Fact]
-        public void WorkshopUpgrade_AppearsWhenBought_AndAgainAfterLoad()
+        public void WorkshopUpgrade_TheGiftsJobUnlocksItInTheShop_BoughtItAppears_AndAgainAfterLoad()
         {
             TestGame.Start();
             SetMoney(200);
 
-            Shop.UnlockItem(Lamp);
-            Assert.True(Shop.Buy(Lamp, 1f, Vector3.zero, Quaternion.identity));
+            foreach (string line in new[] { "job_spawn job_gifts", "job_accept", "job_complete", "look GameRoom/Npcs/Shopkeeper", "interact" })
+                Host.Program.RunLine(line);
+            Assert.Equal("Shop", GameObject.Find("GameRoom/Npcs/ShopPanel/Header").GetComponent<TMPro.TMP_Text>().text);
+            Host.Program.RunLine("click GameRoom/Npcs/ShopPanel/Items/Item(Clone)[2]");
+            Assert.Equal(200 - 150, Money);
             AssertLampInPlace();
 
             SaveManager saves = Game.Instance.SaveManager;

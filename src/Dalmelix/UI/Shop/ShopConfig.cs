@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Localization;
 
@@ -11,11 +12,11 @@ namespace Dalmelix.UI.Shop
     public class ShopConfig : ScriptableObject
     {
         [SerializeField] private LocalizedString _title;
-        [SerializeField] private List<ShopItem> _items = new();
+        [SerializeField] private List<ScriptableObject> _items = new();
         [SerializeField] private float _pricesMultiplier = 1f;
 
         public string Title => _title == null || _title.IsEmpty ? name : _title.GetLocalizedString();
-        public IReadOnlyList<ShopItem> Items => _items;
+        public IReadOnlyList<IShopItem> Items => _items.OfType<IShopItem>().ToList();
         public float PricesMultiplier => _pricesMultiplier;
     }
 }

@@ -56,10 +56,10 @@ namespace Dalmelix.UI.Shop
 
             var shopManager = GameplayManager.GetManager<IShopManager>();
 
-            foreach (ShopItem item in _config.Items)
+            foreach (IShopItem item in _config.Items)
             {
                 // A shop-locked item is offered only once something has unlocked it.
-                if (item.IsShopLocked && !shopManager.IsUnlocked(item))
+                if (item.IsShopLocked && !shopManager.IsUnlocked(item as ScriptableObject))
                     continue;
 
                 Button row = Instantiate(ItemTemplate, ItemsContainer);
