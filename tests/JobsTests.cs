@@ -89,6 +89,24 @@ namespace Tests
         }
 
         [Fact]
+        public void Order_AfterTheStoryJobsTheOthersComeByThemselves_EachOnce()
+        {
+            TestGame.Start();
+            var spawned = new System.Collections.Generic.List<string>();
+            Manager.OnJobSpawned += d => spawned.Add(d.Job.name);
+            Host.Program.RunLine("job_spawn_delay 0 0");
+            Host.Program.RunLine("wait 30");
+            for (int i = 0; i < 11; i++)
+            {
+                Host.Program.RunLine("job_accept");
+                Host.Program.RunLine("job_complete");
+            }
+
+            Assert.Equal(new[] { "BatteryJob", "MirrorJob" }, spawned.Take(2));
+            Assert.Equal(11, spawned.Take(11).Distinct().Count());
+        }
+
+        [Fact]
         public void Queue_StoryJobsGoFirst()
         {
             TestGame.Start();
