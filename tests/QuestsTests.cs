@@ -151,7 +151,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Dialogue_TalkingToTheNpcPlaysSpeechBySpeech_SkipMovesOn_ThenTheQuestAndTutorialComplete()
+        public void Dialogue_TalkingToTheNpcPlaysSpeechBySpeech_SkipMovesOn_ThenTheQuestAndTutorialComplete_AndTheStoryPlaysOn()
         {
             TestGame.Start();
             TestGame.Seconds(9.5f);
@@ -179,6 +179,13 @@ namespace Tests
             Assert.Contains("quest_welcome", Quests.GetCompletedQuestsIDs());
             Assert.Equal("tutorial_welcome", completedTutorial?.name);
             Assert.Equal(money + 50, currency.Money);
+
+            // The storyline plays on: each stage of the story quest plays its event, the quest's end the credits.
+            var played = new List<string>();
+            GameplayManager.GetManager<IEventBus>().Register<GameplayEventTriggeredEvent>(e => played.Add(e.Started ? ((Component)e.GameplayEvent).name : "-"));
+            Play("wait 3", "quest_stage_skip", "wait 3", "quest_stage_skip", "wait 3", "quest_stage_skip", "escape", "escape", "wait 2");
+            Assert.Equal(new[] { "Cutscene", "-", "Attack", "-", "BurningPotato", "-", "CompleteStory" }, played);
+            Assert.True(PolymindGames.UISystem.PlayerUIManager.TryGetPanel(out InGameCreditsUI credits) && credits.GetComponent<Dalmelix.UI.Settings.CreditsUI>().IsActive);
             currency.SetMoney(money);
         }
 
