@@ -570,6 +570,11 @@ namespace Tests
             Assert.False(Simplicity.SaveSystem.UI.SaveGameWindowUI.Instance.IsActive);
             Assert.True(menu.IsVisible);
 
+            Host.Program.RunLine("click GameRoom/Pause/Menu/Settings");
+            Assert.True(Dalmelix.UI.Settings.SettingsUI.Instance.IsActive);
+            Host.Program.RunLine("click GameRoom/Settings/Screen/Revert");
+            Assert.True(menu.IsVisible);
+
             Host.Program.RunLine("escape");
             Assert.False(menu.IsVisible);
             Assert.Equal((1f, 0f), (Time.timeScale, indicator.alpha));
