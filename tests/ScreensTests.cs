@@ -579,5 +579,16 @@ namespace Tests
             Assert.False(menu.IsVisible);
             Assert.Equal((1f, 0f), (Time.timeScale, indicator.alpha));
         }
+
+        [Fact]
+        public void PauseMenu_LeavingTheRoomWhilePaused_LeavesNoEscapeCallbackOfIt()
+        {
+            TestGame.Start();
+
+            foreach (string line in new[] { "escape", "ls MainMenu", "escape" })
+                Host.Program.RunLine(line);
+
+            Assert.Equal(1f, Time.timeScale);
+        }
     }
 }

@@ -36,9 +36,15 @@ namespace Dalmelix.UI
             base.OnDisable();
             InputManager.PopEscapeCallback(Show);
 
-            // Leaving the room while paused (a load, the main menu) lets time run again.
+            // Leaving the room while paused (a load, the main menu) lets time run again and undoes what Show pushed.
             if (IsActive)
+            {
                 Time.timeScale = 1f;
+                CursorLocker.RemoveCursorUnlocker(this);
+                InputManager.PopContext(m_InputContext);
+                PlayerUIManager.PopContext(m_UIContext);
+                InputManager.PopEscapeCallback(Hide);
+            }
         }
 
         public override void Show()
