@@ -386,6 +386,22 @@ namespace Tests
         }
 
         [Fact]
+        public void ReturnScreen_CancelConfirm_ClosesAfterNoAndAfterYes()
+        {
+            TestGame.Start();
+            foreach (string line in new[] { "job_spawn job_battery", "look Hatchback(Clone)/Customer(Clone)", "interact", "click GameRoom/Jobs/JobInfoUI/Accept",
+                "look Hatchback(Clone)/Customer(Clone)", "interact", "click GameRoom/Jobs/JobReturnUI/Incomplete/Cancel", "click GameRoom/Jobs/JobReturnUI/Confirm/No" })
+                Host.Program.RunLine(line);
+            var confirm = GameObject.Find("GameRoom/Jobs/JobReturnUI/Confirm").GetComponent<UIConfirmPanel>();
+            Assert.False(confirm.IsActive);
+
+            Host.Program.RunLine("click GameRoom/Jobs/JobReturnUI/Incomplete/Cancel");
+            Host.Program.RunLine("click GameRoom/Jobs/JobReturnUI/Confirm/Yes");
+            Assert.False(confirm.IsActive);
+            Assert.Empty(Manager.Jobs);
+        }
+
+        [Fact]
         public void Complete_MissingRequiredPart_IsBlockedUnlessForced()
         {
             TestGame.Start();

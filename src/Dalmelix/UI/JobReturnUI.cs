@@ -185,9 +185,9 @@ namespace Dalmelix.UI
 		public void CancelActiveJob()
 		{
 			// The main panel is hidden but its contexts stay pushed while the confirm panel is
-			// open; both confirm and reject return through this class.
+			// open; both confirm and reject return through this class, and the confirm hides itself after either.
 			m_Panel.Show(false);
-			m_ConfirmPanel.Show(new UIConfirmPanel.Config(OnConfirmJobCancelation, OnRejectJobCancelation));
+			m_ConfirmPanel.Show(new UIConfirmPanel.Config(OnConfirmJobCancelation, OnRejectJobCancelation, true));
 		}
 
 		private void Setup(JobData data)
