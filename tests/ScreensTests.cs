@@ -173,7 +173,7 @@ namespace Tests
             Assert.True(GeneralPanelUI.IsVisible);
             Assert.Equal(quests.GetTrackedQuest().Quest.Title, Text(journal, "Quests/Details/Title").text);
             var other = labels.First(l => l.Quest != quests.GetTrackedQuest().Quest);
-            other.Select();
+            other.GetComponent<Button>().onClick.Invoke();
             Assert.Equal(other.Quest.Title, Text(journal, "Quests/Details/Title").text);
             journal.transform.Find("Quests/Details/Track").GetComponent<Button>().onClick.Invoke();
             Assert.Equal(other.Quest, quests.GetTrackedQuest().Quest);
