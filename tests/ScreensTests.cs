@@ -545,7 +545,7 @@ namespace Tests
             InputManager.PressEscape();
             Assert.True(menu.IsActive);
             Assert.True(credits.GetComponent<AudioSource>().isPlaying);
-            Assert.Equal(4, menu.transform.Find("View/Content").childCount);
+            Assert.Equal(new[] { "The workshop", "The mechanic", "Every customer" }, menu.transform.Find("View/Content").GetComponentsInChildren<TMP_Text>().Select(t => t.text));
             TestGame.Seconds(8);
 
             Assert.False(menu.IsActive);
