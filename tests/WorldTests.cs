@@ -211,7 +211,11 @@ namespace Tests
             Assert.Equal(expected, field.GetCoverProgress(), 5);
             Assert.InRange(expected, 0.1f, 0.9f);
             Assert.True(updates > 0);
-            Assert.Contains(Object.FindObjectsByType<Rigidbody>(FindObjectsSortMode.None), r => r.name.StartsWith("Potato"));
+            // Potatoes come up only where the plough went over the field, none on the road before it.
+            var potatoes = Object.FindObjectsByType<Rigidbody>(FindObjectsSortMode.None).Where(r => r.name.StartsWith("Potato")).ToList();
+            Bounds bounds = field.GetComponent<Collider>().bounds;
+            Assert.NotEmpty(potatoes);
+            Assert.All(potatoes, p => Assert.InRange(p.position.z, bounds.min.z, bounds.max.z));
         }
 
         [Theory]
