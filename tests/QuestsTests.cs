@@ -474,11 +474,8 @@ namespace Tests
         {
             TestGame.Start();
             TestGame.Frames(2);
+            // The room's car comes with rust, dirt and dents at its body's points.
             var body = Find<CarBodyModule>("Hands/HandsCar/Body");
-            var points = new Dalmelix.Vehicles.Procedural.DecalConfig(new List<int> { 0, 1 });
-            body.SpawnRust(points);
-            body.SpawnDirt(points);
-            body.SpawnDents(points);
             var bodywork = Activate("quest_bodywork");
             Assert.Equal("Do the bodywork 0/4", Text(Object.FindAnyObjectByType<QuestPanelUI>(), "m_Stage"));
 

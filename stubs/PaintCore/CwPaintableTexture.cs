@@ -1,4 +1,4 @@
-// Stand-in for Paint in 3D's PaintCore.CwPaintableTexture: a small in-memory RGBA texture that decals paint and counters read.
+// Stand-in for Paint in 3D's PaintCore.CwPaintableTexture: a small in-memory RGBA texture that decals paint and counters read, activated at its Start or by the first paint that reaches it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -127,8 +127,10 @@ namespace PaintCore
 
         internal bool PaintDisc(Vector2 centerUV, float radiusUV, Color paint, Vector4 channelMask, float strength)
         {
-            if (!Activated || strength <= 0f)
+            if (strength <= 0f)
                 return false;
+            // A paint that comes before the texture's own Start (a car set up as its scene starts) activates it first.
+            Activate();
 
             CwPaintableTexture mask = LocalMaskTexture != null ? Find(LocalMaskTexture) : null;
             int maskChannel = (int)LocalMaskChannel;
