@@ -174,7 +174,8 @@ namespace Tests
             var tool = Tool<Dalmelix.Player.Holdable>(name);
             var holding = PolymindGames.Player.LocalPlayer.GetModule<Dalmelix.Player.IHoldingModule>();
 
-            Play("look GameRoom/Body/" + name, "interact", "look GameRoom/Hands/ToolBoard/WrenchSlot", "interact");
+            // The player stands at the tool board, within the wall hose's length of its mount.
+            Play("tp 13,0,2", "look GameRoom/Body/" + name, "interact", "look GameRoom/Hands/ToolBoard/WrenchSlot", "interact");
             Assert.Same(tool, Room<HoldableSlot>("Hands/ToolBoard/WrenchSlot").Holdable);
             Play("look GameRoom/Hands/ToolBoard/WrenchSlot/" + name, "interact");
             Assert.Same(tool, holding.Holding);
