@@ -173,7 +173,7 @@ namespace Tests
             Assert.True(GeneralPanelUI.IsVisible);
             Assert.Equal(quests.GetTrackedQuest().Quest.Title, Text(journal, "Quests/Details/Title").text);
             var other = labels.First(l => l.Quest != quests.GetTrackedQuest().Quest);
-            other.Select();
+            other.GetComponent<Button>().onClick.Invoke();
             Assert.Equal(other.Quest.Title, Text(journal, "Quests/Details/Title").text);
             journal.transform.Find("Quests/Details/Track").GetComponent<Button>().onClick.Invoke();
             Assert.Equal(other.Quest, quests.GetTrackedQuest().Quest);
@@ -545,7 +545,7 @@ namespace Tests
             InputManager.PressEscape();
             Assert.True(menu.IsActive);
             Assert.True(credits.GetComponent<AudioSource>().isPlaying);
-            Assert.Equal(4, menu.transform.Find("View/Content").childCount);
+            Assert.Equal(new[] { "The workshop", "The mechanic", "Every customer" }, menu.transform.Find("View/Content").GetComponentsInChildren<TMP_Text>().Select(t => t.text));
             TestGame.Seconds(8);
 
             Assert.False(menu.IsActive);
@@ -570,9 +570,25 @@ namespace Tests
             Assert.False(Simplicity.SaveSystem.UI.SaveGameWindowUI.Instance.IsActive);
             Assert.True(menu.IsVisible);
 
+            Host.Program.RunLine("click GameRoom/Pause/Menu/Settings");
+            Assert.True(Dalmelix.UI.Settings.SettingsUI.Instance.IsActive);
+            Host.Program.RunLine("click GameRoom/Settings/Screen/Revert");
+            Assert.True(menu.IsVisible);
+
             Host.Program.RunLine("escape");
             Assert.False(menu.IsVisible);
             Assert.Equal((1f, 0f), (Time.timeScale, indicator.alpha));
+        }
+
+        [Fact]
+        public void PauseMenu_LeavingTheRoomWhilePaused_LeavesNoEscapeCallbackOfIt()
+        {
+            TestGame.Start();
+
+            foreach (string line in new[] { "escape", "ls MainMenu", "escape" })
+                Host.Program.RunLine(line);
+
+            Assert.Equal(1f, Time.timeScale);
         }
     }
 }
