@@ -78,6 +78,24 @@ namespace Tests
         }
 
         [Fact]
+        public void CarriedPart_FollowsTheView_LetGoFallsToTheGround_TheShellLetGoIsKnocked()
+        {
+            Start();
+            var hood = Room<CarPartBehaviour>("SpareHood");
+            Play("look GameRoom/Hands/SpareHood", "hold Player/Input/Primary", "look GameRoom/Hands/Wrench");
+            Transform view = Player.ViewTransform;
+            Assert.InRange(Vector3.Distance(view.position + view.forward * 1.5f, hood.transform.position), 0f, 0.05f);
+            Play("release Player/Input/Primary");
+            Assert.Equal(0.05f, hood.transform.position.y, 3);
+
+            // Lifted a little off the ground and let go, the shell is knocked but holds.
+            var shell = GameObject.Find("GameRoom/World/Events/MortarShell/Shell").GetComponent<MortarShell>();
+            Play("tp 3,0,4", "look GameRoom/World/Events/MortarShell/Shell", "hold Player/Input/Primary", "release Player/Input/Primary");
+            Assert.True(shell.IsActive);
+            Assert.InRange(shell.Duration, 0.5f, 0.99f);
+        }
+
+        [Fact]
         public void Grab_CarriesRotatesAndDropsIntoTheLookedAtSlot()
         {
             Start();
@@ -333,9 +351,18 @@ namespace Tests
             var slot = GameplayManager.GetManager<IJobsManager>().GetGaragedJob().Car.transform.Find("Mirror").GetComponent<CarPartSlot>();
             var mirror = slot.CarPart;
 
-            Carry(mirror, Player.ViewTransform.position + Vector3.up);
+            // Held all the way: let go in the air, it would fall out of reach.
+            LookAt(mirror.transform.position);
+            TestGame.Frames(1);
+            Action("_inputPrimary").Fire(InputActionPhase.Performed);
+            TestGame.Frames(2);
+            LookAt(Player.ViewTransform.position + Vector3.up);
+            TestGame.Seconds(0.4f);
             Assert.False(mirror.IsInsideSlot);
-            Carry(mirror, slot.transform.position);
+            LookAt(slot.transform.position);
+            TestGame.Frames(2);
+            Action("_inputPrimary").Fire(InputActionPhase.Canceled);
+            TestGame.Seconds(0.4f);
 
             Assert.Same(mirror, slot.CarPart);
         }

@@ -74,7 +74,7 @@ namespace Tests
             TestGame.Frames(2);
             var trader = Npc("npc_trader");
             var currency = GameplayManager.GetManager<ICurrencyManager>();
-            int Given() => Object.FindObjectsByType<Dalmelix.Player.Holdable>(FindObjectsSortMode.None).Count(x => x.name.StartsWith("Crate") && x.transform.position == trader.transform.TransformPoint(Vector3.forward));
+            int Given() => Object.FindObjectsByType<Dalmelix.Player.Holdable>(FindObjectsSortMode.None).Count(x => x.name.StartsWith("Crate") && x.transform.position == trader.transform.TransformPoint(new Vector3(0, 0.15f, 1)));
             currency.SetMoney(9);
 
             Assert.False(Interact(trader));

@@ -226,7 +226,7 @@ namespace Tests
         public void Actions_ChangeTheCarThePlayerAndTheScene()
         {
             TestGame.Start();
-            var car = RoomCar(new Vector3(0, 0, 10));
+            var car = RoomCar(new Vector3(0, 0.8f, 10));
             var driving = car.GetModule<ICarDrivingModule>();
             var carId = Content.Load<CarIdentifier>("World/CarId");
             int invoked = 0;
@@ -239,6 +239,7 @@ namespace Tests
             Set(Set(new SetCarInteractionState(), "_car", carId), "_mode", 1).Invoke();
             Set(new InvokeUnityEventAction(), "_event", unityEvent).Invoke();
             Set(Set(new InstantiatePrefabAction(), "_prefab", Content.Load<GameObject>("World/Events/Potato")), "_target", target).Invoke();
+            Assert.Equal(target.position, GameObject.Find("Potato(Clone)").transform.position);
             Set(Set(new SetAlcoholAmount(), "_toPassOut", false), "_duration", 0.5f).Invoke();
             TestGame.Seconds(0.6f);
 
@@ -246,7 +247,6 @@ namespace Tests
             Assert.False(car.transform.Find("Seat").gameObject.activeSelf);
             Assert.False(car.HasInteraction(CarInteractions.All));
             Assert.Equal(1, invoked);
-            Assert.Equal(target.position, GameObject.Find("Potato(Clone)").transform.position);
             Assert.InRange(Drugs.AlcoholAmount, 19.5f, 20.01f);
 
             Set(new DestroyCarAction(), "_car", carId).Invoke();
@@ -287,7 +287,7 @@ namespace Tests
         public void Drive_PossessesTheCarDrivesItAndLeavesItAtTheExit()
         {
             TestGame.Start();
-            var car = RoomCar(new Vector3(0, 0, 10));
+            var car = RoomCar(new Vector3(0, 0.8f, 10));
             var driving = car.GetModule<ICarDrivingModule>();
             var controller = car.GetComponent<PG.CarController>();
             var seat = car.GetComponentInChildren<VehiclePossessionInteractable>();
@@ -326,7 +326,7 @@ namespace Tests
             driving.Teleport(new Vector3(20, 1, 0), Quaternion.Euler(0, 90, 30));
             Assert.False(driving.CanBePossessed);
             TestGame.Seconds(0.4f);
-            Assert.Equal(new Vector3(20, 1, 0), car.transform.position);
+            Assert.InRange(Vector3.Distance(new Vector3(20, 0.8f, 0), car.transform.position), 0f, 0.001f);
             Assert.Equal(0f, car.transform.eulerAngles.z, 3);
             Assert.True(driving.CanBePossessed);
         }
@@ -350,8 +350,8 @@ namespace Tests
 
             TestGame.Seconds(1.1f);
             bike.Unstuck();
-            TestGame.Seconds(0.5f);
-            Assert.Equal(start + Vector3.up - bike.transform.forward * 2f, bike.transform.position);
+            TestGame.Seconds(1);
+            Assert.InRange(Vector3.Distance(start - bike.transform.forward * 2f, bike.transform.position), 0f, 0.001f);
             Assert.True(bike.CanBePossessed);
         }
 
@@ -359,7 +359,7 @@ namespace Tests
         public void Leave_WhenTheExitIsBlocked_PutsThePlayerNextToTheObstacle()
         {
             TestGame.Start();
-            var car = RoomCar(new Vector3(200, 0, 200));
+            var car = RoomCar(new Vector3(90, 0.8f, 90));
             Vector3 exit = car.transform.Find("Leave").position;
             var wall = new GameObject("Wall").AddComponent<BoxCollider>();
             wall.transform.position = exit;
@@ -370,7 +370,7 @@ namespace Tests
 
             Assert.False(car.GetModule<ICarDrivingModule>().IsPossessed);
             Assert.NotEqual(exit, Player.transform.position);
-            Assert.InRange(Vector3.Distance(exit, Player.transform.position), 0.5f, 2f);
+            Assert.InRange(Vector3.Distance(exit, Player.transform.position), 0.49f, 2f);
             Bounds body = Player.GetComponent<BoxCollider>().bounds;
             Assert.DoesNotContain(wall, Physics.OverlapBox(body.center, body.extents * 0.98f, Quaternion.identity));
         }

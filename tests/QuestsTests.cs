@@ -506,8 +506,8 @@ namespace Tests
             var yard = Activate("quest_yard");
             Play("look GameRoom/WorldObjects/Parking/DrivableCar/Seat");
             Assert.False(Met(yard, "cond_yard_reach"));
-            // The room's drivable car, moved into the parking area.
-            Find<Transform>("WorldObjects/Parking/DrivableCar").position = Room<CarInsideBoundsConditionTrigger>("cond_yard_park").transform.Find("Parking").position;
+            // The room's drivable car, moved into the parking area, on its wheels.
+            Find<Transform>("WorldObjects/Parking/DrivableCar").position = Room<CarInsideBoundsConditionTrigger>("cond_yard_park").transform.Find("Parking").position + new Vector3(0f, 0.8f, 0f);
             Play("interact");
             Assert.False(Met(yard, "cond_yard_park") || Met(yard, "cond_yard_exit"));
             Assert.True(Met(yard, "cond_yard_reach"));

@@ -1,5 +1,6 @@
 // Stand-in for the PG vehicle controller package: vehicles hold their engine, wheel and pose state; a running engine moves the body by the control input.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace PG
@@ -37,7 +38,10 @@ namespace PG
         public float StartEngineDellay => _startEngineDellay;
         public IVehicleControl VehicleControl { get; set; }
         public bool EngineIsOn { get; private set; }
-        public bool VehicleIsGrounded => !RB || !RB.isKinematic;
+        // A moving body stands on the ground when a solid collider of something else lies right under one of its own.
+        public bool VehicleIsGrounded => !RB || !RB.isKinematic && GetComponentsInChildren<Collider>().Any(c => !c.isTrigger && c.enabled &&
+            Physics.OverlapBox(c.bounds.center - new Vector3(0f, c.bounds.extents.y + 0.01f, 0f), new Vector3(c.bounds.extents.x, 0.005f, c.bounds.extents.z),
+                Quaternion.identity, Physics.AllLayers, QueryTriggerInteraction.Ignore).Any(other => other.GetComponentInParent<Rigidbody>() != RB));
 
         public Vector3 position
         {
@@ -55,7 +59,8 @@ namespace PG
 
         public void StopEngine() => EngineIsOn = false;
 
-        // Throttle minus brake drives along the body's forward at up to _maxSpeed; the handbrake holds it; steering turns while moving.
+        // Throttle minus brake drives along the body's forward at up to _maxSpeed (the body's velocity, which the physics step
+        // moves it by; the fall keeps its own); the handbrake holds it; steering turns while moving.
         private void Update()
         {
             if (!RB || RB.isKinematic)
@@ -65,8 +70,7 @@ namespace PG
             if (throttle != 0f)
                 transform.Rotate(0f, VehicleControl.Horizontal * _steerSpeed * Mathf.Sign(throttle) * Time.deltaTime, 0f);
 
-            RB.linearVelocity = transform.forward * (throttle * _maxSpeed);
-            transform.position += RB.linearVelocity * Time.deltaTime;
+            RB.linearVelocity = transform.forward * (throttle * _maxSpeed) + Vector3.up * RB.linearVelocity.y;
         }
     }
 

@@ -53,6 +53,7 @@ namespace UnityEngine
                 {
                     foreach (MonoBehaviour mb in Eligible()) Messages.Invoke(mb, Messages.Table(mb.GetType()).FixedUpdate);
                     AfterFixedUpdate?.Invoke();
+                    Physics.MoveBodies();
                     Physics.SendTriggerMessages();
                     Coroutines.RunFixed();
                 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's physics module (engine): colliders, rigidbodies, queries against colliders' world bounds and trigger messages by overlapping bounds; no simulation.
+// Stand-in for Unity's physics module (engine): colliders, rigidbodies, queries against colliders' world bounds, the plainest motion of bodies (velocity and gravity, stopping short of solid colliders) and trigger messages by overlapping bounds.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -116,6 +116,11 @@ namespace UnityEngine
         [SerializeField] private CollisionDetectionMode m_CollisionDetection;
         [SerializeField] private RigidbodyConstraints m_Constraints;
 
+        // Every rigidbody made, for the physics step's motion.
+        internal static readonly List<Rigidbody> s_All = new List<Rigidbody>();
+
+        public Rigidbody() => s_All.Add(this);
+
         public float mass { get => m_Mass; set => m_Mass = value; }
         public float linearDamping { get => m_LinearDamping; set => m_LinearDamping = value; }
         public float angularDamping { get => m_AngularDamping; set => m_AngularDamping = value; }
@@ -180,16 +185,17 @@ namespace UnityEngine
         // No pair of layers is set to ignore each other here.
         public static bool GetIgnoreLayerCollision(int layer1, int layer2) => false;
 
-        private static HashSet<(Collider trigger, Collider other)> s_Touching = new();
+        private static HashSet<(Collider trigger, Collider other, int layers)> s_Touching = new();
 
         // The physics step's trigger messages: a live trigger and a live solid collider of another body whose bounds
         // overlap get OnTriggerEnter, then OnTriggerStay each step, and OnTriggerExit once they part; both objects get them.
+        // A pair whose objects change layer starts again (exit, then enter), as a layer change refilters the pair in Unity.
         internal static void SendTriggerMessages()
         {
             Collider.s_All.RemoveAll(c => c.m_Destroyed);
             Collider[] live = Collider.s_All.Where(c => c.gameObject && c.IsLive && !c.transform.root.gameObject.m_IsAsset && c.LocalShape.size != Vector3.zero).ToArray();
             Collider[] receiving = live.Where(c => !c.isTrigger && Receives(c)).ToArray();
-            var touching = new HashSet<(Collider, Collider)>();
+            var touching = new HashSet<(Collider, Collider, int)>();
             foreach (Collider trigger in live.Where(c => c.isTrigger))
             {
                 Bounds bounds = trigger.bounds;
@@ -198,17 +204,156 @@ namespace UnityEngine
                 {
                     if (!other.isTrigger && other.gameObject != trigger.gameObject && bounds.Intersects(other.bounds) &&
                         (other.GetComponentInParent<Rigidbody>() is not { } body || body != trigger.GetComponentInParent<Rigidbody>()))
-                        touching.Add((trigger, other));
+                        touching.Add((trigger, other, trigger.gameObject.layer * 32 + other.gameObject.layer));
                 }
             }
-            foreach ((Collider, Collider) pair in touching)
-                Send(pair, s_Touching.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");
-            foreach ((Collider trigger, Collider other) pair in s_Touching)
+            foreach ((Collider trigger, Collider other, int) pair in s_Touching)
             {
                 if (!touching.Contains(pair) && pair.trigger.IsLive && pair.other.IsLive)
-                    Send(pair, "OnTriggerExit");
+                    Send((pair.trigger, pair.other), "OnTriggerExit");
             }
+            foreach ((Collider trigger, Collider other, int) pair in touching)
+                Send((pair.trigger, pair.other), s_Touching.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");
             s_Touching = touching;
+        }
+
+        private static HashSet<(Collider own, Collider other)> s_Contacts = new();
+        // The bodies that lay still on what they touched at the last step: where they lay, the pairs touching and where each holder was.
+        private static Dictionary<Rigidbody, (Vector3 at, (Collider own, Collider other)[] pairs, Vector3[] holders)> s_Resting = new();
+        private const float Skin = 1E-03f;
+
+        // The physics step's motion: a live, non-kinematic body moves by its velocity (gravity added when it uses it, its
+        // linear damping applied, frozen axes held), along the vertical first, then the horizontal axes. Where the move
+        // along an axis would take one of its solid colliders into another object's solid collider it stops short there
+        // (moving on along the other axes, so a body on the ground is carried along it) and its velocity goes to zero; a
+        // pair that starts touching sends both objects OnCollisionEnter with the hit's velocity. Colliders that already
+        // overlap do not block (a part pulled out of its slot). No rotation, friction or bounce. A body that lay still stays
+        // so while nothing pushes or moves it or what holds it.
+        internal static void MoveBodies()
+        {
+            Rigidbody.s_All.RemoveAll(b => b.m_Destroyed);
+            var contacts = new HashSet<(Collider, Collider)>();
+            var resting = new Dictionary<Rigidbody, (Vector3, (Collider, Collider)[], Vector3[])>();
+            var bodies = new List<Rigidbody>();
+            foreach (Rigidbody body in Rigidbody.s_All)
+            {
+                if (body.isKinematic || !body.gameObject.activeInHierarchy || body.transform.root.gameObject.m_IsAsset) continue;
+                if (s_Resting.TryGetValue(body, out var rest) && body.linearVelocity == Vector3.zero && body.transform.position == rest.at &&
+                    rest.pairs.Select((p, n) => p.own && p.own.IsLive && !p.own.isTrigger && p.other && p.other.IsLive && !p.other.isTrigger &&
+                        p.other.transform.position == rest.holders[n]).All(holds => holds))
+                {
+                    resting[body] = rest;
+                    contacts.UnionWith(rest.pairs);
+                }
+                else
+                    bodies.Add(body);
+            }
+            s_Resting = resting;
+            if (bodies.Count == 0)
+            {
+                s_Contacts = contacts;
+                return;
+            }
+            Collider[] solids = Collider.s_All.Where(c => !c.m_Destroyed && !c.isTrigger && c.gameObject && c.IsLive &&
+                !c.transform.root.gameObject.m_IsAsset && c.LocalShape.size != Vector3.zero).ToArray();
+            Bounds[] bounds = solids.Select(c => c.bounds).ToArray();
+            Rigidbody[] attached = solids.Select(c => c.GetComponentInParent<Rigidbody>()).ToArray();
+            var owned = new Dictionary<Rigidbody, List<int>>();
+            for (int i = 0; i < solids.Length; i++)
+            {
+                if (attached[i] is { } owner)
+                    (owned.TryGetValue(owner, out List<int> list) ? list : owned[owner] = new List<int>()).Add(i);
+            }
+            var hits = new List<(Collider own, Collider other, Vector3 velocity)>();
+            float dt = Time.fixedDeltaTime;
+            foreach (Rigidbody body in bodies)
+            {
+                Vector3 v = body.linearVelocity;
+                if (body.useGravity) v += gravity * dt;
+                v *= 1f / (1f + body.linearDamping * dt);
+                if ((body.constraints & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0f;
+                if ((body.constraints & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0f;
+                if ((body.constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0f;
+                body.linearVelocity = v;
+                if (v == Vector3.zero) continue;
+                Transform root = body.transform;
+                List<int> own = owned.TryGetValue(body, out List<int> mine) ? mine : new List<int>();
+                // What the move may reach: the others near the body's colliders, save those that move with it.
+                var others = new List<int>();
+                if (own.Count > 0)
+                {
+                    Bounds reach = bounds[own[0]];
+                    foreach (int i in own) reach.Encapsulate(bounds[i]);
+                    reach.extents += new Vector3(Math.Abs(v.x), Math.Abs(v.y), Math.Abs(v.z)) * dt;
+                    for (int j = 0; j < solids.Length; j++)
+                        if ((object)attached[j] != body && reach.Intersects(bounds[j]) && !Under(solids[j].transform, root)) others.Add(j);
+                }
+                Vector3 moved = Vector3.zero;
+                var touching = new List<(Collider, Collider)>();
+                foreach (int k in new[] { 1, 0, 2 })
+                {
+                    float d = v[k] * dt, stop = 1f;
+                    if (d == 0f) continue;
+                    var touched = new List<(int own, int other, float at)>();
+                    foreach (int i in own)
+                    {
+                        Bounds a = new Bounds(bounds[i].center + moved, bounds[i].size);
+                        foreach (int j in others)
+                        {
+                            if (Entry(a, bounds[j], k, d) is not { } at) continue;
+                            touched.Add((i, j, at));
+                            stop = Math.Min(stop, at);
+                        }
+                    }
+                    moved[k] = d * stop;
+                    foreach ((int i, int j, float _) in touched.Where(t => t.at <= stop + 1E-04f))
+                    {
+                        touching.Add((solids[i], solids[j]));
+                        if (contacts.Add((solids[i], solids[j])) && !s_Contacts.Contains((solids[i], solids[j])))
+                            hits.Add((solids[i], solids[j], v));
+                    }
+                }
+                if (touching.Count > 0) body.linearVelocity = Vector3.zero;
+                if (moved == Vector3.zero)
+                {
+                    if (touching.Count > 0)
+                        resting[body] = (root.position, touching.ToArray(), touching.Select(p => p.Item2.transform.position).ToArray());
+                    continue;
+                }
+                root.position += moved;
+                for (int i = 0; i < solids.Length; i++)
+                    if (Under(solids[i].transform, root)) bounds[i] = solids[i].bounds;
+            }
+            s_Contacts = contacts;
+            foreach ((Collider own, Collider other, Vector3 velocity) in hits)
+            {
+                if (own && other)
+                {
+                    own.GetComponentInParent<Rigidbody>()?.gameObject.SendMessage("OnCollisionEnter", new Collision(other, velocity), SendMessageOptions.DontRequireReceiver);
+                    (other.GetComponentInParent<Rigidbody>()?.gameObject ?? other.gameObject).SendMessage("OnCollisionEnter", new Collision(own, -velocity), SendMessageOptions.DontRequireReceiver);
+                }
+            }
+        }
+
+        // The fraction of a move by d along axis k at which box a touches box b on its way into b (deeper than the skin), or
+        // null when it does not get into b, or is in it already.
+        private static float? Entry(Bounds a, Bounds b, int k, float d)
+        {
+            for (int m = 0; m < 3; m++)
+            {
+                if (m != k && (a.max[m] <= b.min[m] + Skin || a.min[m] >= b.max[m] - Skin)) return null;
+            }
+            float lo = b.min[k] + Skin - a.max[k], hi = b.max[k] - Skin - a.min[k];
+            float enter = (d > 0f ? lo : hi) / d;
+            if (lo < 0f && hi > 0f || enter < 0f || enter >= 1f) return null;
+            return Math.Max(0f, enter - Skin / Math.Abs(d));
+        }
+
+        private static bool Under(Transform t, Transform root)
+        {
+            for (; t is not null; t = t.m_Parent)
+                if ((object)t == root) return true;
+            return false;
         }
 
         private static bool Receives(Collider collider) =>
