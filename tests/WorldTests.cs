@@ -189,6 +189,22 @@ namespace Tests
         }
 
         [Fact]
+        public void MortarShell_DroppedFromTheHandsExplodes_TheGameReturnsToTheQuickSave()
+        {
+            TestGame.Start();
+            int money = GameplayManager.GetManager<ICurrencyManager>().Money;
+            var shell = GameObject.Find("GameRoom/World/Events/MortarShell/Shell").GetComponent<MortarShell>();
+
+            // Lifted to the view's height and let go, it falls onto the ground.
+            Run("add_money 50", "tp 3,0,4", "look GameRoom/World/Events/MortarShell/Shell", "hold Player/Input/Primary", "look GameRoom/World/Tap", "release Player/Input/Primary");
+
+            // The room is loaded again from the quick save that the game mode made at the start.
+            Assert.True(shell == null);
+            Assert.Equal(money, GameplayManager.GetManager<ICurrencyManager>().Money);
+            Assert.True(GameObject.Find("GameRoom/World/Events/MortarShell/Shell").GetComponent<MortarShell>().IsActive);
+        }
+
+        [Fact]
         public void Field_TheTractorDrivenOverItPloughsItAndItsProgressSumsEveryCounter()
         {
             TestGame.Start();
