@@ -484,13 +484,13 @@ namespace Tests
             Assert.Equal($"{balance} $", money.GetComponent<TMP_Text>().text);
             Assert.Equal(1f, Find<BackgroundFadeUI>().GetComponent<CanvasGroup>().alpha);
         }
-            [Fact]
+
+        [Fact]
         public void Sign_SaveKeepsTheEditAndEscapeCancelsBackToTheOriginal()
         {
             TestGame.Start();
             string text = "OPEN";
             Color color = Color.white;
-            int escapes = InputManager.EscapeCallbacksCount;
             var sign = Find<SignUI>();
             var input = sign.transform.Find("Text").GetComponent<TMP_InputField>();
 
@@ -499,7 +499,6 @@ namespace Tests
             sign.transform.Find("Colors").GetComponentsInChildren<Button>()[1].onClick.Invoke();
             sign.transform.Find("Save").GetComponent<Button>().onClick.Invoke();
             Assert.Equal(("CLOSED\nfor", new Color(0.9f, 0.2f, 0.2f, 1f)), (text, color));
-            Assert.Equal(escapes, InputManager.EscapeCallbacksCount);
 
             SignUI.Show(text, color, 0.1f, t => text = t, c => color = c);
             input.text = "X";
@@ -507,6 +506,9 @@ namespace Tests
             InputManager.PressEscape();
             Assert.Equal("CLOSED\nfor", text);
             Assert.False(sign.GetComponent<PolymindGames.UISystem.PanelUI>().IsVisible);
+            // Neither closing left a callback of the sign: the next Escape opens the pause menu.
+            InputManager.PressEscape();
+            Assert.True(GameObject.Find("GameRoom/Pause/Menu").GetComponent<PolymindGames.UISystem.PanelUI>().IsVisible);
         }
 
         [Fact]
@@ -536,7 +538,6 @@ namespace Tests
         public void InGameCredits_WithoutSkipEscapeKeepsThemAndTheyCloseThemselves()
         {
             TestGame.Start();
-            int escapes = InputManager.EscapeCallbacksCount;
             Assert.True(PolymindGames.UISystem.PlayerUIManager.TryGetPanel(out InGameCreditsUI credits));
             var menu = credits.GetComponent<Dalmelix.UI.Settings.CreditsUI>();
 
@@ -549,7 +550,8 @@ namespace Tests
             TestGame.Seconds(8);
 
             Assert.False(menu.IsActive);
-            Assert.Equal(escapes, InputManager.EscapeCallbacksCount);
+            InputManager.PressEscape();
+            Assert.True(GameObject.Find("GameRoom/Pause/Menu").GetComponent<PolymindGames.UISystem.PanelUI>().IsVisible);
         }
 
         [Fact]

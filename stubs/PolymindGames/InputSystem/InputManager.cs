@@ -14,7 +14,6 @@ namespace PolymindGames.InputSystem
 
         public static InputContextGroup DefaultContext { get; set; }
         public static InputContextGroup ActiveContext => s_Contexts.Count > 0 ? s_Contexts[^1] : DefaultContext;
-        public static int EscapeCallbacksCount => s_EscapeCallbacks.Count;
 
         public static event Action<InputContextGroup> ContextChanged;
 
