@@ -42,7 +42,7 @@ namespace Host
             return 0;
         }
 
-        /// <summary>Sets the engine stand-in going, lets the game start itself (Game.Instance) and loads the game room.</summary>
+        /// <summary>Sets the engine stand-in going, lets the game start itself (Game.Instance) and loads the main menu, where the Unity player's game starts.</summary>
         public static void Boot(string persistentDataPath = null)
         {
             EngineLoop.Start(persistentDataPath ?? Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH"));
@@ -55,14 +55,16 @@ namespace Host
             SceneManager.SceneLoadHandler = (scene, mode) => CreateScene(scene.name);
 
             _ = Game.Instance;
-            LoadGameRoom();
+            LoadScene(Game.Instance.Database.Scenes.MainMenu);
         }
 
         /// <summary>Loads the game room through the game's own scene loader and steps until its managers are set up.</summary>
-        public static void LoadGameRoom()
+        public static void LoadGameRoom() => LoadScene(Game.Instance.Database.Scenes.GameRoom);
+
+        private static void LoadScene(Dalmelix.Setup.SceneReference scene)
         {
             Game game = Game.Instance;
-            game.SceneLoader.LoadScene(game.Database.Scenes.GameRoom);
+            game.SceneLoader.LoadScene(scene);
             while (game.SceneLoader.IsLoading)
                 EngineLoop.Step();
             EngineLoop.Step();

@@ -114,6 +114,41 @@ namespace Tests
         }
 
         [Fact]
+        public void QuickSave_IsMadeWhenTheWelcomeQuestStarts_ContinueBringsTheQuestBack()
+        {
+            TestGame.Start();
+            Host.Program.RunLine("wait 12");
+            Host.Program.RunLine("ls MainMenu");
+            Host.Program.RunLine("click MainMenu/Menu/Continue");
+            WaitForLoad();
+
+            Assert.Same(Saves.QuickSaveSlot, Saves.SavesData.OfType<SaveSlotData>().Where(x => x.HasData).OrderByDescending(x => x.SaveTime).First());
+            Assert.Contains("quest_welcome", GameplayManager.GetManager<IQuestsManager>().GetAcceptedQuests().Select(x => x.Quest.name));
+        }
+
+        [Fact]
+        public void SaveWhileARandomJobWaits_LoadedBringsTheSameNextJob()
+        {
+            TestGame.Start();
+            Saves.Clear(Slot(3));
+            var spawned = new List<string>();
+            foreach (string line in new[] { "job_spawn_delay 0 0", "wait 35", "job_accept", "job_complete", "wait 15", "job_accept",
+                "job_spawn_delay 40 40", "job_complete", "escape", "click GameRoom/Pause/Menu/Save",
+                "click GameRoom/Save/SaveWindow/List/Container/SaveSlot(Clone)[3]/Empty/Select", "escape", "escape" })
+                Host.Program.RunLine(line);
+            GameplayManager.GetManager<IJobsManager>().OnJobSpawned += d => spawned.Add(d.Job.name);
+            Host.Program.RunLine("wait 40");
+
+            foreach (string line in new[] { "escape", "click GameRoom/Pause/Menu/Load", "click GameRoom/Pause/LoadWindow/List/Container/SaveSlot(Clone)[3]/Save/Select" })
+                Host.Program.RunLine(line);
+            WaitForLoad();
+            GameplayManager.GetManager<IJobsManager>().OnJobSpawned += d => spawned.Add(d.Job.name);
+            Host.Program.RunLine("wait 40");
+            Assert.Equal(2, spawned.Count);
+            Assert.Equal(spawned[0], spawned[1]);
+        }
+
+        [Fact]
         public void ClearedSlot_IsEmptyAndMissingStateFile_StartsNewGame()
         {
             TestGame.Start();

@@ -15,17 +15,23 @@ namespace Tests
     public class StartTests
     {
         [Fact]
-        public void Start_CreatesServicesSetsUpManagersOnceAndWritesPreferences()
+        public void Start_ShowsTheMainMenu_NewGamePlaysTheIntroIntoTheRoomWhoseManagersAreSetUpOnce()
         {
             TestGame.Start();
+            Assert.Equal("MainMenu", TestGame.StartScene);
             var raised = new List<string>();
             UnityEngine.Events.UnityAction<Scene, LoadSceneMode> onLoaded = (scene, mode) =>
             {
+                raised.Add(scene.name);
+                if (scene.name != "GameRoom")
+                    return;
                 GameplayManager.Initialized += () => raised.Add("Initialized");
                 GameplayManager.SetupFinished += () => raised.Add("SetupFinished");
             };
+            Host.Program.RunLine("ls MainMenu");
             SceneManager.sceneLoaded += onLoaded;
-            Host.Program.LoadGameRoom();
+            Host.Program.RunLine("click MainMenu/Menu/NewGame");
+            Host.Program.RunLine("wait 20");
             SceneManager.sceneLoaded -= onLoaded;
 
             Game game = Game.Instance;
@@ -34,7 +40,7 @@ namespace Tests
             Assert.NotNull(game.SceneLoader);
             Assert.NotNull(game.SaveManager);
             Assert.Equal("GameRoom", game.SceneLoader.Current.Name);
-            Assert.Equal(new[] { "Initialized", "SetupFinished" }, raised);
+            Assert.Equal(new[] { "Intro", "GameRoom", "Initialized", "SetupFinished" }, raised);
             Assert.True(GameplayManager.IsInitialized);
             Assert.NotNull(GameplayManager.GetManager<ICurrencyManager>());
 

@@ -8,8 +8,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Starts the game once per test run through the host's own start, and gives each test a freshly
-    /// loaded game room (the game's own scene loader replaces the previous room).
+    /// Starts the game once per test run through the host's own start (the main menu), and gives each test
+    /// a freshly loaded game room (the game's own scene loader replaces the previous scene).
     /// </summary>
     public static class TestGame
     {
@@ -17,15 +17,19 @@ namespace Tests
 
         public static string DataPath { get; } = Path.Combine(Path.GetTempPath(), "game-tests-" + System.Environment.ProcessId);
 
+        /// <summary>The scene the host's start loaded.</summary>
+        public static string StartScene { get; private set; }
+
         public static void Start()
         {
             if (!_booted)
             {
-                Directory.CreateDirectory(DataPath);
+                // Tests clear save slots before anything is saved.
+                Directory.CreateDirectory(Path.Combine(DataPath, "Saves"));
                 Content.Root = Path.Combine(Path.GetDirectoryName(SourcePath()), "..", "assets");
                 Host.Program.Boot(DataPath);
+                StartScene = MELRALIX.Game.Instance.SceneLoader.Current.Name;
                 _booted = true;
-                return;
             }
             MELRALIX.Game.Instance.SaveManager.SetupNewGame();
             PolymindGames.InputSystem.InputManager.Reset();

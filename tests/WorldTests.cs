@@ -196,12 +196,18 @@ namespace Tests
             var shell = GameObject.Find("GameRoom/World/Events/MortarShell/Shell").GetComponent<MortarShell>();
 
             // Lifted to the view's height and let go, it falls onto the ground.
-            Run("add_money 50", "tp 3,0,4", "look GameRoom/World/Events/MortarShell/Shell", "hold Player/Input/Primary", "look GameRoom/World/Tap", "release Player/Input/Primary");
+            Run("wait 10", "add_money 50", "tp 3,0,4", "look GameRoom/World/Events/MortarShell/Shell", "hold Player/Input/Primary", "look GameRoom/World/Tap", "release Player/Input/Primary");
 
-            // The room is loaded again from the quick save that the game mode made at the start.
+            // The room is loaded again from the quick save made when the welcome quest started, and the
+            // player has the controls and the HUD back.
             Assert.True(shell == null);
             Assert.Equal(money, GameplayManager.GetManager<ICurrencyManager>().Money);
             Assert.True(GameObject.Find("GameRoom/World/Events/MortarShell/Shell").GetComponent<MortarShell>().IsActive);
+            Vector3 start = Player.transform.position;
+            Run("press Player/Input/Move 1 0,1", "press Screens/Input/Journal");
+            Assert.True(Vector3.Distance(start, Player.transform.position) > 2f);
+            Assert.True(Dalmelix.UI.GeneralPanelUI.IsVisible);
+            Assert.True(PolymindGames.UISystem.PlayerUIManager.IsUIEnabled);
         }
 
         [Fact]

@@ -32,6 +32,8 @@ namespace ES3Types
 			// Nothing is written when no job is tracked; the reader then passes a null tracked job
 			// to Load.
 			if (instance.TrackedJob != null) writer.WriteProperty("_trackedJob", instance.TrackedJob.Job.UniqueID.Identifier);
+			// The job peeked for the wait's delay was already drawn from a random collection, so it is kept.
+			if (instance.PeekedJob != null) writer.WriteProperty("_peekedJob", instance.PeekedJob.UniqueID.Identifier);
 			writer.WriteProperty("_jobs", instance.Jobs);
 			writer.WriteProperty("_jobIndex", instance.JobIndex);
 			writer.WriteProperty("_jobsOrder", instance.JobsOrder);
@@ -50,6 +52,7 @@ namespace ES3Types
 			var instance = (Dalmelix.Managers.JobsManager)obj;
 			if (instance.JobsQueue.Count > 0) await writer.WritePropertyAsync("_jobsQueue", instance.JobsQueue.Select((x) => x.UniqueID.Identifier).ToList());
 			if (instance.TrackedJob != null) await writer.WritePropertyAsync("_trackedJob", instance.TrackedJob.Job.UniqueID.Identifier);
+			if (instance.PeekedJob != null) await writer.WritePropertyAsync("_peekedJob", instance.PeekedJob.UniqueID.Identifier);
 			await writer.WritePropertyAsync("_jobs", instance.Jobs);
 			await writer.WritePropertyAsync("_jobIndex", instance.JobIndex);
 			await writer.WritePropertyAsync("_jobsOrder", instance.JobsOrder);
@@ -73,6 +76,7 @@ namespace ES3Types
 			var jobIndex = -1;
 			var jobsOrder = new JobsOrder();
 			Job trackedJob = null;
+			Job peekedJob = null;
 			var instance = (Dalmelix.Managers.JobsManager)obj;
 
 			foreach(string propertyName in reader.Properties)
@@ -101,6 +105,9 @@ namespace ES3Types
 						// An empty or unknown ID leaves the tracked job null rather than failing.
 						if (!string.IsNullOrEmpty(jobId) && MELRALIX.Game.Instance.Database.Scriptables.TryGet(jobId, out Job trackedJob2)) trackedJob = trackedJob2;
 						break;
+					case "_peekedJob":
+						MELRALIX.Game.Instance.Database.Scriptables.TryGet(reader.Read<string>(), out peekedJob);
+						break;
 					case "_spawnLocker":
 						// Unlike the values above, the lockers are assigned straight onto the
 						// instance while reading, before Load runs.
@@ -118,7 +125,7 @@ namespace ES3Types
 						break;
 				}
 			}
-			instance.Load(jobsQueue, jobs, jobIndex, jobsOrder, trackedJob);
+			instance.Load(jobsQueue, jobs, jobIndex, jobsOrder, trackedJob, peekedJob);
         }
     }
 

@@ -76,6 +76,7 @@ namespace Dalmelix.Managers
         private DrugsConfiguration DrugsConfig => Game.Instance.Database.Settings.Drugs;
         private Coroutine _prepareJobCoroutine;
         private Job _peekedJob;
+        public Job PeekedJob => _peekedJob;
         private ICurrencyManager _currencyManager;
         private IGameplayDataManager _dataManager;
         
@@ -731,9 +732,10 @@ namespace Dalmelix.Managers
         }
 
         public void Load(List<Job> jobsQueue, List<JobData> jobs, int jobIndex, JobsOrder jobsOrder,
-            Job trackedJob)
+            Job trackedJob, Job peekedJob = null)
         {
             JobsQueue = jobsQueue;
+            _peekedJob = peekedJob;
             Jobs = jobs;
             JobIndex = jobIndex;
             JobsOrder = jobsOrder;

@@ -55,6 +55,8 @@ namespace Dalmelix.Managers.GameplayEvents
 			// scene state.
 			Completed?.Invoke();
 			
+			InputManager.PopContext(_inputContext);
+			PolymindGames.UISystem.PlayerUIManager.SetUIState(true);
 			MELRALIX.Game.Instance.SaveManager.LoadQuickSave();
 		}
 	}
