@@ -328,10 +328,26 @@ namespace Tests
         {
             TestGame.Start();
             JobData data = Spawn("job_paint_part", accept: true);
-            foreach (string line in new[] { "tp 10,0,2.8", "look GameRoom/Body/RedSpray", "interact", "tp 0,0,4" })
-                Host.Program.RunLine(line);
+            Coat("RedSpray");
+            Assert.Equal(new[] { TaskState.Completed }, States(data));
+        }
 
-            // The spray's disc (radius 0.15 of the hood's unit square) dabbed every 0.2 over its near face.
+        [Fact]
+        public void Aim_TheRedSprayOverAWhiteCoatCompletesThePaintTask()
+        {
+            TestGame.Start();
+            JobData data = Spawn("job_paint", accept: true);
+            Coat("WhiteSpray");
+            Host.Program.RunLine("press Player/Input/Drop");
+            Coat("RedSpray");
+            Assert.Equal(TaskState.Completed, States(data)[0]);
+        }
+
+        // The spray taken from the bench, its disc (radius 0.15 of the hood's unit square) dabbed every 0.2 over the hood's near face.
+        private static void Coat(string spray)
+        {
+            foreach (string line in new[] { "tp 10,0,2.8", "look GameRoom/Body/" + spray, "interact", "tp 0,0,4" })
+                Host.Program.RunLine(line);
             string[] at = { "-0.4", "-0.2", "0", "0.2", "0.4" };
             foreach (string y in at)
                 foreach (string x in at)
@@ -339,7 +355,6 @@ namespace Tests
                     Host.Program.RunLine($"look Hatchback(Clone)/Body/Hood {x},{y},-0.05");
                     Host.Program.RunLine("press Player/Input/Primary 0.1");
                 }
-            Assert.Equal(new[] { TaskState.Completed }, States(data));
         }
 
         [Fact]

@@ -1,4 +1,4 @@
-// Stand-in for Paint in 3D's PaintIn3D.CwPaintDecal: paints a disc into its group's paintable textures, each covering its transform's local XY unit square (uv = local.xy + 0.5, Radius in local units).
+// Stand-in for Paint in 3D's PaintIn3D.CwPaintDecal: paints a disc into its group's paintable textures, each covering its transform's local XY unit square (uv = local.xy + 0.5, Radius in local units), and notifies each texture a stroke lands on, whether or not its pixels change.
 using System.Collections.Generic;
 using PaintCore;
 using UnityEngine;
@@ -42,14 +42,14 @@ namespace PaintIn3D
                 if (!texture || texture.Group.Index != group.Index)
                     continue;
 
-                bool changed = false;
+                bool landed = false;
                 for (int i = 0; i <= steps; i++)
                 {
                     Vector3 point = steps == 0 ? position : Vector3.Lerp(position, endPosition, i / (float)steps);
-                    changed |= PaintAt(texture, point, pressure);
+                    landed |= PaintAt(texture, point, pressure);
                 }
 
-                if (changed)
+                if (landed)
                     texture.NotifyOnModified(false);
             }
         }
@@ -57,9 +57,10 @@ namespace PaintIn3D
         private bool PaintAt(CwPaintableTexture texture, Vector3 position, float pressure)
         {
             Vector3 local = texture.transform.InverseTransformPoint(position);
-            if (Mathf.Abs(local.z) > 0.5f + radius)
+            if (Mathf.Abs(local.x) > 0.5f + radius || Mathf.Abs(local.y) > 0.5f + radius || Mathf.Abs(local.z) > 0.5f + radius)
                 return false;
-            return texture.PaintDisc(new Vector2(local.x + 0.5f, local.y + 0.5f), radius, color, channels, opacity * pressure);
+            texture.PaintDisc(new Vector2(local.x + 0.5f, local.y + 0.5f), radius, color, channels, opacity * pressure);
+            return true;
         }
     }
 }
