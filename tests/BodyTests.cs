@@ -239,6 +239,23 @@ namespace Tests
         }
 
         [Fact]
+        public void EmptySpray_IsRefilledAtItsPaintStockAndPaintsAgain()
+        {
+            CarBodyModule body = SpawnCar();
+            var spray = Tool<PaintSprayTool>("RedSpray");
+            var stock = Tool<RefillToolContainer>("RedPaintStock");
+            float amount = stock.Amount;
+            Wear(spray).Setup(100f, 10f, 0f);
+
+            Play("tp 10,0,2.8", "look GameRoom/Body/RedSpray", "interact", "look GameRoom/Body/RedPaintStock", "interact");
+            Assert.Equal(100f, spray.Durability);
+            Assert.Equal(amount - 100f, stock.Amount);
+            Play("look GameRoom/Hands/HandsCar/Body/Hood", "press Player/Input/Primary 1");
+
+            Assert.True(body.GetPaintPixels(Color("Red")) > 0);
+        }
+
+        [Fact]
         public void RegisterUpdate_CallbacksAreBatchedAtMostEveryQuarterSecond()
         {
             CarBodyModule body = SpawnCar();
