@@ -105,6 +105,27 @@ namespace Tests
         }
 
         [Fact]
+        public void Preview_TheHeldBottleShowsItsFluidAndThatOfTheBarrelItIsPouredInto_UntilLetGo()
+        {
+            TestGame.Start();
+            var panel = Room<PolymindGames.UISystem.PanelUI>("Screens/FluidsPreview");
+            string Text(string name) => panel.transform.Find(name).GetComponent<TMPro.TMP_Text>().text;
+            var bottle = Room<FluidContainerTool>("Fluids/Bar/Bottle");
+            var barrel = Room<PourInBehaviour>("Fluids/Corner/Barrel");
+
+            Run("tp -10,0,0", "look GameRoom/Fluids/Bar/Bottle", "interact");
+            Assert.True(panel.IsVisible);
+            Assert.StartsWith("Zawiera płyn w ilości: 500/", Text("Fluid"));
+            Run("look GameRoom/Fluids/Corner/Barrel", "press Player/Input/Primary 0.3");
+            Assert.StartsWith($"Zawiera płyn w ilości: {Mathf.RoundToInt(bottle.Container.Amount)}/", Text("Fluid"));
+            Assert.StartsWith($"Zawiera płyn w ilości: {Mathf.RoundToInt(barrel.Container.Amount)}/", Text("Pouring"));
+            Assert.True(barrel.Container.Amount > 0f);
+
+            Run("press Player/Input/Drop");
+            Assert.False(panel.IsVisible);
+        }
+
+        [Fact]
         public void OilJob_TheHoseDrainsTheCarAndTheEmptyOilIsGradedAsMess()
         {
             TestGame.Start();
