@@ -134,6 +134,23 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void CarRadio_TheDriversInputsSwitchTheCarsRadioAndStepItsVolume_AndTheCarPanelShowsTheirHints()
+        {
+            TestGame.Start();
+            var radio = Room<Radio>("Parking/DrivableCar/Radio");
+            string Hint(string name) => GameObject.Find("GameRoom/Screens/Vehicle/Car/" + name).GetComponent<TMPro.TMP_Text>().text;
+
+            Run("look GameRoom/WorldObjects/Parking/DrivableCar/Seat", "interact", "press Player/Input/Radio");
+            Assert.True(radio.IsActive && radio.IsPlaying);
+            Run("press Player/Input/Volume 0 -1");
+            Assert.Equal(0.95f, radio.Volume, 3);
+            Run("press Player/Input/Radio");
+            Assert.False(radio.IsActive || radio.IsPlaying);
+
+            Assert.Equal(("F", "Scroll"), (Hint("Radio"), Hint("Volume")));
+        }
+
         private static FuseBox FuseBoxWithPowerOff(out int[] results)
         {
             var box = Room<FuseBox>("Wall/FuseBox");
