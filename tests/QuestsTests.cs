@@ -705,6 +705,33 @@ namespace Tests
         }
 
         [Fact]
+        public void Dismantle_TwoPartsTakenOffTheScrapCarBeforeTheTimerEndsPayTheStageReachedAndCompleteTheQuest()
+        {
+            TestGame.Start();
+            var currency = GameplayManager.GetManager<ICurrencyManager>();
+            int money = currency.Money;
+            const string car = "look GameRoom/Quests/Triggers/Dismantle/ScrapCar/";
+            Play("quest_activate quest_dismantle");
+            var ui = Object.FindAnyObjectByType<DismantleUI>();
+            Assert.True(ui.GetComponent<PolymindGames.UISystem.PanelUI>().IsVisible);
+            Assert.Equal(new[] { "+20 $", "+50 $", "+100 $" }, ui.transform.Find("Stages").GetComponentsInChildren<TMP_Text>().Select(t => t.text));
+
+            // The room's wrench unbolts the hood and flips a cover's clip; both are then lifted off.
+            Play("tp 12,0,3.5", "look GameRoom/Hands/Wrench", "interact", "tp 10,0,6.8", car + "HoodSlot/Hood/View/Nut", "press Player/Input/Secondary 1",
+                car + "LeftCoverSlot/Cover/View/Clip", "press Player/Input/Primary 0.2", "press Player/Input/Drop",
+                car + "HoodSlot/Hood", "hold Player/Input/Primary", "look GameRoom/WorldObjects/Ground", "release Player/Input/Primary");
+            Assert.Equal("33%", Text(ui, "_progress"));
+            Play(car + "LeftCoverSlot/Cover", "hold Player/Input/Primary", "look GameRoom/WorldObjects/Ground", "release Player/Input/Primary");
+            Assert.Equal(("66%", money), (Text(ui, "_progress"), currency.Money));
+
+            Play("wait 60");
+            Assert.Equal(money + 50, currency.Money);
+            Assert.Contains("quest_dismantle", Quests.GetCompletedQuestsIDs());
+            Assert.False(ui.GetComponent<PolymindGames.UISystem.PanelUI>().IsVisible);
+            currency.SetMoney(money);
+        }
+
+        [Fact]
         public void MarkIndicator_EnabledLaterFollowsTheActiveMarks_AlsoOnesTurnedOffOrOnOutsideTheTrackedStage()
         {
             TestGame.Start();

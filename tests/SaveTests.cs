@@ -422,7 +422,7 @@ namespace Tests
             foreach (string line in new[] { "tp 10,0,2.8", "look GameRoom/Hands/Wrench", "interact", "look GameRoom/Hands/HandsCar/HoodSlot/Hood/View/Nut", "press Player/Input/Secondary 1",
                 "press Player/Input/Drop", "look GameRoom/Hands/HandsCar/HoodSlot/Hood", "hold Player/Input/Primary", "look GameRoom/Hands/Trunk", "release Player/Input/Primary", "look Wrench", "interact" })
                 Host.Program.RunLine(line);
-            Vector3 hood = GameObject.Find("Hood").transform.position;
+            Vector3 hood = GameObject.Find("/Hood").transform.position;
             foreach (string path in new[] { "Body/Filler", "Body/WD40", "Hands/ToolBoard/Bin", "WorldObjects/Shelf/Radio", "WorldObjects/Desk/Note", "WorldObjects/Door/Sign", "WorldObjects/Corner/Shovel", "WorldObjects/Phone", "World/Tap" })
                 At<PolymindGames.Interactable>(path).InteractionEnabled = false;
             At<GrinderTool>("Body/Grinder").EquipDisc(At<GrinderDisc>("Body/RustDisc"));
@@ -481,7 +481,7 @@ namespace Tests
 
             Assert.Equal("Wrench", ((Component)PolymindGames.Player.LocalPlayer.GetModule<Dalmelix.Player.HoldingModule>().Holding).name);
             Assert.Null(At<CarPartSlot>("Hands/HandsCar/HoodSlot").CarPart);
-            Assert.Equal(hood, GameObject.Find("Hood").transform.position);
+            Assert.Equal(hood, GameObject.Find("/Hood").transform.position);
             Assert.True(At<CarPartSlot>("Hands/HandsCar/CoverSlot").IsAttachedPartOriginal && At<CarPartSlot>("WorldObjects/Tractor/Plough").IsAttachedPartOriginal);
             Assert.All(new PolymindGames.Interactable[] { At<DurableDecalsPaintingTool>("Body/Filler"), At<WD40Tool>("Body/WD40"), At<Dalmelix.Interactables.Slots.DestroyHoldableSlot>("Hands/ToolBoard/Bin") },
                 x => Assert.False(x.InteractionEnabled));
