@@ -208,17 +208,19 @@ namespace Host
             return found;
         }
 
-        // A path from a root object; "Name[n]" is the n-th (from 0) active child of that name, as rows made from one template share it.
+        // A path from a root object; "Name[n]" is the n-th (from 0) active root object or child of that name, as rows made from one
+        // template share it.
         private static GameObject FindObject(string path)
         {
             string[] names = path.Split('/');
-            GameObject found = GameObject.Find("/" + names[0]);
-            for (int i = 1; i < names.Length && found != null; i++)
+            GameObject found = null;
+            for (int i = 0; i < names.Length && (i == 0 || found != null); i++)
             {
                 int open = names[i].EndsWith("]") ? names[i].LastIndexOf('[') : -1;
                 string name = open > 0 ? names[i].Substring(0, open) : names[i];
                 int index = open > 0 && int.TryParse(names[i][(open + 1)..^1], out int n) ? n : 0;
-                found = Enumerable.Range(0, found.transform.childCount).Select(found.transform.GetChild)
+                found = (i == 0 ? UnityEngine.Object.FindObjectsByType<Transform>(FindObjectsSortMode.InstanceID).Where(root => root.parent == null)
+                        : Enumerable.Range(0, found.transform.childCount).Select(found.transform.GetChild))
                     .Where(child => child.name == name && child.gameObject.activeInHierarchy).Skip(index).FirstOrDefault()?.gameObject;
             }
             return found;

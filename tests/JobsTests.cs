@@ -145,6 +145,7 @@ namespace Tests
             Assert.True(progress.GetComponent<PolymindGames.UISystem.PanelUI>().IsVisible);
             Assert.False(data.AreTasksCompleted());
             Assert.Equal("0%", Shown());
+            Assert.Equal("Missing parts", progress.transform.Find("Tasks/MissingParts(Clone)/Title").GetComponent<TMPro.TMP_Text>().text);
 
             MountNew(data, "BatterySlot", "Battery");
 
@@ -169,6 +170,26 @@ namespace Tests
             MountNew(data, "BatterySlot", "Battery");
             Manager.CompleteJob(data, new JobCompleteConfig(false, true));
             Assert.Equal(1, Counter("jobs_completed"));
+        }
+
+        [Fact]
+        public void Work_MirrorJobByHand_PartsBoughtInTheShopAreMountedAndTheJobIsPaid()
+        {
+            TestGame.Start();
+            foreach (string line in new[] { "job_spawn job_mirror", "look Hatchback(Clone)/Customer(Clone)", "interact", "click GameRoom/Jobs/JobInfoUI/Accept",
+                "add_money 100", "tp -3,0,2.5", "look GameRoom/Npcs/Shopkeeper", "interact",
+                "click GameRoom/Npcs/ShopPanel/Items/Item(Clone)[2]", "click GameRoom/Npcs/ShopPanel/Items/Item(Clone)[1]", "escape",
+                "tp -2,0,4.2", "look Battery(Clone)", "hold Player/Input/Primary", "tp 0.6,0,4.5", "look Hatchback(Clone)/Battery", "release Player/Input/Primary",
+                "tp -0.9,0,3.5", "look Hatchback(Clone)/Mirror/Mirror", "hold Player/Input/Primary", "look GameRoom/Hands/SpareHood", "release Player/Input/Primary",
+                "tp -2,0,4.2", "look Mirror(Clone)", "hold Player/Input/Primary", "look Hatchback(Clone)/Mirror", "release Player/Input/Primary" })
+                Host.Program.RunLine(line);
+            int before = Money.Money;
+
+            foreach (string line in new[] { "look Hatchback(Clone)/Customer(Clone)", "interact", "click GameRoom/Jobs/JobReturnUI/Complete/Return" })
+                Host.Program.RunLine(line);
+
+            Assert.Equal(1, Counter("jobs_completed"));
+            Assert.Equal(before + 120, Money.Money);
         }
 
         [Fact]
@@ -263,18 +284,29 @@ namespace Tests
         }
 
         [Fact]
-        public void Work_WashingTheCar_TrackerFollowsTheDirtAndMessCountsWhatIsLeft()
+        public void Work_WashingTheCar_TheWallHoseWalkedToTheCarFollowsTheDirtAndMessCountsWhatIsLeft()
         {
             TestGame.Start();
             JobData data = Spawn("job_wash", accept: true);
             var tracker = data.Car.GetModule<ICarJobsModule>().TasksTrackers.Single();
             float Mess() => data.Car.GetModule<ICarMessModule>().CalculateMess().GetTotal();
+            // Sprays the hood's near face column by column, the hose's disc (radius 0.15 of its unit square) every 0.2.
+            void Spray(params string[] columns)
+            {
+                Host.Program.RunLine("hold Player/Input/Primary");
+                foreach (string x in columns)
+                    foreach (string y in new[] { "-0.4", "-0.2", "0", "0.2", "0.4" })
+                        Host.Program.RunLine($"look Hatchback(Clone)/Body/Hood {x},{y},-0.05");
+                Host.Program.RunLine("release Player/Input/Primary");
+            }
+            foreach (string line in new[] { "tp 5,0,2.5", "look GameRoom/Body/Hose", "interact", "look Hatchback(Clone)/Body/Hood", "press Player/Input/Move 1.5 0,1" })
+                Host.Program.RunLine(line);
 
-            Work(data, Tool<DecalsPaintingTool>("Hose"), 0.05f);
+            Spray("-0.4", "-0.2", "0");
             Assert.Equal(TaskState.MessCompleted, tracker.CurrentState);
             Assert.True(Mess() > 0);
 
-            Work(data, Tool<DecalsPaintingTool>("Hose"), 0.5f);
+            Spray("0.2", "0.4");
             Assert.Equal(TaskState.Completed, tracker.CurrentState);
             Assert.Equal(0, Mess());
             Assert.Equal(CompleteGrade.Perfect, data.Job.Mess.CalculateGrade(Mess()));
@@ -479,6 +511,7 @@ namespace Tests
             int Crates() => Object.FindObjectsByType<Dalmelix.Player.Holdable>(FindObjectsSortMode.None).Count(x => x.name.StartsWith("Crate"));
             int crates = Crates();
             JobData data = Spawn("job_gifts", accept: true);
+            Assert.Equal("Gifts", Object.FindAnyObjectByType<JobProgressPanelUI>().transform.Find("Title").GetComponent<TMPro.TMP_Text>().text);
             MountNew(data, "BatterySlot", "Battery");
             Assert.False(shop.IsUnlocked(lamp));
 
@@ -486,7 +519,7 @@ namespace Tests
             TestGame.Seconds(1.5f);
 
             Assert.Equal(crates + 1, Crates());
-            Assert.Contains(quests.GetAcceptedQuests(), p => p.Quest.name == "quest_first_job");
+            Assert.Contains(quests.GetAcceptedQuests(), p => p.Quest.name == "quest_chores");
             Assert.True(shop.IsUnlocked(lamp));
         }
 

@@ -63,7 +63,7 @@ namespace Tests
 
             Host.Program.RunLine("click GameRoom/Npcs/ShopPanel/Items/Item(Clone)");
             Assert.Equal(81, Money);
-            Assert.Single(Object.FindObjectsByType<Dalmelix.Player.Holdable>(FindObjectsSortMode.None), x => x.name.StartsWith("Crate") && x.transform.position == spawn);
+            Assert.Single(Object.FindObjectsByType<Dalmelix.Player.Holdable>(FindObjectsSortMode.None), x => x.name.StartsWith("Crate") && x.transform.position == new Vector3(spawn.x, 0.15f, spawn.z));
 
             Host.Program.RunLine("escape");
             Assert.False(screen.GetComponent<PolymindGames.UISystem.PanelUI>().IsVisible);

@@ -65,5 +65,17 @@ namespace Tests
             Host.Program.RunLine("press Player/Input/Drop");
             Assert.False(holding.IsHolding);
         }
+
+        [Fact]
+        public void TypedPath_AnIndexOnTheFirstNamePicksThatRootObjectOfTheName()
+        {
+            TestGame.Start();
+            var hose = GameObject.Find("GameRoom/Fluids/Hook/Hose").GetComponent<IHoldable>();
+            foreach (string line in new[] { "tp -10,0,0", "look GameRoom/Fluids/Hook/Hose", "interact", "press Player/Input/Drop",
+                "tp 5,0,2.5", "look GameRoom/Body/Hose", "interact", "press Player/Input/Drop", "look Hose[1]", "interact" })
+                Host.Program.RunLine(line);
+
+            Assert.Same(hose, Player.LocalPlayer.GetModule<HoldingModule>().Holding);
+        }
     }
 }
