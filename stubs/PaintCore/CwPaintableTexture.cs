@@ -125,17 +125,16 @@ namespace PaintCore
             return m_Pixels[y * m_StoredWidth + x];
         }
 
-        internal bool PaintDisc(Vector2 centerUV, float radiusUV, Color paint, Vector4 channelMask, float strength)
+        internal void PaintDisc(Vector2 centerUV, float radiusUV, Color paint, Vector4 channelMask, float strength)
         {
             if (strength <= 0f)
-                return false;
+                return;
             // A paint that comes before the texture's own Start (a car set up as its scene starts) activates it first.
             Activate();
 
             CwPaintableTexture mask = LocalMaskTexture != null ? Find(LocalMaskTexture) : null;
             int maskChannel = (int)LocalMaskChannel;
             Color32 target = paint;
-            bool changed = false;
 
             int minX = Mathf.Max(0, Mathf.FloorToInt((centerUV.x - radiusUV) * m_StoredWidth));
             int maxX = Mathf.Min(m_StoredWidth - 1, Mathf.CeilToInt((centerUV.x + radiusUV) * m_StoredWidth));
@@ -166,15 +165,9 @@ namespace PaintCore
                     after.g = Blend(before.g, target.g, weight * channelMask.y);
                     after.b = Blend(before.b, target.b, weight * channelMask.z);
                     after.a = Blend(before.a, target.a, weight * channelMask.w);
-                    if (after.r != before.r || after.g != before.g || after.b != before.b || after.a != before.a)
-                    {
-                        m_Pixels[index] = after;
-                        changed = true;
-                    }
+                    m_Pixels[index] = after;
                 }
             }
-
-            return changed;
         }
 
         internal static CwPaintableTexture Find(Texture texture) =>
