@@ -258,6 +258,7 @@ namespace Tests
             Assert.True(panel.IsVisible);
             Assert.Equal(3, screen.transform.Find("Tasks").childCount);
             Assert.Equal(data.Job.Tasks[0].Description, screen.transform.Find("Tasks").GetChild(1).GetComponentInChildren<TMPro.TMP_Text>().text);
+            Assert.Equal("The car has no battery; mount a new one.", screen.transform.Find("Title/Description").GetComponent<TMPro.TMP_Text>().text);
 
             screen.transform.Find("Accept").GetComponent<MELRALIX.UI.ExtendedButton>().onClick.Invoke();
             TestGame.Seconds(1);
