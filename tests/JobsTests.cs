@@ -193,11 +193,17 @@ namespace Tests
         }
 
         [Fact]
-        public void Work_ChangingTheTire_TrackerFollowsTheTireOnTheRim()
+        public void Work_ChangingTheTire_WheelIsRefusedOnTheGround_TrackerFollowsTheTireOnTheRim()
         {
             TestGame.Start();
             JobData data = Spawn("job_tires", accept: true);
             var tracker = data.Car.GetModule<ICarJobsModule>().TasksTrackers.OfType<ChangeTiresTaskTracker>().Single();
+            var wheel = Slot(data, "WheelSlot").CarPart;
+
+            // Its nut holds the wheel until the jack lifts the car.
+            foreach (string line in new[] { "tp -0.9,0,4.8", "look TireCar(Clone)/Wheel/Rim", "hold Player/Input/Primary", "look GameRoom/Hands/SpareHood", "release Player/Input/Primary" })
+                Host.Program.RunLine(line);
+            Assert.Same(wheel, Slot(data, "WheelSlot").CarPart);
 
             Slot(data, "TireSlot").Detach();
             Assert.Equal(TaskState.Failed, tracker.CurrentState);

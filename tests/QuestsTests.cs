@@ -212,6 +212,24 @@ namespace Tests
         }
 
         [Fact]
+        public void SideQuest_TheMechanicGivesTheDismantleQuestOnATalk_AndALoadedGameDoesNotGiveAnyOfHisQuestsAgain()
+        {
+            TestGame.Start();
+            Game.Instance.SaveManager.Clear(Game.Instance.SaveManager.SavesData.OfType<MELRALIX.Saving.SaveSlotData>().First(x => x.SlotID == 2));
+            Play("wait 8", "look GameRoom/Quests/Mechanic", "interact", "wait 8", "interact", "wait 6");
+            Assert.DoesNotContain(Quests.GetAcceptedQuests(), p => p.Quest.name == "quest_dismantle");
+
+            Play("interact");
+            var given = Quests.GetAcceptedQuests().Select(p => p.Quest.name).ToList();
+            Assert.Contains("quest_dismantle", given);
+
+            Play("escape", "click GameRoom/Pause/Menu/Save", "click GameRoom/Save/SaveWindow/List/Container/SaveSlot(Clone)[2]/Empty/Select", "escape", "escape",
+                "escape", "click GameRoom/Pause/Menu/Load", "click GameRoom/Pause/LoadWindow/List/Container/SaveSlot(Clone)[2]/Save/Select",
+                "look GameRoom/Quests/Mechanic", "interact", "wait 6", "interact");
+            Assert.Equal(given, Quests.GetAcceptedQuests().Select(p => p.Quest.name));
+        }
+
+        [Fact]
         public void Tutorial_ShowsItsPanelAndCompletesOnlyWhenItsKeyIsPressed()
         {
             TestGame.Start();
@@ -711,6 +729,9 @@ namespace Tests
             var currency = GameplayManager.GetManager<ICurrencyManager>();
             int money = currency.Money;
             const string car = "look GameRoom/Quests/Triggers/Dismantle/ScrapCar/";
+            // The hood's nut and the cover's clip are rusted: the room's WD40 frees them first.
+            Play("tp 12,0,2.5", "look GameRoom/Body/WD40", "interact", "tp 10,0,6.8", car + "HoodSlot/Hood/View/Nut", "press Player/Input/Primary 1.5",
+                car + "LeftCoverSlot/Cover/View/Clip", "press Player/Input/Primary 1.5", "press Player/Input/Drop");
             Play("quest_activate quest_dismantle");
             var ui = Object.FindAnyObjectByType<DismantleUI>();
             Assert.True(ui.GetComponent<PolymindGames.UISystem.PanelUI>().IsVisible);

@@ -84,7 +84,10 @@ namespace UnityEngine
             JObject node = json;
             bool included = json["$include"] != null;
             if (included)
+            {
                 json = JObject.Parse(File.ReadAllText(PathOf((string)json["$include"])));
+                Override(json, node);
+            }
             var go = new GameObject((string)json["name"] ?? "GameObject");
             if (included || pathRoot == null) pathRoot = go;
             go.m_ActiveSelf = parent != null && ((bool?)json["active"] ?? true);
@@ -106,6 +109,19 @@ namespace UnityEngine
             foreach (JObject child in json["children"]?.Children<JObject>() ?? Enumerable.Empty<JObject>())
                 Build(child, go.transform, fills, pathRoot);
             return go;
+        }
+
+        // An include node's children name the included node's children and add their components to them, as a scene overrides a prefab instance's children.
+        private static void Override(JObject json, JObject node)
+        {
+            foreach (JObject child in node["children"]?.Children<JObject>() ?? Enumerable.Empty<JObject>())
+            {
+                JObject target = json["children"]?.Children<JObject>().FirstOrDefault(c => (string)c["name"] == (string)child["name"])
+                    ?? throw new InvalidOperationException($"No child {child["name"]} in {json["name"]}");
+                foreach (JObject c in child["components"]?.Children<JObject>() ?? Enumerable.Empty<JObject>())
+                    ((JArray)(target["components"] ??= new JArray())).Add(c.DeepClone());
+                Override(target, child);
+            }
         }
 
         public static Type FindType(string name)

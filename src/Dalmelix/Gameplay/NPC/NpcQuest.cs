@@ -1,3 +1,4 @@
+using System.Linq;
 using Dalmelix.Managers;
 using Dalmelix.Quests;
 using Dalmelix.Quests.Speeches;
@@ -7,7 +8,8 @@ namespace Dalmelix.Gameplay.NPC
 {
     /// <summary>
     /// A quest an NPC hands out: offered through the owner's quests behaviour while enabled; giving
-    /// it plays the dialogue and starts the quest once.
+    /// it plays the dialogue and starts the quest once. A quest the quests manager holds as accepted
+    /// or completed counts as given, so a loaded game does not give it again.
     /// </summary>
     public class NpcQuest : MonoBehaviour
     {
@@ -17,9 +19,11 @@ namespace Dalmelix.Gameplay.NPC
         [SerializeField] private bool _track = true;
 
         private INpcQuestsBehaviour _questsBehaviour;
+        private bool _given;
 
         public Quest Quest => _quest;
-        public bool WasGiven { get; private set; }
+        public bool WasGiven => _given || _quest != null && GameplayManager.TryGetManager(out IQuestsManager quests) &&
+            (quests.GetCompletedQuestsIDs().Contains(_quest.UniqueID) || quests.GetAcceptedQuests().Any(p => p.Quest == _quest));
 
         private void OnEnable()
         {
@@ -41,7 +45,7 @@ namespace Dalmelix.Gameplay.NPC
         {
             if (WasGiven) return;
 
-            WasGiven = true;
+            _given = true;
             _questsBehaviour?.UnregisterQuestInteraction(this);
 
             if (_dialogue != null && _owner.TryGetBehaviour(out INpcDialoguesBehaviour dialogues))

@@ -4,7 +4,7 @@ using PolymindGames;
 namespace Dalmelix.Gameplay.NPC
 {
     /// <summary>
-    /// The quests an NPC offers; interacting gives the first one registered.
+    /// The quests an NPC offers; interacting gives the first one registered that was not given.
     /// </summary>
     public class NpcQuestsBehaviour : NpcInteractableBehaviour, INpcQuestsBehaviour
     {
@@ -20,10 +20,9 @@ namespace Dalmelix.Gameplay.NPC
 
         public override void OnInteract(ICharacter character)
         {
-            if (_quests.Count > 0)
-                _quests[0].Give();
+            _quests.Find(quest => !quest.WasGiven)?.Give();
         }
 
-        protected override bool HasInteraction() => _quests.Count > 0;
+        protected override bool HasInteraction() => _quests.Exists(quest => !quest.WasGiven);
     }
 }
