@@ -183,7 +183,7 @@ namespace Tests
             Game.Instance.SaveManager.QuickSave();
             GameplayManager.GetManager<IGameplayEventsManager>().Invoke(Content.Load<UniqueIdentifierSO>("World/Events/" + name));
             TestGame.Frames(1);
-            Assert.NotNull(PolymindGames.InputSystem.InputManager.ActiveContext);
+            Assert.NotSame(PolymindGames.InputSystem.InputManager.DefaultContext, PolymindGames.InputSystem.InputManager.ActiveContext);
             TestGame.Seconds(seconds - 0.3f);
             Assert.Equal(("started ", 0), (events, completed));
             TestGame.Seconds(0.4f);
@@ -195,7 +195,7 @@ namespace Tests
                 Game.Instance.SaveManager.SetupNewGame();
                 return;
             }
-            Assert.Null(PolymindGames.InputSystem.InputManager.ActiveContext);
+            Assert.Same(PolymindGames.InputSystem.InputManager.DefaultContext, PolymindGames.InputSystem.InputManager.ActiveContext);
             Assert.True(PolymindGames.UISystem.PlayerUIManager.IsUIEnabled);
         }
 
@@ -219,7 +219,7 @@ namespace Tests
             TestGame.Seconds(0.5f);
 
             Assert.Equal(("started finished", 1), (events, completed));
-            Assert.Null(PolymindGames.InputSystem.InputManager.ActiveContext);
+            Assert.Same(PolymindGames.InputSystem.InputManager.DefaultContext, PolymindGames.InputSystem.InputManager.ActiveContext);
         }
 
         [Fact]
@@ -296,6 +296,9 @@ namespace Tests
             Driving.VehiclePossessed += entered.Add;
             Driving.VehicleLeft += left.Add;
             var input = Player.GetComponent<DrivingInput>();
+            var cameras = UnityEngine.Object.FindAnyObjectByType<PG.CameraController>(FindObjectsInactive.Include);
+            Action(input, "_switchCameraInput").Fire(InputActionPhase.Performed);
+            Assert.Equal(0, cameras.CameraIndex);
 
             Interact(seat);
             Assert.True(driving.IsPossessed);
@@ -308,6 +311,8 @@ namespace Tests
             Action(input, "_moveInput").Fire(InputActionPhase.Performed, new Vector2(0, 1));
             TestGame.Seconds(1);
             Assert.InRange(car.transform.position.z, 18f, 21f);
+            Action(input, "_switchCameraInput").Fire(InputActionPhase.Performed);
+            Assert.Equal(1, cameras.CameraIndex);
             Action(input, "_leaveInput").Fire(InputActionPhase.Performed);
             Assert.True(driving.IsPossessed);
 
@@ -320,6 +325,8 @@ namespace Tests
             Assert.Equal((1, 1), (entered.Count, left.Count));
             Assert.Same(driving, left[0]);
             Assert.True(Game.Instance.SaveManager.IsSavingAllowed);
+            Host.Program.RunLine("press Player/Input/Move 1 0,1");
+            Assert.True(Vector3.Distance(car.transform.Find("Leave").position, Player.transform.position) > 1f);
             TestGame.Seconds(1.1f);
             Assert.True(seat.InteractionEnabled);
 

@@ -1,4 +1,6 @@
-// Stand-in for PolymindGames' Player (framework): the character the local user controls, with a static LocalPlayer.
+// Stand-in for PolymindGames' Player (framework): the character the local user controls, with a static LocalPlayer;
+// its input context is the default one while it lives, so with no context pushed only its on-foot input runs.
+using PolymindGames.InputSystem;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -6,6 +8,8 @@ namespace PolymindGames
 {
     public class Player : Character
     {
+        [SerializeField] private InputContextGroup m_DefaultInputContext;
+
         private static Player s_LocalPlayer;
 
         public static Player LocalPlayer
@@ -27,12 +31,16 @@ namespace PolymindGames
         {
             base.Awake();
             LocalPlayer = this;
+            if (m_DefaultInputContext != null)
+                InputManager.DefaultContext = m_DefaultInputContext;
         }
 
         private void OnDestroy()
         {
             if (s_LocalPlayer == this)
                 LocalPlayer = null;
+            if (m_DefaultInputContext != null && InputManager.DefaultContext == m_DefaultInputContext)
+                InputManager.DefaultContext = null;
         }
     }
 }

@@ -1,4 +1,5 @@
-// Stand-in for PolymindGames' InputHelper (framework): enabling input actions and registering callbacks on them, with reference counts.
+// Stand-in for PolymindGames' InputHelper (framework): enabling input actions and registering callbacks on them, with reference counts:
+// TryDisable turns an action off only once every Enable has its TryDisable and no callback is registered on it.
 using System;
 using System.Collections.Generic;
 using UnityEngine.InputSystem;
@@ -8,11 +9,15 @@ namespace PolymindGames.InputSystem
     public static class InputHelper
     {
         private static readonly Dictionary<InputAction, HashSet<(int, Delegate)>> s_Users = new();
+        private static readonly Dictionary<InputAction, int> s_Enables = new();
 
         public static void Enable(this InputActionReference reference)
         {
-            if (reference != null && reference.action != null)
-                reference.action.Enable();
+            if (reference == null || reference.action == null)
+                return;
+
+            s_Enables[reference.action] = s_Enables.GetValueOrDefault(reference.action) + 1;
+            reference.action.Enable();
         }
 
         public static void TryDisable(this InputActionReference reference)
@@ -20,8 +25,9 @@ namespace PolymindGames.InputSystem
             if (reference == null || reference.action == null)
                 return;
 
+            s_Enables[reference.action] = Math.Max(0, s_Enables.GetValueOrDefault(reference.action) - 1);
             if (!s_Users.TryGetValue(reference.action, out var users) || users.Count == 0)
-                reference.action.Disable();
+                DisableUnused(reference.action);
         }
 
         public static void RegisterStarted(this InputActionReference reference, Action<InputAction.CallbackContext> callback)
@@ -79,9 +85,15 @@ namespace PolymindGames.InputSystem
 
             bool removed = users.Remove((kind, callback));
             if (users.Count == 0)
-                reference.action.Disable();
+                DisableUnused(reference.action);
 
             return removed;
+        }
+
+        private static void DisableUnused(InputAction action)
+        {
+            if (s_Enables.GetValueOrDefault(action) == 0)
+                action.Disable();
         }
     }
 }
