@@ -352,7 +352,7 @@ namespace Tests
             handler.SetHoverTarget(wrench);
             TestGame.Frames(1);
             Assert.True(tool.GetComponent<PolymindGames.UISystem.PanelUI>().IsVisible);
-            Assert.Equal(wrench.InteractTitle, Text(tool, "Title").text);
+            Assert.Equal("Wrench", Text(tool, "Title").text);
             Assert.Equal(new[] { "" }, tool.transform.Find("Interactions").GetComponentsInChildren<Dalmelix.UI.LocalizedControlUI>().Select(row => row.GetComponent<TMPro.TMP_Text>().text));
             Assert.False(Find<Dalmelix.UI.Interaction.UIGenericInteractableInfoDisplayUI>().GetComponent<PolymindGames.UISystem.PanelUI>().IsVisible);
 
