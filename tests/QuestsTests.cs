@@ -224,8 +224,10 @@ namespace Tests
             Assert.Contains("quest_dismantle", given);
 
             Play("escape", "click GameRoom/Pause/Menu/Save", "click GameRoom/Save/SaveWindow/List/Container/SaveSlot(Clone)[2]/Empty/Select", "escape", "escape",
-                "escape", "click GameRoom/Pause/Menu/Load", "click GameRoom/Pause/LoadWindow/List/Container/SaveSlot(Clone)[2]/Save/Select",
-                "look GameRoom/Quests/Mechanic", "interact", "wait 6", "interact");
+                "escape", "click GameRoom/Pause/Menu/Leave", "click GameRoom/Pause/LeaveConfirm/Accept", "wait 2", "click MainMenu/Menu/Continue", "wait 2",
+                "look GameRoom/Quests/Mechanic", "interact", "wait 0.5");
+            Assert.Equal("Keep the tools where you found them.", Text(Object.FindAnyObjectByType<DialoguePanelUI>(), "_messageText"));
+            Play("wait 6", "interact");
             Assert.Equal(given, Quests.GetAcceptedQuests().Select(p => p.Quest.name));
         }
 

@@ -7,7 +7,8 @@ namespace Dalmelix.Gameplay.NPC
 {
     /// <summary>
     /// The root of an NPC: who it is, and its behaviours (found among active children by their
-    /// interfaces), which it sets up in Start before raising Initialized.
+    /// interfaces), which it sets up in Start before raising Initialized. In a loaded game it is set
+    /// up once the managers are, before the saved state is read, so the state finds its behaviours.
     /// </summary>
     public class NpcPlayer : MonoBehaviour
     {
@@ -24,10 +25,18 @@ namespace Dalmelix.Gameplay.NPC
         private void Awake()
         {
             _behaviours = new ComponentsCache<INpcBehaviour>(gameObject);
+            if (GameplayManager.IsLoading && !GameplayManager.IsInitialized)
+                GameplayManager.Initialized += Setup;
         }
 
-        private void Start()
+        private void Start() => Setup();
+
+        private void Setup()
         {
+            GameplayManager.Initialized -= Setup;
+            if (IsInitialized)
+                return;
+
             if (GameplayManager.TryGetManager(out _npcManager))
                 _npcManager.RegisterNpc(this);
 
