@@ -44,9 +44,11 @@ public class CarBodyModule : CarModule, ICarBodyModule, ICarDecalsModule
 
         private System.Collections.IEnumerable PickMaterialProperty()
         {
-            // Needs a valid Index; with the default -1 this lookup indexes out of range.
-            string[] properties = Renderer.sharedMaterials[Index].GetPropertyNames(MaterialPropertyType.Vector);
+            // Needs a valid Index; with the default -1 the list stays empty.
             ValueDropdownList<string> list = new ValueDropdownList<string>();
+            if (Index < 0)
+                return list;
+            string[] properties = Renderer.sharedMaterials[Index].GetPropertyNames(MaterialPropertyType.Vector);
             foreach (string property in properties)
             {
                 list.Add(property);
@@ -88,6 +90,17 @@ public class CarBodyModule : CarModule, ICarBodyModule, ICarDecalsModule
     /// Property change notifications are batched and sent at most once per 0.25 seconds.
     /// </summary>
     private readonly Cooldown _updatePropertyDelay = new Cooldown(0.25f);
+
+    protected override void OnEnable()
+    {
+        base.OnEnable();
+
+        if (IsInitialized && _drivingModule == null && Car.TryGetModule(out _drivingModule))
+        {
+            _drivingModule.VehiclePossessed += OnVehiclePossessed;
+            _drivingModule.VehicleLeaved += OnVehicleLeaved;
+        }
+    }
 
     protected override void OnDisable()
     {
