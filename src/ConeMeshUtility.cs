@@ -17,6 +17,7 @@ public static class ConeMeshUtility
         // A new mesh is built on every call.
         Mesh coneMesh = GenerateConeMesh(segments, radius, length);
         Gizmos.DrawMesh(coneMesh, pointA, rot);
+        Object.DestroyImmediate(coneMesh);
     }
 
     private static Mesh GenerateConeMesh(int segments, float radius, float height)
