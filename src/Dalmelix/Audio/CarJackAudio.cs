@@ -40,6 +40,13 @@ namespace Dalmelix.Audio
             
             _carJackTool.SlotInserted -= OnSlotInserted;
             _carJackTool.Moved -= OnMoved;
+
+            if (_movingAudioEnumerator != null)
+            {
+                StopCoroutine(_movingAudioEnumerator);
+                _movingAudioEnumerator = null;
+            }
+            StopMovingAudio();
         }
         
         private void OnMoved(float previous, float current)
