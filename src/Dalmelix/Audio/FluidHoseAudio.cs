@@ -21,6 +21,7 @@ namespace Dalmelix.Audio
             base.OnEnable();
 
             FluidHose.FlowingStateChanged += OnFlowingStateChanged;
+            OnFlowingStateChanged(FluidHose.IsFlowing);
         }
 
         protected override void OnDisable()
@@ -28,6 +29,7 @@ namespace Dalmelix.Audio
             base.OnDisable();
 
             FluidHose.FlowingStateChanged -= OnFlowingStateChanged;
+            OnFlowingStateChanged(false);
         }
 
         private void OnFlowingStateChanged(bool isFlowing)
