@@ -114,9 +114,11 @@ namespace Dalmelix.Audio
                 if (velocity.sqrMagnitude > currentVelocity.sqrMagnitude && speed > speedThreshold && CanScream)
                 {
                     PlayScreamAudio();
-                    // While waiting, velocity stays at its old value, so the next delta is
-                    // measured across the whole three-second gap.
+                    // After waiting, velocity is sampled again, so the next delta covers one frame
+                    // only.
                     yield return afterScreamDelay;
+                    velocity = carRigidBody.linearVelocity;
+                    continue;
                 }
 
                 // Degrees per second by which the direction of travel turns. A zero velocity on
@@ -126,6 +128,7 @@ namespace Dalmelix.Audio
                 {
                     PlayScreamAudio();
                     yield return afterScreamDelay;
+                    currentVelocity = carRigidBody.linearVelocity;
                 }
 
                 velocity = currentVelocity;
