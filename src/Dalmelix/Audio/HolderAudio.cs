@@ -56,6 +56,7 @@ namespace Dalmelix.Audio
             }
 
             m_MountingAudio = null;
+            m_AudioCoroutine = null;
         }
 
         private void HandleMounting(float amount)
