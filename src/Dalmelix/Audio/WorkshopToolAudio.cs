@@ -83,6 +83,7 @@ namespace Dalmelix.Audio
             m_UsingAudioPlayer = null;
 
             StopAllCoroutines();
+            m_AudioEnumerator = null;
         }
 
         private void OnCollisionEnter(Collision other)
@@ -181,9 +182,9 @@ namespace Dalmelix.Audio
                 yield return null;
             }
 
-            // Checked against the current enable state. If SetUsingAudio turned the slot off
-            // during use, this cleanup is skipped and the loop is left playing.
-            if (m_UsingAudio.Enabled)
+            // Checked against the current enable state and the started coroutine, so a loop is
+            // still cleaned up if SetUsingAudio or SetSnapAudio turned the slot off during use.
+            if (m_UsingAudio.Enabled || usingEnumerator != null)
             {
                 if (usingEnumerator != null)
                 {
@@ -197,7 +198,7 @@ namespace Dalmelix.Audio
                 }
             }
 
-            if (m_SnappedAudio.Enabled)
+            if (m_SnappedAudio.Enabled || hittingEnumerator != null)
             {
                 if (hittingEnumerator != null)
                 {
