@@ -88,13 +88,14 @@ namespace Dalmelix
 			_stringBuilder.Clear();
 			// The typed prefix stays visible and the invisible tag is inserted at the typing
 			// position, so a locale change keeps progress.
+			_currentDataIndex = Math.Min(_currentDataIndex, _dataValue.Length);
 			_stringBuilder.Append(_dataValue.Substring(0, _currentDataIndex));
 			_stringBuilder.Append(InvisibleColor);
 			_stringBuilder.Append(_dataValue.Substring(_currentDataIndex, _dataValue.Length - _currentDataIndex));
 
 			// Keeps the builder index past the typed prefix; the tag itself is never counted in
 			// _currentDataIndex.
-			_currentIndex += _currentDataIndex;
+			_currentIndex = _currentDataIndex;
 			var waitableCharCount = _dataValue.Count(IsWaitableCharacter);
 			// Whitespace costs no time, so the duration is split over visible characters only;
 			// e.g. 2 s over 40 of them is 0.05 s each. A string of only whitespace divides by
