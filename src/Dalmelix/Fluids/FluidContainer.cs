@@ -46,6 +46,7 @@ namespace Dalmelix.Fluids
             if (Amount > capacity)
             {
                 Fluid.Set(capacity);
+                OnAmountChanged?.Invoke();
             }
         }
 
