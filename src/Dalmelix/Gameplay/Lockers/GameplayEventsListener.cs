@@ -37,6 +37,11 @@ namespace Dalmelix.Gameplay.Lockers
             DisableListener();
         }
 
+        private void OnDestroy()
+        {
+            GameplayManager.SetupFinished -= SetupState;
+        }
+
         #endregion
 
         #region - Callbacks -
