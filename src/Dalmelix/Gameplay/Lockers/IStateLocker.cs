@@ -17,7 +17,7 @@ namespace Dalmelix.Gameplay.Lockers
 
         public bool StartTriggered { get; set; }
 
-        private void OnEnable()
+        protected virtual void OnEnable()
         {
             GameplayManager.SetupFinished += SetupDefaultState;
         }

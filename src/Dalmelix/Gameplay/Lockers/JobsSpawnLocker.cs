@@ -41,10 +41,16 @@ namespace Dalmelix.Gameplay.Lockers
             }
         }
 
+        protected override void OnEnable()
+        {
+            base.OnEnable();
+            _jobsManager = GameplayManager.GetManager<IJobsManager>();
+        }
+
         private void OnDisable()
         {
             // Removes this entry on disable, so no locker is left behind. The manager reference is
-            // cleared, so Set then does nothing.
+            // cleared, so Set does nothing until the component is enabled again.
             _jobsManager?.SpawnLocker.RemoveLocker(_locker);
             _jobsManager = null;
         }
