@@ -44,9 +44,10 @@ namespace Dalmelix.Gameplay.Storage
             {
                 int minIndex = 1;
                 // With fewer than 3 meshes, maxIndex is below minIndex, and a partial fill then
-                // lands on index 1 or an invalid index.
+                // lands on index 1 or -1, so it is kept within the list.
                 int maxIndex = StorageMeshLevels.Count - 2;
                 activeIndex = Mathf.Clamp(Mathf.RoundToInt(Mathf.Lerp(minIndex, maxIndex, storageFillPercentage)), minIndex, maxIndex);
+                activeIndex = Mathf.Clamp(activeIndex, 0, StorageMeshLevels.Count - 1);
             }
 
             StorageMeshLevels[activeIndex].SetActive(true);
