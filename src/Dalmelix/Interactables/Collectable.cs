@@ -149,7 +149,7 @@ namespace Dalmelix.Interactables
 
 		public void OnHoverExit(WorkshopTool tool)
 		{
-			if (!InteractionEnabled)
+			if (!InteractionEnabled && !_isHovered)
 			{
 				return;
 			}
