@@ -67,6 +67,7 @@ namespace Dalmelix.Interactables
 				// now.
 				m_Interactable = null;
 				_container.Increment();
+				AmountChanged?.Invoke();
 				Collected?.Invoke(collectable);
 				return true;
 			}
