@@ -112,7 +112,8 @@ namespace Dalmelix.Interactables
 				InsertedAmount++;
 				
 				// Spawn an attachment.
-				_occupiedView.SetActive(true);
+				if (_occupiedView != null)
+					_occupiedView.SetActive(true);
 				
 				// Lock slot if it is full.
 				if (IsOccupied)
