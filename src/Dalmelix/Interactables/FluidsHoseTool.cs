@@ -112,11 +112,12 @@ namespace Dalmelix.Interactables
             }
             else
             {
+                m_FluidContainer = null;
                 m_View.SetView(null, null);
             }
 
-            // Only a car slot sets the container, but it is never reset, so a later non-car slot
-            // still starts draining the last car container.
+            // Only a car slot sets the container; a non-car slot clears it, so nothing is drained
+            // there.
             if (m_FluidContainer != null)
             {
                 m_FlowingCoroutine = StartCoroutine(FlowingEnumerator());
