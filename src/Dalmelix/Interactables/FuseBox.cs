@@ -49,6 +49,7 @@ namespace Dalmelix.Interactables
 
         private Coroutine _countdownCoroutine;
         private readonly List<ExtendedInteractable> _connectionsLeft = new();
+        private readonly Dictionary<ToggleInteractable, UnityAction> _cableListeners = new();
 
         private void OnEnable()
         {
@@ -69,12 +70,29 @@ namespace Dalmelix.Interactables
                     cable.InteractionEnabled = false;
                 }
 
-                // A listener is added on every enable and never removed, so repeated enables add
-                // duplicate callbacks.
-                cable.OnEnabled.AddListener(() => OnCableConnected(cable));
+                // One listener per cable is added on enable and removed on disable.
+                if (!_cableListeners.TryGetValue(cable, out var listener))
+                {
+                    listener = () => OnCableConnected(cable);
+                    _cableListeners[cable] = listener;
+                }
+                cable.OnEnabled.AddListener(listener);
             }
 
             _handle.OnDisabled.AddListener(OnPowerDisabled);
+        }
+
+        private void OnDisable()
+        {
+            foreach (var cable in _cables)
+            {
+                if (_cableListeners.TryGetValue(cable, out var listener))
+                {
+                    cable.OnEnabled.RemoveListener(listener);
+                }
+            }
+
+            _handle.OnDisabled.RemoveListener(OnPowerDisabled);
         }
 
         public void ActivateBox()
