@@ -21,7 +21,7 @@ namespace Dalmelix.Interactables
         private ILevelManager _levelManager;
         /// <summary>
         /// If gameplay is not ready yet, registration waits for the Initialized event; this handler
-        /// is never removed here.
+        /// is removed again on disable.
         /// </summary>
         private void OnEnable()
         {
@@ -37,6 +37,7 @@ namespace Dalmelix.Interactables
 
         private void OnDisable()
         {
+            GameplayManager.Initialized -= Setup;
             if(_levelManager!=null)
                 _levelManager.UnregisterIdentifier(this);
             _levelManager = null;
