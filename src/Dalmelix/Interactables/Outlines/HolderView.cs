@@ -139,8 +139,8 @@ namespace Dalmelix.Interactables.Outlines
 
         public void MarkQuest(bool state)
         {
-            // Intentionally never clears: once flagged, the quest outline stays.
-            m_IsQuest = true;
+            // Sets or clears the quest flag as requested.
+            m_IsQuest = state;
             UpdateView();
         }
         
@@ -201,7 +201,7 @@ namespace Dalmelix.Interactables.Outlines
             // cannot overwrite the blink colour.
             m_IsBlinking = true;
             m_Outlinable.enabled = true;
-            m_Outlinable.OutlineParameters.DilateShift = 1.0f;
+            m_Outlinable.OutlineParameters.DilateShift = 0.0f;
             m_Outlinable.OutlineParameters.Color = color;
             
             // Pulse runs out and back over two legs, each m_PartBlinkDuration long: with 0.25 that
