@@ -139,14 +139,15 @@ namespace Dalmelix.Interactables.Outlines
             Outlinable.enabled = false;
             Outlinable.OutlineParameters.DilateShift = 0f;
 
-            // The outline stays hidden for the same total span as BlinkAsBlocker. Afterwards it is
-            // re-enabled only if hovered, and the colour is left unchanged.
+            // The outline stays hidden for the same total span as BlinkAsBlocker. Afterwards the
+            // current hover and quest state is reapplied.
             this.InvokeAction(2f * _partBlinkDuration.GetValue<float>(), () =>
             {
                 m_IsBlinking = false;
                 if (OutlinableVisible)
                     Outlinable.enabled = true;
                 Outlinable.OutlineParameters.DilateShift = 1f;
+                UpdateOutline();
             });
         }
 
