@@ -21,6 +21,7 @@ namespace Dalmelix.Interactables.Outlines
 
         private bool m_OutlineEnabled;
         private bool m_IsQuest;
+        private Color m_ConfiguredColor;
 
         protected virtual void Awake()
         {
@@ -28,6 +29,7 @@ namespace Dalmelix.Interactables.Outlines
                 m_Outlinable = GetComponent<Outlinable>();
             m_Outlinable.enabled = false;
             m_Outlinable.OutlineParameters.DilateShift = 0f;
+            m_ConfiguredColor = m_Outlinable.OutlineParameters.Color;
             // When no colour is set, the colour already configured on the Outlinable is kept.
             if(m_OutlineColor.HasValue)
                 m_Outlinable.OutlineParameters.Color = m_OutlineColor.GetValue<Color>();
@@ -60,7 +62,7 @@ namespace Dalmelix.Interactables.Outlines
         private void UpdateView()
         {
             // The hover colour takes precedence over the quest mark.
-            m_Outlinable.OutlineParameters.Color = m_IsQuest && !m_OutlineEnabled ? m_QuestMarkColor.GetValue<Color>() : m_OutlineColor.GetValue<Color>() ;
+            m_Outlinable.OutlineParameters.Color = m_IsQuest && !m_OutlineEnabled ? m_QuestMarkColor.GetValue<Color>() : (m_OutlineColor.HasValue ? m_OutlineColor.GetValue<Color>() : m_ConfiguredColor);
 
             if (m_IsQuest || m_OutlineEnabled)
             {
