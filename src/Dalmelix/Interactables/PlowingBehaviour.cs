@@ -8,8 +8,8 @@ namespace Dalmelix.Interactables
 {
     /// <summary>
     /// Plough update runs only while SetActive(true) has registered it with the update manager;
-    /// OnDisable drops that registration but leaves _isActive set, so a later SetActive(true)
-    /// returns early without re-registering.
+    /// OnDisable drops that registration but leaves _isActive set, and OnEnable registers it
+    /// again while _isActive is still set.
     /// </summary>
     public class PlowingBehaviour : MonoBehaviour
     {
@@ -43,6 +43,11 @@ namespace Dalmelix.Interactables
             _paintDelay = _paintingDecalsDelay;
         }
 
+        private void OnEnable()
+        {
+            if (_isActive) PolymindGames.UpdateManager.AddUpdate(PlowingUpdate);
+        }
+
         private void OnDisable()
         {
             if (_isActive) PolymindGames.UpdateManager.RemoveUpdate(PlowingUpdate);
@@ -53,9 +58,9 @@ namespace Dalmelix.Interactables
             if (active == _isActive) return;
             _isActive = active;
 
-            if (active)
+            if (active && isActiveAndEnabled)
                 PolymindGames.UpdateManager.AddUpdate(PlowingUpdate);
-            else
+            else if (!active)
                 PolymindGames.UpdateManager.RemoveUpdate(PlowingUpdate);
         }
 
