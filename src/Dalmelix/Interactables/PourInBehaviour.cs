@@ -93,6 +93,11 @@ namespace Dalmelix.Interactables
             // a matching grab are ignored.
             _eventBus.Register<GrabHoldableEvent>(OnHoldableGrab);
             _container.OnAmountChanged += OnContainerAmountChanged;
+
+            if (PolymindGames.Player.LocalPlayer != null && PolymindGames.Player.LocalPlayer.TryGetModule<IHoldingModule>(out var holding) && holding.IsHolding)
+            {
+                OnHoldableGrab(holding.Holding);
+            }
         }
 
         protected virtual void OnDisable()
@@ -100,6 +105,7 @@ namespace Dalmelix.Interactables
             _eventBus.Unregister<GrabHoldableEvent>(OnHoldableGrab);
             _eventBus.Unregister<DropHoldableEvent>(OnHoldableDrop);
             _container.OnAmountChanged -= OnContainerAmountChanged;
+            OnHoldableDrop((IHoldable)null);
         }
 
         protected virtual void Awake()
