@@ -89,9 +89,9 @@ namespace Dalmelix.Interactables
         }
 
         /// <summary>
-        /// A new handler is built on every read, so no block added to it is kept.
+        /// A single handler is kept for the tool's lifetime, so blocks added to it persist.
         /// </summary>
-        public ActionBlockHandler UseBlocker => new ActionBlockHandler();  
+        public ActionBlockHandler UseBlocker { get; } = new ActionBlockHandler();  
 
         public bool Use(UsePhase usePhase, UseAction useAction)
         {
@@ -221,6 +221,11 @@ namespace Dalmelix.Interactables
         {
             SetColliders(true);
             this.TryStopCoroutine(ref _raycastingCoroutine);
+            if (Rustable != null)
+            {
+                Rustable.OnHoverExit(this);
+                Rustable = null;
+            }
         }
 
         /// <summary>
