@@ -145,7 +145,7 @@ namespace Dalmelix.Jobs
 
             // Rounds to the nearest multiple of 5, with exact halves going down: 23 gives 25 and
             // 22 gives 20. The result is at least 5.
-            estimatedValue = Mathf.Max(5, (estimatedValue + 3) / 5 * 5);
+            estimatedValue = Mathf.Max(5, (estimatedValue + 2) / 5 * 5);
             // Compared with the value before the multiplier. With a multiplier of 1, 21 rounds to
             // 20, which is below 21, so it becomes 25.
             if(estimatedValue < oldValue)
