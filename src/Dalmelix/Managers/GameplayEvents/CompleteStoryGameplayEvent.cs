@@ -68,16 +68,19 @@ namespace Dalmelix.Managers.GameplayEvents
             {
                 bool dialogueCompleted = false;
                 
-                // Only completion of this event's own dialogue ends the wait; the handler is never
-                // removed.
-                dialoguesManager.OnDialogueCompleted += dialogue =>
+                // Only completion of this event's own dialogue ends the wait; the handler is
+                // removed once the wait ends.
+                void HandleDialogueCompleted(DialogueSO dialogue)
                 {
                     if (dialogue == _dialogue) 
                         dialogueCompleted = true;
-                };
+                }
+                
+                dialoguesManager.OnDialogueCompleted += HandleDialogueCompleted;
                 
                 dialoguesManager.Show(_dialogue);
                 yield return new WaitUntil(() => dialogueCompleted);
+                dialoguesManager.OnDialogueCompleted -= HandleDialogueCompleted;
             }
             
             yield return new WaitForSeconds(1f);
@@ -95,8 +98,11 @@ namespace Dalmelix.Managers.GameplayEvents
                 
                 creditsUI.Show(new CreditsConfig(true, false, false));
 
-                creditsUI.Hidden += () => creditsCompleted = true;
+                void HandleCreditsHidden() => creditsCompleted = true;
+
+                creditsUI.Hidden += HandleCreditsHidden;
                 yield return new WaitUntil(() => creditsCompleted);
+                creditsUI.Hidden -= HandleCreditsHidden;
             }
             
             BackgroundFadeUI.FadeOut(.25f);
