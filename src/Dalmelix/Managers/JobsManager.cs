@@ -674,8 +674,11 @@ namespace Dalmelix.Managers
             }
 
             var job = GetNextJob();
-            var jobSpawnConfig = new JobSpawnConfig { Job = job, IsGaragedJob = true };
-            SpawnJob(jobSpawnConfig);
+            if (job != null)
+            {
+                var jobSpawnConfig = new JobSpawnConfig { Job = job, IsGaragedJob = true };
+                SpawnJob(jobSpawnConfig);
+            }
 
             _prepareJobCoroutine = null;
         }
