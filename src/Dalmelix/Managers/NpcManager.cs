@@ -22,6 +22,6 @@ namespace Dalmelix.Managers
 		/// rather than replacing it.
 		/// </summary>
 		public void RegisterNpc(NpcPlayer npcPlayer) => _npcs.TryAdd(npcPlayer.NpcData, npcPlayer);
-		public void UnregisterNpc(NpcPlayer npcPlayer) => _npcs.Remove(npcPlayer.NpcData);
+		public void UnregisterNpc(NpcPlayer npcPlayer) => ((ICollection<KeyValuePair<NPCData, NpcPlayer>>)_npcs).Remove(new KeyValuePair<NPCData, NpcPlayer>(npcPlayer.NpcData, npcPlayer));
     }
 }
