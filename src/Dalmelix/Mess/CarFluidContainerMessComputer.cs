@@ -23,15 +23,24 @@ namespace Dalmelix.Mess
 
         private bool m_FluidChanged = false;
         private ICarMessModule m_CarMessModule = null;
+        private bool m_Started = false;
 
         /// <summary>
-        /// Subscribed once in Start and removed in OnDisable. It is not re-added when the component
+        /// Subscribed in Start and removed in OnDisable. It is re-added when the component
         /// is enabled again.
         /// </summary>
-        private void Start() => m_FluidContainer.Container.OnAmountChanged += OnContainerAmountChanged;
+        private void Start()
+        {
+            m_Started = true;
+            m_FluidContainer.Container.OnAmountChanged += OnContainerAmountChanged;
+        }
 
         private void OnEnable()
         {
+            if (m_Started)
+            {
+                m_FluidContainer.Container.OnAmountChanged += OnContainerAmountChanged;
+            }
             m_FluidContainer.CarBinded += OnCarBinded;
             m_FluidContainer.CarUnbinded += OnCarUnbinded;
 
