@@ -45,6 +45,22 @@ namespace Dalmelix.Mess
             }
         }
 
+        private void OnEnable()
+        {
+            if (m_Car != null)
+            {
+                if (m_Car.IsInitialized)
+                {
+                    RegisterModule();
+                }
+                else
+                {
+                    m_Car.OnInitialized -= RegisterModule;
+                    m_Car.OnInitialized += RegisterModule;
+                }
+            }
+        }
+
         private void OnDisable()
         {
             if (m_Car != null)
