@@ -125,6 +125,7 @@ namespace Dalmelix.Player
             GameplayManager.GetManager(out _eventBus);
 
             GetModule(out modulesBlocker);
+            modulesBlocker.onBlockModule -= OnBlockModule;
             modulesBlocker.onBlockModule += OnBlockModule;
         }
 
