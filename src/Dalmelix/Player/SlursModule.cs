@@ -52,9 +52,9 @@ namespace Dalmelix.Player
 
         private AudioClip GetNextSlur()
         {
-            // The very first call always plays the first clip in the list; after that the clip is
-            // picked at random.
-            if (SlursUsed++ == 0) return _slurs.Clips[0];
+            // Until a line has played, the first clip in the list is used if it is set; after that
+            // the clip is picked at random.
+            if (SlursUsed == 0 && _slurs.Clips[0] != null) return _slurs.Clips[0];
 
             return _slurs.Clips.GetRandom();
         }
@@ -64,6 +64,7 @@ namespace Dalmelix.Player
             if (slur == null) yield break;
 
             _slurCooldown.Consume();
+            SlursUsed++;
             _audioSource.PlayOneShot(slur);
             _eventBus?.Rise(new Managers.SlurPlayedEvent(slur));
 
