@@ -63,9 +63,9 @@ namespace Dalmelix.Quests.Conditions
                 return;
             }
 
-            // Handlers on the previous container are dropped even when the new container's
-            // identifier does not match.
-            if (_fluidContainer != null)
+            // Handlers on the previous container are dropped only when the new container's
+            // identifier matches.
+            if (_fluidContainer != null && container.Identifier == _fluidIdentifier)
             {
                 _fluidContainer.ToolInserted -= OnHoseInserted;
                 _fluidContainer.ToolRemoved -= OnHoseRemoved;
