@@ -141,6 +141,10 @@ namespace Dalmelix.Quests.Conditions
 
     private void OnPartDetached(CarPartBehaviour carPart)
     {
+      if (m_Mode == CarSlotConditionMode.Empty)
+      {
+        ClearMarkedItem(carPart);
+      }
       UpdateSlotsQuestMark();
       ValidateState();
     }
