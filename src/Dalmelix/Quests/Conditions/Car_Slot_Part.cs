@@ -228,9 +228,8 @@ namespace Dalmelix.Quests.Conditions
 
         private void CarPartMountStateChanged()
         {
-            // Only a mount that leaves at least one holder mounted raises a change, so unmounting
-            // alone is not reported.
-            if (CarPart != null && CarPart.HoldersModule.IsAnyHolderMounted())
+            // Any mount or unmount of the tracked part's holders raises a change.
+            if (CarPart != null)
             {
                 OnStateChanged?.Invoke();
             }
