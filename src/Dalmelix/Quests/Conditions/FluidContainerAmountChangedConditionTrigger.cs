@@ -53,9 +53,11 @@ namespace Dalmelix.Quests.Conditions
         m_Container.OnAmountChanged -= OnContainerAmountChanged;
       }
 
-      // The serialized reference is nulled here, so in Default mode enabling again after a disable
-      // completes immediately instead of subscribing.
-      m_Container = null;
+      // In Car mode the container is found again in OnCarSetup, so only that reference is cleared.
+      if (m_Mode == Mode.Car)
+      {
+        m_Container = null;
+      }
     }
 
     protected override void OnCarSetup()
