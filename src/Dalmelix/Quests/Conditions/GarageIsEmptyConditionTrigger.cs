@@ -24,7 +24,7 @@ namespace Dalmelix.Quests.Conditions
             
             // The short delay lets the jobs manager settle before the first check; the check is
             // not routed through the coroutine.
-            this.InvokeAction(0.1f, () => ValidateCondition());
+            this.InvokeAction(0.1f, () => { if (_jobsManager != null) ValidateCondition(); });
         }
 
         public override void OnTriggerDisabled()
