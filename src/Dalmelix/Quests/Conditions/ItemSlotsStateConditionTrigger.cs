@@ -131,7 +131,7 @@ namespace Dalmelix.Quests.Conditions
                 {
                     Mode.Occupied => (!_limit && _slot.IsOccupied) || (_limit && _slot.IsOccupied && IsLimitValid(_slot.Inserted)),
                     Mode.Empty => !_slot.IsOccupied,
-                    Mode.Attached => (!_limit && _wasAttached) || (_limit && _slot.IsOccupied && IsLimitValid(_slot.Inserted)),
+                    Mode.Attached => (!_limit && _wasAttached) || (_limit && _wasAttached && _slot.IsOccupied && IsLimitValid(_slot.Inserted)),
                     Mode.Detached => _wasDetached,
                     _ => false,
                 };
