@@ -91,8 +91,8 @@ namespace Dalmelix.Quests.Conditions
                 slot.OnPartAttached -= OnPartAttachedDetached;
                 slot.OnPartDetached -= OnPartAttachedDetached;
                 
-                // Since there is one less slot it's means that the condition has been met.
-                OnConditionMeet();
+                // Since there is one less slot the count is checked again.
+                ValidateState();
             }
         }
 
