@@ -17,9 +17,9 @@ namespace Dalmelix.Quests.Conditions
 
         void OnItemSold(ScriptableObject item)
         {
-            // With _any set every sale counts; otherwise only _soldPart does, and the cast
-            // requires the sold item to be a CarPart.
-            if (_any || _soldPart == (CarPart)item)
+            // With _any set every sale counts; otherwise only _soldPart does, and a sold
+            // item that is not a CarPart never matches.
+            if (_any || (item is CarPart part && _soldPart == part))
                 OnConditionMeet();
         }
     }
