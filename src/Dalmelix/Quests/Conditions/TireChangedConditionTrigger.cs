@@ -17,7 +17,10 @@ namespace Dalmelix.Quests.Conditions
         public override void OnTriggerDisabled()
         {
             if (_wheelSlot != null)
+            {
                 _wheelSlot.OnPartAttached -= OnRimAttached;
+                _wheelSlot.OnPartDetached -= OnRimDetached;
+            }
             
             if (_tireSlot != null)
                 _tireSlot.OnPartAttached -= OnTireAttached;
