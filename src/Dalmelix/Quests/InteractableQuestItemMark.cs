@@ -20,6 +20,8 @@ namespace Dalmelix.Quests
 
         public void MarkAsQuestItem(bool state)
         {
+            if (_interactableEffect == null)
+                _interactableEffect = GetComponent<IInteractableEffect>();
             _interactableEffect.MarkQuestItem(state);
         }
     }
