@@ -40,6 +40,11 @@ namespace Dalmelix.Quests
             m_QuestsManager = null;
         }
 
+        private void OnDestroy()
+        {
+            GameplayManager.Initialized -= this.Setup;
+        }
+
         private void Setup()
         {
             // Removes itself so the Initialized handler runs only once.
