@@ -270,8 +270,10 @@ namespace Dalmelix.Quests
 
         private void TrackNextQuest()
         {
-            if (this.AcceptedQuests.Count == 0)
+            if (this.AcceptedQuests.Count == 0) {
+                this.SetTrackedQuest(null);
                 return;
+            }
 
             // Storyline quests take priority; otherwise the earliest accepted quest is tracked.
             var storyline = this.AcceptedQuests.Find(x => x.Quest.IsStoryline);
