@@ -122,6 +122,11 @@ namespace Dalmelix.Quests.Speeches
             WaitForSeconds betweenWait = new WaitForSeconds(.25f);
             foreach (var speech in dialogue.Speeches)
             {
+                if (speech == null)
+                {
+                    continue;
+                }
+
                 // Cleared per speech so a press during an earlier line or a pause does not skip
                 // the next line.
                 _skipPressed = false;
@@ -175,6 +180,7 @@ namespace Dalmelix.Quests.Speeches
             {
                 DialogueSO futureDialogue = _dialoguesQueue[0];
                 _dialoguesQueue.RemoveAt(0);
+                _dialogue = futureDialogue;
 
                 StartCoroutine(ShowDialogueEnumerator(futureDialogue, 0.5f));
             }
