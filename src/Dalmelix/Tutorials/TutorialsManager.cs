@@ -79,11 +79,14 @@ namespace Dalmelix.Tutorials
                     m_KeyRegistered = false;
                 }
 
-                // Fields are cleared after the event, so handlers can still read CurrentTutorial
-                // while it fires.
+                // Fields are cleared after the event, unless a handler spawned a new tutorial, so
+                // handlers can still read CurrentTutorial while it fires.
                 OnTutorialCompleted?.Invoke(m_Tutorial);
-                m_Condition = null;
-                m_Tutorial = null;
+                if (m_Condition == condition)
+                {
+                    m_Condition = null;
+                    m_Tutorial = null;
+                }
             }
         }
 
