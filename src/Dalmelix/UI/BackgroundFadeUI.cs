@@ -46,6 +46,7 @@ namespace Dalmelix.UI
         private void FadeIn_Internal(float duration)
         {
             // The canvas is enabled before fading, so the fade is visible from its first frame.
+            _canvasGroup.DOKill();
             _canvas.enabled = true;
             _canvasGroup.DOFade(1, duration);
         }
