@@ -36,6 +36,10 @@ namespace Dalmelix.UI
             base.OnEnable();
             // Both inputs share one handler because it reads both fields directly and ignores its
             // argument.
+            _titleInput.onValueChanged.RemoveListener(OnDescriptionChanged);
+            _descriptionInput.onValueChanged.RemoveListener(OnDescriptionChanged);
+            _cancelButton.onClick.RemoveListener(Hide);
+            _acceptButton.onClick.RemoveListener(OnAccept);
             _titleInput.onValueChanged.AddListener(OnDescriptionChanged);
             _descriptionInput.onValueChanged.AddListener(OnDescriptionChanged);
             _cancelButton.onClick.AddListener(Hide);
@@ -60,9 +64,9 @@ namespace Dalmelix.UI
             // code uses the final option.
             _listId = localeIndex < 0 ? _poster.TrelloCardListOptions[^1].Id : _poster.TrelloCardListOptions[localeIndex].Id;
             
-            // An empty list id falls back to the last label option's id.
+            // An empty list id falls back to the last list option's id.
             if(string.IsNullOrEmpty(_listId))
-                _listId = _poster.TrelloCardLabelOptions[^1].Id;
+                _listId = _poster.TrelloCardListOptions[^1].Id;
             
             base.Show();
         }
