@@ -32,7 +32,7 @@ namespace Dalmelix.UI
         {
             InputHelper.Enable(m_EscapeInput);
             InputHelper.RegisterPerformed(m_EscapeInput, OnEscape);
-            // The cursor unlocker is added on enable but not removed on disable.
+            // The cursor unlocker is added on enable and removed on disable.
             CursorLocker.AddCursorUnlocker(this);
         }
 
@@ -40,6 +40,7 @@ namespace Dalmelix.UI
         {
             InputHelper.UnregisterPerfomed(m_EscapeInput, OnEscape);
             InputHelper.TryDisable(m_EscapeInput);
+            CursorLocker.RemoveCursorUnlocker(this);
         }
 
         public void OpenForm()
