@@ -129,6 +129,7 @@ namespace Dalmelix.UI
             _time.text = StringFormater.FormatToMinutes(_timer);
 
             // The first tick comes 1 second after showing, then one every RefreshRate seconds.
+            CancelInvoke(nameof(Countdown));
             InvokeRepeating(nameof(Countdown), 1, RefreshRate);
 
             UpdateProgressInternal(0);
