@@ -38,6 +38,16 @@ namespace Dalmelix.UI.Gameplay
 
         protected override void OnDetachment()
         {
+            if (m_IsVisible)
+            {
+                m_Panel.Show(false);
+                if (m_CarContainer != null)
+                    m_CarContainer.HoverableStateChanged -= UpdateContainerInput;
+                m_CarContainer = null;
+                m_IsVisible = false;
+            }
+            this.TryStopCoroutine(ref m_UpdateDataCoroutine);
+
             base.OnDetachment();
             FluidContainerTool.OnShowContainerInfo -= OnShowContainerInfo;
         }
