@@ -81,7 +81,7 @@ namespace Dalmelix.UI
             CursorLocker.AddCursorUnlocker(this);
             // Everything pushed here is popped in Hide, so the two must stay paired.
             InputManager.PushContext(m_InputContext);
-            InputManager.PushEscapeCallback(Hide);
+            InputManager.PushEscapeCallback(HideFromEscape);
 
             // The same action that opened the menu now closes it while it is shown.
             InputHelper.RegisterPerformed(m_GeneralTabAction, Hide);
@@ -97,6 +97,21 @@ namespace Dalmelix.UI
         /// </summary>
         private void Hide(InputAction.CallbackContext obj) => Hide();
 
+        /// <summary>
+        /// Escape handler; the escape callback is consumed when invoked, so it is pushed back
+        /// while the cooldown keeps the panel open.
+        /// </summary>
+        private void HideFromEscape()
+        {
+            if (!m_ToggleCooldown.IsReady)
+            {
+                InputManager.PushEscapeCallback(HideFromEscape);
+                return;
+            }
+
+            Hide();
+        }
+
         private void Hide()
         {
             if (!m_ToggleCooldown.IsReady)
@@ -108,7 +123,7 @@ namespace Dalmelix.UI
 
             CursorLocker.RemoveCursorUnlocker(this);
             InputManager.PopContext(m_InputContext);
-            InputManager.PopEscapeCallback(Hide);
+            InputManager.PopEscapeCallback(HideFromEscape);
 
             InputHelper.UnregisterPerfomed(m_GeneralTabAction, Hide);
             PlayerUIManager.PopContext(m_MenuContext);
