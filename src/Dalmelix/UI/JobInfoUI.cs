@@ -62,6 +62,7 @@ namespace Dalmelix.UI
 			_instance = null;
 			m_AcceptButton.onClick.RemoveListener(OnAcceptJob);
 			m_RejectButton.onClick.RemoveListener(OnRejectJob);
+			InputHelper.UnregisterPerfomed(m_AcceptInput, OnAcceptJobInput);
 		}
 		#endregion
 
@@ -92,6 +93,7 @@ namespace Dalmelix.UI
 			// The accept input is registered on every show and no unregister appears in HidePanel,
 			// so the visibility check in OnAcceptJob is what keeps it from acting on a hidden
 			// panel.
+			InputHelper.UnregisterPerfomed(m_AcceptInput, OnAcceptJobInput);
 			InputHelper.RegisterPerformed(m_AcceptInput, OnAcceptJobInput);
 
 			// While the garage is occupied the accept button is disabled and a notice is shown.
