@@ -53,7 +53,7 @@ namespace Dalmelix.UI
 			// Ignores repeated reports of the same job so the panel is not rebuilt.
 			if (data == m_JobsData)
 				return;
-			if (data == null && data != m_JobsData)
+			if (m_JobsData != null)
 				HidePanel();
 			if (data != null && data != m_JobsData)
 				SetupPanel(data);
