@@ -59,9 +59,9 @@ namespace Dalmelix.UI
 					completed++;
 			}
 
-			// With no trackers total is 0 and 0/0 gives NaN; otherwise 2 of 3 done gives 0.667,
+			// With no trackers total is 0 and 0% is shown; otherwise 2 of 3 done gives 0.667,
 			// shown as 67%.
-			SetProgress(Mathf.RoundToInt(Mathf.Clamp01((float)completed/total) * 100));
+			SetProgress(total > 0 ? Mathf.RoundToInt(Mathf.Clamp01((float)completed/total) * 100) : 0);
 		}
 
 		private void SetProgress(int progress)
