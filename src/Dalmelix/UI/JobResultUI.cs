@@ -258,6 +258,8 @@ namespace Dalmelix.UI
 			StartCoroutine(AppearEnumerator());
 
 			InputHelper.RegisterPerformed(_skipInput, OnSkipPressed);
+
+			m_Opened?.Invoke();
 		}
 
 		/// <summary>
@@ -350,7 +352,7 @@ namespace Dalmelix.UI
 			DOTween.To(() => messPositionProgress, (value) =>
 			{
 				messPositionProgress = value;
-			}, 1.0f, _config.MessLerpTime).SetEase(Ease.OutBack).OnUpdate(() =>
+			}, 1.0f, _config.MessLerpTime).SetEase(Ease.OutBack).SetTarget(this).OnUpdate(() =>
 			{
 				var normalizedPosition = Mathf.Lerp(0.0f, messNormalizedPosition, messPositionProgress);
 
@@ -380,7 +382,7 @@ namespace Dalmelix.UI
 			DOTween.To(() => penaltyNormalizedPosition, (value) =>
 			{
 				penaltyNormalizedPosition = value;
-			}, range, _config.PenaltyLerpTime).OnUpdate(() =>
+			}, range, _config.PenaltyLerpTime).SetTarget(this).OnUpdate(() =>
 			{
 				_penaltyIndicator.SetNormalizedAnchorPosition(Mathf.Lerp(0.0f, messNormPosition, Mathf.PingPong(penaltyNormalizedPosition, 1.0f)));
 			}).SetEase(Ease.OutSine);
@@ -438,7 +440,7 @@ namespace Dalmelix.UI
 			DOTween.To(() => money, (value) =>
 			{
 				money = value;
-			}, target, _config.MoneyLerpTime).OnUpdate(() =>
+			}, target, _config.MoneyLerpTime).SetTarget(this).OnUpdate(() =>
 			{
 				text.text = _moneyFormat.GetLocalizedString(money);
 			}).SetEase(Ease.OutQuad);
@@ -454,12 +456,15 @@ namespace Dalmelix.UI
 			_panel.Show(false);
 
 			CursorLocker.RemoveCursorUnlocker(this);
+			InputManager.PopEscapeCallback(SkipAnimation);
 			InputManager.PopEscapeCallback(EscapePressed);
 			InputManager.PopContext(_inputContext);
 			PlayerUIManager.PopContext(_UIContext);
 			BlurUI.DisableBlur();
 
 			InputHelper.UnregisterPerfomed(_skipInput, OnSkipPressed);
+
+			m_Closed?.Invoke();
 		}
 
 		private Color GetGradeColor(CompleteGrade grade)
@@ -495,7 +500,8 @@ namespace Dalmelix.UI
 
 		private void EscapePressed()
 		{
-			// Pushes SkipAnimation onto the escape stack each time escape is pressed.
+			// Pushes SkipAnimation onto the escape stack, keeping a single entry of it.
+			InputManager.PopEscapeCallback(SkipAnimation);
 			InputManager.PushEscapeCallback(SkipAnimation);
 			
 			OnCloseCallback();
@@ -530,8 +536,8 @@ namespace Dalmelix.UI
 			_interactionCooldown.Consume();
 			
 			// Tweens started by DOTween.To on local variables are not tied to these targets, so
-			// DOKill leaves them running. They can still rewrite the mess and money texts after
-			// the skip.
+			// they are killed through this object, which they use as their target.
+			DOTween.Kill(this);
 			_gradeCanvasGroup.DOKill();
 			_gradeCanvasGroup.alpha = 1f;
 			
