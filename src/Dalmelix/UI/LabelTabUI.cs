@@ -40,7 +40,7 @@ namespace Dalmelix.UI
         public void Refresh()
         {
             // Only the tab that is on refreshes its panel.
-            if (!IsOn)
+            if (!IsOn || _targetPanel == null)
                 return;
 
             _targetPanel.Refresh();
