@@ -17,6 +17,7 @@ namespace Dalmelix.UI
         private LayoutGroup[] _layouts;
         private LayoutGroupUI _layoutGroup;
         private ICarStructureModule _carStructure;
+        private bool _started;
 
         private void Awake()
         {
@@ -27,6 +28,7 @@ namespace Dalmelix.UI
 
         private void Start()
         {
+            _started = true;
             RefreshPanel();
         }
 
@@ -80,6 +82,11 @@ namespace Dalmelix.UI
             foreach (CarPartSlot slot in _carStructure.Slots)
             {
                 OnSlotRegistered(slot);
+            }
+
+            if (_started)
+            {
+                RefreshPanel();
             }
         }
 
