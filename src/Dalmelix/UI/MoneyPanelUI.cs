@@ -37,6 +37,13 @@ namespace Dalmelix.UI
             m_CurrencyManager.MoneyChanged += UpdateMoneyAmount;
 
             UpdateMoneyAmount(m_CurrencyManager.Money);
+            m_MoneyString.StringChanged += OnMoneyStringChanged;
+        }
+
+        private void OnMoneyStringChanged(string value)
+        {
+            if (m_CurrencyManager != null)
+                UpdateMoneyAmount(m_CurrencyManager.Money);
         }
 
         private void OnDisable()
@@ -45,6 +52,7 @@ namespace Dalmelix.UI
             if (m_CurrencyManager != null)
             {
                 m_CurrencyManager.MoneyChanged -= UpdateMoneyAmount;
+                m_MoneyString.StringChanged -= OnMoneyStringChanged;
                 m_CurrencyManager = null;
             }
         }
