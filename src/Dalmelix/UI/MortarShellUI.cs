@@ -29,7 +29,8 @@ namespace Dalmelix.UI
 
         public static void Hide()
         {
-            s_Instance?.HideInternal();
+            if (s_Instance != null)
+                s_Instance.HideInternal();
         }
 
         protected override void OnAttachment()
@@ -44,10 +45,10 @@ namespace Dalmelix.UI
 
         private void ShowInternal(MortarShell shell)
         {
+            RemoveTargetListeners();
             _target = shell;
 
-            // Listeners are added per Show and never removed here, so showing the same shell again
-            // adds duplicates.
+            // Listeners are added per Show and removed on Hide or when the next Show replaces the target.
             _target.OnDamaged.AddListener(UpdateProgressBar);
             _target.OnExplosion.AddListener(UpdateProgressBar);
 
@@ -61,11 +62,21 @@ namespace Dalmelix.UI
 
         private void HideInternal()
         {
+            RemoveTargetListeners();
             _target = null;
 
             _lookAtCamera.enabled = false;
             _canvas.enabled = false;
             _panel.Show(false);
+        }
+
+        private void RemoveTargetListeners()
+        {
+            if (_target == null)
+                return;
+
+            _target.OnDamaged.RemoveListener(UpdateProgressBar);
+            _target.OnExplosion.RemoveListener(UpdateProgressBar);
         }
 
         private void UpdateProgressBar()
