@@ -93,11 +93,14 @@ namespace Dalmelix.UI
             _quest = quest;
 
             _questTitleText.text = quest.Title;
-            // The salary line is updated only for money salaries; any other kind keeps the
-            // previous text.
+            // The salary line is filled only for money salaries; any other kind clears it.
             if (quest.Salary.TryGet(out MoneySalary salary))
             {
                 _salaryText.text = _moneyFormat.GetLocalizedString(salary.LastAppliedAmount);
+            }
+            else
+            {
+                _salaryText.text = string.Empty;
             }
 
             RequestShow();
