@@ -25,7 +25,8 @@ namespace Dalmelix.UI
         }
         
         /// <summary>
-        /// Stop the audio so a hidden or destroyed note does not keep playing.
+        /// Stop the audio so a hidden or destroyed note does not keep playing, and end any reveal
+        /// with the full text shown.
         /// </summary>
         private void OnDisable()
         {
@@ -33,6 +34,14 @@ namespace Dalmelix.UI
                 _audioPlayer.Stop();
             
             _audioPlayer = null;
+
+            if (_revealMessage != null)
+            {
+                _revealMessage.Stop();
+                _revealMessage = null;
+                OnDone();
+                _text.text = _config.Message.GetLocalizedString();
+            }
 
             LocalizationSettings.SelectedLocaleChanged -= OnLocaleChanged;
         }
