@@ -53,7 +53,8 @@ namespace Dalmelix.UI
             _activeConfig = config;
             
             // The previous note view is destroyed at once when a new one is shown.
-            if(_spawned != null)
+            bool wasOpen = _spawned != null;
+            if(wasOpen)
                 Destroy(_spawned.gameObject);
 
             _panel.Show();
@@ -75,11 +76,14 @@ namespace Dalmelix.UI
             _hideCooldown.Consume();
             
             // Each push here is matched by a pop in Hide.
-            CursorLocker.AddCursorUnlocker(this);
-            InputManager.PushContext(_inputContext);
-            InputManager.PushEscapeCallback(Hide);
-            PlayerUIManager.PushContext(_menuContext);
-            BlurUI.EnableBlur();
+            if (!wasOpen)
+            {
+                CursorLocker.AddCursorUnlocker(this);
+                InputManager.PushContext(_inputContext);
+                InputManager.PushEscapeCallback(Hide);
+                PlayerUIManager.PushContext(_menuContext);
+                BlurUI.EnableBlur();
+            }
             
             _spawned = Instantiate(config.ViewPrefab, _holder);
             // Centre the new view in the holder.
