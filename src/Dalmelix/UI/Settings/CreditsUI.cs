@@ -117,6 +117,8 @@ namespace Dalmelix.UI.Settings
         public override void Hide()
         {
             base.Hide();
+            CancelInvoke(nameof(RegisterCloseKey));
+            InputHelper.UnregisterPerfomed(_closeInteraction.InputAction, OnClosePressed);
             // Stops the scroll coroutine so a pending AutoClose cannot call Hide again after the
             // screen is gone.
             StopAllCoroutines();
