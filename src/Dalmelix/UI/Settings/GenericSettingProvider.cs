@@ -70,7 +70,7 @@ namespace Dalmelix.UI.Settings
             }
 
             // Going back from index 0 wraps to the last entry.
-            m_Index = m_Index == 0 ? m_Values.Count - 1 : m_Index - 1;
+            m_Index = m_Index <= 0 ? m_Values.Count - 1 : m_Index - 1;
             Value = m_Values[m_Index];
 
             OnValueChanged();
