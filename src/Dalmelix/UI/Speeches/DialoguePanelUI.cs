@@ -83,7 +83,8 @@ namespace Dalmelix.UI.Speeches
         protected override void OnDetachment()
         {
             // Cleared on detach so static calls stop reaching a detached panel.
-            _instance = null;
+            if (_instance == this)
+                _instance = null;
         }
 
         protected override void OnLocaleChanged()
