@@ -58,7 +58,8 @@ namespace Dalmelix.UI
         }
 
         protected override void OnDetachment() {
-            _instance = null;
+            if ( _instance == this )
+                _instance = null;
         }
 
         public void ShowInternal( StorageBehaviour storageBehaviour ) {
