@@ -43,8 +43,8 @@ namespace Dalmelix.UI
                 m_TaskTracker.ProgressUpdated -= UpdateProgressDescription;
             }
 
-            // Cleared so a later Setup starts fresh; OnLocaleChanged is unsubscribed above, so it
-            // never runs with a null tracker.
+            // Cleared so a later Setup starts fresh; OnLocaleChanged skips the update while no
+            // tracker is set.
             m_TaskTracker = null;
         }
 
@@ -105,6 +105,9 @@ namespace Dalmelix.UI
 
         private void OnLocaleChanged(UnityEngine.Localization.Locale locale)
         {
+            if (m_TaskTracker == null)
+                return;
+
             m_Description.text = m_TaskTracker.GetTaskDescription();
         }
     }
