@@ -18,6 +18,7 @@ namespace Dalmelix.UI
         [SerializeField] private TMP_Text _text;
 
         private static TextDisplayUI _instance;
+        private UnityAction _onCompleted;
 
         protected override void OnAttachment()
         {
@@ -40,6 +41,11 @@ namespace Dalmelix.UI
 
         private void Show_Internal(float fadeDuration, float duration, LocalizedString message, UnityAction onCompleted)
         {
+            // A cycle cut short by a new message still reports its completion, after the new one
+            // has started.
+            _canvasGroup.DOKill();
+            UnityAction interrupted = _onCompleted;
+            _onCompleted = onCompleted;
             _canvas.enabled = true;
             _text.text = message.GetLocalizedString();
 
@@ -50,9 +56,12 @@ namespace Dalmelix.UI
                 _canvasGroup.DOFade(0, fadeDuration).SetDelay(duration).OnComplete(() =>
                 {
                     _canvas.enabled = false;
+                    _onCompleted = null;
                     onCompleted?.Invoke();
                 });
             });
+
+            interrupted?.Invoke();
         }
     }
 }
