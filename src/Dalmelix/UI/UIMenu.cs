@@ -49,6 +49,7 @@ namespace Dalmelix.UI
 
             // Clears the selection so no stale control stays highlighted after opening.
             if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(null);
+            LocalizationSettings.SelectedLocaleChanged -= OnLocaleChanged;
             LocalizationSettings.SelectedLocaleChanged += OnLocaleChanged;
         }
 
