@@ -36,9 +36,11 @@ namespace Dalmelix.UI
             m_JobsData = jobsData;
             Car car = m_JobsData.Car;
 
+            if (m_MessModule != null)
+                m_MessModule.OnMessUpdated -= UpdateMessPanel;
+
             m_MessModule = car.GetModule<ICarMessModule>();
-            // Subscribed per accepted job and never removed here, so handlers from earlier cars
-            // stay attached.
+            // Subscribed per accepted job; the handler on an earlier car is removed first.
             m_MessModule.OnMessUpdated += UpdateMessPanel;
 
             m_Panel.Show(true);
@@ -49,6 +51,8 @@ namespace Dalmelix.UI
             ReturnAll();
 
             m_JobsData = null;
+            if (m_MessModule != null)
+                m_MessModule.OnMessUpdated -= UpdateMessPanel;
             m_MessModule = null;
 
             m_Panel.Show(false);
