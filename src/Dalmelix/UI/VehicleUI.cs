@@ -46,7 +46,7 @@ namespace Dalmelix.UI
             _drivingModule.VehiclePossessed += OnVehiclePossessed;
             _drivingModule.VehicleLeft += OnVehicleLeft;
 
-            // This can be null, so the car and default branches test it before use.
+            // This can be null, so every branch tests it before use.
             _drivingInput = _drivingModule.gameObject.GetComponent<DrivingInput>();
 
             _carUI.SetActive(false);
@@ -66,6 +66,7 @@ namespace Dalmelix.UI
                 case BikeVehicleController _:
                 {
                     _bikeUI.SetActive(true);
+                    if (_drivingInput)
                         _leaveBikeInput.Set(_drivingInput.LeaveInput);
                     break;
                 }
