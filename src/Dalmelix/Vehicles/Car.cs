@@ -36,6 +36,7 @@ namespace Dalmelix.Vehicles
 
 
 		private ComponentsCache<ICarModule> m_ComponentsCache;
+		private bool m_Started;
 
 
 		/// <summary>
@@ -55,13 +56,20 @@ namespace Dalmelix.Vehicles
 
 		private void Start()
 		{
+			m_Started = true;
 			if (GameplayManager.TryGetManager(out ILevelManager levelManager))
 				levelManager.RegisterCar(this);
 		}
 
+		private void OnEnable()
+		{
+			if (m_Started && GameplayManager.TryGetManager(out ILevelManager levelManager))
+				levelManager.RegisterCar(this);
+		}
+
 		/// <summary>
-		/// Unregistering happens on every disable, not just on destroy, but registering again
-		/// happens only in Start.
+		/// Unregistering happens on every disable, not just on destroy; registering again
+		/// happens in OnEnable once Start has run.
 		/// </summary>
 		private void OnDisable()
 		{
