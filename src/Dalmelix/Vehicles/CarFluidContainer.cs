@@ -229,8 +229,8 @@ namespace Dalmelix.Vehicles
 			if (Car == null)
 				return;
 
-			// The structure module is assumed to be non-null whenever Car is set.
-			m_CarStructureModule.UnregisterFluidContainer(this);
+			// The structure module may be null if the car has none.
+			m_CarStructureModule?.UnregisterFluidContainer(this);
 			m_CarStructureModule = null;
 
 			CarUnbinded?.Invoke(Car);
