@@ -54,10 +54,10 @@ namespace Dalmelix.Vehicles
 				if (otherIdentifier.UniqueID.Equals(UniqueID))
 					return true;
 
-				if (m_Parent != null && otherIdentifier.Equals(m_Parent))
+				if (m_Parent != null && otherIdentifier.UniqueID.Equals(m_Parent.UniqueID))
 					return true;
 
-				if (otherIdentifier.m_Parent != null && otherIdentifier.m_Parent.Equals(this))
+				if (otherIdentifier.m_Parent != null && otherIdentifier.m_Parent.UniqueID.Equals(UniqueID))
 					return true;
 			}
 			return false;
