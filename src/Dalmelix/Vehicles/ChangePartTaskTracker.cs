@@ -87,6 +87,9 @@ namespace Dalmelix.Vehicles {
 
         private void OnSlotUnregistered(CarPartSlot slot) {
             if (m_Slot == slot) {
+                if (m_Slot.IsOccupied) {
+                    m_Slot.CarPart.HoldersModule.OnMountStateChanged -= ValidateState;
+                }
                 m_Slot.OnPartAttached -= OnSlotPartAttached;
                 m_Slot.OnPartDetached -= OnSlotPartDettached;
                 m_Slot = null;
@@ -156,6 +159,9 @@ namespace Dalmelix.Vehicles {
             base.Dispose();
             
             if (m_Slot != null) {
+                if (m_Slot.IsOccupied) {
+                    m_Slot.CarPart.HoldersModule.OnMountStateChanged -= ValidateState;
+                }
                 m_Slot.OnPartAttached -= OnSlotPartAttached;
                 m_Slot.OnPartDetached -= OnSlotPartDettached;
             }
