@@ -273,6 +273,11 @@ namespace Dalmelix.Vehicles
                 {
                     carPartSlot.OnPartAttached -= OnPartAttached;
                     carPartSlot.OnPartDetached -= OnPartDetached;
+
+                    if (carPartSlot.IsOccupied)
+                    {
+                        carPartSlot.CarPart.HoldersModule.OnMountStateChanged -= ValidateState;
+                    }
                 }
             }
             
