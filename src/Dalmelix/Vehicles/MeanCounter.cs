@@ -24,6 +24,6 @@ namespace Dalmelix.Vehicles
         public void Add(params T[] values) { foreach (var value in values) Add(value); }
 
         // Properties
-        public float Mean => _count != 0 ? (dynamic)_value / _count : 0f;
+        public float Mean => _count != 0 ? (float)(dynamic)_value / _count : 0f;
     }
 }
