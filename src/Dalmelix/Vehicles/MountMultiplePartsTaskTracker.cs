@@ -97,6 +97,7 @@ namespace Dalmelix.Vehicles {
 			if (_slots.Remove(slot)) {
 				slot.OnPartAttached -= OnSlotPartAttached;
 				slot.OnPartDetached -= OnSlotPartDetached;
+				if (slot.IsOccupied) slot.CarPart.HoldersModule.OnMountStateChanged -= ValidateState;
 				ValidateState();
 			}
 		}
@@ -153,6 +154,7 @@ namespace Dalmelix.Vehicles {
 			foreach (CarPartSlot slot in _slots) {
 				slot.OnPartAttached -= OnSlotPartAttached;
 				slot.OnPartDetached -= OnSlotPartDetached;
+				if (slot.IsOccupied) slot.CarPart.HoldersModule.OnMountStateChanged -= ValidateState;
 			}
 
 			if (_structureModule != null) {
