@@ -90,6 +90,10 @@ namespace Dalmelix.Vehicles
             {
                 m_Slot.OnPartAttached -= OnSlotPartAttached;
                 m_Slot.OnPartDetached -= OnSlotPartDettached;
+                if (m_Slot.IsOccupied)
+                {
+                    m_Slot.CarPart.HoldersModule.OnMountStateChanged -= ValidateState;
+                }
                 m_Slot = null;
                 ValidateState();
             }
@@ -163,6 +167,10 @@ namespace Dalmelix.Vehicles
             {
                 m_Slot.OnPartAttached -= OnSlotPartAttached;
                 m_Slot.OnPartDetached -= OnSlotPartDettached;
+                if (m_Slot.IsOccupied)
+                {
+                    m_Slot.CarPart.HoldersModule.OnMountStateChanged -= ValidateState;
+                }
             }
 
             if (m_StructureModule != null)
