@@ -45,6 +45,12 @@ namespace Dalmelix.Vehicles
 
         private void OnDisable()
         {
+            PolymindGames.Player.LocalPlayerChanged -= OnPlayerChanged;
+            if (PolymindGames.Player.LocalPlayer)
+            {
+                PolymindGames.Player.LocalPlayer.AfterInitialized -= Setup;
+            }
+
             if (m_Initialized && m_HoldingModule != null)
             {
                 m_HoldingModule.OnGrab -= OnGrab;
