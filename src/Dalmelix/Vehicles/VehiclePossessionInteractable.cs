@@ -48,6 +48,12 @@ namespace Dalmelix.Vehicles
 			InputHelper.UnregisterPerfomed(_unstuckInteraction.InputAction, RequestCarUnstuck);
 		}
 
+		private void OnDestroy()
+		{
+			if (DriveableVehicle != null)
+				DriveableVehicle.PossessedChanged -= OnPossessedChanged;
+		}
+
 		protected override void OnInteracted(ICharacter character)
 		{
 			// A character that is holding or grabbing something cannot take the vehicle.
