@@ -269,6 +269,12 @@ namespace ES3Internal
                         default:
                             if(skip)
 							    return SkipPrimitive();
+                            if(IsPrimitiveMarker(prefix))
+                            {
+                                CopyPrimitive(ms);
+                                if (dictionaryDepth < 1)
+                                    return ms.ToArray();
+                            }
                             break;
 				    }
                 }
@@ -297,6 +303,8 @@ namespace ES3Internal
 							return null;
 						break;
 					default:
+						if(IsPrimitiveMarker(prefix))
+							SkipPrimitive();
 						break;
 				}
 			}
@@ -311,6 +319,20 @@ namespace ES3Internal
 			int length = ReadLength();
 			stream.Position += length;
 			return null;
+		}
+
+		private static bool IsPrimitiveMarker(byte prefix)
+		{
+			return prefix >= 0x01 && prefix <= 0x0f;
+		}
+
+		private void CopyPrimitive(MemoryStream ms)
+		{
+			int length = ReadLength();
+			byte[] value = new byte[length];
+			stream.Read(value, 0, length);
+			ms.Write(BitConverter.GetBytes(length), 0, 4);
+			ms.Write(value, 0, length);
 		}
 
         /// <summary>
