@@ -75,10 +75,10 @@ namespace ES3Types
 		protected override void ReadComponent<T>(ES3Reader reader, object obj)
         {
 			var instance = (Dalmelix.Gameplay.NPC.NpcAnimatorController)obj;
-			bool isTalking = false;
-			bool isSitting = false;
-			bool isWalking = false;
-			bool isGesticulating = false;
+			bool? isTalking = null;
+			bool? isSitting = null;
+			bool? isWalking = null;
+			bool? isGesticulating = null;
 			// -1 here means "not saved", so InCar is left as the animator has it.
 			int inCar = -1;
 			// 0 also means "nothing to play"; a saved -1 is skipped the same way.
@@ -118,12 +118,12 @@ namespace ES3Types
 			// loaded, so other loading steps do not overwrite them. Each read adds another handler
 			// to this event.
 			GameplayManager.AfterObjectsStateLoaded += () => {
-				// Only true flags are set; a false flag does not clear a value the animator
+				// Only saved flags are set; an unsaved flag does not clear a value the animator
 				// already holds.
-				if(isTalking) instance.Animator.SetBool(NpcAnimatorController.IsTalking, true);
-				if(isSitting) instance.Animator.SetBool(NpcAnimatorController.IsSitting, true);
-				if(isWalking) instance.Animator.SetBool(NpcAnimatorController.IsWalking, true);
-				if(isGesticulating) instance.Animator.SetBool(NpcAnimatorController.IsGesticulating, true);
+				if(isTalking.HasValue) instance.Animator.SetBool(NpcAnimatorController.IsTalking, isTalking.Value);
+				if(isSitting.HasValue) instance.Animator.SetBool(NpcAnimatorController.IsSitting, isSitting.Value);
+				if(isWalking.HasValue) instance.Animator.SetBool(NpcAnimatorController.IsWalking, isWalking.Value);
+				if(isGesticulating.HasValue) instance.Animator.SetBool(NpcAnimatorController.IsGesticulating, isGesticulating.Value);
 				if(inCar > -1) instance.Animator.SetInteger(NpcAnimatorController.InCar, inCar);
 				// The saved state is the short-name hash, and Play takes a hash, so it jumps
 				// straight to that state.
