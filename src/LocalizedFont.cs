@@ -31,11 +31,19 @@ public class LocalizedFont : MonoBehaviour
     }
 
     /// <summary>
-    /// Takes effect only at the next enable, since the handler stays on the old asset until then.
+    /// While enabled, the handler moves to the new asset at once; otherwise it takes effect at the next enable.
     /// </summary>
     public void SetLocalizedFont(LocalizedAsset<TMP_FontAsset> fontAsset)
     {
+        if (isActiveAndEnabled && _localizedFont != null)
+        {
+            _localizedFont.AssetChanged -= OnFontAssetChanged;
+        }
         _localizedFont = fontAsset;
+        if (isActiveAndEnabled && _localizedFont != null)
+        {
+            _localizedFont.AssetChanged += OnFontAssetChanged;
+        }
     }
 
     private void OnFontAssetChanged(TMP_FontAsset fontAsset)
