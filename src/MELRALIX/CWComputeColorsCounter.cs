@@ -20,7 +20,7 @@ namespace MELRALIX
         [SerializeField]
         private float m_Interval = 0.1f;
 
-        private uint[] m_Result;
+        private uint[] m_Result = Array.Empty<uint>();
         private uint[] m_Total = new uint[1];
         private ComputeBuffer m_ResultBuffer;
         private ComputeBuffer m_ColorsBuffer;
