@@ -32,6 +32,7 @@ public class NewsPaperApearAnimation : MonoBehaviour
         Vector3 startPos = _movementPath.transform.InverseTransformPoint(_movementPath.EvaluatePosition(0, 0f));
         // Starting at zero scale hides the paper until the scale tween grows it to one.
         _target.localScale = Vector3.zero;
+        _target.localRotation = Quaternion.identity;
         _target.anchoredPosition = new Vector2(startPos.x, startPos.y);
     }
 
