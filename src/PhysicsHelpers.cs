@@ -71,13 +71,13 @@ public static class PhysicsHelpers
         var localCenter = vehicleBounds.center;
         var localSize = vehicleBounds.size;
 
-        // Bounds are world-space, so this is the vector from the bounds center back to the pivot.
-        // It is added to every tested point, and the adjusted point is what gets returned.
-        var offsetFromTransformToBounds = targetObject.transform.position - localCenter;
+        // Bounds are world-space, so this is the vector from the pivot to the bounds center.
+        // It is added to every tested point to place the check box, and the pivot point is what gets returned.
+        var offsetFromTransformToBounds = localCenter - targetObject.transform.position;
 
-        safePosition += offsetFromTransformToBounds;
+        var safeCheckPosition = safePosition + offsetFromTransformToBounds;
         // Check if current position is safe (no collision)
-        if (!CheckOverlapAtPosition(safePosition, localSize, desiredRotation, layerMask, localColliders))
+        if (!CheckOverlapAtPosition(safeCheckPosition, localSize, desiredRotation, layerMask, localColliders))
         {
             return safePosition;
         }
@@ -101,10 +101,10 @@ public static class PhysicsHelpers
                 // Test position at current radius
                 var candidatePosition = desiredPosition + direction * searchRadius;
 
-                candidatePosition += offsetFromTransformToBounds;
+                var candidateCheckPosition = candidatePosition + offsetFromTransformToBounds;
 
                 // Check if position has no overlap
-                if (!CheckOverlapAtPosition(candidatePosition, localSize, desiredRotation, layerMask, localColliders))
+                if (!CheckOverlapAtPosition(candidateCheckPosition, localSize, desiredRotation, layerMask, localColliders))
                 {
                     return candidatePosition;
                 }
@@ -113,9 +113,9 @@ public static class PhysicsHelpers
 
         // Fallback: if no safe position found, return original position
         Debug.LogWarning("FindSafePosition: Could not find collision-free position for " + targetObject.name);
-        // On failure this returns the adjusted desired position, not the raw one the caller passed
+        // On failure this returns the raw desired position the caller passed
         // in.
-        return safePosition;
+        return desiredPosition;
     }
 
     /// <summary>
@@ -146,9 +146,10 @@ public static class PhysicsHelpers
         }
 
         var localSize = vehicleBounds.size;
+        var boundsCenterOffset = vehicleBounds.center - targetObject.transform.position;
 
         // Check if current position is safe
-        if (!CheckOverlapAtPosition(desiredPosition, localSize, desiredRotation, layerMask, localColliders))
+        if (!CheckOverlapAtPosition(desiredPosition + boundsCenterOffset, localSize, desiredRotation, layerMask, localColliders))
         {
             return desiredPosition;
         }
@@ -179,7 +180,7 @@ public static class PhysicsHelpers
             {
                 var testPosition = desiredPosition + testDirection * testDistance;
 
-                if (!CheckOverlapAtPosition(testPosition, localSize, desiredRotation, layerMask, localColliders))
+                if (!CheckOverlapAtPosition(testPosition + boundsCenterOffset, localSize, desiredRotation, layerMask, localColliders))
                 {
                     return testPosition;
                 }
@@ -218,7 +219,7 @@ public static class PhysicsHelpers
 
         var localSize = vehicleBounds.size;
         var localCenter = vehicleBounds.center;
-        // Points the opposite way from the ring search's offset: this one runs from the pivot to
+        // Points the same way as the ring search's offset: this one runs from the pivot to
         // the bounds center.
         var localOffset = localCenter - targetObject.transform.position;
 
@@ -288,9 +289,9 @@ public static class PhysicsHelpers
         Quaternion rotation, LayerMask layerMask,
         List<Collider> colliders)
     {
-        // The bounds-center offset is measured in world axes at the current pose, then turned by
-        // the desired rotation to place the check box.
-        var localBackwardsCheckOffset = rotation * overlapBoxCenterOffset;
+        // The bounds-center offset is measured in world axes at the current pose, brought into the
+        // root's local axes, then turned by the desired rotation to place the check box.
+        var localBackwardsCheckOffset = rotation * (Quaternion.Inverse(root.rotation) * overlapBoxCenterOffset);
 
 
         var checkPosition = position + localBackwardsCheckOffset;
