@@ -35,6 +35,7 @@ public class QuestPanelUI : PlayerUIBehaviour
 
     protected override void OnDetachment()
     {
+        GameplayManager.Initialized -= Setup;
 
         // Event handlers exist only if Setup has run.
         if (m_QuestsManager != null)
@@ -42,6 +43,11 @@ public class QuestPanelUI : PlayerUIBehaviour
             m_QuestsManager.TrackedQuestChanged -= OnTrackedQuestChanged;
             m_QuestsManager.QuestCompleted -= OnQuestCompleted;
             m_QuestsManager.StageStarted -= OnStageStarted;
+        }
+        if (m_TrackedQuest != null)
+        {
+            m_TrackedQuest.StageProgressUpdated -= UpdateStageDescription;
+            m_TrackedQuest = null;
         }
         m_QuestsManager = null;
     }
@@ -135,7 +141,7 @@ public class QuestPanelUI : PlayerUIBehaviour
             if (m_TrackedQuest.Quest != null)
                 m_Title.text = m_TrackedQuest.Quest.Title;
             if (m_TrackedQuest.Stage != null)
-                m_Stage.text = m_TrackedQuest.Stage.Title;
+                UpdateStageDescription();
         }
     }
 
