@@ -82,6 +82,7 @@ namespace Simplicity.SaveSystem.UI
 
         public override void Hide()
         {
+            _closeInteraction.InputAction.UnregisterPerfomed(OnClosePressed);
             _overrideSaveWindow.Hide();
             _removeConfirmWindow.Hide();
             base.Hide();
