@@ -57,21 +57,33 @@ namespace Simplicity.SaveSystem.UI
                  _icon.texture = _data.Icon;
              }
 
-             // An empty title, a negative play time or an empty date keeps the previous text,
-             // which pooled slots may have carried over from another save.
+             // An empty title, a negative play time or an empty date clears the text,
+             // so pooled slots carry nothing over from another save.
              if (!string.IsNullOrEmpty(_data.Title))
              {
                  _title.text = _data.Title;
+             }
+             else
+             {
+                 _title.text = string.Empty;
              }
 
              if (_data.PlayTime >= 0f)
              {
                  _playTime.text = StringFormater.FormatSecondsToCompleteTime(Mathf.FloorToInt(_data.PlayTime));
              }
+             else
+             {
+                 _playTime.text = string.Empty;
+             }
 
              if (!string.IsNullOrEmpty(_data.SaveDate))
              {
                  _saveDate.text = _data.SaveDate;
+             }
+             else
+             {
+                 _saveDate.text = string.Empty;
              }
 
              // Only manual saves can be removed.
