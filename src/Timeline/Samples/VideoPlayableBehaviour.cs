@@ -34,7 +34,7 @@ public sealed class VideoPlayableBehaviour : PlayableBehaviour
 
     public override void PrepareFrame(Playable playable, FrameData info)
     {
-        if (videoPlayer == null)
+        if (videoPlayer == null || videoPlayer.clip == null)
         {
             return;
         }
