@@ -22,7 +22,7 @@ public class TreeRandomizer : StateMachineBehaviour
 
     public override void OnStateMove(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
-        var loopIndex = Mathf.FloorToInt(stateInfo.normalizedTime / stateInfo.length);
+        var loopIndex = Mathf.FloorToInt(stateInfo.normalizedTime);
 
         // Changes the blend only when the loop index rises past the stored one, so at most once
         // per loop.
