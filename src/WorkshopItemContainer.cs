@@ -7,7 +7,7 @@ public class WorkshopItemContainer : MonoBehaviour
 {
     private IShopManager m_ShopManager;
 
-    [SerializeField] [SerializeReference] [FormerlySerializedAs("item")]
+    [SerializeField] [FormerlySerializedAs("item")]
     WorkshopItem _item;
 
     [SerializeField] private GameObject _replaceObject;
@@ -25,7 +25,7 @@ public class WorkshopItemContainer : MonoBehaviour
     {
         m_ShopManager.ItemBought += OnItemBought;
     }
-    
+
     private void OnDisable()
     {
         m_ShopManager.ItemBought -= OnItemBought;
