@@ -34,7 +34,11 @@ namespace Dalmelix.UI
             _instance.RemoveIndicatorInternal(target);
         }
         protected override void OnAttachment() => _instance = this;
-        protected override void OnDetachment() => _instance = null;
+        protected override void OnDetachment()
+        {
+            if (_instance == this)
+                _instance = null;
+        }
 
         private void AddIndicatorInternal(Transform target, QuestMarkerStyle style)
         {
