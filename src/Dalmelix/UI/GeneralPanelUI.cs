@@ -45,7 +45,11 @@ namespace Dalmelix.UI
         }
 
         protected override void OnAttachment() => m_Instance = this;
-        protected override void OnDetachment() => m_Instance = null;
+        protected override void OnDetachment()
+        {
+            if (m_Instance == this)
+                m_Instance = null;
+        }
 
         #region Callbacks
 
