@@ -100,7 +100,8 @@ namespace Dalmelix.UI
 
         protected override void OnDetachment()
         {
-            m_Instance = null;
+            if (m_Instance == this)
+                m_Instance = null;
         }
 
         private void Hide()
