@@ -59,7 +59,8 @@ namespace Dalmelix.UI
 		}
 		protected override void OnDetachment()
 		{
-			_instance = null;
+			if (_instance == this)
+				_instance = null;
 			m_AcceptButton.onClick.RemoveListener(OnAcceptJob);
 			m_RejectButton.onClick.RemoveListener(OnRejectJob);
 			InputHelper.UnregisterPerfomed(m_AcceptInput, OnAcceptJobInput);
