@@ -225,7 +225,8 @@ namespace Dalmelix.UI
 
 		protected override void OnDetachment()
 		{
-			s_Instance = null;
+			if (s_Instance == this)
+				s_Instance = null;
 		}
 
 		/// <summary>
