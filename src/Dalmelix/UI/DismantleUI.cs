@@ -85,7 +85,8 @@ namespace Dalmelix.UI
         }
         protected override void OnDetachment()
         {
-            _instance = null;
+            if (_instance == this)
+                _instance = null;
         }
 
         private void ShowInternal(DismantleQuestConfig config, UnityAction onTimerCompleted)
