@@ -34,7 +34,8 @@ namespace Dalmelix.Player
 
         protected override void OnDetachment()
         {
-            s_Instance = null;
+            if (s_Instance == this)
+                s_Instance = null;
 
             m_Image?.DOKill();
         }
