@@ -291,6 +291,28 @@ namespace Tests
         }
 
         [Fact]
+        public void ResultScreen_EscapeSkipsTheRevealAndAfterClosingEscapeOpensThePauseMenu()
+        {
+            TestGame.Start();
+            JobData data = Spawn("job_battery", accept: true);
+            MountNew(data, "BatterySlot", "Battery");
+
+            Manager.CompleteJob(data, new JobCompleteConfig(true, true));
+            TestGame.Seconds(1);
+            var screen = Object.FindAnyObjectByType<JobResultUI>();
+            Assert.True(JobResultUI.IsVisible && screen.IsAnimating);
+
+            Assert.True(PolymindGames.InputSystem.InputManager.PressEscape());
+            Assert.False(screen.IsAnimating);
+            Host.Program.RunLine("click GameRoom/Jobs/JobResultUI/Close");
+            Assert.False(JobResultUI.IsVisible);
+
+            // The screen left no callback behind: the next Escape opens the pause menu.
+            PolymindGames.InputSystem.InputManager.PressEscape();
+            Assert.True(GameObject.Find("GameRoom/Pause/Menu").GetComponent<PolymindGames.UISystem.PanelUI>().IsVisible);
+        }
+
+        [Fact]
         public void Work_WashingTheCar_TheWallHoseWalkedToTheCarFollowsTheDirtAndMessCountsWhatIsLeft()
         {
             TestGame.Start();
