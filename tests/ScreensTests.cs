@@ -187,6 +187,21 @@ namespace Tests
         }
 
         [Fact]
+        public void Journal_EscapeWithinTheCooldownKeepsItOpenAndALaterEscapeClosesIt()
+        {
+            TestGame.Start();
+            TestGame.Seconds(1);
+
+            GeneralPanelUI.Toggle();
+            Assert.True(GeneralPanelUI.IsVisible);
+            InputManager.PressEscape();
+            Assert.True(GeneralPanelUI.IsVisible);
+            TestGame.Seconds(0.3f);
+            InputManager.PressEscape();
+            Assert.False(GeneralPanelUI.IsVisible);
+        }
+
+        [Fact]
         public void Journal_JobsTabListsTheAcceptedJobAndItsDetailsTrackIt()
         {
             TestGame.Start();
