@@ -18,6 +18,13 @@ namespace Dalmelix.Mess
         private PaintColorData m_Color = null;
         private CarSlotIdentifier m_Identifier = null;
 
+        private void OnEnable()
+        {
+            // Registers again after a disable, once Setup has run.
+            if (m_Car != null)
+                Setup(m_Car, m_Identifier, m_Color);
+        }
+
         private void OnDisable()
         {
             // Unsubscribe from Car's initialization event.
