@@ -214,6 +214,7 @@ public class GrabbingHandler : CharacterBehaviour, IGrabbingHandler
         GetModule(out m_InteractionHandler);
         GameplayManager.TryGetManager(out _eventBus);
 
+        m_ModulesBlocker.onBlockModule -= OnBlockModule;
         m_ModulesBlocker.onBlockModule += OnBlockModule;
 
     }
