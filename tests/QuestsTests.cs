@@ -151,6 +151,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Complete_TheOnlyAcceptedQuestLeavesNothingTracked()
+        {
+            TestGame.Start();
+            TestGame.Seconds(9.5f);
+            Assert.Single(Quests.GetAcceptedQuests());
+
+            DebugLogConsole.ExecuteCommand("quest_stage_skip");
+            TestGame.Frames(2);
+            TestGame.Seconds(0.2f);
+
+            Assert.Contains("quest_welcome", Quests.GetCompletedQuestsIDs());
+            Assert.Empty(Quests.GetAcceptedQuests());
+            Assert.False(Quests.HasTrackedQuest);
+        }
+
+        [Fact]
         public void Dialogue_TalkingToTheNpcPlaysSpeechBySpeech_SkipMovesOn_ThenTheQuestAndTutorialComplete_AndTheStoryPlaysOn()
         {
             TestGame.Start();
