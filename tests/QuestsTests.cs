@@ -435,6 +435,30 @@ namespace Tests
         }
 
         [Fact]
+        public void Chores_TrackedStageKeepsItsCountsAcrossALocaleChange()
+        {
+            StartChores();
+            var bucket = Object.FindAnyObjectByType<Dalmelix.Interactables.ContainerTool>();
+            var pebble = (Dalmelix.Interactables.Collectable)Object.FindAnyObjectByType<Dalmelix.Interactables.CollectablesSpawner>().Spawned;
+            PolymindGames.Player.LocalPlayer.GetModule<Dalmelix.Player.IHoldingModule>().Grab(bucket);
+            bucket.Collect(pebble);
+            var locales = UnityEngine.Localization.Settings.LocalizationSettings.AvailableLocales.Locales;
+
+            try
+            {
+                UnityEngine.Localization.Settings.LocalizationSettings.SelectedLocale = locales.First(l => l.Identifier.Code == "pl");
+                TestGame.Seconds(1);
+            }
+            finally
+            {
+                UnityEngine.Localization.Settings.LocalizationSettings.SelectedLocale = locales.First(l => l.Identifier.Code == "en");
+            }
+            TestGame.Seconds(1);
+
+            Assert.Equal("Do the chores 3/10", Text(Object.FindAnyObjectByType<QuestPanelUI>(), "m_Stage"));
+        }
+
+        [Fact]
         public void Chores_RemovedHoodAndRaisedJackMeetTheCarConditions()
         {
             var chores = StartChores();
