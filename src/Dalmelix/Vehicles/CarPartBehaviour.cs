@@ -295,7 +295,7 @@ namespace Dalmelix.Vehicles
             }
         }
 
-        public void BlinkgBlocking()
+        public void BlinkBlocking()
         {
             if (!IsInsideSlot) return;
 

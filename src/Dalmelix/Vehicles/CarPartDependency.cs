@@ -26,7 +26,7 @@ namespace Dalmelix.Vehicles
 
         public void BlinkBlocking(CarPartSlot parent)
         {
-            CarPart.BlinkgBlocking();
+            CarPart.BlinkBlocking();
         }
 
         public void DisablePreview(CarPartSlot parent)

@@ -48,7 +48,7 @@ namespace Dalmelix.Vehicles
         {
             // Blinking and hiding the preview act only when the other slot holds a part.
             if (Slot.IsOccupied)
-                Slot.CarPart.BlinkgBlocking();
+                Slot.CarPart.BlinkBlocking();
         }
 
         public void DisablePreview(CarPartSlot parent)
