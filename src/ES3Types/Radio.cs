@@ -33,8 +33,8 @@ namespace ES3Types
 			// breaks both saving and loading.
 			writer.WritePrivateField("m_InteractionEnabled", instance);
 
-			writer.WriteProperty("IsActive", (bool)instance.IsActive);
-			writer.WriteProperty("Volume", (float)instance.Volume);
+			writer.WriteProperty("IsActive", instance.IsActive);
+			writer.WriteProperty("Volume", instance.Volume);
 
 			// Save component data if implements ISaveableComponent
 			if (obj is ISaveableComponent capturer2)
@@ -88,7 +88,7 @@ namespace ES3Types
 						isActive = reader.Read<bool>();
 						break;
 					case "Volume":
-						instance.Volume = (float)reader.Read<float>();
+						instance.Volume = reader.Read<float>();
 						break;
 					case componentDataPropertyName:
 						object componentData = reader.Read<object>();
