@@ -104,9 +104,9 @@ namespace Dalmelix.Mess
                 return;
             }
 
-            float remainigMess = m_BodyModule.CalculateNormalizedAmount(PaintableProperty.DirtCleaned);
+            float remainingMess = m_BodyModule.CalculateNormalizedAmount(PaintableProperty.DirtCleaned);
 
-            SetMessData(data, remainigMess, m_CleaningMess);
+            SetMessData(data, remainingMess, m_CleaningMess);
         }
 
         private void ComputeUnconveredMetalMess(List<MessEntity> data)
@@ -116,9 +116,9 @@ namespace Dalmelix.Mess
                 return;
             }
 
-            float remainigMess = m_BodyModule.CalculateNormalizedAmount(PaintableProperty.MetalVisible);
+            float remainingMess = m_BodyModule.CalculateNormalizedAmount(PaintableProperty.MetalVisible);
 
-            SetMessData(data, remainigMess, m_UncoveredMetalCarMess);
+            SetMessData(data, remainingMess, m_UncoveredMetalCarMess);
         }
 
         private void ComputeDentsMess(List<MessEntity> data)
@@ -128,9 +128,9 @@ namespace Dalmelix.Mess
                 return;
             }
 
-            float remainigMess = m_BodyModule.CalculateNormalizedAmount(PaintableProperty.DentsFilled);
+            float remainingMess = m_BodyModule.CalculateNormalizedAmount(PaintableProperty.DentsFilled);
 
-            SetMessData(data, remainigMess, m_NonFilledDentsMess);
+            SetMessData(data, remainingMess, m_NonFilledDentsMess);
         }
 
         private void ComputeRustMess(List<MessEntity> data)
@@ -140,9 +140,9 @@ namespace Dalmelix.Mess
                 return;
             }
 
-            float remainigMess = m_BodyModule.CalculateNormalizedAmount(PaintableProperty.RustRemoved);
+            float remainingMess = m_BodyModule.CalculateNormalizedAmount(PaintableProperty.RustRemoved);
 
-            SetMessData(data, remainigMess, m_RustMess);
+            SetMessData(data, remainingMess, m_RustMess);
         }
 
         private void ComputeNonPaintedMess(List<MessEntity> data)
@@ -152,9 +152,9 @@ namespace Dalmelix.Mess
                 return;
             }
 
-            float remainigMess = m_BodyModule.CalculateNormalizedAmount(PaintableProperty.PaintCoverage);
+            float remainingMess = m_BodyModule.CalculateNormalizedAmount(PaintableProperty.PaintCoverage);
 
-            SetMessData(data, remainigMess, m_NonPaintedCarMess);
+            SetMessData(data, remainingMess, m_NonPaintedCarMess);
         }
 
         /// <summary>
@@ -168,9 +168,9 @@ namespace Dalmelix.Mess
                 return;
             }
 
-            float remainigMess = m_BodyModule.CalculateNormalizedAmount(PaintableProperty.FillPolish);
+            float remainingMess = m_BodyModule.CalculateNormalizedAmount(PaintableProperty.FillPolish);
 
-            SetMessData(data, remainigMess, m_NonPolishedFillMess);
+            SetMessData(data, remainingMess, m_NonPolishedFillMess);
         }
 
         private void ComputeNonPolishedPaintMess(List<MessEntity> data)
@@ -180,9 +180,9 @@ namespace Dalmelix.Mess
                 return;
             }
 
-            float remainigMess = m_BodyModule.CalculateNormalizedAmount(PaintableProperty.PaintPolish);
+            float remainingMess = m_BodyModule.CalculateNormalizedAmount(PaintableProperty.PaintPolish);
 
-            SetMessData(data, remainigMess, m_NonPolishedPaintMess);
+            SetMessData(data, remainingMess, m_NonPolishedPaintMess);
         }
 
         private void ComputeCoveredRustMess(List<MessEntity> data)
@@ -192,9 +192,9 @@ namespace Dalmelix.Mess
                 return;
             }
 
-            float remainigMess = m_BodyModule.CalculateNormalizedAmount(PaintableProperty.RustCoverage);
+            float remainingMess = m_BodyModule.CalculateNormalizedAmount(PaintableProperty.RustCoverage);
 
-            SetMessData(data, remainigMess, m_CoveredRustMess);
+            SetMessData(data, remainingMess, m_CoveredRustMess);
         }
 
         private void ComputeCoveredFillMess(List<MessEntity> data)
@@ -204,9 +204,9 @@ namespace Dalmelix.Mess
                 return;
             }
 
-            float remainigMess = m_BodyModule.CalculateNormalizedAmount(PaintableProperty.FillCoverage);
+            float remainingMess = m_BodyModule.CalculateNormalizedAmount(PaintableProperty.FillCoverage);
 
-            SetMessData(data, remainigMess, m_CoveredFillMess);
+            SetMessData(data, remainingMess, m_CoveredFillMess);
         }
 
         private void ComputeCoveredDirtMess(List<MessEntity> data)
@@ -216,9 +216,9 @@ namespace Dalmelix.Mess
                 return;
             }
 
-            float remainigMess = m_BodyModule.CalculateNormalizedAmount(PaintableProperty.DirtCoverage);
+            float remainingMess = m_BodyModule.CalculateNormalizedAmount(PaintableProperty.DirtCoverage);
 
-            SetMessData(data, remainigMess, m_CoveredDirtMess);
+            SetMessData(data, remainingMess, m_CoveredDirtMess);
         }
 
         /// <summary>
