@@ -360,7 +360,7 @@ namespace Dalmelix.Interactables
             if (!isCreating)
                 return;
             
-            // The lambda is never removed, so it runs on every later LoadingFinished raise too.
+            // LoadingFinished is raised once and then cleared, so the lambda runs once.
             GameplayManager.LoadingFinished += () =>
             {
                 StartCoroutine(FluidCreationEnumerator(createTimeLeft));
