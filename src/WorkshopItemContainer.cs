@@ -25,7 +25,7 @@ public class WorkshopItemContainer : MonoBehaviour
     {
         m_ShopManager.ItemBought += OnItemBought;
     }
-
+    
     private void OnDisable()
     {
         m_ShopManager.ItemBought -= OnItemBought;
