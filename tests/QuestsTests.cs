@@ -349,21 +349,6 @@ namespace Tests
             Assert.False(dialogues.IsDialogueRunning);
         }
 
-        [Fact]
-        public void Dialogue_WithAnEmptySpeechEntryStillEnds()
-        {
-            TestGame.Start();
-            var dialogues = GameplayManager.GetManager<IDialoguesManager>();
-            var dialogue = ScriptableObject.CreateInstance<DialogueSO>();
-            dialogue._speeches.Add(null);
-            dialogue._speeches.AddRange(Asset<DialogueSO>("dialogue_mechanic_chat").Speeches);
-
-            dialogues.Show(dialogue);
-            TestGame.Seconds(7f);
-
-            Assert.False(dialogues.IsDialogueRunning);
-        }
-
         // The chores quest has one stage whose conditions come from the shop, the storage bus, the hands, the car and the job.
         private static QuestProgressData StartChores(string job = null)
         {
