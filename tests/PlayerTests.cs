@@ -197,6 +197,7 @@ namespace Tests
             }
             Assert.Same(PolymindGames.InputSystem.InputManager.DefaultContext, PolymindGames.InputSystem.InputManager.ActiveContext);
             Assert.True(PolymindGames.UISystem.PlayerUIManager.IsUIEnabled);
+            Assert.False(Node<Canvas>("Jobs/FadeScreen").enabled);
         }
 
         [Fact]

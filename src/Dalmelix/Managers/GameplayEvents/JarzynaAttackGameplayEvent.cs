@@ -72,6 +72,7 @@ namespace Dalmelix.Managers.GameplayEvents
             
             yield return new WaitForSeconds(1);
             
+            FadeOutUI.FadeOut(2);
             PolymindGames.UISystem.PlayerUIManager.SetUIState(true);
             yield return new WaitForSeconds(2);
             
