@@ -354,6 +354,24 @@ namespace Tests
             Assert.False(shelf.InteractionEnabled);
         }
 
+        [Fact]
+        public void StorageShelf_RoundTrip_ACrateComesBackToItsCell()
+        {
+            TestGame.Start();
+            var crate = Content.Load<Dalmelix.UI.Shop.ShopItem>("Shop/Items/Crate");
+            var shelf = Object.FindAnyObjectByType<Dalmelix.Gameplay.Storage.StorageBehaviour>();
+            shelf.TryToInsertObject(crate.SpawnPrefab(Vector3.zero, Quaternion.identity));
+            shelf.TryToInsertObject(crate.SpawnPrefab(Vector3.zero, Quaternion.identity));
+            shelf.TryToRetrieveObject(0);
+
+            Saves.Save(Slot(1));
+            Saves.Load(Slot(1));
+            WaitForLoad();
+
+            shelf = Object.FindAnyObjectByType<Dalmelix.Gameplay.Storage.StorageBehaviour>();
+            Assert.Equal(new[] { 1 }, shelf.StoredItems.Where(x => !x.IsFree).Select(x => x.Id));
+        }
+
         private static Transform Room => GameObject.Find("GameRoom").transform;
 
         private static Component[] Npcs() => new Component[]

@@ -89,6 +89,7 @@ namespace ES3Types
             // The defaults apply when a key is absent: no stored references, and interaction left
             // enabled.
             List<long> refs = new List<long>();
+            List<int> ids = new List<int>();
             bool interactionEnabled = true;
 
             var instance = (Dalmelix.Gameplay.Storage.StorageBehaviour)obj;
@@ -100,7 +101,10 @@ namespace ES3Types
                         interactionEnabled = reader.Read<bool>(ES3Type_bool.Instance);
                         break;
 
-                    // Only "refs" is read; the "ids" key falls to the default case and is skipped.
+                    case "ids":
+                        ids = reader.Read<List<int>>();
+                        break;
+
                     case "refs":
                         refs = reader.Read<List<long>>();
                         break;
@@ -120,7 +124,7 @@ namespace ES3Types
             // Both values are applied after the whole loop, so the order of keys in the file does
             // not change the result.
             instance.InteractionEnabled = interactionEnabled;
-            instance.LoadState(refs);
+            instance.LoadState(refs, ids);
         }
 	}
 

@@ -555,7 +555,7 @@ namespace Dalmelix.Gameplay.Storage
             return null;
         }
 
-        public bool TryToInsertObject(GameObject item)
+        public bool TryToInsertObject(GameObject item, int targetIndex = -1)
         {
             // This returns false without changing the item. If the storage is full, the caller
             // keeps ownership of the item.
@@ -564,8 +564,10 @@ namespace Dalmelix.Gameplay.Storage
                 return false;
             }
 
-            // Find first free cell
-            int freeIndex = StoredItems.FindIndex(cell => cell.IsFree);
+            // The target cell when it is free, else the first free cell
+            int freeIndex = targetIndex >= 0 && targetIndex < StoredItems.Count && StoredItems[targetIndex].IsFree
+                ? targetIndex
+                : StoredItems.FindIndex(cell => cell.IsFree);
             if (freeIndex == -1)
             {
                 return false;
@@ -725,20 +727,20 @@ namespace Dalmelix.Gameplay.Storage
             }
         }
 
-        public void LoadState(List<long> refs, ICharacter character = null)
+        public void LoadState(List<long> refs, List<int> ids, ICharacter character = null)
         {
             // This is deferred until the objects load, so that every saved reference can be
             // resolved. References that do not resolve to a GameObject are skipped. Restored items
-            // fill cells in save order from index 0 and can end up in different cells than before.
+            // go back to their saved cells; one without a saved cell takes the first free one.
             GameplayManager.LoadingObjectsState += () =>
             {
                 ResetStorage();
 
-                foreach(long objectRef in refs)
+                for (int i = 0; i < refs.Count; i++)
                 {
-                    if (ES3ReferenceMgrBase.Current.Get(objectRef, false) is GameObject item)
+                    if (ES3ReferenceMgrBase.Current.Get(refs[i], false) is GameObject item)
                     {
-                        TryToInsertObject(item);
+                        TryToInsertObject(item, i < ids.Count ? ids[i] : -1);
                     }
                 }
 
