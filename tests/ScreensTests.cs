@@ -413,6 +413,8 @@ namespace Tests
             report.Show();
             form.transform.Find("Title").GetComponent<TMP_InputField>().text = "Car falls through floor";
             Assert.False(accept.interactable);
+            form.transform.Find("Description").GetComponent<TMP_InputField>().text = "Car drops";
+            Assert.False(accept.interactable);
             form.transform.Find("Description").GetComponent<TMP_InputField>().text = "After the jack is lowered the car drops.";
             Assert.True(accept.interactable);
             accept.onClick.Invoke();

@@ -73,8 +73,8 @@ namespace Dalmelix.UI
 
         private void OnAccept()
         {
-            // Cards go out only when both fields exceed their minimums, yet the confirm panel
-            // below opens regardless.
+            // Accept is enabled only when both fields exceed their minimums, so the card goes out
+            // before the confirm panel below opens.
             Send();
             m_Panel.Show(false); 
             // The confirm panel's first action reopens a cleared form through Show; its second
@@ -95,11 +95,10 @@ namespace Dalmelix.UI
         }
         
         /// <summary>
-        /// Requires at least two characters in each field; the stricter minimums apply only in
-        /// Send.
+        /// Requires each field to exceed its minimum, as Send does.
         /// </summary>
         private void OnDescriptionChanged(string description) => _acceptButton.interactable =
-            _titleInput.text.Length > 1 && _descriptionInput.text.Length > 1;
+            _titleInput.text.Length > _minimalTitleCharacters && _descriptionInput.text.Length > _minimalDescriptionCharacters;
 
         private void Send()
         {
