@@ -145,7 +145,7 @@ namespace Tests
             var panel = demo.GetComponent<PolymindGames.UISystem.PanelUI>();
 
             demo.OpenForm();
-            typeof(URLOpenButtonUI).GetMethod("Open", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(demo.GetComponent<URLOpenButtonUI>(), null);
+            demo.transform.Find("Discord").GetComponent<Button>().onClick.Invoke();
             Assert.Equal(new[] { "https://example.com/demo-survey?lang=en", "https://example.com/community" }, Application.OpenedURLs.TakeLast(2));
             demo.OpenBugReport();
             Assert.True(BugReportUI.Instance.IsActive && !panel.IsVisible);

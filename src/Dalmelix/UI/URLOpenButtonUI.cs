@@ -10,7 +10,7 @@ namespace Dalmelix.UI
     {
         [SerializeField] private LocalizedString _discordURL;
 
-        private void Open()
+        public void Open()
         {
             Application.OpenURL(_discordURL.GetLocalizedString());
         }
