@@ -183,10 +183,14 @@ namespace Dalmelix.Quests.Conditions
         }
         
         /// <summary>
-        /// Detaches every subscription the tracker made; RimMountStateChanged is not reset here.
+        /// Detaches every subscription the tracker made, so a cleared tracker no longer follows
+        /// slots registered later.
         /// </summary>
         public void Clear()
         {
+            _structureModule.OnSlotRegistered -= OnSlotRegistered;
+            _structureModule.OnSlotUnregistered -= OnSlotUnregistered;
+
             if (_rim)
             {
                 _rim.HoldersModule.OnMountStateChanged -= OnRimMountStateChanged;
@@ -208,6 +212,7 @@ namespace Dalmelix.Quests.Conditions
             SlotDetached = null;
             TireAttached = null;
             TireDetached = null;
+            RimMountStateChanged = null;
         }
         
         private readonly Car _car;
